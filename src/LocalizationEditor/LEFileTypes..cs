@@ -1,0 +1,9 @@
+namespace LocalizationEditor
+{
+    /// <summary>
+    /// Declares no members or behaviour.
+    /// </summary>
+    public class LEKeys
+    {
+    }
+}

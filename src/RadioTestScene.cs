@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class RadioTestScene : MonoBehaviour
+{
+    public void TestPlayRadio()
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace com.drarezo.operator112.utils {
+	/// <summary>
+	/// NONE is 0 and is the default.
+	/// </summary>
+	public enum ClickType {
+		NONE,
+		NORMAL,
+		SHOW,
+		HIDE,
+		BUY
+	}
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using com.drarezo.operator112.storage;
+using com.drarezo.operator112.storage.Commands;
+
+namespace com.drarezo.utilities.dlc.platforms {
+    /// <summary>
+    /// One bool per content pack, plus the list of every pack's data.
+    /// </summary>
+    public interface IDLCs {
+        bool masks {get;}
+        bool facilities {get;}
+        bool water {get;}
+        bool pandemic { get; }
+        bool zombie { get; }
+        IEnumerable<DLCData> GetAllDlcs();
+    }
+}
