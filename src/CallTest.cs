@@ -3,7 +3,6 @@ using com.drarezo.operator112.gamelogic;
 
 using com.drarezo.operator112.gamelogic.calls;
 using com.drarezo.operator112.gamelogic.incidents;
-using com.drarezo.operator112.localization;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.utilities;

@@ -4,7 +4,6 @@ using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.squads;
 using com.drarezo.operator112.gamelogic.teammembers;
 using com.drarezo.operator112.managers;
-using com.drarezo.operator112.managers.spawners;
 using com.drarezo.operator112.units;
 using com.drarezo.utilities.templates;
 using UnityEngine;

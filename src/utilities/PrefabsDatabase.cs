@@ -1,13 +1,10 @@
 using com.drarezo.utilities.extensions;
 using System;
 using System.Collections.Generic;
-using upgrades;
 using UnityEngine;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.units;
-using com.drarezo.operator112.gamemodes;
 using com.drarezo.operator112.util;
-using com.drarezo.operator112.serialization;
 
 #pragma warning disable 618
 

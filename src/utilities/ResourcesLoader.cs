@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using System.IO;
 using Call911.General;
-using NAudio.Wave;
-using NAudio.CoreAudioApi;
 
 namespace com.drarezo.utilities
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using com.drarezo.operator112.data;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.managers;

@@ -1,5 +1,4 @@
 using com.drarezo.operator112.managers_;
-using com.drarezo.operator112.territories;
 using com.drarezo.operator112.UI;
 using com.drarezo.utilities;
 using System;

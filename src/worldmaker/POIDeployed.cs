@@ -1,12 +1,10 @@
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.tasks;
-using com.drarezo.operator112.gamelogic.unity;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.UI;
 using com.drarezo.operator112.units;
 using com.drarezo.operator112.updates;
-using com.drarezo.quartz.utils;
 using com.drarezo.worldmaker.data;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using com.drarezo.utilities.templates;
 using com.drarezo.worldmaker.builder;
 using com.drarezo.worldmaker.data;
-using com.drarezo.worldmaker.network;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,4 @@
-using com.drarezo.operator112.dispatchers;
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.map;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.UI.management;

@@ -5,7 +5,6 @@ using com.drarezo.operator112.updates;
 using com.drarezo.operator112.util;
 using com.drarezo.worldmaker;
 using com.drarezo.worldmaker.data;
-using PolyAndCode.UI;
 using UnityEngine;
 using com.drarezo.operator112.units;
 

@@ -16,7 +16,6 @@ using UnityEngine;
 using UnityEngine.PostProcessing;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
-using com.drarezo.operator112.gamelogic.missions;
 using System.Collections.Generic;
 using com.drarezo.operator112.util;
 using com.drarezo.worldmaker;

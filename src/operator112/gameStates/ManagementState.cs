@@ -1,9 +1,7 @@
 namespace com.drarezo.operator112.gameStates
 {
-    using com.drarezo.operator112.data;
     using com.drarezo.operator112.gamelogic;
     using com.drarezo.operator112.gamelogic.content;
-    using com.drarezo.operator112.gamelogic.content.types.common;
     using com.drarezo.operator112.gameStates.startGame;
     using com.drarezo.operator112.managers;
     using com.drarezo.utilities.SceneLoader;

@@ -1,7 +1,6 @@
 using System.Linq;
 using com.drarezo.operator112.gamelogic.expressions;
 using com.drarezo.operator112.managers;
-using com.drarezo.operator112.ui;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities;
 using UnityEngine;

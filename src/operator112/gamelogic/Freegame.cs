@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.storyModules;
-using com.drarezo.operator112.planning.highlevel.intentional;
-using com.drarezo.operator112.storyTelling;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities.extensions;
 using UnityEngine;

@@ -25,7 +25,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using com.drarezo.operator112.Activities;
 
 namespace com.drarezo.operator112.gamelogic {
 	public class LevelData: ICallSource {

@@ -24,7 +24,6 @@ namespace com.drarezo.operator112.gamelogic
     using com.drarezo.operator112.UI.management;
     using com.drarezo.operator112.UI.management.gearEditor;
     using com.drarezo.operator112.UI.common;
-    using com.drarezo.operator112.gamelogic.commands;
     using System;
 
     /// <summary>

@@ -4,7 +4,6 @@ using com.drarezo.operator112.gamelogic.equipment;
 using com.drarezo.operator112.util;
 using FullSerializer;
 using UnityEngine;
-using Vexe.Runtime.Extensions;
 using Object = UnityEngine.Object;
 using System.Xml.Serialization;
 using LocalizationEditor;

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using com.drarezo.operator112.managementobjects;
 
 namespace com.drarezo.operator112.gamelogic
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using com.drarezo.operator112.debugging;
-using com.drarezo.operator112.gamelogic.voicecalls;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.util;
 using UnityEngine;

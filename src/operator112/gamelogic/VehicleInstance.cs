@@ -7,9 +7,7 @@ using com.drarezo.operator112.UI.management;
 using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.gamelogic.squads;
 using com.drarezo.operator112.util;
-using com.drarezo.operator112.util.configs.playerconfigs;
 using com.drarezo.utilities;
-using com.drarezo.utilities.Patterns;
 
 namespace com.drarezo.operator112.gamelogic
 {

@@ -1,7 +1,6 @@
 namespace com.drarezo.operator112.gamelogic
 {
     using Assets.Scripts.General;
-    using com.drarezo.operator112.atlas;
     using com.drarezo.operator112.gamelogic.incidents;
     using com.drarezo.operator112.gamelogic.onsite;
     using com.drarezo.operator112.util;

@@ -1,7 +1,6 @@
 namespace com.drarezo.operator112.managers {
     using cameras;
     using gamelogic.onsite;
-    using maps;
     using UI.management;
     using UnityEngine;
 

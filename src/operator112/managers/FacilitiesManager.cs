@@ -1,16 +1,11 @@
 namespace com.drarezo.operator112.managers {
     using System;
-    using gamelogic.colliderConstrollers;
     using gamelogic.facilities;
-    using gamelogic.incidents.vechicles;
     using gamelogic.onsite;
-    using gamelogic.police.recources;
-    using maps;
     using updates;
     using UnityEngine;
     using util;
     using utilities;
-    using utils.colliderControllers;
     using utils.cursors;
     using worldmaker.data;
 

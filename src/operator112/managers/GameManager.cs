@@ -32,7 +32,6 @@ using com.drarezo.operator112.utils;
 using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.UI.menu;
 using com.drarezo.operator112.UI.menu.playMenu;
-using com.drarezo.operator112.util.progress;
 using com.drarezo.utilities;
 using com.drarezo.utilities.dlc;
 using com.drarezo.utilities.metrics;
@@ -43,13 +42,11 @@ using com.drarezo.worldmaker;
 using com.drarezo.worldmaker.data;
 using com.drarezo.worldmaker.data.traffic;
 using com.drarezo.worldmaker.data.weather;
-using com.drarezo.utilities.workshop.mods.interfaces;
 using LocalizationEditor;
 using UnityEngine;
 using UnityEngine.Profiling;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
-using Task = com.drarezo.operator112.gamelogic.tasks.Task;
 
 namespace com.drarezo.operator112.managers
 {

@@ -2,7 +2,6 @@ using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.calls;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.managers;
-using com.drarezo.operator112.managers.callsAndSms;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using com.drarezo.operator112.UI.general;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities.templates;
 using System.Collections;

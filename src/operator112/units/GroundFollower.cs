@@ -2,7 +2,6 @@ using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.city;
 using com.drarezo.operator112.gamelogic.tasks;
 using com.drarezo.operator112.util;
-using com.drarezo.operator112.vehicles;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.pathfinding;
 using UnityEngine;

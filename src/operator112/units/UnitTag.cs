@@ -10,7 +10,6 @@ using com.drarezo.utilities.extensions;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using com.drarezo.operator112.gamelogic.director;
 using com.drarezo.utilities.pathfinding;
 using Pathfinding;
 

@@ -1,6 +1,5 @@
 using System;
 
-using Launcher;
 
 namespace com.drarezo.operator112.util
 {

@@ -24,7 +24,6 @@ using com.drarezo.utilities.workshop;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.gameStates.startGame;
 using com.drarezo.operator112.gamelogic.expressions;
-using com.drarezo.operator112.utilities;
 using com.drarezo.operator112.managers_;
 using com.drarezo.utilities.visual;
 using GamesOperators.Launcher.Runtime;
@@ -32,9 +31,6 @@ using GamesOperators.Launcher.Runtime.Core;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using com.drarezo.operator112.updates;
-using com.drarezo.utilities.SaveStateHandling;
-using operator112.Runtime.Common.Audio;
-using com.drarezo.operator112.LocalScripts;
 
 namespace com.drarezo.operator112.utils
 {

@@ -1,6 +1,5 @@
 using com.drarezo.operator112.debugging;
 using com.drarezo.operator112.util;
-using com.drarezo.operator112.util.logging;
 using com.drarezo.utilities.visual;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Helpers;
 using com.drarezo.operator112.managers_;
 using GamesOperators.Launcher.Runtime.Interfaces;
 

@@ -10,7 +10,6 @@ using com.drarezo.operator112.gamelogic.calls;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.gamelogic.scenarios.Events.PandemicEvents;
 using com.drarezo.operator112.gamelogic.tasks;
-using com.drarezo.operator112.main;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.UI.common;

@@ -1,5 +1,4 @@
 using System.Collections;
-using com.drarezo.operator112.main;
 using com.drarezo.operator112.UI.menu.options;
 using com.drarezo.operator112.utils;
 using UnityEngine;

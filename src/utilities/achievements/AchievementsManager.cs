@@ -1,6 +1,5 @@
 using com.drarezo.utilities.achievements.platforms;
 
-using drarezo;
 using com.drarezo.operator112.util;
 
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using com.drarezo.operator112.storage.Containers;
 
 namespace com.drarezo.utilities.achievements {
 	/// <summary>

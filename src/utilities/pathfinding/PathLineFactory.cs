@@ -4,7 +4,6 @@ using com.drarezo.utilities.math;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.gamelogic.tasks;
 using com.drarezo.operator112.managers;
-using com.drarezo.operator112.data;
 
 namespace com.drarezo.utilities.pathfinding
 {

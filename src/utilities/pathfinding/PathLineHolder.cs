@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using com.drarezo.operator112.UI.ingame;
-using com.drarezo.operator112.operations;
 
 namespace com.drarezo.utilities.pathfinding
 {

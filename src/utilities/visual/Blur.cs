@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using com.drarezo.operator112.operatorManagement;
 using LocalizationEditor;
 using com.drarezo.utilities;
 using com.drarezo.operator112.util;

@@ -2,10 +2,8 @@ using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.util;
 using System;
 using System.Collections.Generic;
-using TriangleNet.Geometry;
 using System.Collections;
 using System.Linq;
-using com.drarezo.rendering.worldmaker;
 
 using Vert = System.UInt16;
 using UnityEngine;
@@ -15,11 +13,8 @@ using Pathfinding;
 using com.drarezo.worldmaker.rendering;
 using com.drarezo.worldmaker.data.traffic;
 using com.drarezo.utilities.debug;
-using com.drarezo.worldmaker.services;
 using com.drarezo.utilities.geo;
 using com.drarezo.utilities.extensions;
-using com.drarezo.worldmaker.pedestrian;
-using com.drarezo.worldmaker.data.workshop;
 using com.drarezo.utilities.templates;
 
 namespace com.drarezo.worldmaker.builder

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using com.drarezo.operator112.cameras;
 using UnityEngine;
 using com.drarezo.worldmaker.data;
-using com.drarezo.worldmaker.data.factory;
 using com.drarezo.utilities.debug;
 using com.drarezo.operator112.util;
 

@@ -3,14 +3,12 @@ using UnityEngine;
 
 using System.Linq;
 
-using Pathfinding.ClipperLib;
 using com.drarezo.worldmaker.data;
 using com.drarezo.utilities.geo;
 using com.drarezo.utilities.triangulation;
 using com.drarezo.utilities.math;
 
 using Poly2Tri;
-using com.drarezo.operator112.system;
 
 namespace com.drarezo.worldmaker.builder {
     /// <summary>

@@ -1,11 +1,9 @@
-using Drarezo.Operator.Gamelogic.Roads;
 using UnityEngine;
 using System.Collections.Generic;
 using com.drarezo.worldmaker.data;
 using com.drarezo.utilities.math;
 
 using System.Linq;
-using Mewlist;
 using com.drarezo.utilities;
 
 namespace com.drarezo.worldmaker.builder

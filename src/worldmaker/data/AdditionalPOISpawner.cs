@@ -5,10 +5,7 @@ using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities;
 using com.drarezo.utilities.extensions;
-using ModestTree;
-using Newtonsoft.Json;
 using UnityEngine;
-using Zenject;
 
 namespace com.drarezo.worldmaker.data
 {

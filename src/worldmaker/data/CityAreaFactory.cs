@@ -9,7 +9,6 @@ using com.drarezo.operator112.managers;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.webservices;
 using com.drarezo.utilities;
-using com.drarezo.utilities.bugreporting;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.geo;
 using com.drarezo.utilities.math;

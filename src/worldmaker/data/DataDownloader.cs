@@ -7,9 +7,6 @@ using com.drarezo.operator112.webservices;
 using com.drarezo.utilities;
 using com.drarezo.utilities.collections;
 using com.drarezo.utilities.extensions;
-using com.drarezo.worldmaker.network;
-using Newtonsoft.Json;
-using Unity.Profiling;
 using UnityEngine.Networking;
 
 namespace com.drarezo.worldmaker.data

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using com.drarezo.utilities.collections;
 using com.drarezo.operator112.webservices;
-using com.drarezo.worldmaker.network;
 using  com.drarezo.utilities.extensions;
 using UnityEngine;
 using com.drarezo.operator112.util;

@@ -12,7 +12,6 @@ using System.IO;
 using com.drarezo.operator112.webservices;
 using com.drarezo.utilities;
 
-using Newtonsoft.Json;
 
 
 namespace com.drarezo.worldmaker.data

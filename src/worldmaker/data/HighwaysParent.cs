@@ -2,8 +2,6 @@ using UnityEngine;
 using com.drarezo.operator112.UI;
 using com.drarezo.worldmaker;
 using com.drarezo.worldmaker.data.traffic;
-using com.drarezo.worldmaker.data.operator112_server.replayRecorder;
-using com.drarezo.worldmaker.data.widgets;
 using Pathfinding;
 
 namespace com.drarezo.worldmaker.data

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.drarezo.worldmaker;
 using com.drarezo.worldmaker.data;
-using com.drarezo.worldmaker.data.operator112_server.replayRecorder;
 using com.drarezo.worldmaker.data.traffic;
 using Pathfinding;
 using UnityEngine;

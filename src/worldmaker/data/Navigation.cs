@@ -7,7 +7,6 @@ using com.drarezo.utilities.templates;
 using Pathfinding;
 using com.drarezo.worldmaker.data.traffic;
 using UnityEngine;
-using com.drarezo.worldmaker.core;
 using Debug = UnityEngine.Debug;
 
 namespace com.drarezo.worldmaker.data

@@ -1,5 +1,4 @@
 using com.drarezo.utilities;
-using com.drarezo.worldmaker.core;
 using UnityEngine;
 
 namespace com.drarezo.worldmaker.data

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Pathfinding.Ionic.Zip;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.webservices;
 

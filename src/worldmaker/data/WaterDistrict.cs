@@ -3,7 +3,6 @@ using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.webservices;
 using com.drarezo.utilities.extensions;
-using com.drarezo.worldmaker.disaster;
 using EPPZ.Geometry.Model;
 using System.Collections;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.teammembers;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.util;
-using com.drarezo.operator112.UnityExtensions;
 using com.drarezo.operator112.gamelogic.people;
 
 namespace com.drarezo.operator112.UI.common

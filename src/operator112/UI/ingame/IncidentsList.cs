@@ -5,14 +5,12 @@ namespace com.drarezo.operator112.UI.ingame
     using TMPro;
     using System.Collections.Generic;
     using com.drarezo.operator112.util;
-    using supportScripts;
     using managers;
     using com.drarezo.operator112.gamelogic;
     using utilities.extensions;
     using com.drarezo.operator112.UI.common;
     using com.drarezo.operator112.gamelogic.incidents;
     using com.drarezo.operator112.utils;
-    using systems;
     using gamelogic.ManagementObject;
     using gamelogic.onsite;
 

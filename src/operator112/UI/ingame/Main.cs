@@ -7,12 +7,9 @@ namespace com.drarezo.operator112.UI.ingame {
 	using UnityEngine.UI;
 
 	using com.drarezo.operator112.cameras;
-	using com.drarezo.operator112.controls;
 	using com.drarezo.operator112.debugging;
 	using com.drarezo.operator112.gamelogic;
 	using com.drarezo.operator112.gamelogic.people;
-	using com.drarezo.operator112.gamelogic.Rmodules;
-	using com.drarezo.operator112.gamelogic.Rmodules.rvehicle;
 	using com.drarezo.operator112.managers;
 	using com.drarezo.operator112.UI.ingame;
 	using com.drarezo.operator112.UI.common;
@@ -212,7 +209,6 @@ namespace com.drarezo.operator112.UI.ingame {
 	using UnityEngine.Events;
 
 	using com.drarezo.operator112.cameras;
-	using com.drarezo.operator112.controls;
 	using com.drarezo.operator112.units;
 	using com.drarezo.operator112.gamelogic;
 	using com.drarezo.operator112.managers;
@@ -275,11 +271,9 @@ namespace com.drarezo.operator112.UI.ingame {
 
 	using com.drarezo.operator112.cameras;
 
-	using com.drarezo.operator112.controls;
 	using com.drarezo.operator112.gamelogic;
 	using com.drarezo.operator112.gamelogic.squads;
 	using com.drarezo.operator112.managers;
-	using com.drarezo.operator112.scene;
 	using com.drarezo.operator112.UI.ingame;
 	using com.drarezo.operator112.UI.common;
 	using com.drarezo.operator112.UI.menu;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.commands;
-using com.drarezo.operator112.gamelogic.units;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.util;

@@ -1,6 +1,5 @@
 using System;
 using com.drarezo.operator112.UI.common;
-using I2.Loc;
 using LocalizationEditor;
 using UnityEngine;
 

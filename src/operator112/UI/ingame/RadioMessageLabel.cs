@@ -1,10 +1,8 @@
 using System;
-using com.drarezo.operator112.external.heavyduty;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.units;
-using I2.Loc;
 using LocalizationEditor;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using com.drarezo.operator112.audio;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.utils;
 using com.drarezo.utilities;

@@ -8,7 +8,6 @@ namespace com.drarezo.operator112.UI.ingame
 	using com.drarezo.operator112.gamelogic.incidents;
 	using com.drarezo.operator112.gamelogic.squads;
 	using com.drarezo.operator112.gamelogic.teammembers;
-	using com.drarezo.operator112.gamelogic.templates.management;
 	using com.drarezo.operator112.managers;
 	using com.drarezo.operator112.managers_;
 	using com.drarezo.operator112.notifications;

@@ -5,7 +5,6 @@ namespace com.drarezo.operator112.UI.ingame
 	using com.drarezo.operator112.UI.common;
 	using com.drarezo.operator112.gamelogic;
 	using com.drarezo.operator112.gamelogic.incidents;
-	using com.drarezo.operator112.gamelogic.incidents.incidenttypes;
 	using com.drarezo.operator112.managers;
 	using LocalizationEditor;
 	using TMPro;

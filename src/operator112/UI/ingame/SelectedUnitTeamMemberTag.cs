@@ -1,4 +1,3 @@
-using com.drarezo.operator112.attributes;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.teammembers;

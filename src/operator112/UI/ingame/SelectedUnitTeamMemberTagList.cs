@@ -2,35 +2,19 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using com.drarezo.operator112.attributes;
-using com.drarezo.operator112.characters;
-using com.drarezo.operator112.collections;
-using com.drarezo.operator112.commands.onsiteobjectcommands;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.squads;
 using com.drarezo.operator112.gamelogic.teammembers;
 using com.drarezo.operator112.gamelogic.tasks;
-using com.drarezo.operator112.gamelogic.vehicles;
-using com.drarezo.operator112.interfaces;
 using com.drarezo.operator112.managers;
-using com.drarezo.operator112.managers.ingame.intents;
-using com.drarezo.operator112.managers.tasks;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.units;
 using com.drarezo.operator112.utils;
 using com.drarezo.utilities;
 using com.drarezo.utilities.extensions;
-using Shouldly;
-using TDG;
-using I2.Loc;
-using com.drarezo.operator112.gamelogic.mobileobjects;
 using com.drarezo.operator112.gamelogic.onsite;
-using com.drarezo.operator112.managers.battle;
-using com.drarezo.operator112.managers.ingame;
-using com.drarezo.operator112.UI.ingame.press;
 using LocalizationEditor;
 using UnityEngine.AI;
-using com.drarezo.operator112.equipments;
 
 namespace com.drarezo.operator112.UI.ingame
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using com.drarezo.operator112.attributes;
 
 namespace com.drarezo.operator112.UI.ingame
 {

@@ -1,6 +1,4 @@
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.modifiers;
-using com.drarezo.operator112.gamelogic.skills;
 using com.drarezo.operator112.UI.common;
 using TMPro;
 using UnityEngine;

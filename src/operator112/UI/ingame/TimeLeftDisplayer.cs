@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using com.drarezo.operator112.utilities;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.gamelogic;
 

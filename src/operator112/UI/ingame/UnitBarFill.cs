@@ -1,4 +1,3 @@
-using com.drarezo.operator112.settings;
 using UnityEngine;
 
 namespace com.drarezo.operator112.UI.ingame

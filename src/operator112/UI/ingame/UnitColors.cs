@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.units;
 using com.drarezo.operator112.gamelogic.teammembers;
 
 namespace com.drarezo.operator112.UI.ingame

@@ -1,6 +1,5 @@
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.squads;
-using com.drarezo.operator112.gamelogic.vehicles;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.units;
 using com.drarezo.utilities;
@@ -10,7 +9,6 @@ using TMPro;
 using com.drarezo.utilities.math;
 using System.Collections.Generic;
 using com.drarezo.operator112.managers;
-using com.drarezo.operator112.utilities;
 
 namespace com.drarezo.operator112.UI.ingame
 {

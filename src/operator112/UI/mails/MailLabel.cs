@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using com.drarezo.utilities.extensions;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.content;
-using Launcher;
 using UnityEngine.TextCore;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.utils;

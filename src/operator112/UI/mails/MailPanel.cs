@@ -1,5 +1,4 @@
 using UnityEngine;
-using Launcher;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.gamelogic.mails;
 using com.drarezo.operator112.managers;

@@ -1,6 +1,5 @@
 using com.drarezo.operator112.gamelogic.dispatchers;
 using com.drarezo.operator112.UI.common;
-using Launcher;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using com.drarezo.operator112.gamelogic;
-using Launcher;
 using UnityEngine;
 using UnityEngine.UI;
 using com.drarezo.operator112.gamelogic.dispatchers;

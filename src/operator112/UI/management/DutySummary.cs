@@ -5,20 +5,14 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using LocalizationEditor;
-using com.drarezo.operator112.Achievements;
-using com.drarezo.operator112.analytics;
 using com.drarezo.operator112.credits;
-using com.drarezo.operator112.embassy;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.scenarios;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.gameStates.startGame;
-using com.drarezo.operator112.gameStates.level;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.managers_;
-using com.drarezo.operator112.networking;
-using com.drarezo.operator112.timeline;
 using com.drarezo.operator112.UI.menu.districtsView;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.utils;
@@ -31,15 +25,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using com.drarezo.worldmaker.data;
 using UnityEngine.Events;
-using com.drarezo.operator112.UI.menu.managers;
 using System.Drawing.Text;
-using com.drarezo.utilities.mediaLoader;
-using com.drarezo.operator112.gamelogic.planned;
-using com.drarezo.operator112.localisation;
 using com.drarezo.operator112.UI.management;
-using com.drarezo.operator112.States.DutyEndManagers;
-using com.drarezo.operator112.UI.popup;
-using com.drarezo.operator112.gamelogic.restore;
 
 namespace com.drarezo.operator112.UI.management {
 public class DutySummary : MonoBehaviourSingleton<DutySummary> {

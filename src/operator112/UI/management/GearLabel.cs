@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using com.drarezo.operator112.defaultcontent;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.gamelogic.ManagementObject;

@@ -1,12 +1,9 @@
 using com.drarezo.operator112.gamelogic.incidents;
 using UnityEngine;
 using UnityEngine.UI;
-using com.drarezo.operator112.common;
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.mission;
 using com.drarezo.operator112.UI.common;
 using TMPro;
-using Utils = com.drarezo.operator112.gamelogic.Utils;
 
 
 namespace com.drarezo.operator112.UI.management

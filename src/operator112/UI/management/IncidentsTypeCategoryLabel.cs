@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using com.drarezo.operator112.UI.common;
 using TMPro;
-using com.drarezo.operator112.UI.intro;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.incidents;
 using LocalizationEditor;

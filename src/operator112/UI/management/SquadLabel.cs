@@ -1,4 +1,3 @@
-using com.drarezo.operator112.data.teammembers;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.squads;
 using com.drarezo.operator112.gamelogic.teammembers;

@@ -4,9 +4,7 @@ using com.drarezo.operator112.managers;
 using com.drarezo.operator112.gamelogic.squads;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.ai;
 using com.drarezo.operator112.gamelogic.dispatchers;
-using com.drarezo.operator112.deploy;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.utils;
 using com.drarezo.worldmaker.data;
@@ -15,7 +13,6 @@ using com.drarezo.utilities.extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using LocalizationEditor;
-using com.drarezo.playground;
 
 namespace com.drarezo.operator112.UI.management
 {

@@ -8,7 +8,6 @@ using com.drarezo.operator112.gamelogic.teammembers;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.equipment;
 using com.drarezo.operator112.gamelogic.squads;
-using com.drarezo.operator112.gamelogic.weapons;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.gamelogic.onsite;

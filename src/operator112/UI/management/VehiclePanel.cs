@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SoundMaster;
 using LocalizationEditor;
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.music;
 using com.drarezo.operator112.gamelogic.mails;
 using com.drarezo.operator112.utils;
 using com.drarezo.operator112.UI.common;

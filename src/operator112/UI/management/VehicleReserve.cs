@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.UI.common;
-using com.drarezo.operator112.gamelogic.contracts;
 
 
 namespace com.drarezo.operator112.UI.management {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SoundMaster;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.utils;
 

@@ -2,8 +2,6 @@ using System;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.debugging;
-using com.drarezo.operator112.gamelogic.weapons;
-using com.drarezo.operator112.gamelogic.contracts;
 
 namespace com.drarezo.operator112.UI.management {
     

@@ -14,7 +14,6 @@ using com.drarezo.utilities;
 using com.drarezo.utilities.dlc;
 using com.drarezo.utilities.SceneLoader;
 using com.drarezo.worldmaker;
-using com.drarezo.worldmaker.common;
 using com.drarezo.worldmaker.data;
 using UnityEngine;
 using LevelDataHelper = com.drarezo.operator112.gamelogic.LevelDataHelper;

@@ -1,8 +1,6 @@
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.calls;
-using com.drarezo.operator112.gamelogic.events;
 using com.drarezo.operator112.gamelogic.incidents;
-using com.drarezo.operator112.localization;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.utils;

@@ -1,11 +1,9 @@
 using Assets.Scripts.General;
-using com.drarezo.operator112.estimator;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.calls;
 using com.drarezo.operator112.gamelogic.expressions;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.scenarios;
-using com.drarezo.operator112.gamelogwriter;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.util;

@@ -7,7 +7,6 @@ using com.drarezo.operator112.UI;
 using com.drarezo.operator112.units;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.utils;
-using com.drarezo.uiframework.extensions;
 using com.drarezo.utilities;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.math;

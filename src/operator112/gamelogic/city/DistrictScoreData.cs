@@ -1,5 +1,4 @@
 using com.drarezo.utilities;
-using Pathfinding.Ionic.Zip;
 using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -4,7 +4,6 @@ using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.tasks;
 using com.drarezo.operator112.gamelogic.teammembers;
 using com.drarezo.operator112.units;
-using com.drarezo.operator112.units.dispatcher;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities.extensions;
 using System.Collections.Generic;

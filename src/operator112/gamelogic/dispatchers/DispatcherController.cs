@@ -12,9 +12,7 @@ using com.drarezo.operator112.util;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.collections;
 using com.drarezo.operator112.gamelogic.equipment;
-using com.drarezo.operator112.units.squads;
 using com.drarezo.worldmaker.data;
-using com.drarezo.operator112.dispatchers;
 namespace com.drarezo.operator112.gamelogic.dispatchers
 {
 	/// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using com.drarezo.operator112.managers;
 using com.drarezo.utilities;
 using com.drarezo.worldmaker.data;
-using com.drarezo.operator112.dispatchers;
 namespace com.drarezo.operator112.gamelogic.dispatchers
 {
 	/// <summary>

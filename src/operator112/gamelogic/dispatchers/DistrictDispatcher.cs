@@ -8,7 +8,6 @@ using com.drarezo.operator112.managers;
 using com.drarezo.operator112.gamelogic.tasks;
 using com.drarezo.utilities.collections;
 using com.drarezo.worldmaker.data;
-using com.drarezo.operator112.dispatchers;
 namespace com.drarezo.operator112.gamelogic.dispatchers
 {
 	/// <summary>

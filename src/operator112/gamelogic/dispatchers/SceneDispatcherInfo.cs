@@ -4,7 +4,6 @@ using System.Linq;
 using Object = UnityEngine.Object;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.gamelogic.incidents;
-using com.drarezo.operator112.units.squads;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.tasks;
 using com.drarezo.operator112.gamelogic.teammembers;

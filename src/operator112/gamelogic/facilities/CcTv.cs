@@ -1,6 +1,5 @@
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI;
-using com.drarezo.operator112.placeholders;
 using com.drarezo.operator112.util;
 using UnityEngine;
 using com.drarezo.operator112.gamelogic.incidents;

@@ -7,7 +7,6 @@ using com.drarezo.operator112.util;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.math;
 using com.drarezo.utilities.pathfinding;
-using Lean.Touch;
 using UnityEngine;
 
 namespace com.drarezo.operator112.gamelogic.facilities

@@ -1,5 +1,4 @@
 using com.drarezo.operator112.managers;
-using Lean.Touch;
 using UnityEngine;
 
 namespace com.drarezo.operator112.gamelogic.facilities

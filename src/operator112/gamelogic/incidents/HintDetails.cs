@@ -1,19 +1,16 @@
 using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.gamelogic.incidents.horde;
 using com.drarezo.operator112.managers;
-using com.drarezo.operator112.news;
 using com.drarezo.operator112.units;
 using com.drarezo.utilities.pathfinding;
 using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.gamelogic.onsite;
 using UnityEngine;
-using com.drarezo.operator112.units_.core;
 using com.drarezo.operator112.gamelogic.city;
 using com.drarezo.operator112;
 using com.drarezo.operator112.gamelogic.tasks;
 using com.drarezo.operator112.gamelogic.dispatchers;
 using LocalizationEditor;
-using com.drarezo.operator112.settings;
 namespace com.drarezo.operator112.gamelogic.incidents
 {
     /// <summary>

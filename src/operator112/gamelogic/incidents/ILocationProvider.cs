@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.drarezo.operator112.gamelogic.warehouses;
 using com.drarezo.worldmaker.data;
 
 namespace com.drarezo.operator112.gamelogic.incidents {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.gamelogic.onsite;
-using com.drarezo.operator112.gamemodes;
-using com.drarezo.operator112.gamelogic.actions;
 using com.drarezo.operator112.gamelogic.people;
 
 namespace com.drarezo.operator112.gamelogic.incidents

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Assets.Scripts.General;
 using com.drarezo.operator112.gamelogic.expressions;
-using com.drarezo.operator112.gamelogic.npc;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.squads;
 using com.drarezo.operator112.gamelogic.teammembers;

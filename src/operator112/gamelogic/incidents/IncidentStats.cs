@@ -1,4 +1,3 @@
-using com.drarezo.operator112.gamelogic.social;
 using FullSerializer;
 using System;
 using System.Collections.Generic;

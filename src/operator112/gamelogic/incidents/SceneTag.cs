@@ -4,7 +4,6 @@ using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.util;
-using DG.Tweening;
 using UnityEngine;
 
 namespace com.drarezo.operator112.gamelogic.incidents

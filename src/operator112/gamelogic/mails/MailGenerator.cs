@@ -4,10 +4,8 @@ namespace com.drarezo.operator112.gamelogic.mails
     using System.Collections.Generic;
     using System.Linq;
     using com.drarezo.operator112.gamelogic.expressions;
-    using com.drarezo.operator112.gamelogic.mails.datastructures;
     using com.drarezo.operator112.gamelogic.teammembers;
     using com.drarezo.operator112.managers;
-    using Managers;
     using LevelDataHelper = managers.LevelDataHelper;
     using System.Text.RegularExpressions;
     using com.drarezo.operator112.gamelogic.people;

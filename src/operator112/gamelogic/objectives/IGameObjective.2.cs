@@ -1,10 +1,7 @@
-using Apis.AchievementStatistics;
 using Assets.Scripts.General;
 using com.drarezo.operator112.gamelogic.incidents;
-using com.drarezo.operator112.storage.Commands.RootedObjects;
 using com.drarezo.utilities;
 using com.drarezo.utilities.workshop.mods;
-using Newtonsoft.Json;
 
 namespace com.drarezo.operator112.gamelogic.objectives {
     /// <summary>

@@ -14,9 +14,6 @@ using com.drarezo.operator112.gamelogic.teammembers;
 using System.Xml.Serialization;
 using System.Linq;
 using System;
-using com.drarezo.operator112.gamelogic.expressions.objectives;
-using com.drarezo.operator112.gamelogic.scenarios.platform;
-using scenarios;
 
 namespace com.drarezo.operator112.gamelogic.objectives {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Newtonsoft.Json;
 
 namespace com.drarezo.operator112.gamelogic.objectives
 {

@@ -1,5 +1,3 @@
-using Com.DrareZo.HeavyPastScamp.Model.LevelData;
-using Com.DrareZo.UI.common.dialog.bus;
 using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.gamelogic.squads;
 using com.drarezo.operator112.managers;
@@ -7,12 +5,8 @@ using com.drarezo.operator112.UI.common;
 using LocalizationEditor;
 using TMPro;
 using UnityEngine;
-using N3D;
-using com.drarezo.operator112.gamelogic.calendar;
-using FS.DaySystem;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.people;
-using com.drarezo.operator112.UI.dialog;
 
 namespace com.drarezo.operator112.gamelogic.onsite
 {

@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.drarezo.operator112.content;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.gamelogic.equipment;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.teammembers;
-using com.drarezo.operator112.preloads.content;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.util;
-using com.drarezo.operator112.util.Shuffles;
 using com.drarezo.utilities.collections;
 using UnityEngine;
 using Random = System.Random;

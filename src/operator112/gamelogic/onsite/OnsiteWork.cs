@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using com.drarezo.operator112.gamelogic.needs.resources;
 using UnityEngine;
 using UnityEngine.Serialization;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.UI.common;
-using com.drarezo.lasy;
 using com.drarezo.operator112.util;
 
 namespace com.drarezo.operator112.gamelogic.onsite

@@ -1,4 +1,3 @@
-using com.drarezo.operator112.gamelogic.managers;
 using com.drarezo.utilities;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.workshop.mods;

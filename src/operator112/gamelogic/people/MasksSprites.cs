@@ -1,6 +1,4 @@
-using com.drarezo.operator112.gamelogic.pedestrians;
 using com.drarezo.utilities.extensions;
-using com.drarezo.operator112.controllers;
 using UnityEngine;
 
 namespace com.drarezo.operator112.gamelogic.people

@@ -10,7 +10,6 @@ using com.drarezo.utilities.templates;
 using com.drarezo.utilities.extensions;
 using com.drarezo.operator112.util;
 using Assets.Scripts.General;
-using com.drarezo.operator112.gamelogic.calc;
 using com.drarezo.operator112.gamelogic.storyModules;
 using com.drarezo.worldmaker.data;
 using UnityEngine;

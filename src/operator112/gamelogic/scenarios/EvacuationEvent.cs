@@ -6,7 +6,6 @@ using System.Linq;
 using com.drarezo.operator112.gamelogic.scenarios.EventActions;
 using com.drarezo.operator112.gamelogic.scenarios.Events;
 using com.drarezo.operator112.gamelogic.storyModules;
-using com.drarezo.operator112.gamelogic.whiteboard;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities;

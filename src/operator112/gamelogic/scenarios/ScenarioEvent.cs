@@ -11,7 +11,6 @@ using com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents;
 using com.drarezo.operator112.gamelogic.storyModules;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.managers_;
-using com.drarezo.operator112.ObjectPooling;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities.collections;
 using com.drarezo.utilities.extensions;

@@ -7,7 +7,6 @@ using com.drarezo.operator112.util;
 using com.drarezo.utilities;
 using com.drarezo.utilities.extensions;
 using com.drarezo.worldmaker.data;
-using com.drarezo.worldmaker.util;
 using System;
 using System.Linq;
 using com.drarezo.operator112.gamelogic.equipment;

@@ -6,8 +6,6 @@ using System.Text;
 using System.Xml.Serialization;
 using UnityEngine;
 using com.drarezo.utilities;
-using com.drarezo.operator112.databinding;
-using com.drarezo.operator112.gamelogic.scriptedevents;
 
 namespace com.drarezo.operator112.gamelogic.storyModules
 {

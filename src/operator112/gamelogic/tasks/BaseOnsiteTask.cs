@@ -7,7 +7,6 @@ using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.incidents.horde;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.teammembers;
-using com.drarezo.operator112.gamelogic.triggers;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.units;
 using com.drarezo.operator112.util;

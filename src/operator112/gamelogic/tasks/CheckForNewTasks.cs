@@ -5,7 +5,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using com.drarezo.operator112.analytics;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.teammembers;

@@ -9,7 +9,6 @@ using com.drarezo.operator112.units;
 using com.drarezo.operator112.units.unitStates;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities;
-using MapMover = com.drarezo.operator112.units.MapMover;
 using com.drarezo.operator112.utils;
 
 namespace com.drarezo.operator112.gamelogic.tasks

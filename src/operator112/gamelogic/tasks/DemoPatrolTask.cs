@@ -10,9 +10,7 @@ using System.Timers;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.equipment;
 using com.drarezo.utilities.extensions;
-using com.drarezo.operator112.controllers;
 using com.drarezo.operator112.managers;
-using com.drarezo.operator112.gamelogic.Settings;
 
 namespace com.drarezo.operator112.gamelogic.tasks
 {

@@ -5,8 +5,6 @@ using com.drarezo.operator112.gamelogic.city;
 using com.drarezo.operator112.gamelogic.equipment;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.teammembers;
-using com.drarezo.operator112.gamelogic.teammembers.squads;
-using com.drarezo.operator112.gamelogic.vehicles;
 using com.drarezo.operator112.units;
 using com.drarezo.operator112.units.unitStates;
 using com.drarezo.operator112.util;

@@ -12,7 +12,6 @@ using com.drarezo.utilities;
 using UnityEngine;
 using Vectrosity;
 using Random = UnityEngine.Random;
-using Vehicle = com.drarezo.operator112.gamelogic.vehicles.Vehicle;
 
 namespace com.drarezo.operator112.gamelogic.tasks {
 	/// <summary>

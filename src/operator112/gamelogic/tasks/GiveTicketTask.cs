@@ -1,5 +1,4 @@
 using System.Collections;
-using com.drarezo.operator112.gamelogic.factory;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.mails;
 using com.drarezo.operator112.gamelogic.onsite;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.drarezo.operator112.gamelogic.flood;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.units;

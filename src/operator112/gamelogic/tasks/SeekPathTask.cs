@@ -1,11 +1,9 @@
 using System.Collections;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.util;
-using MG;
 using UnityEngine;
 using com.drarezo.operator112.units;
 using Pathfinding;
-using com.drarezo.operator112.fleet;
 
 
 namespace com.drarezo.operator112.gamelogic.tasks

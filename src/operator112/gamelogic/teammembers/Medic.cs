@@ -1,5 +1,4 @@
 using System;
-using com.drarezo.operator112.gamelogic.factories;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.people;

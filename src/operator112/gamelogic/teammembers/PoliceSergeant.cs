@@ -1,5 +1,4 @@
 using System;
-using com.drarezo.operator112.gamelogic.factories;
 using com.drarezo.operator112.gamelogic.people;
 
 namespace com.drarezo.operator112.gamelogic.teammembers

@@ -6,7 +6,6 @@ using com.drarezo.utilities;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.templates;
 using UnityEngine;
-using com.drarezo.operator112.gamelogic.map;
 using com.drarezo.operator112.managers_;
 
 namespace com.drarezo.operator112.utils.cursors

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.incidents;
-using com.drarezo.operator112.gamelogic.villages;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.updates;
 using com.drarezo.utilities;

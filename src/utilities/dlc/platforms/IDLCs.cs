@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using com.drarezo.operator112.storage;
-using com.drarezo.operator112.storage.Commands;
 
 namespace com.drarezo.utilities.dlc.platforms {
     /// <summary>

@@ -1,4 +1,3 @@
-using com.drarezo.operator112.fx;
 using com.drarezo.operator112.gamelogic.incidents;
 
 namespace com.drarezo.worldmaker.data.weather

@@ -14,7 +14,6 @@ using key = UnityEngine.KeyCode;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112;
 using com.drarezo.operator112.UI.ingame;
-using com.drarezo.operator112.updates.funny;
 using com.drarezo.operator112.UI;
 using com.drarezo.operator112.webservices;
 using Pathfinding.Util;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using com.drarezo.operator112.UI.infoBoxes;
-using com.drarezo.operator112.UI.menu.districtsView.helpers;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.utils;
 using com.drarezo.operator112.util;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using com.drarezo.operator112.gamelogic;
 using UnityEngine.Events;
-using com.drarezo.operator112.Enums;
 
 namespace com.drarezo.operator112.UI.menu.playMenu
 {

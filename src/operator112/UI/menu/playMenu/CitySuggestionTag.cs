@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using com.drarezo.operator112.fileIO;
-using com.drarezo.operator112.UI.menu.main;
 using com.drarezo.operator112.UI.menu.playMenu;
 using com.drarezo.operator112.utils;
 using com.drarezo.operator112.webservices;

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using HighlightingSystem;
-using com.drarezo.operator112.fileIO;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.storyModules;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers_;
-using com.drarezo.operator112.tools;
 using com.drarezo.operator112.UI.menu.districtsView;
 using com.drarezo.operator112.utils;
 using com.drarezo.utilities;

@@ -1,5 +1,4 @@
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.UI.menu.career;
 using com.drarezo.operator112.util;
 using TMPro;
 using UnityEngine;

@@ -7,7 +7,6 @@ namespace com.drarezo.operator112.UI.menu.playMenu
 	using gamelogic;
 	using common;
 	using options;
-	using common.blockingUi;
 	using utilities.SceneLoader;
 	using utilities.workshop.mods;
 	using credits;

@@ -4,8 +4,6 @@ using System.Linq;
 using com.drarezo.operator112.gamelogic.calls;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.incidents.generator;
-using com.drarezo.operator112.gamelogic.incidents.spawning;
-using com.drarezo.operator112.gamelogic.whiteboard;
 using com.drarezo.operator112.managers;
 using com.drarezo.utilities;
 using com.drarezo.utilities.templates;

@@ -6,7 +6,6 @@ using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.util;
-using com.drarezo.operator112.util.constants;
 using com.drarezo.utilities;
 using com.drarezo.utilities.extensions;
 using com.drarezo.worldmaker.data;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.Remoting.Messaging;
 using Assets.Scripts.General;
 using com.drarezo.operator112.gamelogic.calls;
 using com.drarezo.operator112.gamelogic.incidents;

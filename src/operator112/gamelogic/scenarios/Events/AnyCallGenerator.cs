@@ -1,4 +1,3 @@
-using Assets.Scripts.General.Building.Floor;
 using com.drarezo.operator112.gamelogic.scenarios.EventActions;
 using UnityEngine;
 

@@ -16,8 +16,6 @@ using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.templates;
 using com.drarezo.worldmaker.data;
 using LocalizationEditor;
-using Libraries;
-using SimpleJSON;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

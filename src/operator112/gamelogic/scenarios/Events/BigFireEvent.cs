@@ -12,10 +12,8 @@ using UnityEngine;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.gamelogic.storyModules;
 using System;
-using com.drarezo.operator112.Todo_lists;
 using com.drarezo.operator112.debugging;
 using com.drarezo.worldmaker.data;
-using com.drarezo.operator112.gamelogic.incidents.OnsiteOrOffsite;
 
 namespace com.drarezo.operator112.gamelogic.scenarios.Events {
     public class BigFireEvent : ScenarioEvent {

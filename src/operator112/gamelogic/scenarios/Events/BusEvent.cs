@@ -1,5 +1,4 @@
 using com.drarezo.operator112.gamelogic.incidents;
-using com.drarezo.operator112.gamelogic.incidents.OnsiteOrOffsite;
 using com.drarezo.operator112.gamelogic.scenarios.EventActions;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.util;

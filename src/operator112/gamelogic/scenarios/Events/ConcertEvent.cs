@@ -11,7 +11,6 @@ using com.drarezo.utilities.collections;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.templates;
 using com.drarezo.worldmaker.data;
-using Opencoding.CommandHandlers;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

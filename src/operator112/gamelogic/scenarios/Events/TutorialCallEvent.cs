@@ -1,5 +1,4 @@
 using com.drarezo.operator112.gamelogic.scenarios.EventActions;
-using com.drarezo.operator112.gameLogic.scenarios.Events;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities.extensions;
 using Assets.Scripts.General;

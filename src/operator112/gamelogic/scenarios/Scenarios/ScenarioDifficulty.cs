@@ -1,5 +1,4 @@
 using com.drarezo.operator112.UI.menu.districtsView;
-using com.drarezo.operator112.UI.screens.speedGame;
 using com.drarezo.operator112.utils;
 using TMPro;
 using UnityEngine;

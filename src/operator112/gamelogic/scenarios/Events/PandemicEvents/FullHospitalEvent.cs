@@ -13,38 +13,19 @@ using com.drarezo.operator112.managers;
 using com.drarezo.operator112.gamelogic;
 
 using com.drarezo.operator112.UI.ingame;
-using com.drarezo.operator112.utils.extensions;
 using com.drarezo.operator112.gamelogic.teammembers;
-using com.drarezo.operator112.gamelogic.datastructures;
 using com.drarezo.operator112.gamelogic.equipment;
-using com.drarezo.alienLang;
 
 using com.drarezo.operator112.gamelogic.scenarios.EventActions;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.utilities.templates;
-using com.drarezo.operator112.gamelogic.incidents.HappenStates.HappenDataState_Experiencing;
-using com.drarezo.operator112.gamelogic.incidents.HappenStates;
-using SuperTiled2Unity;
 using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.units;
 using com.drarezo.operator112.gamelogic.tasks;
 using com.drarezo.utilities;
 using com.drarezo.worldmaker.data;
-using com.drarezo.operator112.gamelogic.flags;
 using com.drarezo.operator112.gamelogic.storyModules;
 using com.drarezo.operator112.UI;
-using com.drarezo.operator112.sound;
-using com.drarezo.operator112.gamelogic.incidents.Conversations;
-using com.drarezo.operator112.gamelogic.incidents.SequenceElements;
-using com.drarezo.operator112.login;
-using com.drarezo.operator112.UI.ingame.pda;
-using com.drarezo.operator112.tutorial;
-using com.drarezo.operator112.gamelogic.equipment.pickup;
-using com.drarezo.operator112.debuglog;
-using com.drarezo.operator112.UI.ingame.Misc;
-using com.drarezo.operator112.UI.Steam;
-using com.drarezo.operator112.steamAPI;
-using com.drarezo.operator112.UI.ingame.win;
 using com.drarezo.operator112.util;
 
 namespace com.drarezo.operator112.gamelogic.scenarios.Events.PandemicEvents

@@ -5,7 +5,6 @@ using com.drarezo.operator112.gamelogic.squads;
 using com.drarezo.operator112.gamelogic.storyModules;
 using com.drarezo.operator112.gamelogic.tasks;
 using com.drarezo.operator112.managers;
-using com.drarezo.operator112.menus;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities.templates;
 using com.drarezo.operator112;
