@@ -31,14 +31,14 @@ namespace com.drarezo.operator112
     private static void OnBeforeSceneLoadRuntimeMethod()
     {
       // Falls back to US English when the player has no preferred language saved.
-      LEManager.CurrentLocSet = (ILocalizationSet) Config.instance.playerConfig.preferredLanguage ?? (ILocalizationSet) CommonLanguages.EN_US;
+      LEManager.CurrentLocSet = Config.instance.playerConfig.preferredLanguage ?? CommonLanguages.EN_US;
       LEManager.ShowMissingKeys = Config.instance.devConfig.validation.showMissingLocalizationKeys;
       MembersSettings.Init();
       OnsiteLogic.Initialize();
       GameContent.instance.LoadAllTypes();
       FuncCall.VerificationLevel = Config.instance.devConfig.scriptingConfig.funcCallVerification;
       if (Config.instance.devConfig.debuggingConfig.VerifyEventHandlers)
-        SceneManager.sceneLoaded += new UnityAction<Scene, LoadSceneMode>(VerifyEventHandlers.SceneChanged);
+        SceneManager.sceneLoaded += new UnityAction<UnityEngine.SceneManagement.Scene, LoadSceneMode>(VerifyEventHandlers.SceneChanged);
       // The start event is sent only once analytics reports it is initialised, since the results
       // are logged there.
       GoogleAnalyticsV4.OnInit += new Action(AppInit.SendStartEvent);

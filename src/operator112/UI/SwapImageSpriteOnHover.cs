@@ -1,6 +1,5 @@
 using com.drarezo.operator112.managers;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 namespace com.drarezo.operator112.UI

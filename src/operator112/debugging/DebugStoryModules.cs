@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using com.drarezo.operator112.gamelogic.storyModules;
 using com.drarezo.operator112.managers;
+using com.drarezo.operator112.util;
 using com.drarezo.utilities.extensions;
 using TMPro;
 using UnityEngine;

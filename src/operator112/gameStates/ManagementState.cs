@@ -56,7 +56,7 @@ namespace com.drarezo.operator112.gameStates
 
 		}
 
-		public void SceneLoaded(Scene scene, LoadSceneMode mode)
+		public void SceneLoaded(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
 		{
 			UnityEngine.Debug.Log("SceneLoaded ManagementState");
 			if (scene.name == sceneToLoad)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using PathPoint = System.Tuple<AnimationCurve, System.Collections.Generic.List<UnityEngine.Vector3>>;
+using PathPoint = System.Tuple<UnityEngine.AnimationCurve, System.Collections.Generic.List<UnityEngine.Vector3>>;
 using Connection = System.Tuple<string, com.drarezo.worldmaker.data.Location, bool>;
 using Road = System.Tuple<com.drarezo.worldmaker.data.Location, com.drarezo.worldmaker.data.Location>;
 using System;

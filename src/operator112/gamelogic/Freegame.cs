@@ -257,7 +257,7 @@ namespace com.drarezo.operator112.gamelogic {
                 sm.CompletionState == CompletionState.UNKNOWN && sm.freegameSpecification.SMLevelFloor <= levelData.currentSMLevel &&
                 sm.freegameSpecification.SMLevelCeiling >= levelData.currentSMLevel &&
                 sm.freegameSpecification.tier == FreegameTier.SECONDARY &&
-                (sm.freegameSpecification.weatherTag == IncidentTagType.NONE ||
+                (sm.freegameSpecification.weatherTag == IncidentTagType.None ||
                  dutyCondition.ContainsKey(sm.freegameSpecification.weatherTag))).ToList();
 
             if (availableStoryModules.Count == 0) {

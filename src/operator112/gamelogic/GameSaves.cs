@@ -13,6 +13,7 @@ using com.drarezo.operator112.webservices;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.gameStates.startGame;
 using com.drarezo.operator112.gamelogic.scenarios;
+using Scenarios = com.drarezo.operator112.gamelogic.scenarios.Scenarios;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.UI.menu.playMenu;
 

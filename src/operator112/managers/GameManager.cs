@@ -28,6 +28,7 @@ using com.drarezo.operator112.UI.management;
 using com.drarezo.operator112.units;
 using com.drarezo.operator112.units.unitStates;
 using com.drarezo.operator112.updates;
+using com.drarezo.operator112.util;
 using com.drarezo.operator112.utils;
 using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.UI.menu;
@@ -50,12 +51,6 @@ using Debug = UnityEngine.Debug;
 
 namespace com.drarezo.operator112.managers
 {
-    public enum GameMode
-    {
-        UNSET,
-        MANAGEMENT,
-        DUTY
-    }
 
 
     [RequireComponent(typeof(InGameUI))]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.storyModules;
+using com.drarezo.operator112.managers;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.gameStates.startGame;
 using com.drarezo.operator112.util;

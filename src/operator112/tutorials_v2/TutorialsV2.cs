@@ -4,7 +4,7 @@ using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.tutorials;
 using com.drarezo.operator112.UI;
-using com.drarezo.operator112.UI.IncidentInfo;
+using static com.drarezo.operator112.UI.IncidentInfo;
 using com.drarezo.operator112.UI.management;
 using com.drarezo.operator112.units;
 using com.drarezo.operator112.units.unitStates;

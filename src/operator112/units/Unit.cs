@@ -555,7 +555,7 @@ namespace com.drarezo.operator112.units
         {
             // Squad types with no matching scene type never auto-pick scenes.
             Scene.SceneType scene = UnitUtils.GetMatchingSceneType(Squad.Type);
-            if (scene == Scene.SceneType.NONE)
+            if (scene == Scene.SceneType.UNKNOWN)
                 return;
 
             Scene closestSceneWhichNeedThisUnit = null;
@@ -2059,7 +2059,7 @@ namespace com.drarezo.operator112.units
         public void DeployPoi()
         {
             if (GameManager.instance.GameMode == GameMode.DUTY
-                && squad != null && squad.VehicleType != null && squad.VehicleType.DeployInto != ManagementObject.ObjectType.NONE
+                && squad != null && squad.VehicleType != null && squad.VehicleType.DeployInto != PoiType.NONE
                 && CurrentState is UnitNormalState
                 && atOnsite == null
                 && killedAtOnSite == null

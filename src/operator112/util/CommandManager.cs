@@ -109,9 +109,9 @@ namespace com.drarezo.operator112.util
 			// The camera cursor needs a scene object to track, so unlike the other two cursors it
 			// is built here and not in a field initializer.
 			this.CAM_SEQ = new CameraSequenceCursor(new GameObject("cam-tracker"));
-			UpdateSystem.AddUpdateable((IUpdateable) this.INCIENT_ADDER);
-			UpdateSystem.AddUpdateable((IUpdateable) this.BURN_CURSOR);
-			UpdateSystem.AddUpdateable((IUpdateable) this.CAM_SEQ);
+			UpdateSystem.AddUpdateable((IUpdatable) this.INCIENT_ADDER);
+			UpdateSystem.AddUpdateable((IUpdatable) this.BURN_CURSOR);
+			UpdateSystem.AddUpdateable((IUpdatable) this.CAM_SEQ);
 		}
 
 		/// <summary>
@@ -165,15 +165,15 @@ namespace com.drarezo.operator112.util
 			}
 			if(this.INCIENT_ADDER != null)
 			{
-				UpdateSystem.RemoveUpdateable((IUpdateable) this.INCIENT_ADDER);
+				UpdateSystem.RemoveUpdateable((IUpdatable) this.INCIENT_ADDER);
 			}
 			if(this.BURN_CURSOR != null)
 			{
-				UpdateSystem.RemoveUpdateable((IUpdateable) this.BURN_CURSOR);
+				UpdateSystem.RemoveUpdateable((IUpdatable) this.BURN_CURSOR);
 			}
 			if(this.CAM_SEQ != null)
 			{
-				UpdateSystem.RemoveUpdateable((IUpdateable) this.CAM_SEQ);
+				UpdateSystem.RemoveUpdateable((IUpdatable) this.CAM_SEQ);
 			}
 		}
 

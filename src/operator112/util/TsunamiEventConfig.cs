@@ -12,6 +12,14 @@ namespace com.drarezo.operator112.util
         public bool useCallScheduling;
 
         /// <summary>
+        /// The parallel waves, whose count the "deep" answer sets, are the default. With repeat
+        /// the waves come again timeBetweenLoops seconds after the flooded area has no incidents.
+        /// </summary>
+        public WaveType waveType = WaveType.DecreasingMultipleWaves;
+        public bool repeat;
+        public float timeBetweenLoops = 60f;
+
+        /// <summary>
         /// Defaults to 0, which means any squared parallel land length meets the minimum.
         /// </summary>
         public float minParallelLandLengthToBeImpactPointSqr;

@@ -1,5 +1,6 @@
 using Steamworks;
 using GamesOperators.Launcher.Runtime.Interfaces;
+using UnityEngine;
 
 namespace com.drarezo.operator112.utils 
 {

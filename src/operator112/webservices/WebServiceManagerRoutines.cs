@@ -189,7 +189,7 @@ namespace com.drarezo.operator112.webservices
 				string server = urlList.urls[0];
 				string pathOrParams;
 
-				pathOrParams = urlList.usage == WebServiceManagerSpec.CallUsage.DIRECTORY
+				pathOrParams = urlList.usage == WebServiceManagerSpecUsage.DIRECTORY
 					? requestByDir
 					: requestByParams;
 
@@ -248,7 +248,7 @@ namespace com.drarezo.operator112.webservices
 			while (i < addresses.urls.Count)
 			{
 				string usedPath =
-					addresses.usage == WebServiceManagerSpec.CallUsage.DIRECTORY ? requestByDir : requestByParams;
+					addresses.usage == WebServiceManagerSpecUsage.DIRECTORY ? requestByDir : requestByParams;
 
 				var url = string.Format("http://{0}/{1}", addresses.urls[i], usedPath);
 				yield return TryGetFileAtUrl(url, timeOut, response, isTexture);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace com.drarezo.utilities.collections
 {
@@ -66,6 +67,34 @@ namespace com.drarezo.utilities.collections
             }
 
             array[0] = item;
+        }
+
+        /// <summary>
+        /// True when the queue is full and its newer half repeats the older half without being one
+        /// item over and over: with size 4, [b, a, b, a] is a loop; [a, a, a, a] and [c, a, b, a]
+        /// are not.
+        /// </summary>
+        public bool IsLooped()
+        {
+            int half = array.Length / 2;
+            if (half == 0 || Array.IndexOf(array, default(T)) >= 0)
+            {
+                return false;
+            }
+
+            bool oneItem = true;
+            for (int i = 0; i < half; i++)
+            {
+                if (!EqualityComparer<T>.Default.Equals(array[i], array[i + half]))
+                {
+                    return false;
+                }
+                if (!EqualityComparer<T>.Default.Equals(array[i], array[0]))
+                {
+                    oneItem = false;
+                }
+            }
+            return !oneItem;
         }
 
         public void Clear()

@@ -69,7 +69,7 @@ namespace com.drarezo.worldmaker.data
         {
             // The centre is computed only when nothing is cached. A null worldCoordinates at that
             // moment is passed straight to Utils.GetCenter.
-            center = center ?? Utils.GetCenter(worldCoordinates);
+            center = center ?? builder.Utils.GetCenter(worldCoordinates);
             return center.Value;
         }
         public void ResetCenter()

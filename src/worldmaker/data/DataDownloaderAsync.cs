@@ -168,7 +168,7 @@ namespace com.drarezo.worldmaker.data
                     if (lastSuccess.ElapsedMilliseconds > FAILING_TIME)
                     {
                         // bad news everyone... we are gonna fail to get any data from server
-                        SceneLoader.LoadingProgress.downloadFailed = true;
+                        utilities.SceneLoader.LoadingProgress.downloadFailed = true;
                     }
                 }
                 tireResponse.errors++;

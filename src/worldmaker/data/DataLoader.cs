@@ -98,7 +98,7 @@ namespace com.drarezo.worldmaker.data
             if (File.Exists(filePath))
             {
                 if(!Config.instance.devConfig.optimizationConfig.hideDebugAnoyingLogs)
-                {             Debug.Log(string.Format("Tile data loaded from local file: {0}", filePath));
+                {             UnityEngine.Debug.Log(string.Format("Tile data loaded from local file: {0}", filePath));
 
                 }
                 return File.ReadAllBytes(filePath);

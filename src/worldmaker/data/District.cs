@@ -6,7 +6,7 @@ using com.drarezo.operator112.debugging;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.dispatchers;
 using com.drarezo.operator112.gamelogic.incidents;
-using com.drarezo.operator112.gamelogic.ManagementObject;
+using static com.drarezo.operator112.gamelogic.ManagementObject;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.UI.menu;

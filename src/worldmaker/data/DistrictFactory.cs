@@ -7,6 +7,7 @@ using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.city;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.util;
+using com.drarezo.utilities;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.math;
 using com.drarezo.utilities.templates;

@@ -25,6 +25,7 @@ namespace com.drarezo.worldmaker.data {
 		WATER_DEEP, 
 		WATER_SEA, 
 		PORT, 
-		BEACH
+		BEACH,
+		FACILITY_OBJ
 	}
 }

@@ -12,6 +12,7 @@ using com.drarezo.operator112.webservices;
 using com.drarezo.utilities;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.geo;
+using Assets.Scripts.General;
 using com.drarezo.utilities.templates;
 using EPPZ.Geometry.Model;
 using LocalizationEditor;
@@ -209,6 +210,106 @@ namespace com.drarezo.worldmaker.data
         public NavConnection[] GetNavConnections()
         {
             return navConnections;
+        }
+
+        /// <summary>
+        /// Water has no road network, so the connections are not kept.
+        /// </summary>
+        public void AddNavConnections(List<NavConnection> navConnections)
+        {
+        }
+
+        /// <summary>
+        /// Only ports are objects on the map; coast, deep and sea spots come from the geometry, so
+        /// the map is built anew from the ports on each call.
+        /// </summary>
+        public NiceDictionary<PoiType, IObjectOnMap[]> TypeToArrayMap
+        {
+            get
+            {
+                NiceDictionary<PoiType, IObjectOnMap[]> map = new NiceDictionary<PoiType, IObjectOnMap[]>();
+                if (ports != null)
+                {
+                    map[PoiType.PORT] = ports.ToArray();
+                }
+                return map;
+            }
+        }
+
+        public IObjectOnMap[] GetPoisOfType(PoiType type)
+        {
+            if (type == PoiType.PORT && ports != null)
+            {
+                return ports.ToArray();
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Ports are the only stations on water; they are reordered as land stations are, and
+        /// GetNextStation keeps cycling from its current index.
+        /// </summary>
+        public void OrderStationsByDistance()
+        {
+            if (ports.IsNullOrEmpty())
+            {
+                return;
+            }
+
+            IObjectOnMap[] stations = ports.ToArray();
+            stations.ShuffleByDistance();
+            ports = stations.Cast<PortPOI>().ToList();
+        }
+
+        /// <summary>
+        /// Removes the port nearest to position, not one exactly at it.
+        /// </summary>
+        public IObjectOnMap DeletePoi(Vector3 position, PoiType poiType, District district)
+        {
+            if (poiType != PoiType.PORT)
+            {
+                throw new ArgumentOutOfRangeException(nameof(poiType), "Function DeletePoi can only remove PORT");
+            }
+
+            PortPOI closestPort = ports.AnyMinBy(p => Vector3.SqrMagnitude(position - p.GetPoint())).FirstOrDefault();
+            ports.Remove(closestPort);
+            district.RemoveExistingPois(poiType);
+            return closestPort;
+        }
+
+        /// <summary>
+        /// Only ports can be added; ports are spaced when they are placed, so delete changes
+        /// nothing here.
+        /// </summary>
+        public void AddPoi(IObjectOnMap objectOnMap, PoiType poiType, bool delete = true)
+        {
+            PortPOI port = objectOnMap as PortPOI;
+            if (poiType != PoiType.PORT || port == null)
+            {
+                Debug.LogError("Can't add non-port poi to water: " + poiType);
+                return;
+            }
+
+            if (ports == null)
+            {
+                ports = new List<PortPOI>();
+            }
+            ports.Add(port);
+        }
+
+        /// <summary>
+        /// Water points are sampled from the geometry, so every water type that has data stays as
+        /// it is; there is nothing to fill.
+        /// </summary>
+        public void FillAllPoisForTest()
+        {
+        }
+
+        /// <summary>
+        /// Addresses on water come from the marker indexes, so no lookup trees are built.
+        /// </summary>
+        public void GenerateBeterPoi()
+        {
         }
 
 

@@ -17,7 +17,7 @@ namespace com.drarezo.worldmaker.data
         public GraphicDownloader(TileStyle tileStyle)
         {
             this.tileStyle = tileStyle;
-            if (tileStyle == TileStyle.PLAIN)
+            if (tileStyle == TileStyle.Operator112)
             {
                 Debug.LogWarning("Plain png tiles are deprecated - use shader Operator 112 tiles");
             }

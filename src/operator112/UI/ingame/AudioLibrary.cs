@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI.Extensions;
 using Random = UnityEngine.Random;
 
 namespace com.drarezo.operator112.UI.ingame

@@ -9,7 +9,7 @@ namespace com.drarezo.operator112.UI.ingame
     using gamelogic.incidents;
     using common;
     using gamelogic.onsite;
-    using gamelogic.ManagementObject;
+    using static gamelogic.ManagementObject;
     using System.Linq;
     using units;
     using managers;

@@ -11,7 +11,7 @@ namespace com.drarezo.operator112.UI.ingame
     using com.drarezo.operator112.UI.common;
     using com.drarezo.operator112.gamelogic.incidents;
     using com.drarezo.operator112.utils;
-    using gamelogic.ManagementObject;
+    using static gamelogic.ManagementObject;
     using gamelogic.onsite;
 
     /// <summary>

@@ -62,7 +62,7 @@ namespace com.drarezo.operator112.UI.ingame
 			{
 				allReputation.text = string.Format(LEManager.Get("text.descriptions.REPUTATIONSpecial"), ((int)(curentReputation)).ToString());
 			}
-			if (ri.reason != ReputationChangeReason.Other)
+			if (ri.reason != ReputationInfo.Reason.debug)
 			{
 				// The oldest entry is dropped once the cap is reached, so at most
 				// maxAmountOfMessages entries are shown.

@@ -6,7 +6,7 @@ using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.UI.common;
 using UnityEngine;
 using com.drarezo.operator112.gamelogic.onsite;
-using com.drarezo.operator112.gamelogic.ManagementObject;
+using static com.drarezo.operator112.gamelogic.ManagementObject;
 
 namespace com.drarezo.operator112.UI.ingame
 {

@@ -426,7 +426,7 @@ namespace com.drarezo.operator112.UI.ingame
             orderButton.gameObject.SetActive(true);
             patrolToggle.transform.parent.gameObject.SetActive(false);
 
-            if (selectedUnit.Squad.VehicleType.DeployInto == EVehicle.NONE)
+            if (selectedUnit.Squad.VehicleType.DeployInto == worldmaker.data.PoiType.NONE)
             {
                 switch (selectedUnit.Squad.Type)
                 {

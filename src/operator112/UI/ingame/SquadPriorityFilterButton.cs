@@ -31,7 +31,7 @@ namespace com.drarezo.operator112.UI.ingame
         protected override void Trigger()
         {
             // The ALL filter lights every dot; any other mode lights only this button's dot.
-            if (filterMode == Filter.Mode.ALL)
+            if (filterMode == gamelogic.ManagementObject.ObjectType.NONE)
             {
                 for (int i = 0; i < listSquadPriorityFilterButton.Count; i++)
                 {

@@ -9,6 +9,7 @@ using com.drarezo.operator112.credits;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.scenarios;
+using Scenarios = com.drarezo.operator112.gamelogic.scenarios.Scenarios;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.gameStates.startGame;
 using com.drarezo.operator112.managers;

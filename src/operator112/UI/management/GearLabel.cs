@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.content;
-using com.drarezo.operator112.gamelogic.ManagementObject;
+using static com.drarezo.operator112.gamelogic.ManagementObject;
 using com.drarezo.operator112.gamelogic.equipment;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.utils;

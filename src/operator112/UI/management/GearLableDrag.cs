@@ -1,5 +1,6 @@
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.UI.ingame;
+using com.drarezo.operator112.UI.common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using com.drarezo.operator112.UI.common;
-using com.drarezo.operator112.gamelogic.ManagementObject;
+using static com.drarezo.operator112.gamelogic.ManagementObject;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.equipment;
 using UnityEngine.Events;

@@ -1,5 +1,5 @@
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.ManagementObject;
+using static com.drarezo.operator112.gamelogic.ManagementObject;
 using com.drarezo.operator112.UI.common;
 using UnityEngine;
 using com.drarezo.worldmaker.data;
@@ -52,12 +52,12 @@ namespace com.drarezo.operator112.UI.management
         {
             // DEFAULT-type gear is always hidden from the reserve, so the later DEFAULT check on
             // the element can never be reached.
-            if (element.Type == ObjectType.DEFAULT)
+            if (element.Type == ObjectType.NONE)
             {
                 return true;
             }
 
-            if (filterMode == ObjectType.DEFAULT || element.Type == ObjectType.DEFAULT)
+            if (filterMode == ObjectType.NONE || element.Type == ObjectType.NONE)
             {
                 return false;
             }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.ManagementObject;
+using static com.drarezo.operator112.gamelogic.ManagementObject;
 using com.drarezo.operator112.UI.common;
 using UnityEngine;
 using com.drarezo.worldmaker.data;
@@ -55,7 +55,7 @@ namespace com.drarezo.operator112.UI.management
         protected override bool IsFiltered(GearType element)
         {
             // DEFAULT gear is shown under every filter, and the ARMY filter shows the whole shop.
-            if (filterMode == ObjectType.DEFAULT || element.Type == ObjectType.DEFAULT || filterMode == ObjectType.ARMY)
+            if (filterMode == ObjectType.NONE || element.Type == ObjectType.NONE || filterMode == ObjectType.ARMY)
             {
                 return false;
             }

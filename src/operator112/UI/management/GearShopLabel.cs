@@ -1,6 +1,7 @@
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.ManagementObject;
+using static com.drarezo.operator112.gamelogic.ManagementObject;
 using com.drarezo.operator112.UI.common;
+using com.drarezo.operator112.managers;
 using com.drarezo.operator112.utils;
 using TMPro;
 using UnityEngine;
@@ -51,7 +52,7 @@ namespace com.drarezo.operator112.UI.management
 
         private void SetCustomGearButtonsState()
         {
-            if (Element != null && Element.Type == ObjectType.DEFAULT)
+            if (Element != null && Element.Type == ObjectType.NONE)
             {
                 editBtn.gameObject.SetActive(false);
                 duplicateBtn.gameObject.SetActive(false);

@@ -227,7 +227,7 @@ namespace com.drarezo.operator112.UI.management
             #endregion
             Clean();
 
-            ConversationData data = element.conversation;
+            com.drarezo.operator112.gamelogic.calls.Conversation data = element.conversation;
 
             if (rootLayout == null)
             {
@@ -315,7 +315,7 @@ namespace com.drarezo.operator112.UI.management
                     // Big fires report burned area, rounded down to whole meters, and score
                     // against the fixed basic big-fire opinion from config instead of the scene
                     // maximum.
-                    if (element.Scenes[0].finalSceneType == IncidentScene.SceneType.BIGFIRE)
+                    if (element.Scenes[0].finalSceneType == Scene.SceneType.BIGFIRE)
                     {
                         aarText.text = LEManager.GetFormat("text.aar.aar_big_fire_damage_meters", Mathf.FloorToInt(element.Scenes[0].burnedMeters));
                         reputationText.text = string.Format("{0} ({1}/{2})", LEManager.Get("text.descriptions.SolveType_" + element.Scenes[0].solveType), GetPointsString(element.opinionEffect), Singleton<Config>.instance.devConfig.bigFire.bigFireBasicOpinion);
@@ -366,7 +366,7 @@ namespace com.drarezo.operator112.UI.management
                 // icon.
                 foreach (var item in element.Scenes)
                 {
-                    if (item.SceneType != Scene.SceneType.SEARCH && item.finalSceneType != Scene.SceneType.NONE)
+                    if (item.SceneType != Scene.SceneType.SEARCH && item.finalSceneType != Scene.SceneType.UNKNOWN)
                     {
                         sceneInfo = Scene.GetSceneTypeIconStatic(item.finalSceneType, item);
                     }

@@ -47,7 +47,7 @@ namespace com.drarezo.operator112.UI.management
         protected override void UpdateElementData(PredefinedSquadTeamMember element)
         {
             // Gear with a non-classic hat replaces the member's own hat on the photo.
-            if (element.gearType.HatType != TeamMemberHats.HatType.CLASSIC)
+            if (element.gearType.HatType != HatType.NONE)
             {
                 photoProxy.Init(element.teamMember.appearance.Photo,
                     FacesDatabase.instance.GetTeamMemberHat(element.gearType.HatType),
@@ -79,7 +79,7 @@ namespace com.drarezo.operator112.UI.management
                 
                 var tooltipName = element.teamMember.appearance.FullName;
                 tooltipTrigger.icon = element.teamMember.appearance.Photo;
-                tooltipTrigger.icon2 = element.gearType.HatType != TeamMemberHats.HatType.CLASSIC
+                tooltipTrigger.icon2 = element.gearType.HatType != HatType.NONE
                     ? FacesDatabase.instance.GetTeamMemberHat(element.gearType.HatType)
                     : element.teamMember.appearance.Hat.sprite;
                 tooltipTrigger.icon3 = element.teamMember.appearance.MaskSprite;

@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.content;
+using com.drarezo.operator112.gamelogic.equipment;
 using com.drarezo.operator112.gamelogic.squads;
 using com.drarezo.operator112.UI.common;
 using UnityEngine;
-using VehiclePanel = com.drarezo.operator112.UI.management.VehiclesSelector.VehiclePanel;
+using VehiclePanel = com.drarezo.operator112.UI.management.VehiclePanel;
 
 namespace com.drarezo.operator112.UI.management
 {

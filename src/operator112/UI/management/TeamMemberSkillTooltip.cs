@@ -1,4 +1,5 @@
 using Assets.Scripts.General;
+using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.teammembers;
 using com.drarezo.operator112.UI.common;

@@ -3,7 +3,7 @@ using com.drarezo.operator112.UI.common;
 
 
 namespace com.drarezo.operator112.UI.management {
-    public class VehicleShop : ListView<VehicleInstance, NewVehicleShopLabel> {
+    public class VehicleShop : ListView<VehicleInstance, VehicleShopLabel> {
 
         public ManagementObject.ObjectType FilterMode;
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.scenarios;
+using Scenarios = com.drarezo.operator112.gamelogic.scenarios.Scenarios;
 using com.drarezo.operator112.gamelogic.storyModules;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.managers_;

@@ -9,6 +9,7 @@ using com.drarezo.operator112.utils;
 using com.drarezo.utilities;
 using com.drarezo.utilities.templates;
 using com.drarezo.utilities.visual;
+using com.drarezo.worldmaker;
 using com.drarezo.worldmaker.data;
 using Pathfinding;
 using System;

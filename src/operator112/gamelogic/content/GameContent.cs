@@ -227,8 +227,8 @@ namespace com.drarezo.operator112.gamelogic.content
             {
                 // An empty or missing hatType or maskType means None. Any other value must match
                 // an enum name exactly, or Enum.Parse throws.
-                HatType hatType = string.IsNullOrEmpty(element.GetAttribute("hatType")) ? HatType.None : (HatType)Enum.Parse(typeof(HatType), element.GetAttribute("hatType"));
-                MaskType maskType = string.IsNullOrEmpty(element.GetAttribute("maskType")) ? MaskType.None : (MaskType)Enum.Parse(typeof(MaskType), element.GetAttribute("maskType"));
+                HatType hatType = string.IsNullOrEmpty(element.GetAttribute("hatType")) ? HatType.NONE : (HatType)Enum.Parse(typeof(HatType), element.GetAttribute("hatType"));
+                MaskType maskType = string.IsNullOrEmpty(element.GetAttribute("maskType")) ? MaskType.none : (MaskType)Enum.Parse(typeof(MaskType), element.GetAttribute("maskType"));
                 var equipmentType = new EquipmentType.EquipmentBuilder()
                     .SetId(element.GetAttribute("id"))                    
                     .SetName(LocalizationEditor.LEManager.Get(string.Format("text.names.{0}", element.GetAttribute("id"))))
@@ -423,7 +423,7 @@ namespace com.drarezo.operator112.gamelogic.content
                 allTypeGear.Add(new GearType.GearTypeBuilder()
                     .SetId(gearElement.Attributes[0].Value)
                     .SetType((ManagementObject.ObjectType)Enum.Parse(typeof(ManagementObject.ObjectType), gearElement.GetAttribute("type")))
-                    .SetHatType(string.IsNullOrEmpty(gearElement.GetAttribute("hatType")) ? HatType.None : (HatType)Enum.Parse(typeof(HatType), gearElement.GetAttribute("hatType")))
+                    .SetHatType(string.IsNullOrEmpty(gearElement.GetAttribute("hatType")) ? HatType.NONE : (HatType)Enum.Parse(typeof(HatType), gearElement.GetAttribute("hatType")))
                     .SetGearEquipment(eqpInsts)
                     .SetHiddenInShop(ParseOptionalBool(gearElement.GetAttribute("hiddenInShop")))
                     .SetUnlockOnDuty(!gearElement.HasAttribute("unlockOnDuty") ? -1 : int.Parse(gearElement.GetAttribute("unlockOnDuty")))

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using static com.drarezo.utilities.math.Math3d;
-using static DispatcherController;
+using static com.drarezo.operator112.gamelogic.dispatchers.DispatcherController;
 
 namespace com.drarezo.operator112.gamelogic.dispatchers
 {

@@ -128,10 +128,7 @@ namespace com.drarezo.operator112.gamelogic.dispatchers
 			if (!this.resources.lastUnitsOrders.ContainsKey(uss.Unit))
 			{
 				// Holds the last four orders; the first order of a unit can never count as a loop.
-				this.resources.lastUnitsOrders.Add(uss.Unit, new FixedSizeQueue<UnitSceneScore>(4, new UnitSceneScore[]
-				{
-					uss
-				}));
+				this.resources.lastUnitsOrders.Add(uss.Unit, new FixedSizeQueue<UnitSceneScore>(4, uss));
 				result = false;
 			}
 			else

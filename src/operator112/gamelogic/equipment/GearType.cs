@@ -135,17 +135,17 @@ namespace com.drarezo.operator112.gamelogic.equipment
                 return 1;
             }
 
-            if (x.Type == ManagementObjectType.None && y.Type == ManagementObjectType.None)
+            if (x.Type == ObjectType.NONE && y.Type == ObjectType.NONE)
             {
                 return 0;
             }
 
-            if (x.Type == ManagementObjectType.None)
+            if (x.Type == ObjectType.NONE)
             {
                 return -1;
             }
 
-            if (y.Type == ManagementObjectType.None)
+            if (y.Type == ObjectType.NONE)
             {
                 return 1;
             }

@@ -27,7 +27,8 @@ namespace com.drarezo.operator112.gamelogic.incidents
         TECH,
         URGENT,
         SNOW_TECH,
-        INFECTED
+        INFECTED,
+        SUSPECT_ESCAPE
 
     }
 }

@@ -122,6 +122,10 @@ namespace com.drarezo.operator112.gamelogic.incidents
             }
         }
 
+        public void SetLocation(Location location) {
+            Location = location;
+        }
+
         public bool isIdGenerated { get; private set; }
 
         public string Name { get; private set; }

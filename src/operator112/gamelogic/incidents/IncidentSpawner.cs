@@ -306,7 +306,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
 			PerDistrictIncidentGenerator generator = null;
 			// Names starting with the water character go to the water generator, but only in
 			// cities that have water.
-			if (districtName.StartsWith(WaterArea.WATER_CHAR + "") && GameManager.instance.CityArea.HasWater)
+			if (districtName.StartsWith(WaterDistrict.WATER_ICON + "") && GameManager.instance.CityArea.HasWater)
 			{
 				generator = GameManager.instance.WaterIncidentsGenerator;
 			}

@@ -42,7 +42,8 @@ public class Scene : Updatable, IDispatcherReport
 		FIRE = 4,
 		SCENARIO_EVENT = 8,
 		SEARCH = 0x10,
-		BIGFIRE = 0x20
+		BIGFIRE = 0x20,
+		CHECK_REPORTED_SITUATION = 0x40
 	}
 
 	public struct ResponseSceneTypeIcons
@@ -673,7 +674,7 @@ public class Scene : Updatable, IDispatcherReport
 	{
 		GameManager.instance.IncidentSpawner.CenterCameraOnIncidentScene(this);
 		Conversation conversation = incident.incidentInstance.conversation;
-		GameManager.instance.incidentInfo.ShowSceneInfo(conversation != null && conversation == GameManager.instance.incidentInfo.CallWindow.currentConv && (conversation.rolling || MonoBehaviourSingleton<SceneLoader.SceneLoader>.instance.GameStopped), this);
+		GameManager.instance.incidentInfo.ShowSceneInfo(conversation != null && conversation == GameManager.instance.incidentInfo.CallWindow.currentConv && (conversation.rolling || MonoBehaviourSingleton<utilities.SceneLoader.SceneLoader>.instance.GameStopped), this);
 		Onsite.CenterOnsiteOverview();
 		if (search != null)
 		{

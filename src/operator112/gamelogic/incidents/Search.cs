@@ -8,6 +8,7 @@ using com.drarezo.operator112.units;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities;
 using com.drarezo.utilities.templates;
+using com.drarezo.worldmaker.data;
 using UnityEngine;
 
 namespace com.drarezo.operator112.gamelogic.incidents

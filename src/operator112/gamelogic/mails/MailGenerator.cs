@@ -6,7 +6,7 @@ namespace com.drarezo.operator112.gamelogic.mails
     using com.drarezo.operator112.gamelogic.expressions;
     using com.drarezo.operator112.gamelogic.teammembers;
     using com.drarezo.operator112.managers;
-    using LevelDataHelper = managers.LevelDataHelper;
+    using LevelDataHelper = gamelogic.LevelDataHelper;
     using System.Text.RegularExpressions;
     using com.drarezo.operator112.gamelogic.people;
     using com.drarezo.utilities.extensions;

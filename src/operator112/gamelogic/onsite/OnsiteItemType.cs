@@ -24,6 +24,7 @@ namespace com.drarezo.operator112.gamelogic.onsite {
         BOMB,
         TALL,
         ONSITE_SEARCH,
+        FIRE_UNPUT,
 
     }
 }

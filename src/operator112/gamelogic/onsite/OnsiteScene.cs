@@ -30,6 +30,13 @@ namespace com.drarezo.operator112.gamelogic.onsite
         public const float ONSITE_W = 16;
         public const float ONSITE_H = 13;
 
+        /// <summary>
+        /// Sorting-order gap between the sprite layers of onsite work. Position offsets span about
+        /// +-865 over the scene (x * 100 + z * 10), so a gap of 2000 keeps every layer above the one
+        /// below it for all works.
+        /// </summary>
+        public const int SPRITE_ORDER_STEP = 2000;
+
         private const float START_POINT_Y = -1000f;
         private const float SCENE_OFFSET_Y = -100f;
         private static int sceneIndex;
@@ -327,6 +334,60 @@ namespace com.drarezo.operator112.gamelogic.onsite
             AchievementsGranter.NotifySquadEnterIncident(unit.Squad, this);
 
             return logicSquadObject;
+        }
+
+        /// <summary>
+        /// Parking is a grid of slots left of X_START_POS, where the items begin: columns X_OFFSET
+        /// apart, the one nearest the items first, and rows parkingOffset apart, as wide as the
+        /// first vehicle parked here. A vehicle starts just past the left edge in its row and
+        /// drives straight to its slot. The path is in world space, so VehicleLeave can drive it
+        /// back reversed; the slot is taken here and freed there.
+        /// </summary>
+        private List<Vector3> GiveVehicleStartPoint(float width, float length, out Vector3 startPosition, out int index_x, out int index_y)
+        {
+            if (parkingSlotIsEmpty == null)
+            {
+                parkingOffset = Mathf.Max(X_OFFSET, width);
+                int columns = Mathf.Max(1, Mathf.FloorToInt((ONSITE_W / 2 - Mathf.Abs(X_START_POS)) / X_OFFSET));
+                int rows = Mathf.Max(1, Mathf.FloorToInt(ONSITE_H / parkingOffset));
+                parkingSlotIsEmpty = new bool[columns, rows];
+                for (int x = 0; x < columns; x++)
+                {
+                    for (int y = 0; y < rows; y++)
+                    {
+                        parkingSlotIsEmpty[x, y] = true;
+                    }
+                }
+            }
+
+            index_x = 0;
+            index_y = 0;
+            bool found = false;
+            for (int x = 0; x < parkingSlotIsEmpty.GetLength(0) && !found; x++)
+            {
+                for (int y = 0; y < parkingSlotIsEmpty.GetLength(1) && !found; y++)
+                {
+                    if (parkingSlotIsEmpty[x, y])
+                    {
+                        index_x = x;
+                        index_y = y;
+                        found = true;
+                    }
+                }
+            }
+
+            // With every slot taken the vehicle shares the first one.
+            if (!found)
+            {
+                Debug.LogWarning("No free parking slot at onsite " + name);
+            }
+            parkingSlotIsEmpty[index_x, index_y] = false;
+
+            float z = ONSITE_H / 2 - parkingOffset * (index_y + 0.5f);
+            Vector3 parkingPosition = new Vector3(X_START_POS - X_OFFSET * (index_x + 0.5f), 0, z);
+            startPosition = new Vector3(-ONSITE_W / 2 - length, 0, z);
+
+            return new List<Vector3> { transform.TransformPoint(startPosition), transform.TransformPoint(parkingPosition) };
         }
 
         private void VehicleEnter(SquadObject squadObject, Unit unit)
@@ -972,7 +1033,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
                 }
                 else
                 {
-                    injured.onsiteItemType = injured.needsHospital ? OnsiteItemType.INJURED_IMMOBILE : OnsiteItemType.INJURED;
+                    injured.onsiteItemType = injured.needsHospital ? OnsiteItemType.INJURED_HEAVY : OnsiteItemType.INJURED;
                 }
 
                 // Work rises with missing hp: hp 40 gives base * 1.6, and hp 100 gives the base
@@ -1978,7 +2039,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
 
         private bool AtlistOneBarquad()
         {
-            List<TargetTeam> squads = OnsiteLogic.GetTargetsBarque(this);
+            List<OnsiteItemObject> squads = OnsiteLogic.GetTargetsBarque(this);
 
             return (squads.Count > 0);
         }

@@ -228,7 +228,7 @@ namespace com.drarezo.operator112.gamelogic.squads
             var newVehicle = new VehicleInstance(vehicleId);
             // This squad and its generated id are discarded; CreateSquad builds the squad that is
             // returned with a second id.
-            var newSquad = new Squad(levelData.GenerateSquadId()) { vehicle = newVehicle };
+            var newSquad = new Squad(LevelDataHelper.GenerateSquadId(levelData)) { vehicle = newVehicle };
 
             // Members are created lazily; the enumeration in CreateSquad is what builds them, one
             // per seat.
@@ -245,7 +245,7 @@ namespace com.drarezo.operator112.gamelogic.squads
         private Squad CreateSquad(LevelData levelData, VehicleInstance newVehicle, IEnumerable<TeamMember> members)
         {
             // Links go both ways: squad to members, member to squad, and vehicle to squad.
-            var newSquad = new Squad(levelData.GenerateSquadId()) { vehicle = newVehicle };
+            var newSquad = new Squad(LevelDataHelper.GenerateSquadId(levelData)) { vehicle = newVehicle };
             foreach (var teamMember in members)
             {
                 newSquad.members.Add(teamMember);

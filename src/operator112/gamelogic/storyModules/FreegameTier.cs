@@ -9,6 +9,7 @@ namespace com.drarezo.operator112.gamelogic.storyModules
 		PRIMARY,
 		SECONDARY,
 		TERTIARY,
-		SIDE_MISSION
+		SIDE_MISSION,
+		NOT_ACTIONABLE
 	}
 }

@@ -393,6 +393,18 @@ namespace com.drarezo.operator112.gamelogic.tasks
         public static float a5 = 3;
         public static int redrawRemoveBeforeDraw = 0;
         public static int redrawRemoveBeforeDraw2 = 0;
+
+        /// <summary>
+        /// PathLineFactory's lines follow the camera height from 0 to maxCameraHeight, the top of
+        /// the 0.3-41 range its widths are remapped over: the width grows like this task's own line,
+        /// and the texture repeats less often as the line widens.
+        /// </summary>
+        public static float PathSmallMinWidth = 0.01f;
+        public static float PathSmallMaxWidth = 0.3f;
+        public static float PathTexturemMinZoom = 10f;
+        public static float PathTexturemMaxZoom = 1f;
+        public static float maxCameraHeight = 41f;
+
         private void ChangeLineWidth(float cameraDistance)
         {
             // Lerp clamps, so the width grows from a1 to a2 as the camera height goes from 0 to a3

@@ -2,6 +2,7 @@ using System.Collections;
 using com.drarezo.operator112.units.unitStates;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.units;
+using com.drarezo.operator112.util;
 using com.drarezo.operator112.utils;
 using com.drarezo.utilities;
 using com.drarezo.utilities.templates;
@@ -136,7 +137,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
 			{
 				this.move = this.unit.GetMoveTask(this.position.Value, false, false);
 				roadMove = this.move as RoadMoveTask;
-				this.unit.SetStatus(this._isGoingToBase ? UnitStatusType.RETURNING_TO_BASE : UnitStatusType.GOING_TO_POI);
+				this.unit.SetStatus(this._isGoingToBase ? UnitStatusType.GOING_TO_BASE : UnitStatusType.GOING);
 				IEnumerator moving = this.move.Execute();
 				while (moving.MoveNext())
 					yield return moving.Current;

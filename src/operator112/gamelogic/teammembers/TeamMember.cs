@@ -299,7 +299,7 @@ namespace com.drarezo.operator112.gamelogic.teammembers
         {
             if (equippedGear != null)
             {
-                if (equippedGear.GearType.HatType != HatType.none)
+                if (equippedGear.GearType.HatType != HatType.NONE)
                 {
                     appearance.SetGearHat(equippedGear.GearType.HatType);
                 }

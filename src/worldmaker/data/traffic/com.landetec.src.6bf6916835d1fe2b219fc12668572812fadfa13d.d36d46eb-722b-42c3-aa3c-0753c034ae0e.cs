@@ -665,8 +665,8 @@ namespace com.drarezo.worldmaker.data.traffic
             WayCongestionDisplayMode displayMode = Singleton<Config>.instance.devConfig.trafficConfig.DisplayMode;
             // Off is replaced so spawned segments always use some arrow display mode, written to a
             // static shared by all segments.
-            if (displayMode == WayCongestionDisplayMode.Off)
-                displayMode = WayCongestionDisplayMode.ArrowTex1;
+            if (displayMode == WayCongestionDisplayMode.NONE)
+                displayMode = WayCongestionDisplayMode.TEXTURE;
             WayTrafficMaterial.mode = displayMode;
             segment.highway = TrafficConnection;
             segment.uvLength = WayMeshLength;

@@ -264,6 +264,35 @@ namespace com.drarezo.operator112.UI.management.gearEditor
             }
         }
 
+        /// <summary>
+        /// Shows the bars of the gear as it stands in the slots: weapon stats first, then every
+        /// non-zero bonus, clamped to 0..1 as in the gear tooltip.
+        /// </summary>
+        private void UpdateSkillsList()
+        {
+            GearType gear = CreateGear(false);
+            List<Skill> skills = new List<Skill>();
+            AddWeaponStatsForGear(skills, gear);
+
+            foreach (EquipmentBonus equipmentBonus in Enum.GetValues(typeof(EquipmentBonus)))
+            {
+                float value = gear.SumBonus(equipmentBonus);
+                // The first enum value and zero-valued bonuses are left out, as in GearLabel.
+                if ((int)equipmentBonus == 0 || value == 0)
+                    continue;
+
+                string locString = LEManager.Get("text.descriptions." + equipmentBonus);
+                if (string.IsNullOrEmpty(locString))
+                {
+                    Debug.LogError("no translation for equipment bonus: " + equipmentBonus);
+                    continue;
+                }
+                skills.Add(new Skill(locString, Mathf.Clamp01(value), 1, false, null));
+            }
+
+            skillList.UpdateList(skills);
+        }
+
         private void UpdateTotalGearPrice()
         {
             gearPrice = equipmentSlots.Where(e => e.EquipmentType != null).Sum(e => e.EquipmentType.Price);

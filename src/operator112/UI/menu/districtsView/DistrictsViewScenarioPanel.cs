@@ -1,6 +1,7 @@
 using System.Linq;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.scenarios;
+using Scenarios = com.drarezo.operator112.gamelogic.scenarios.Scenarios;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,6 +6,7 @@ using com.drarezo.operator112.gamelogic.storyModules;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.UI.menu.districtsView;
+using com.drarezo.operator112.util;
 using com.drarezo.operator112.utils;
 using com.drarezo.utilities;
 using com.drarezo.utilities.dlc;

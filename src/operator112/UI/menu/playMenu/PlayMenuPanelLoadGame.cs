@@ -6,7 +6,7 @@ namespace com.drarezo.operator112.UI.menu.playMenu
 	using gamelogic;
 	using UnityEngine;
 	using worldmaker;
-	using gamelogic.SavesData;
+	using static gamelogic.SavesData;
 	using UnityEngine.U2D;
 	using utilities.extensions;
 	using com.drarezo.utilities.dlc;

@@ -175,7 +175,7 @@ namespace com.drarezo.operator112.UI.menu.playMenu
 
 		private void CreditsBtn()
 		{
-			MonoBehaviourSingleton<CreditsManager>.instance.ShowCredits();
+			MonoBehaviourSingleton<CreditsManager>.instance.ShowCredits(true);
 		}
 		private void ExtrasBtn()
 		{

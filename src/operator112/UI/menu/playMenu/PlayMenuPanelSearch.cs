@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using com.drarezo.operator112.gamelogic.SavesData;
+using static com.drarezo.operator112.gamelogic.SavesData;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.UI.common;

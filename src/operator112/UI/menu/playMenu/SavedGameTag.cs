@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using LocalizationEditor;
 using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.SavesData;
+using static com.drarezo.operator112.gamelogic.SavesData;
 using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.utils;
 using com.drarezo.utilities;

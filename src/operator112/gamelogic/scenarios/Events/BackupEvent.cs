@@ -191,7 +191,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
 			{
 				SetNormalStateToUnitsOnScene();
 
-				if (type == IncidentScene.SolveType.SUCCESS)
+				if (type == IncidentScene.SolveType.SOLVED)
 				{
 					backupScene.IncidentScene.additionalOpinion =
 						backupScene.IncidentScene.opinionOnSuccess + GetAdditionalOpinion();

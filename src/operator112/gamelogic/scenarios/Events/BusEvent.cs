@@ -1,3 +1,4 @@
+using Assets.Scripts.General;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.scenarios.EventActions;
 using com.drarezo.operator112.managers;
@@ -5,6 +6,7 @@ using com.drarezo.operator112.util;
 using com.drarezo.operator112.utils;
 using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.templates;
+using com.drarezo.worldmaker.data;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -91,7 +91,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             }
         }
 
-        public override com.drarezo.operator112.gamelogic.scenarios.Events.ScenarioEvent InitParams(EventParam[] customParams)
+        public override com.drarezo.operator112.gamelogic.scenarios.ScenarioEvent InitParams(EventParam[] customParams)
         {
             // Param coordinates are truncated to int grid cells.
             var cellPositions = customParams.Select(p => new Vector2Int((int)p.x, (int)p.y)).ToArray();

@@ -56,7 +56,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents
 
         /// <summary>
         /// The loop repeats the waves only when config.repeat is set. Each wave first waits for
-        /// FloodGrid.Started before spawning its incident and starting its flood.
+        /// FloodGrid.isSet before spawning its incident and starting its flood.
         /// </summary>
         IEnumerable<IEventAction> AfterCallActions()
         {
@@ -72,18 +72,18 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents
                 if (config.waveType == WaveType.OneFarAway)
                 {
                     var incident = new CoroutineResponse<Incident>();
-                    EnqueueEvent(new WaitUntilEventAction(() => GameManager.instance.GridsParent.FloodGrid.Started, 
+                    EnqueueEvent(new WaitUntilEventAction(() => GameManager.instance.GridsParent.FloodGrid.isSet, 
                     () => CoroutineRunner.instance.StartCoroutine(GameManager.instance.IncidentSpawner.SpawnIncidentAt(config.tsunamiIncidentId, impactPoint, incident))));
-                    EnqueueEvent(new WaitUntilEventAction(() => GameManager.instance.GridsParent.FloodGrid.Started, () => StartFlood(impactPoint, incident)));
+                    EnqueueEvent(new WaitUntilEventAction(() => GameManager.instance.GridsParent.FloodGrid.isSet, () => StartFlood(impactPoint, incident)));
                 }
                 else if (config.waveType == WaveType.DecreasingMultipleWaves)
                 {
                     foreach (var wave in allWaves)
                     {
                         var incident = new CoroutineResponse<Incident>();
-                        EnqueueEvent(new WaitUntilEventAction(() => GameManager.instance.GridsParent.FloodGrid.Started,
+                        EnqueueEvent(new WaitUntilEventAction(() => GameManager.instance.GridsParent.FloodGrid.isSet,
                             () => CoroutineRunner.instance.StartCoroutine(GameManager.instance.IncidentSpawner.SpawnIncidentAt(config.tsunamiIncidentId, wave.impactPoint, incident))));
-                        EnqueueEvent(new WaitUntilEventAction(() => GameManager.instance.GridsParent.FloodGrid.Started, 
+                        EnqueueEvent(new WaitUntilEventAction(() => GameManager.instance.GridsParent.FloodGrid.isSet, 
                             () => StartFlood(wave.impactPoint, incident)));
                     }
                 }

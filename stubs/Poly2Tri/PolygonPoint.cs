@@ -1,0 +1,10 @@
+// Stand-in for Poly2Tri's PolygonPoint (this fork's constructor takes an index too).
+namespace Poly2Tri
+{
+	public class PolygonPoint : TriangulationPoint
+	{
+		public int Index;
+
+		public PolygonPoint(double x, double y, int index) : base(x, y) { Index = index; }
+	}
+}

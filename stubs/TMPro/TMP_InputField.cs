@@ -1,0 +1,73 @@
+// Stand-in for TMPro's TMP_InputField: keeps the text (shown on its text component) and raises its change, select, submit and end-edit events; no keyboard editing.
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string> { }
+        public class SubmitEvent : UnityEvent<string> { }
+        public class SelectionEvent : UnityEvent<string> { }
+
+        string m_Text = string.Empty;
+
+        public TMP_Text textComponent { get; set; }
+        public int characterLimit { get; set; }
+        public bool isFocused { get; private set; }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
+        public SelectionEvent onSelect { get; set; } = new SelectionEvent();
+        public SelectionEvent onDeselect { get; set; } = new SelectionEvent();
+
+        public string text { get => m_Text; set => SetText(value, true); }
+
+        public void SetTextWithoutNotify(string input) => SetText(input, false);
+
+        void SetText(string value, bool sendCallback)
+        {
+            value = value ?? string.Empty;
+            if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
+            if (value == m_Text) return;
+            m_Text = value;
+            if (textComponent != null) textComponent.text = value;
+            if (sendCallback) onValueChanged.Invoke(value);
+        }
+
+        public void ActivateInputField()
+        {
+            if (IsActive() && IsInteractable()) isFocused = true;
+        }
+
+        public void DeactivateInputField()
+        {
+            if (!isFocused) return;
+            isFocused = false;
+            onEndEdit.Invoke(m_Text);
+        }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            base.OnSelect(eventData);
+            onSelect.Invoke(m_Text);
+            ActivateInputField();
+        }
+
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            DeactivateInputField();
+            base.OnDeselect(eventData);
+            onDeselect.Invoke(m_Text);
+        }
+
+        public void OnSubmit(BaseEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            onSubmit.Invoke(m_Text);
+            DeactivateInputField();
+        }
+    }
+}

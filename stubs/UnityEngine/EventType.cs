@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine's EventType: the kinds of IMGUI events.
+namespace UnityEngine
+{
+	public enum EventType
+	{
+		MouseDown = 0,
+		MouseUp = 1,
+		MouseMove = 2,
+		MouseDrag = 3,
+		KeyDown = 4,
+		KeyUp = 5,
+		ScrollWheel = 6,
+		Repaint = 7,
+		Layout = 8
+	}
+}

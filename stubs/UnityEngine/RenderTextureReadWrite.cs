@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine's RenderTextureReadWrite.
+namespace UnityEngine
+{
+	public enum RenderTextureReadWrite
+	{
+		Default,
+		Linear,
+		sRGB
+	}
+}

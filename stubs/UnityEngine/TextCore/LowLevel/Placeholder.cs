@@ -1,0 +1,7 @@
+// Marker for the namespace UnityEngine.TextCore.LowLevel, which src imports but uses nothing from.
+namespace UnityEngine.TextCore.LowLevel
+{
+    internal static class Placeholder
+    {
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for UnityEngine.UI's ColorBlock: the tint colours of a Selectable's states.
+using System;
+
+namespace UnityEngine.UI
+{
+	[Serializable]
+	public struct ColorBlock
+	{
+		public Color normalColor { get; set; }
+		public Color highlightedColor { get; set; }
+		public Color pressedColor { get; set; }
+		public Color selectedColor { get; set; }
+		public Color disabledColor { get; set; }
+		public float colorMultiplier { get; set; }
+		public float fadeDuration { get; set; }
+
+		public static ColorBlock defaultColorBlock => new ColorBlock
+		{
+			normalColor = new Color(1f, 1f, 1f, 1f),
+			highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
+			pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
+			selectedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
+			disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5f),
+			colorMultiplier = 1f,
+			fadeDuration = 0.1f
+		};
+	}
+}
