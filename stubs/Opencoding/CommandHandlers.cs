@@ -15,15 +15,16 @@ namespace Opencoding.CommandHandlerSystem
 		{
 			public MethodInfo Method;
 			public object Target;
+			public object Owner;
 		}
 
 		static readonly Dictionary<string, Command> commands = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
 
 		public static void RegisterCommandHandler(MethodInfo method, object obj)
 		{
-			if (commands.TryGetValue(method.Name, out var old) && !ReferenceEquals(old.Target, obj))
+			if (commands.TryGetValue(method.Name, out var old) && !ReferenceEquals(old.Owner, obj))
 				UnityEngine.Debug.LogWarning("Command " + method.Name + " of " + method.DeclaringType.Name + " replaces the one of " + old.Method.DeclaringType.Name);
-			commands[method.Name] = new Command { Method = method, Target = method.IsStatic ? null : obj };
+			commands[method.Name] = new Command { Method = method, Target = method.IsStatic ? null : obj, Owner = obj };
 		}
 
 		// Every [CommandHandler] method of the object's type and its base types, instance and static.
@@ -41,7 +42,7 @@ namespace Opencoding.CommandHandlerSystem
 
 		public static void UnregisterCommandHandlers(object obj)
 		{
-			foreach (var name in commands.Where(c => ReferenceEquals(c.Value.Target, obj)).Select(c => c.Key).ToList())
+			foreach (var name in commands.Where(c => ReferenceEquals(c.Value.Owner, obj)).Select(c => c.Key).ToList())
 				commands.Remove(name);
 		}
 
@@ -57,7 +58,7 @@ namespace Opencoding.CommandHandlerSystem
 				return Fail("Empty command line", out output);
 			if (!commands.TryGetValue(words[0], out var command))
 				return Fail("Unknown command: " + words[0], out output);
-			if (command.Target is UnityEngine.Object unityObject && unityObject == null)
+			if (command.Owner is UnityEngine.Object unityObject && unityObject == null)
 				return Fail("The object of command " + words[0] + " was destroyed", out output);
 
 			var parameters = command.Method.GetParameters();
@@ -75,7 +76,11 @@ namespace Opencoding.CommandHandlerSystem
 					continue;
 				}
 				if (!TryConvert(words[i + 1], parameters[i].ParameterType, out args[i]))
-					return Fail(string.Format("Argument {0} of {1}: '{2}' is not a {3}", parameters[i].Name, command.Method.Name, words[i + 1], parameters[i].ParameterType.Name), out output);
+				{
+					var type = parameters[i].ParameterType;
+					return Fail(string.Format("Argument {0} of {1}: '{2}' is not a {3}{4}", parameters[i].Name, command.Method.Name, words[i + 1], type.Name,
+						type.IsEnum ? " (" + string.Join(", ", Enum.GetNames(type)) + ")" : ""), out output);
+				}
 			}
 
 			try

@@ -65,7 +65,7 @@ namespace com.drarezo.operator112.UI
 
             // The generator must create the "searchGrid" child before the Find call below looks it
             // up by that same name.
-            gridGenerator.Init(gridsParent, cityGameObject, generateColliders: false, addUIGridCell: false, "searchGrid");
+            gridGenerator.Init(gridsParent, cityGameObject, spawnCells: false, hideGrid: false, "searchGrid");
             GridSize = gridGenerator.CellSize;
             Debug.Log("InitSearchGrid2");
             var searchGridParent = gridsParent.Find("searchGrid").gameObject;
@@ -312,7 +312,7 @@ namespace com.drarezo.operator112.UI
                 && searchCollidersExists[gridPosition.x][gridPosition.y] == true 
                 && searchGrid.isActiveAndEnabled == true)
             {
-                searchGrid.SearchingLoop(unit, give: false);
+                searchGrid.SearchingLoop(unit, mainScene: false);
             }
             else
             {

@@ -140,12 +140,12 @@ namespace com.drarezo.operator112.UI
             }
         }
 
-        public static void ChangeLayerVisibility(MapLayer layer, bool isEnabled)
+        public static void ChangeLayerVisibility(MapLayer layer, bool isVisible)
         {
-            layerVisibility[layer] = isEnabled;
+            layerVisibility[layer] = isVisible;
             if (LayerVisibilityChanged != null)
             {
-                LayerVisibilityChanged(layer, isEnabled);
+                LayerVisibilityChanged(layer, isVisible);
             }
         }
 

@@ -839,7 +839,7 @@ namespace com.drarezo.operator112.managers
             Debug.Log("SetCityData Part8");
         }
 
-        public void StartInManagementDeployment(bool justLoaded)
+        public void StartInManagementDeployment(bool justLoaded = false)
         {
             levelData.progressData.UnlockBasedOnDutyNumber();
             LevelDataHelper.PopulateVehicleShop();

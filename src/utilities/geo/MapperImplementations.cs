@@ -112,7 +112,7 @@ namespace com.drarezo.utilities.geo
 		/// <summary>
 		/// Altitude is scaled the same way as the ground plane so that heights stay in proportion.
 		/// </summary>
-		public Vector3 toUnitySpace(float y, float x, float altMeters)
+		public Vector3 toUnitySpace(float y, float x, float altMeters = 0f)
 		{
 			return new Vector3(quadSize * (x - x0) / res, quadSize * altMeters / res, quadSize * (y - y0) / res);
 		}

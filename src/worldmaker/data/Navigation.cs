@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities;
+using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.templates;
 using Pathfinding;
 using com.drarezo.worldmaker.data.traffic;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 
 using com.drarezo.utilities;
+using com.drarezo.utilities.extensions;
 
 namespace Assets.Scripts.General
 {

@@ -10,6 +10,7 @@ using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.units;
 using com.drarezo.operator112.util;
 using com.drarezo.operator112.utils;
+using com.drarezo.utilities.extensions;
 using com.drarezo.utilities.visual.texteffects;
 using com.drarezo.worldmaker.data.weather;
 using LocalizationEditor;

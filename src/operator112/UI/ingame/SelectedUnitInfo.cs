@@ -78,32 +78,32 @@ namespace com.drarezo.operator112.UI.ingame
         skills.Add(new Skill(LEManager.Get("text.descriptions.ARMOR"), Element.Squad.vehicle.VehicleType.Armour, 1));
       }
 
-      // Bonus keys are ints compared against TypeOfBonus values. Any key without a case throws, so
+      // Bonus keys are ints compared against VehicleBonus values. Any key without a case throws, so
       // adding a bonus type means adding a case here.
       foreach (var keyValuePair in Element.Squad.vehicle.VehicleType.Bonuses)
       {
         string skillName = string.Empty;
         switch (keyValuePair.Key)
         {
-          case (int) VehicleType.TypeOfBonus.SEARCH:
+          case (int) VehicleBonus.SEARCH:
             skillName = LEManager.Get("text.descriptions.Search bonus");
             break;
-          case (int)VehicleType.TypeOfBonus.HELP_INJURED:
+          case (int)VehicleBonus.INJURED:
             skillName = LEManager.Get("text.descriptions.Help injured bonus");
             break;
-          case (int)VehicleType.TypeOfBonus.EXTINGUISH_FIRE:
+          case (int)VehicleBonus.FIRE:
             skillName = LEManager.Get("text.descriptions.Extinguish fire bonus");
             break;
-          case (int)VehicleType.TypeOfBonus.TECHNICAL_WORK:
+          case (int)VehicleBonus.TECH:
             skillName = LEManager.Get("text.descriptions.Technical work bonus");
             break;
-          case (int)VehicleType.TypeOfBonus.HIGH_ALTITUDE:
+          case (int)VehicleBonus.TALL:
             skillName = LEManager.Get("text.descriptions.High altitude work bonus");
             break;
-          case (int)VehicleType.TypeOfBonus.CRITICAL_ILLNESS:
+          case (int)VehicleBonus.DYING:
             skillName = LEManager.Get("text.descriptions.Critical injury stabilization bonus");
             break;
-          case (int)VehicleType.TypeOfBonus.STUN:
+          case (int)VehicleBonus.VB_Stun:
             skillName = LEManager.Get("text.descriptions.STUN");
             break;
           default:

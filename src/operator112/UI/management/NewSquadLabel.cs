@@ -382,25 +382,25 @@ namespace com.drarezo.operator112.UI.management {
                     //-- string key in json
                     string string_key = string.Empty;
                     switch (bonuse.Key) {
-                        case (int) SkilTypes.SEARCH_ACTIVITY:
+                        case (int) VehicleBonus.SEARCH:
                             string_key = LEManager.Get("text.descriptions.Search bonus");
                             break;
-                        case (int) SkilTypes.HELP_INJURED_ACTIVITY:
+                        case (int) VehicleBonus.INJURED:
                             string_key = LEManager.Get("text.descriptions.Help injured bonus");
                             break;
-                        case (int) SkilTypes.EXTINGUISH_FIRE_ACTIVITY:
+                        case (int) VehicleBonus.FIRE:
                             string_key = LEManager.Get("text.descriptions.Extinguish fire bonus");
                             break;
-                        case (int) SkilTypes.TECHNICAL_WORK_ACTIVITY:
+                        case (int) VehicleBonus.TECH:
                             string_key = LEManager.Get("text.descriptions.Technical work bonus");
                             break;
-                        case (int) SkilTypes.HIGH_ALTITUDE_WORK_ACTIVITY:
+                        case (int) VehicleBonus.TALL:
                             string_key = LEManager.Get("text.descriptions.High altitude work bonus");
                             break;
-                        case (int) SkilTypes.CRITICAL_INJURIES_STABILISE_ACTIVITY:
+                        case (int) VehicleBonus.DYING:
                             string_key = LEManager.Get("text.descriptions.Critical injury stabilization bonus");
                             break;
-                        case (int) SkilTypes.STUN:
+                        case (int) VehicleBonus.VB_Stun:
                             string_key = LEManager.Get("text.descriptions.STUN");
                             break;
                         default:

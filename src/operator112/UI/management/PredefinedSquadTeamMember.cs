@@ -4,6 +4,7 @@ using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.gamelogic.people;
 using com.drarezo.operator112.gamelogic.teammembers;
 using com.drarezo.operator112.UI.common;
+using com.drarezo.utilities.extensions;
 using LocalizationEditor;
 using System.Collections.Generic;
 using System.Linq;

@@ -177,7 +177,7 @@ namespace com.drarezo.operator112.UI.management
             {
                 // Insert(1) requires at least one row already; if the main skill is 0 and no
                 // efficiency is above 0, the list is empty and this call throws.
-                skills.Insert(1, new Skill(LEManager.Get("text.descriptions.Efficiencies"), sectionName: true));
+                skills.Insert(1, new Skill(LEManager.Get("text.descriptions.Efficiencies"), useBoldName: true));
                 skills.Insert(0, new Skill(LEManager.Get("text.descriptions.Driving"), member.drivingSkill, 1, false, "{0:P0}"));
             }
 

@@ -161,7 +161,7 @@ namespace com.drarezo.operator112.gamelogic.calls
 				// After the recursive branch above returns, execution still reaches this line and
 				// tries to start the same id.
 				tryingToStartCalls.Add(id);
-				yield return MonoBehaviourSingleton<GameManager>.instance.incidentInfo.CallWindow.TryStartCall(id, spawnAutomatically: false, similarCalls: null);
+				yield return MonoBehaviourSingleton<GameManager>.instance.incidentInfo.CallWindow.TryStartCall(id, forceReload: false, planedAnswered: null);
 			}
 			else
 			{

@@ -29,7 +29,8 @@ using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
-namespace com.drarezo.operator112.gamelogic.incidents;
+namespace com.drarezo.operator112.gamelogic.incidents
+{
 
 public class Scene : Updatable, IDispatcherReport
 {
@@ -473,7 +474,7 @@ public class Scene : Updatable, IDispatcherReport
 			{
 				avoidPolice = Random.Range(0f, 1f) < scene.avoidPolice;
 			}
-			sceneMovement.Init(this, setDefaultSceneTask: true, avoidPolice);
+			sceneMovement.Init(this, shouldUseRunAwayTask: true, avoidPolice);
 		}
 		if (scene.horde)
 		{
@@ -687,10 +688,10 @@ public class Scene : Updatable, IDispatcherReport
 		}
 		GameManager.instance.InGameUI.newIncidentsButtonsPanel.RemoveScene(this);
 		MonoBehaviourSingleton<PathLineHolder>.instance.FocusOnIncident();
-		MonoBehaviourSingleton<PathLineHolder>.instance.ChangeAllPathColor(newState: false);
+		MonoBehaviourSingleton<PathLineHolder>.instance.ChangeAllPathColor(isSelected: false);
 		foreach (Unit item in unitsOnWay)
 		{
-			MonoBehaviourSingleton<PathLineHolder>.instance.ChangePathColor(((Component)item).transform, isHighlighted: true);
+			MonoBehaviourSingleton<PathLineHolder>.instance.ChangePathColor(((Component)item).transform, isSelected: true);
 		}
 	}
 
@@ -727,7 +728,7 @@ public class Scene : Updatable, IDispatcherReport
 		}
 	}
 
-	public IEnumerator SceneEnd(IncidentScene.SolveType solveType, bool immediate)
+	public IEnumerator SceneEnd(IncidentScene.SolveType solveType, bool immediate = false)
 	{
 		// SceneEnd can be reached more than once, for example from IgnoresceneFromEvent and from
 		// onSceneEnd. This flag makes every call after the first a no-op.
@@ -931,7 +932,7 @@ public class Scene : Updatable, IDispatcherReport
 			eventZone.main.IncidentScene.AddAarFormat("incident.c_op_last_defend.aar.success");
 			if ((Object)eventZone.main != (Object)null && (Object)eventZone.main.Onsite != (Object)null && eventZone.main.Onsite.IncidentScene != null)
 			{
-				eventZone.main.Onsite.IncidentScene.Solve(addAAR: false);
+				eventZone.main.Onsite.IncidentScene.Solve();
 			}
 		}
 	}
@@ -1157,7 +1158,7 @@ public class Scene : Updatable, IDispatcherReport
 				Debug.Log((object)("Id AREA FIRE STARTED from " + IncidentScene.id));
 			}
 			IncidentScene.AddAarFormat("aar_big_fire_spread");
-			MonoBehaviourSingleton<CoroutineRunner>.instance.StartCoroutine(GameManager.instance.GridsParent.FireGrid.AddFire(fireGridCell.x, fireGridCell.y, 10f, allowBurning: false));
+			MonoBehaviourSingleton<CoroutineRunner>.instance.StartCoroutine(GameManager.instance.GridsParent.FireGrid.AddFire(fireGridCell.x, fireGridCell.y, 10f, forceBurn: false));
 		}
 	}
 
@@ -1480,4 +1481,5 @@ public class Scene : Updatable, IDispatcherReport
 		tagScaler.localPosition = scalerOffset;
 		arrowPin.SetActive(true);
 	}
+}
 }

@@ -148,7 +148,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
             {
                 // Current tasks are aborted so the solve task runs next.
                 unit.AbortAllTasks();
-                unit.TryEnqueueTask(new SolveSceneTask(unit, scene, unit.Squad, enqueue: true));
+                unit.TryEnqueueTask(new SolveSceneTask(unit, scene, unit.Squad, moveToIncidentBeforeSolving: true));
             }
 
             return true;

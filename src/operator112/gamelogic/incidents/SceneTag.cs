@@ -213,12 +213,12 @@ namespace com.drarezo.operator112.gamelogic.incidents
             }
         }
 
-        public void ToggleCollider(bool toggle)
+        public void ToggleCollider(bool state)
         {
             if (boxCollider1 != null && boxCollider2 != null)
             {
-                boxCollider1.enabled = toggle;
-                boxCollider2.enabled = toggle;
+                boxCollider1.enabled = state;
+                boxCollider2.enabled = state;
             }
         }
 

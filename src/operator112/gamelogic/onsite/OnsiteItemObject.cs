@@ -235,7 +235,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
 		/// refreshed in both cases. The end action and the suspect achievement run only when the
 		/// flag actually changes, so calling this twice does not fire them twice.
 		/// </summary>
-		public void SetDone(bool value, string reason = null)
+		public void SetDone(bool done, string reason = null)
 		{
 			if(onsiteItem.onsiteWork != null)
 			{
@@ -247,7 +247,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
 				Debug.LogFormat("{0} ({1}): DONE, {2}", onsiteItem.id, onsiteItem.onsiteItemType, reason);
 			}
 
-			if (onsiteItem.done == value)
+			if (onsiteItem.done == done)
 			{
 				onsiteScene.UpdateOnsiteItems();
 				return;
@@ -259,7 +259,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
 				AchievementsGranter.NotifySuspectResolved(this as SuspectObject);
 			}
 
-			onsiteItem.done = value;
+			onsiteItem.done = done;
 
 			// The done flag must already be set before the end action runs, because that action
 			// may inspect scene state.

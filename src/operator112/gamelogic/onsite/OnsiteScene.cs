@@ -1193,7 +1193,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
         /// The first object stored under an id is kept. A later object with the same id is
         /// despawned and hidden but not stored.
         /// </summary>
-        public void SendToOnsitePool(string id, IHasOnsitePrefab logicObject, bool hide)
+        public void SendToOnsitePool(string id, IHasOnsitePrefab logicObject, bool hide = true)
         {
             if(!onSitePool.ContainsKey(id))
             {

@@ -160,17 +160,17 @@ namespace com.drarezo.operator112.gamelogic.scenarios {
             if (randomThereason == null) return;
             switch (randomThereason) {
                 case "thereason_search":
-                    EnqueueEvent(new SpawnSingleIncidentEventAction(searchIncidentId, out incident, null, district.GetPoiOfType(PoiType.ROAD).position, district, priority:true, delay:1));
+                    EnqueueEvent(new SpawnSingleIncidentEventAction(searchIncidentId, out incident, null, district.GetPoiOfType(PoiType.ROAD).position, district, delayBeforeExecution:1));
                     break;
                 case "thereason_line":
-                    EnqueueEvent(new SpawnSingleIncidentEventAction(incidentId, out incident, null, district.GetPoiOfType(PoiType.ROAD).position, district, priority:true, delay:1));
+                    EnqueueEvent(new SpawnSingleIncidentEventAction(incidentId, out incident, null, district.GetPoiOfType(PoiType.ROAD).position, district, delayBeforeExecution:1));
                     break;
                 case "thereason_car":
                     var newCarIncident = new CoroutineResponse<Incident>();
-                    EnqueueEvent(new SpawnSingleIncidentEventAction(incidentId, out incident, null, district.GetPoiOfType(PoiType.ROAD).position, district, priority:true, delay:1));
+                    EnqueueEvent(new SpawnSingleIncidentEventAction(incidentId, out incident, null, district.GetPoiOfType(PoiType.ROAD).position, district, delayBeforeExecution:1));
                     // The car incident is linked to the line incident through its response holder,
                     // so the two must be queued in this order.
-                    EnqueueEvent(new SpawnSingleIncidentEventAction(carIncidentId, out newCarIncident, incident, priority:true, delay:1));
+                    EnqueueEvent(new SpawnSingleIncidentEventAction(carIncidentId, out newCarIncident, incident, delayBeforeExecution:1));
                     break;
             }
         }

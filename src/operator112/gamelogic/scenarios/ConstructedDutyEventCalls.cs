@@ -10,7 +10,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios {
     /// </summary>
     public class ConstructedDutyEventCalls : ScenarioEvent {
         private int callsCount;
-        public ConstructedDutyEventCalls(List<StoryModule.ObjectSpecification> eventConversationIDs): base() {
+        public ConstructedDutyEventCalls(List<StoryModule.ObjectSpecification> eventConversationIDs): base(null, null) {
             // Count taken from the list length, reported as this event's call count.
             callsCount = eventConversationIDs.Count;
             for (int i = 0; i < eventConversationIDs.Count; i++) {

@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace com.drarezo.operator112.gamelogic.scenarios {
     public class ConstructedDutyEventIncidents : ScenarioEvent {
-        public ConstructedDutyEventIncidents(List<StoryModule.ObjectSpecification> incidentIDs):base() {
+        public ConstructedDutyEventIncidents(List<StoryModule.ObjectSpecification> incidentIDs):base(null, null) {
             // Incidents without a set start time are all given the same delay, the duty split into
             // Count+1 parts, e.g. 600 s with 2 incidents gives 200 s each.
             var delay = TimeController.DutyTime / (incidentIDs.Count + 1);
@@ -19,9 +19,9 @@ namespace com.drarezo.operator112.gamelogic.scenarios {
                 string id;
                 id = incidentIDs[i].id;
                 if (incidentIDs[i].timeToStart == 0f) {
-                    EnqueueEvent(new SpawnSingleIncidentEventAction(id, fireCell: GetIncidentPosition(incidentIDs[i].parameters), delay:Utils.WaitByGameplayTime(delay), checkInventory: false));
+                    EnqueueEvent(new SpawnSingleIncidentEventAction(id, position: GetIncidentPosition(incidentIDs[i].parameters), delayBeforeExecution:Utils.WaitByGameplayTime(delay))));
                 } else {
-                    EnqueueEvent(new SpawnSingleIncidentEventAction(id, fireCell: GetIncidentPosition(incidentIDs[i].parameters), delay:Utils.WaitByGameplayTime(incidentIDs[i].timeToStart), checkInventory: false));
+                    EnqueueEvent(new SpawnSingleIncidentEventAction(id, position: GetIncidentPosition(incidentIDs[i].parameters), delayBeforeExecution:Utils.WaitByGameplayTime(incidentIDs[i].timeToStart))));
                 }
             }
         }

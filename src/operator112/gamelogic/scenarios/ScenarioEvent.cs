@@ -89,7 +89,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios
         /// The incident sets are built before anything else, so a null eventId skips them entirely.
         /// The conversation is preloaded only when the level does not answer calls itself.
         /// </summary>
-        protected ScenarioEvent(string eventId, string callId)
+        protected ScenarioEvent(string eventId = null, string callId = null)
         {
             this.eventId = eventId;
             if (eventId != null) FillIncidentToSpawn(eventId);

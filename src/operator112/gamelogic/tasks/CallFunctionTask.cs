@@ -16,10 +16,10 @@ namespace com.drarezo.operator112.gamelogic.tasks
 		/// <summary>
 		/// The abort action is optional; Abort does nothing when it was not given.
 		/// </summary>
-		public CallFunctionTask(Action func, Action abort)
+		public CallFunctionTask(Action action, Action interruptAction)
 		{
-			this.func = func;
-			this.abort = abort;
+			this.func = action;
+			this.abort = interruptAction;
 		}
 
 		public override void Abort()

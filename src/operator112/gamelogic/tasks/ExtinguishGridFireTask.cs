@@ -230,8 +230,8 @@ namespace com.drarezo.operator112.gamelogic.tasks {
 				technicalSkillBonus += technicalSkill + bonusValue;
 			}
 
-			if (unit.Squad.vehicle.VehicleType.Bonuses.ContainsKey(VehicleBonus.FIREFIGHTING_TRAINING)) {
-				technicalSkillBonus += unit.Squad.vehicle.VehicleType.Bonuses[VehicleBonus.FIREFIGHTING_TRAINING];
+			if (unit.Squad.vehicle.VehicleType.Bonuses.ContainsKey((int)VehicleBonus.FIREFIGHTING_TRAINING)) {
+				technicalSkillBonus += unit.Squad.vehicle.VehicleType.Bonuses[(int)VehicleBonus.FIREFIGHTING_TRAINING];
 			}
 
 			reduction += technicalSkillBonus;

@@ -36,7 +36,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
 
 		private IEnumerator initialPoiFindRoutine;
 
-		public GoToPOITask(Unit unit, PoiType poiType, bool isGoingToBase, Vector3? position = null, bool searchOutsideCity = false)
+		public GoToPOITask(Unit unit, PoiType poiType, bool isGoingToBase = true, Vector3? position = null, bool searchOutsideCity = false)
 		{
 			this.unit = unit;
 			this.poiType = poiType;

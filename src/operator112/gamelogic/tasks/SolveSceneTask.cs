@@ -291,7 +291,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
 								// list.
 								if (searchGrids.Count > i)
 								{
-									searchGrids[i].SearchingLoop(unit, shouldSearch: true);
+									searchGrids[i].SearchingLoop(unit, mainScene: true);
 								}
 							}
 						}

@@ -192,7 +192,7 @@ namespace com.drarezo.utilities.workshop.mods
         /// <summary>
         /// Every loader re-reads GetModsOfType, so ExcludeMods must be set before them.
         /// </summary>
-        public static void ReloadMods(bool excludeMods)
+        public static void ReloadMods(bool excludeMods = false)
         {
             ExcludeMods = excludeMods;
 

@@ -207,7 +207,7 @@ namespace com.drarezo.worldmaker.data.traffic
             return congestion;
         }
 
-        public static float ClampSpeedWithTraffic(NavConnection nav, float speed, bool isSirenOn) {
+        public static float ClampSpeedWithTraffic(NavConnection nav, float speed, bool isSirenOn = false) {
             float congestion = GetConnectionCongestion(nav);
             // Below 0.75 the requested speed is kept; above it the speed is capped, with a
             // separate cap when the siren is on.

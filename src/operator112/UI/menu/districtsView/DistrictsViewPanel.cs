@@ -319,7 +319,7 @@ namespace com.drarezo.operator112.UI.menu.districtsView
             }
         }
 
-        public virtual void Activate(bool isCampaing, DistrictsData districtData, int stage, long[] currentDistricts)
+        public virtual void Activate(bool isCampaing, DistrictsData districtData, int stage = 1, long[] currentDistricts = null)
         {
             loaded = false;
             this.districtData = districtData;

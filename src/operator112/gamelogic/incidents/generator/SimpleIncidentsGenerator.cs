@@ -73,7 +73,7 @@ namespace com.drarezo.operator112.gamelogic.incidents.generator
             {
                 type = this.GetNewIncidentType();
             } while (type == null);
-            yield return new IncidentInstance.Builder(type, exp).SetFuncLibrary(cityFunc).Build(resultInstance, enableInitCityLocation: false);
+            yield return new IncidentInstance.Builder(type, exp).SetFuncLibrary(cityFunc).Build(resultInstance);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace com.drarezo.operator112.gamelogic.incidents.generator
             var incidentType = incidentTypes.GetIncidentTypeByID(id);
             if (incidentType != null)
             {
-                yield return new IncidentInstance.Builder(incidentType, exp).SetFuncLibrary(cityFunc).Build(resultInstance, enableInitCityLocation: false);
+                yield return new IncidentInstance.Builder(incidentType, exp).SetFuncLibrary(cityFunc).Build(resultInstance);
             }
         }
 

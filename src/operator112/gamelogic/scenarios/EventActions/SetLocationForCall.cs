@@ -23,7 +23,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
         private CoroutineResponse<Incident> callIncident = new CoroutineResponse<Incident>();
 
         public SetLocationForCall(Conversation conversation, out CoroutineResponse<Incident> callIncident,
-            object delayBeforeExecution)
+            object delayBeforeExecution = null)
         {
             this.conversation = conversation;
             callIncident = this.callIncident;

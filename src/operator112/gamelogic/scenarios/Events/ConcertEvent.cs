@@ -55,7 +55,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
         private bool halfTimeSoundPlayed = false;
         private PlaySoundEventAction concertSound;
 
-        public ConcertEvent(string eventId, string callId)
+        public ConcertEvent(string eventId, string callId = null)
             : base(eventId, callId)
         {
         }

@@ -27,7 +27,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
         private readonly string[] tagsToIncrease =
             Singleton<Config>.instance.devConfig.eventConfig.earthquakeEventConfig.tagsToIncrease;
 
-        public EarthquakeEvent(string eventId, string callId) :
+        public EarthquakeEvent(string eventId, string callId = null) :
             base(eventId, callId)
         {
         }

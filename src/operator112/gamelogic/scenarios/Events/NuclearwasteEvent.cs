@@ -16,7 +16,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
         private CoroutineResponse<Incident> chemicalsIncident;
         private string cistenrIncidentId = Singleton<Config>.instance.devConfig.eventConfig.nuclearwasteEventConfig.incidentId;
         
-        public NuclearwasteEvent(string eventId, string callId) :
+        public NuclearwasteEvent(string eventId, string callId = null) :
             base(eventId, callId)
         {
         }

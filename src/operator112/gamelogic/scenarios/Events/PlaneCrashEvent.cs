@@ -43,7 +43,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
                 EnqueueEvents(new StartCallEventAction(this.planeCrashCallId, out this.planeCrashIncident, null, "1", null, true,
                     Config.instance.devConfig.eventConfig.planeCrashEventConfig.useCallScheduling),
                     new WaitForResponseObjectEventAction<Incident>(ref this.planeCrashIncident),
-                    new SpawnSingleIncidentEventAction(this.planeIncidentId, out planeIncident, this.planeCrashIncident, distanceFromCrash:this.distanceFromCrash),
+                    new SpawnSingleIncidentEventAction(this.planeIncidentId, out planeIncident, this.planeCrashIncident, distanceFromIncidentToSpawn:this.distanceFromCrash),
                     new WaitForResponseObjectEventAction<Incident>(ref this.planeIncident),
                     new MoveSceneEventAction(ref this.planeIncident, 5f, this.planeCrashIncident, Vector3.zero,
                         this.PlaneArrived, timeFly:Config.instance.devConfig.eventConfig.planeCrashEventConfig.timeFly));
@@ -71,7 +71,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
                 {
                     this.EnqueueEvents(new WaitForResponseObjectEventAction<Incident>(ref this.planeCrashIncident),
                         
-                        new SpawnSingleIncidentEventAction(this.planeIncidentId, out planeIncident, this.planeCrashIncident, distanceFromCrash:this.distanceFromCrash),
+                        new SpawnSingleIncidentEventAction(this.planeIncidentId, out planeIncident, this.planeCrashIncident, distanceFromIncidentToSpawn:this.distanceFromCrash),
                         new WaitForResponseObjectEventAction<Incident>(ref this.planeIncident),
                         new MoveSceneEventAction(ref this.planeIncident, 5f, this.planeCrashIncident, Vector3.zero,
                             this.PlaneArrived, timeFly:Config.instance.devConfig.eventConfig.planeCrashEventConfig.timeFly));

@@ -12,7 +12,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
 {
   public class SpawnIncidentsOnEventStart : ScenarioEvent
   {
-    public SpawnIncidentsOnEventStart(string eventId, string callId)
+    public SpawnIncidentsOnEventStart(string eventId, string callId = null)
       : base(eventId, callId)
     {
     }

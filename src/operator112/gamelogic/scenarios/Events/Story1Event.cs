@@ -6,7 +6,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
 {
   public class Story1Event : ScenarioEvent
   {
-    public Story1Event(string eventId, string callId)
+    public Story1Event(string eventId, string callId = null)
       : base(eventId, callId)
     {
     }

@@ -1,5 +1,6 @@
 using com.drarezo.operator112.UI.menu.districtsView;
 using com.drarezo.operator112.utils;
+using com.drarezo.utilities.extensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -28,7 +28,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
         private List<PredefinedSquad> squads;
         private string call;
 
-        public GenericUnitArrivalEvent(string eventId, string callId) : base(eventId, callId)
+        public GenericUnitArrivalEvent(string eventId, string callId = null) : base(eventId, callId)
         {
         }
 

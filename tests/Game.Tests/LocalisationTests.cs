@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using System.IO;
+using com.drarezo.operator112.animation;
+using com.drarezo.utilities;
+using com.drarezo.utilities.dlc;
+using com.drarezo.utilities.dlc.platforms;
+using LocalizationEditor;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Host")]
+    public class LocalisationTests
+    {
+        // A label of the game (StaticTranslateText), made inactive so that its fields are set
+        // before its Awake reads them.
+        static StaticTranslateText Label(string key)
+        {
+            var go = new GameObject("Label");
+            go.SetActive(false);
+            var label = go.AddComponent<StaticTranslateText>();
+            label.translateText = go.AddComponent<TextMeshProUGUI>();
+            label.key = key;
+            go.SetActive(true);
+            return label;
+        }
+
+        // Switching between the two shipped languages retranslates a shown label; a code with no
+        // language file is refused and the language stays.
+        [Fact]
+        public void SwitchingLanguageRetranslatesLabels()
+        {
+            Host.Reset();
+            LEManager.CurrentLocSet = CommonLanguages.EN_US;
+            var label = Label("Campaign");
+            Assert.Equal("Campaign", label.translateText.text);
+
+            LEManager.CurrentLocSet = CommonLanguages.PL;
+            Assert.Equal("Kampania", label.translateText.text);
+
+            LEManager.CurrentLocSet = "xx-XX";
+            Assert.Equal(CommonLanguages.PL, LEManager.CurrentLocSet);
+            Assert.Contains(LEManager.languageFiles, f => f.code == CommonLanguages.PL && f.name == "Polski");
+            Assert.Equal(string.Empty, LEManager.Get("text.descriptions.no such key"));
+
+            LEManager.CurrentLocSet = CommonLanguages.EN_US;
+            Assert.Equal("Campaign", label.translateText.text);
+            Host.Reset();
+        }
+
+        // A mod's translation file (the same escaped JSON) overrides a key until Reset.
+        [Fact]
+        public void ModDictionaryOverridesUntilReset()
+        {
+            Host.Reset();
+            LEManager.CurrentLocSet = CommonLanguages.EN_US;
+            var label = Label("Campaign");
+            string file = Path.Combine(Path.GetTempPath(), "loc-mod-" + System.Guid.NewGuid() + ".txt");
+            File.WriteAllText(file, "{\n  \"text.descriptions.Campaign\": \"Modded \\\"run\\\"\\nline\"\n}\n");
+            try
+            {
+                LEManager.addDictionary(file);
+                LEManager.LanguageChanged();
+                Assert.Equal("Modded \"run\"\nline", label.translateText.text);
+
+                LEManager.Reset();
+                LEManager.LanguageChanged();
+                Assert.Equal("Campaign", label.translateText.text);
+            }
+            finally
+            {
+                File.Delete(file);
+                Host.Reset();
+            }
+        }
+
+        class OwnedMasks : IDLCs
+        {
+            public bool masks => true;
+            public bool facilities => false;
+            public bool water => false;
+            public bool pandemic => false;
+            public bool zombie => false;
+            public IEnumerable<DLCData> GetAllDlcs() { yield break; }
+        }
+
+        static MeshRenderer Masks()
+        {
+            var go = new GameObject("Masks");
+            go.SetActive(false);
+            var mesh = go.AddComponent<MeshRenderer>();
+            go.AddComponent<CharityMasksActivator>();
+            go.SetActive(true);
+            return mesh;
+        }
+
+        // No pack is owned unless the platform says so: the masks stay hidden by default.
+        [Fact]
+        public void DlcContentIsHiddenUnlessThePlatformOwnsIt()
+        {
+            Host.Reset();
+            Assert.False(Masks().enabled);
+            Assert.Null(DLCInfo.GetDlc("water operations"));
+            try
+            {
+                DLCInfo.platform = new OwnedMasks();
+                Assert.True(Masks().enabled);
+            }
+            finally
+            {
+                DLCInfo.platform = null;
+                Host.Reset();
+            }
+        }
+    }
+}
