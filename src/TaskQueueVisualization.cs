@@ -40,7 +40,7 @@ internal class TaskQueueVisualization
                 MonoBehaviourSingleton<CameraManager>.instance.GameCamera.OnZoomChanged += UpdatePathsWidth;
             }
 
-            current = currentTask as ITaskWithDestination;
+            this.current = currentTask as ITaskWithDestination;
 
             // get all elements in task queue that are of type GenericTaskWithDestination
             tasksWithDestination = taskQueue.Where(t => t is ITaskWithDestination)?.Cast<ITaskWithDestination>()?.ToArray();

@@ -27,7 +27,7 @@ namespace com.drarezo.utilities
         /// Each name in squads yields one generated squad. running stays true while any scene
         /// passed here is unfinished.
         /// </summary>
-        public void Solve(Scene scene, IEnumerable<string> squads)
+        public void Solve(Scene scene, params string[] squads)
         {
             List<Squad> volatileSquads = new List<Squad>();
 

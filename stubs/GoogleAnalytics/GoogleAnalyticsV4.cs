@@ -31,7 +31,7 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 		}
 	}
 
-	public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
+	public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value = 0)
 	{
 		Record("event", eventCategory + "/" + eventAction + "/" + eventLabel + "/" + value);
 	}

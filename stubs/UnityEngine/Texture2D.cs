@@ -7,6 +7,8 @@ namespace UnityEngine
 
 		public TextureFormat format { get; internal set; }
 
+		// For .NET's XmlSerializer, which needs a parameterless constructor on the types it reaches.
+		Texture2D() : this(2, 2) { }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)

@@ -1,4 +1,3 @@
-#if ENABLE_CONSOLE_TESTS // remove once OperatorExpressions.cs, MailFuncLibrary.cs, CommandManager.cs and PublicCommandHandler.cs compile
 using System;
 using System.Collections.Generic;
 using com.drarezo.operator112.gamelogic.expressions;
@@ -103,4 +102,3 @@ namespace Game.Tests
         }
     }
 }
-#endif

@@ -10,7 +10,6 @@ namespace Game.Tests
     [Collection("Host")]
     public class CoreEngineTests
     {
-#if SRC_SINGLETON_COMPILES // remove once utilities/SceneLoader/Assembly-CSharp.cs (MonoBehaviourSingleton) compiles
         // A MonoBehaviourSingleton registers itself in Awake, a duplicate destroys itself, and
         // Destroy takes effect at the end of the frame.
         [Fact]
@@ -29,7 +28,6 @@ namespace Game.Tests
             Assert.True(CoroutineRunner.instance == null);
             Assert.True(duplicate == null);
         }
-#endif
 
         // The game's fade coroutine runs on simulated time (1/30 s a frame, so about 30 frames for
         // one second), stops when its object is deactivated, and cannot start on an inactive object.

@@ -1,6 +1,5 @@
 // Needs utilities/geo/MapperImplementations.cs and worldmaker/data/weather/WeatherForecastGenerator.cs, which wait on
 // webservices/DistrictsData.cs and the weather types: once they leave the not-compiling list, define ENABLE_MATH_TESTS or drop this #if.
-#if ENABLE_MATH_TESTS
 using System;
 using com.drarezo.utilities.geo;
 using com.drarezo.worldmaker.data.weather;
@@ -55,4 +54,3 @@ namespace Game.Tests
         }
     }
 }
-#endif

@@ -105,7 +105,6 @@ namespace Game.Tests
             Assert.Equal(1f, aim.m_TrackedObjectOffset.z, 3);
         }
 
-#if MEDIA_LEMANAGER_TESTS // enable once LocalizationEditor.LEManager exists (DisplayTextProTimeline.cs, AutoSizeTextGroup.cs)
         // A cutscene's text track types the label's own text over the clip (half the text at half
         // the clip) and, when the director stops at the timeline's end, leaves it whole.
         [Fact]
@@ -162,6 +161,5 @@ namespace Game.Tests
             Assert.InRange(longLabel.fontSize, 10f, 39f);
             Assert.InRange(longLabel.preferredWidth, 150f, 200.01f);
         }
-#endif
     }
 }

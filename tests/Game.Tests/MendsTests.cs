@@ -1,6 +1,5 @@
 // Needs errorhandler/ErrorHandler.cs (and so the whole game assembly) to compile: once it does,
 // define ENABLE_MENDS_TESTS or drop this #if.
-#if ENABLE_MENDS_TESTS
 using System.Collections.Generic;
 using System.Reflection;
 using com.drarezo.errorhandler;
@@ -32,4 +31,3 @@ namespace Game.Tests
         }
     }
 }
-#endif

@@ -9,7 +9,6 @@ namespace Game.Tests
     [Collection("Host")]
     public class PathfindingTests
     {
-#if SRC_ROADGRAPH_COMPILES // remove once worldmaker/data/{RoadGraph,Navigation,CityPointNode,NavNode,NavConnection}.cs and operator112/util/Config.cs compile
         // Four crossings: A(0,0) - B(1,0) - C(2,0) straight, and a detour A - D(1,1) - C whose roads
         // bend through interior points. The game's RoadGraph links them (Navigation.LinkOsmRouting)
         // during the scan; the search answers on the next frame, goes through B, and once B's node is
@@ -63,6 +62,5 @@ namespace Game.Tests
                 lengthM = length * 1000, roadClass = 30, lanesForward = 1, lanesReverse = 1, name = "Road " + id,
             };
         }
-#endif
     }
 }

@@ -5,10 +5,8 @@ using com.drarezo.utilities.visual.capture;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-#if GAME_CAMERA_COMPILES
 using System.Reflection;
 using com.drarezo.operator112.cameras;
-#endif
 
 namespace Game.Tests
 {
@@ -101,7 +99,6 @@ namespace Game.Tests
             }
         }
 
-#if GAME_CAMERA_COMPILES
         // The map camera looks straight down; a click on a marker of the "Tag" layer is not a click on
         // the city, a click beside it is. The ray goes from the mouse through the camera to the box.
         [Fact]
@@ -130,6 +127,5 @@ namespace Game.Tests
             Host.SetMousePosition(camera.WorldToScreenPoint(marker.transform.position));
             Assert.True((bool)isMouseOverCity.Invoke(gameCamera, null));
         }
-#endif
     }
 }

@@ -1,6 +1,5 @@
 // Enabled once src/utilities/SceneLoader/Assembly-CSharp.cs, storyModules/*Specification.cs, StoryModule.cs and
 // webservices/DistrictsData.cs leave the not-compiling list: define ENABLE_SERIALIZER_TESTS or drop this #if.
-#if ENABLE_SERIALIZER_TESTS
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,4 +76,3 @@ namespace Game.Tests
         }
     }
 }
-#endif

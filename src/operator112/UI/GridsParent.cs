@@ -123,6 +123,23 @@ namespace com.drarezo.operator112.UI
             FireGrid.ResetGrid();
         }
 
+        public int CountIncidentsInFloodingArea()
+        {
+            // Scenes standing on a flooded cell; none while no flood grid is set.
+            int count = 0;
+            if (HasFloodGrid)
+            {
+                foreach (Scene scene in managers.GameManager.instance.sceneList)
+                {
+                    if (scene != null && FloodGrid.IsFloodCell(scene.transform.position))
+                    {
+                        count++;
+                    }
+                }
+            }
+            return count;
+        }
+
         public void ResetFloodGrid(bool dutyEnded)
         {
             // Calling this twice is harmless: the null check and clearing the reference make the

@@ -219,13 +219,13 @@ namespace com.drarezo.operator112.cameras
     /// Blocks user movement and drops any pending target for the whole move, then always ends
     /// exactly on the target.
     /// </summary>
-    public IEnumerator MoveTo(Vector3 target, bool instant)
+    public IEnumerator MoveTo(Vector3 target, bool instant = false)
     {
       CityMapCamera cityMapCamera = this;
       Vector3 startPosition = ((Component) cityMapCamera).transform.position;
       float time = 0.0f;
       cityMapCamera.DisableMoving = true;
-      cityMapCamera.target = new Vector3?();
+      cityMapCamera.target = null;
       if (!instant)
       {
         while ((double) time < (double) cityMapCamera.transitionTime)

@@ -573,6 +573,12 @@ namespace com.drarezo.operator112.gamelogic {
 			}
 		}
 
+		public static void SafeInvoke<T1, T2>(this LevelDataHelper.UpdateData<T1, T2> handler, T1 data1, T2 data2) {
+			if (handler != null) {
+				handler(data1, data2);
+			}
+		}
+
 		/// <summary>
 		/// Spreads the handler's subscribers across frames on the shared coroutine runner so a long
 		/// invocation list does not stall one frame.

@@ -687,7 +687,7 @@ namespace com.drarezo.operator112.gamelogic
             }
         }
 
-        public void Assign(GearType gear, bool buy)
+        public void Assign(GearType gear, bool buy = false)
         {
             LevelDataHelper.Assign(gear, buy);
         }
@@ -817,7 +817,7 @@ namespace com.drarezo.operator112.gamelogic
         /// out of it. Without the key, the selection is replaced and the camera is passed to focus
         /// on the squad.
         /// </summary>
-        public void SelectSquad(Squad squad, ShopType elementType)
+        public void SelectSquad(Squad squad, ShopType elementType = ShopType.NONE)
         {
             if (!SelectionManager.IsHoldsKeyToSelect())
             {

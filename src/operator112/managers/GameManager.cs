@@ -1048,12 +1048,12 @@ namespace com.drarezo.operator112.managers
                     {
                         TimeController.SetTimeSpeed2();
                     },
-                    content: null,
-                    secondButtonFuncion: null,
-                    firstButtonText: LEManager.Get("text.descriptions.OkPopUp"),
-                    secondButtonText: null,
-                    redLabel: string.Empty,
-                    showCloseButton: false);
+                    cancelEvent: null,
+                    optionalEvent: null,
+                    confirmationText: LEManager.Get("text.descriptions.OkPopUp"),
+                    cancelText: null,
+                    optionalButtonText: string.Empty,
+                    showVersion: false);
                 // The public-order popup pauses the game, and its OK button restores normal speed.
                 TimeController.PauseGame();
             }

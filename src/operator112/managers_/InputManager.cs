@@ -53,6 +53,11 @@ namespace com.drarezo.operator112.managers_
             return !_blockKeyInput && Input.GetKey(key);
         }
 
+        public static bool GetKey(int key)
+        {
+            return GetKey((KeyCode)key);
+        }
+
         public static bool GetKeyDown(string name)
         {
             return !_blockKeyInput && Input.GetKeyDown(name);
@@ -61,6 +66,11 @@ namespace com.drarezo.operator112.managers_
         public static bool GetKeyDown(KeyCode key)
         {
             return !_blockKeyInput && Input.GetKeyDown(key);
+        }
+
+        public static bool GetKeyDown(int key)
+        {
+            return GetKeyDown((KeyCode)key);
         }
         
         public static float GetAxisHorizontal()

@@ -40,7 +40,7 @@ namespace com.drarezo.operator112.units
 
         public override ITaskWithDestination GetMoveTask(Vector3 target, bool exactPosition = false, bool fromPatrolTask = false)
         {
-            return new RoadMoveTask(this, target, tryAimTarget: true, 0, exactPosition, null, tryGetTaskCloserToTarget: true, fromPatrolTask);
+            return new RoadMoveTask(this, target, drawLine: true, 0, exactPosition, null, canBeStopped: true, fromPatrolTask);
         }
 
         public override GenericTask GetMoveTask(IFollowable target)

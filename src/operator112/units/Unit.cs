@@ -1963,7 +1963,7 @@ namespace com.drarezo.operator112.units
 
         public virtual ITaskWithDestination GetMoveTask(Vector3 target, bool exactPosition = false, bool fromPatrolTask = false)
         {
-            return new MapMoveTask(this, target, true, exactPosition:exactPosition, fromPatrolTask:fromPatrolTask);
+            return new MapMoveTask(this, target, true, exactPosition:exactPosition, _fromPatrolTask:fromPatrolTask);
         }
         public virtual GenericTask GetMoveTask(IFollowable target)
         {

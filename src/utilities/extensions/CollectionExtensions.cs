@@ -1,26 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 using Random = UnityEngine.Random;
 
 namespace com.drarezo.utilities.extensions
 {
 	internal static class CollectionExtensions
 	{
-		public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
-		{
-			if (source == null)
-			{
-				return true;
-			}
-			if (source is ICollection<T> collection)
-			{
-				return collection.Count == 0;
-			}
-			return !source.Any();
-		}
-
 		/// <summary>
 		/// A uniformly chosen element, drawn with the game's random generator; default (null) when
 		/// the sequence is empty.
@@ -217,16 +203,6 @@ namespace com.drarezo.utilities.extensions
 				}
 			}
 			return default(TValue);
-		}
-
-		/// <summary>
-		/// A copy of length elements from index on.
-		/// </summary>
-		public static T[] SubArray<T>(this T[] array, int index, int length)
-		{
-			var result = new T[length];
-			Array.Copy(array, index, result, 0, length);
-			return result;
 		}
 	}
 }

@@ -729,7 +729,7 @@ namespace com.drarezo.worldmaker.data {
             }
         }
 
-        public void ChangeBorderColor(Color? color) {
+        public void ChangeBorderColor(Color? color = null) {
             if (!borderRenderers.IsNullOrEmpty()) {
                 for (int i = 0; i < borderRenderers.Count; i++) {
                     if (color != null) {

@@ -455,7 +455,7 @@ namespace com.drarezo.worldmaker.data
 
         public static IEnumerable<PointNode> FollowConnection(NavConnection con)
         {
-            var currentNode = con.from.graphNode;
+            PointNode currentNode = con.from.graphNode;
             yield return currentNode;
             var pNode = con.firstInteriorNode;
             // Caps the walk at about 500 interior nodes so a broken chain cannot loop forever.

@@ -13,8 +13,8 @@ namespace EPPZ.Geometry.Model
 
 		public Vector2[] points { get; private set; }
 		public List<Polygon> Polygons = new List<Polygon>();
-		public Vertex[] vertices { get; private set; }
-		public Edge[] edges { get; private set; }
+		Vertex[] vertices;
+		Edge[] edges;
 		public Rect bounds { get; private set; }
 
 		bool measured;
@@ -33,6 +33,14 @@ namespace EPPZ.Geometry.Model
 		}
 
 		public static Polygon PolygonWithPointList(List<Vector2> points) => PolygonWithPoints(points.ToArray());
+
+		// A deep copy: own points and copies of the sub-polygons.
+		public Polygon Copy()
+		{
+			Polygon copy = PolygonWithPoints(points);
+			foreach (Polygon sub in Polygons) copy.AddPolygon(sub.Copy());
+			return copy;
+		}
 
 		public void AddPolygon(Polygon polygon)
 		{

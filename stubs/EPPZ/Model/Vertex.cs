@@ -6,6 +6,8 @@ namespace EPPZ.Geometry.Model
 	public class Vertex
 	{
 		public Vector2 point;
+		public float x => point.x;
+		public float y => point.y;
 
 		public Vertex(Vector2 point) { this.point = point; }
 	}

@@ -165,7 +165,7 @@ public class ReinforcementsLabel : NewVehicleLabelBase<PredefinedSquad>
 			tooltipTrigger.status = "hide";
 			// Clear before refilling, since the tooltip keeps a reference to this same list.
 			nextSquadMembers.Clear();
-			using (List<PredefinedSquadMember>.Enumerator enumerator = element.members.GetEnumerator())
+			using (IEnumerator<PredefinedSquadMember> enumerator = ((IEnumerable<PredefinedSquadMember>)element.members).GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{

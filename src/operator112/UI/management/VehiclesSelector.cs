@@ -27,7 +27,7 @@ namespace com.drarezo.operator112.UI.management {
 
         public static void VerifyHandlers() {
             // Reports any handler still subscribed, e.g. a VehiclePanel that missed its OnDestroy.
-            UpdateVehicleShopSortOrder.VerifyUnhooked("UpdateVehicleShopSortOrder");
+            VerifyEventHandlers.VerifyUnhooked(UpdateVehicleShopSortOrder, "UpdateVehicleShopSortOrder");
         }
     }
 }

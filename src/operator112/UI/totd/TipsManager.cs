@@ -105,7 +105,7 @@ namespace com.drarezo.operator112.UI.totd
             yield return FadeCanvasGroup.Fade(buttCanvasGroup, 1f, 1f);
         }
 
-        public void HideButtons(bool justLock)
+        public void HideButtons(bool justLock = true)
         {
             if (!justLock)
             {

@@ -582,7 +582,7 @@ namespace com.drarezo.operator112.gamelogic.dispatchers
 
         private void ApplyHasBomb(UnitSceneScore uss, float bombModifier)
         {
-            if (uss.Scene.DispatcherInfo.HasBomb && (uss.Unit.Squad.members.ContainsBy(m => m is DefuseRobot) || uss.Unit.Squad.members.ContainsBy(m => m.equippedGear.GearType.EquipmentList.ContainsBy(e => e.EquipmentType.bonuses.ContainsKey(EquipmentType.WeaponPower.BombSquad))))
+            if (uss.Scene.DispatcherInfo.HasBomb && (uss.Unit.Squad.members.ContainsBy(m => m is DefuseRobot) || uss.Unit.Squad.members.ContainsBy(m => m.equippedGear.GearType.EquipmentList.ContainsBy(e => e.EquipmentType.bonuses.ContainsKey((int)EquipmentBonus.BOMB))))
                 && (uss.Scene.DispatcherInfo.BombDefusers == 0 || uss.Scene.Onsite.GetUnitsList().ContainsBy(u => u.Squad == uss.Unit.Squad) && uss.Scene.Onsite.CanLeaveScene(uss.Unit.Squad)))
             {
                 uss.Score += bombModifier;

@@ -17,7 +17,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
         public CityArea CityArea;
         public District District;
 
-        public CityLocationProvider(CityArea CityArea, District District)
+        public CityLocationProvider(CityArea CityArea, District District = null)
         {
             this.CityArea = CityArea; 
             this.District = District;

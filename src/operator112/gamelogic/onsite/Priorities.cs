@@ -265,7 +265,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
         /// </summary>
         public static OnsiteItemObject GetMaxPriorityObject(TeamMember teamMember, TeamMemberObject memberObject,
             Vector3? memberPosition, Squad squad,
-            IEnumerable<OnsiteItemObject> onsiteItems, bool onlyCurrentItems)
+            IEnumerable<OnsiteItemObject> onsiteItems, bool onlyCurrentItems = false)
         {
             var member = teamMember;
             if (memberObject != null)

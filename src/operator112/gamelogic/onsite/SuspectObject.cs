@@ -152,7 +152,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
         /// Health is lowered before the fight decision, so the decision sees the new health;
         /// clamping to 0 happens after.
         /// </summary>
-        public void TakeDamage(float damage, DamageType damageType, IFightable attacker)
+        public void TakeDamage(float damage, DamageType damageType, IFightable attacker = null)
         {
             if (immortal)
             {

@@ -142,7 +142,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
           
         }
 
-        public void TakeDamage(float damage, DamageType damageType, IFightable attacker)
+        public void TakeDamage(float damage, DamageType damageType, IFightable attacker = null)
         {
             // An injured member takes no more damage, so no injury is counted twice.
             if (!member.injured)

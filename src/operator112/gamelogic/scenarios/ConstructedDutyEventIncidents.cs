@@ -19,9 +19,9 @@ namespace com.drarezo.operator112.gamelogic.scenarios {
                 string id;
                 id = incidentIDs[i].id;
                 if (incidentIDs[i].timeToStart == 0f) {
-                    EnqueueEvent(new SpawnSingleIncidentEventAction(id, position: GetIncidentPosition(incidentIDs[i].parameters), delayBeforeExecution:Utils.WaitByGameplayTime(delay))));
+                    EnqueueEvent(new SpawnSingleIncidentEventAction(id, position: GetIncidentPosition(incidentIDs[i].parameters), delayBeforeExecution:Utils.WaitByGameplayTime(delay)));
                 } else {
-                    EnqueueEvent(new SpawnSingleIncidentEventAction(id, position: GetIncidentPosition(incidentIDs[i].parameters), delayBeforeExecution:Utils.WaitByGameplayTime(incidentIDs[i].timeToStart))));
+                    EnqueueEvent(new SpawnSingleIncidentEventAction(id, position: GetIncidentPosition(incidentIDs[i].parameters), delayBeforeExecution:Utils.WaitByGameplayTime(incidentIDs[i].timeToStart)));
                 }
             }
         }

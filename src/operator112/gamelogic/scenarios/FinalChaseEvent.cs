@@ -98,10 +98,10 @@ namespace com.drarezo.operator112.gamelogic.scenarios
 					planedAnswered, 
 					"1", 
 					Utils.WaitByGameplayTime(delayBeforeStart),
-					inTime: false),
+					waitForEnd: false),
 				new WaitForCallSceneEventAction(_callId, PlayFinalChaseStartSound),
 				new MoveSceneEventAction(ref finalChaseIncident, 5f,
-					newMapLocation: poiInfo.position)
+					moveTo: poiInfo.position)
 			);
 			
 			// This runs apart from the queued actions, so its timer starts at InitParams and not

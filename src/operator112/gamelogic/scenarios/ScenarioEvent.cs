@@ -326,7 +326,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios
         {
         }
 
-        public virtual ScenarioEvent InitParams(EventParam[] customParams)
+        public virtual ScenarioEvent InitParams(params EventParam[] customParams)
         {
             return this;
         }

@@ -13,7 +13,7 @@ namespace com.drarezo.operator112.gamelogic.squads
         [XmlAttribute] public string id;
         [XmlAttribute] public ManagementObject.ObjectType type;
         [XmlAttribute] public string vehicleType;
-        [XmlAttribute] public int Price { get; private set; }
+        [XmlAttribute] public int Price { get; set; }
 
         [XmlElement("member")] public PredefinedSquadMember[] members;
 

@@ -34,8 +34,8 @@ namespace com.drarezo.operator112.gamelogic.tasks {
 				weaponFireRate = weaponType.FireRate;
 				weaponRange = weaponType.Range;
 				weaponAccuracy = weaponType.Accuracy;
-				weaponStunAmount = weaponType.bonuses.ContainsKey(EquipmentBonus.STUN)
-					? weaponType.bonuses[EquipmentBonus.STUN]
+				weaponStunAmount = weaponType.bonuses.ContainsKey((int)EquipmentBonus.STUN)
+					? weaponType.bonuses[(int)EquipmentBonus.STUN]
 					: 0;
 
 				weaponBulletColor = Color.white;

@@ -26,6 +26,15 @@ namespace com.drarezo.operator112.gamelogic.tasks
 
 		public bool checkLastNodeDistance = true;
 
+		public RoadMoveTask(IRoadMover roadMover, Vector3 target, bool drawLine = true, int graphIndex = 0, bool exactPosition = false, Action<MapMoveTask.MaybeGraphNode> onNewPathNode = null, bool canBeStopped = true, bool fromPatrolTask = false, bool assignDispatcherPosition = false)
+			: base((IHasTaskExecuter)roadMover, target, drawLine, graphIndex, exactPosition, null, fromPatrolTask)
+		{
+			this.roadMover = roadMover;
+			this.onNewPathNode = onNewPathNode;
+			this.canBeStopped = canBeStopped;
+			this.assignDispatcherPosition = assignDispatcherPosition;
+		}
+
 		public override Func<float> GetSpeedFunc()
 		{
 			return () => roadMover.EffectiveSpeed;

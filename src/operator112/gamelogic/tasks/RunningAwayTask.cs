@@ -334,7 +334,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
 
 			return new RoadMoveTask(_sceneMovement, target.Value, drawLine, 0, false,
 				OnNewPathNode,
-				ignorable: _sceneMovement.Scene.IncidentScene.ignorable, backTrack:false);
+				canBeStopped: _sceneMovement.Scene.IncidentScene.ignorable);
 		}
 
 		public override void Abort()

@@ -36,7 +36,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
 		private bool waterRoadUnit;
 		public bool fromPatrolTask;
 
-		public WaterMoveTask(IHasTaskExecuter taskExecuter, Vector3 target, bool _waterRoadUnit, bool drawLine = true, bool _fromPatrolTask = false, bool assignDispatcherPosition = false)
+		public WaterMoveTask(IHasTaskExecuter taskExecuter, Vector3 target, bool _waterRoadUnit = true, bool drawLine = true, bool _fromPatrolTask = false, bool assignDispatcherPosition = false)
 		{
 			fromPatrolTask = _fromPatrolTask;
 			this.taskExecuter = taskExecuter;

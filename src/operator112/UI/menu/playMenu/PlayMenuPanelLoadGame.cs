@@ -51,7 +51,7 @@ namespace com.drarezo.operator112.UI.menu.playMenu
 		#endregion Fields
 		
 		#region Methods
-		public override void Activate(PlayMenuPanel openedBy)
+		public override void Activate(PlayMenuPanel openedBy = null)
 		{
 			base.Activate(openedBy);
 			LoadFiles();

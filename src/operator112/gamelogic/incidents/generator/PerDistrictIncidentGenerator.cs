@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using com.drarezo.utilities;
 using com.drarezo.utilities.collections;
 using com.drarezo.utilities.dlc;
 using com.drarezo.utilities.extensions;

@@ -143,7 +143,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
                 }
                 else
                 {
-                    taskExecuter.EnqueueTask(new RoadMoveTask(scene.sceneMovement, movePosition, drawPath, ignorable: scene.IncidentScene.ignorable));
+                    taskExecuter.EnqueueTask(new RoadMoveTask(scene.sceneMovement, movePosition, drawPath, canBeStopped: scene.IncidentScene.ignorable));
                 }
             }
             catch(Exception e)

@@ -22,7 +22,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
         /// A null stop coroutine means the background sound plays once without looping and is never
         /// stopped here.
         /// </summary>
-        public PlaySoundEventAction(string soundId, IEnumerator whenToStopPlayingSound, bool playAsOneShoot = false, object delayBeforeExecution = null)
+        public PlaySoundEventAction(string soundId, IEnumerator whenToStopPlayingSound = null, bool playAsOneShoot = false, object delayBeforeExecution = null)
         {
             this.DelayBeforeExecution = delayBeforeExecution;
             this.soundId = soundId;

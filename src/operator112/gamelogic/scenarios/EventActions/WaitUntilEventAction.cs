@@ -8,7 +8,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
 {
   public class WaitUntilEventAction : IEventAction, ICallSource
   {
-    public WaitUntilEventAction(Func<bool> predicate, Action actionOnEnd, bool waitForFinish = true)
+    public WaitUntilEventAction(Func<bool> predicate, Action actionOnEnd = null, bool waitForFinish = true)
     {
       this.Predicate = predicate;
       this.WaitForFinish = waitForFinish;

@@ -72,8 +72,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             EnqueueEvent(concertSound);
 
             var incidents = incidentsToSpawnList[eventId];
-            EnqueueEvent(keepSpawningIncidentsEventAction = new KeepSpawningIncidentsEventAction(incidents, ref concertIncident, DELAY_BETWEEN_INCIDENTS, maximumDistanceToIncident: maxDistanceToSpawnIncident,
-                opinionForStoppedIncident: opinionForStoppedIncident));
+            EnqueueEvent(keepSpawningIncidentsEventAction = new KeepSpawningIncidentsEventAction(incidents, ref concertIncident, DELAY_BETWEEN_INCIDENTS, maxDistanceToSpawnIncident: maxDistanceToSpawnIncident,
+                opinionAmountForStoppedIncident: opinionForStoppedIncident));
 
             // The call is optional: its id comes from a "call" param and stays empty when none is
             // given.

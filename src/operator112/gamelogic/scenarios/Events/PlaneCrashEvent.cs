@@ -49,8 +49,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
                         this.PlaneArrived, timeFly:Config.instance.devConfig.eventConfig.planeCrashEventConfig.timeFly));
 
                 this.EnqueueEvent(new PlayCutsceneEventAction("cutscene_planecrash",
-                        playSound: Utils.WaitByGameplayTime(Config.instance.devConfig.eventConfig.planeCrashEventConfig.delayBeforeStartingCutScene),
-                         startIntro:true));
+                        delayBeforeExecution: Utils.WaitByGameplayTime(Config.instance.devConfig.eventConfig.planeCrashEventConfig.delayBeforeStartingCutScene),
+                         waitForEnd:true));
 
                 // The cluster action is created before the plane moves because PlaneArrived
                 // dereferences it. It is held back until planeLanded becomes true.
@@ -77,8 +77,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
                             this.PlaneArrived, timeFly:Config.instance.devConfig.eventConfig.planeCrashEventConfig.timeFly));
 
                     this.EnqueueEvent(new PlayCutsceneEventAction("cutscene_planecrash",
-                        playSound: Utils.WaitByGameplayTime(Config.instance.devConfig.eventConfig.planeCrashEventConfig.delayBeforeStartingCutScene),
-                            startIntro:true));
+                        delayBeforeExecution: Utils.WaitByGameplayTime(Config.instance.devConfig.eventConfig.planeCrashEventConfig.delayBeforeStartingCutScene),
+                            waitForEnd:true));
 
                     this.spawnIncidentClusterEventAction =
                             new SpawnIncidentClusterEventAction(incidentsToSpawnList[this.eventId], Vector3.zero,

@@ -142,7 +142,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             // located incident, before it attaches movement, spawning, sound and squad checks.
             if (this.answerCalls)
             {
-                this.EnqueueEvents(new StartCallEventAction(this.protestCallId, out this.protestIncident, this.planedAnswered, this.firstConversationElement, Utils.WaitByGameplayTime(Singleton<Config>.instance.devConfig.eventConfig.protestEventConfig.delayBeforeExecution), autoEndConv: Singleton<Config>.instance.devConfig.eventConfig.protestEventConfig.useScheduling, answerCorrectly: true), new WaitForCallSceneEventAction(this.protestCallId, this.AssignProtestIncident, autoHandle: true));
+                this.EnqueueEvents(new StartCallEventAction(this.protestCallId, out this.protestIncident, this.planedAnswered, this.firstConversationElement, Utils.WaitByGameplayTime(Singleton<Config>.instance.devConfig.eventConfig.protestEventConfig.delayBeforeExecution), useScheduling: Singleton<Config>.instance.devConfig.eventConfig.protestEventConfig.useScheduling), new WaitForCallSceneEventAction(this.protestCallId, this.AssignProtestIncident));
 
                 // Vector3.zero means "does not move". A real end point exactly at the world origin
                 // would therefore also be treated as stationary.
@@ -259,7 +259,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
                 waitToStart,
                 true,
                 false,
-                onCallWindow: this.ChangeKeepSpawningBehavior));
+                onCallStarted: this.ChangeKeepSpawningBehavior));
 
 
             return base.InitParams(customParams);
@@ -289,7 +289,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
                 this.keepSpawningIncidentsEventAction.StopSpawningIncidents();
             }
 
-            this.keepSpawningIncidentsEventAction = new KeepSpawningIncidentsEventAction(this.incidentsToSpawnList[this.incidentToSpawnId], ref this.protestIncident, delayBetweenIncident, maxDistanceFromMainIncident: this.maxDistanceToSpawnIncidents);
+            this.keepSpawningIncidentsEventAction = new KeepSpawningIncidentsEventAction(this.incidentsToSpawnList[this.incidentToSpawnId], ref this.protestIncident, delayBetweenIncident, maxDistanceToSpawnIncident: this.maxDistanceToSpawnIncidents);
             this.SetChanceToSpawn(this.keepSpawningIncidentsEventAction);
             this.EnqueueEvent(this.keepSpawningIncidentsEventAction);
         }
@@ -305,7 +305,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             // with the scenario.
             if (this.protestIncident.responseObject != null)
             {
-                this.protestIncident.responseObject.AutoSolve(force: ForceFinishType.SOLVE_ALL);
+                this.protestIncident.responseObject.AutoSolve(finishType: ForceFinishType.SOLVE_ALL);
             }
 
             base.OnStopScenario();
@@ -389,7 +389,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             {
                 Debug.LogError("failed to set protest, autosolving incident...");
                 Debug.LogError(e);
-                this.protestIncident.responseObject.AutoSolve(force: ForceFinishType.SOLVE_ALL);
+                this.protestIncident.responseObject.AutoSolve(finishType: ForceFinishType.SOLVE_ALL);
                 return;
             }
         }

@@ -58,7 +58,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Scenarios
       this.SetMedal(progress);
       this.onPointerHandler.onPointerEnter = new Action(this.OnPointerEnter);
       this.onPointerHandler.onPointerExit = new Action(this.OnPointerExit);
-      ButtonAssignment.Assign(this.button, new UnityEngine.Events.UnityAction(this.ShowDistricts), ClickType.NORMAL, (Transform) null);
+      ButtonAssignment.Assign(this.button, new UnityEngine.Events.UnityAction(this.ShowDistricts), ClickType.NORMAL, (Func<bool>) null);
       this.CheckDlc();
       this.workshopIndicator.enabled = data.IsFromMod;
     }

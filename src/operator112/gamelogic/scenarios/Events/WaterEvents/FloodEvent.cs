@@ -54,8 +54,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents
             var spawnIncidents = new SpawnIncidentClusterEventAction(
                 config.floodBarrierIncidentId,
                 floodPoints.Count,
-                delayBetweenSpawns: config.delayBetweenBarriersSpawns,
-                locationPoints: floodPoints);
+                delayBetweenIncidents: config.delayBetweenBarriersSpawns,
+                positions: floodPoints);
 
             // The flood process receives the spawn action so it can follow the barriers it placed;
             // checking starts only after the configured gameplay-time delay.

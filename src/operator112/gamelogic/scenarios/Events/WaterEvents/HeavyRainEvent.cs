@@ -51,7 +51,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents
             if (answerCalls)
             {
                 EnqueueEvent(new StartCallEventAction(
-                    config.heavyRainCallId, out callIncidentResponse, planedAnswered, "1", useCallScheduling: config.useCallScheduling));
+                    config.heavyRainCallId, out callIncidentResponse, planedAnswered, "1", useScheduling: config.useCallScheduling));
             }
             EnqueueEvent(new HeavyRainOccurancesEventAction(setup));
         }

@@ -188,7 +188,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
             {
                 Debug.Log("2EventZone StartEvent");
                 var callSchedulingEnabled = Config.instance.devConfig.eventConfig.eventZoneEventConfig.useCallScheduling;
-                EnqueueEvent(new StartCallEventAction(CALL_ID, planedAnswered, customVoreDataIndex: "1", delay: Config.instance.devConfig.eventConfig.eventZoneEventConfig.delayBeforeCallStart, enquequeCall: false, scheduleCall: callSchedulingEnabled));
+                EnqueueEvent(new StartCallEventAction(CALL_ID, planedAnswered, firstConversationElementId: "1", delayBeforeExecution: Config.instance.devConfig.eventConfig.eventZoneEventConfig.delayBeforeCallStart, waitForEnd: false, useScheduling: callSchedulingEnabled));
                 EnqueueEvent(new WaitForCallSceneEventAction(CALL_ID, ChangeConversationScene, false, null, true));
                 CreateEnqueueEventSpawningScene();
             }

@@ -51,7 +51,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
             SetParams(customParams);
             if (answerCalls)
             {
-                EnqueueEvent(new StartCallEventAction(call, planedAnswered, customVoreDataIndex: "1", callback: CreateUnits));
+                EnqueueEvent(new StartCallEventAction(call, planedAnswered, firstConversationElementId: "1", onCallStarted: CreateUnits));
             }
             else
 	        {

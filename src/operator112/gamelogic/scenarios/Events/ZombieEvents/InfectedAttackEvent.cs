@@ -100,7 +100,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
                             out callIncident, 
                             planedAnswered, 
                             "1", 
-                            useIncidentIdAsLocation: true)).ToArray());
+                            returnCallIncident: true)).ToArray());
             }
             else
             {
@@ -112,9 +112,9 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
                         {
                             EnqueueEvents(new SetLocationForCall(eventConversation, out callIncident),    
                                 new WaitUntilEventAction(() => callIncident != null ,
-                                    () => EnqueueEvents(AfterCallActions(null).ToArray()), fireIfAlreadyMatch: true)
+                                    () => EnqueueEvents(AfterCallActions(null).ToArray()), waitForFinish: true)
                             );
-                        }, fireIfAlreadyMatch: true)); 
+                        }, waitForFinish: true)); 
             }
         }
 

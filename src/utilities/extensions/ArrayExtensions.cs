@@ -1,7 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 namespace com.drarezo.utilities.extensions
 {
-	internal static class GridArrayExtensions
+	internal static class ArrayExtensions
 	{
+		public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
+		{
+			if (source == null)
+			{
+				return true;
+			}
+			if (source is ICollection<T> collection)
+			{
+				return collection.Count == 0;
+			}
+			return !source.Any();
+		}
+
+		/// <summary>
+		/// A copy of length elements from index on.
+		/// </summary>
+		public static T[] SubArray<T>(this T[] array, int index, int length)
+		{
+			var result = new T[length];
+			Array.Copy(array, index, result, 0, length);
+			return result;
+		}
+
+		/// <summary>
+		/// Sets every element to value and returns the same array.
+		/// </summary>
+		public static T[] Fill<T>(this T[] array, T value)
+		{
+			for (int i = 0; i < array.Length; i++)
+			{
+				array[i] = value;
+			}
+			return array;
+		}
+
 		public static bool InBounds<T>(this T[,] array, int x, int y)
 		{
 			return x >= 0 && y >= 0 && x < array.GetLength(0) && y < array.GetLength(1);
