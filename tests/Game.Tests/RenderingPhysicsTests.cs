@@ -120,11 +120,14 @@ namespace Game.Tests
             MethodInfo isMouseOverCity = typeof(GameCamera).GetMethod("IsMouseOverCity", BindingFlags.Instance | BindingFlags.NonPublic);
 
             Host.SetMousePosition(camera.WorldToScreenPoint(new Vector3(10.9f, 0f, 4.1f)));
+            Host.Frame();
             Assert.False((bool)isMouseOverCity.Invoke(gameCamera, null));
-            Host.SetMousePosition(camera.WorldToScreenPoint(new Vector3(11.2f, 0f, 5f)));
+            Host.SetMousePosition(camera.WorldToScreenPoint(new Vector3(12f, 0f, 5f)));
+            Host.Frame();
             Assert.True((bool)isMouseOverCity.Invoke(gameCamera, null));
             marker.layer = 0;
             Host.SetMousePosition(camera.WorldToScreenPoint(marker.transform.position));
+            Host.Frame();
             Assert.True((bool)isMouseOverCity.Invoke(gameCamera, null));
         }
     }

@@ -154,6 +154,7 @@ namespace com.drarezo.operator112.gamelogic.objectives {
 		    }
 		}
 
+		[XmlIgnore]
 		public int StartedOnDutyNumber
 		{
 			get { return startedOnDutyNumber; }
