@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Animator: a parameter store (by name or StringToHash) and the current state, moved by Play and by the controller's simple transitions.
+// Stand-in for UnityEngine's Animator: a parameter store (by name or StringToHash) and the current state, moved by Play.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -26,11 +26,7 @@ namespace UnityEngine
 
         T Get<T>(int id) => parameters.TryGetValue(id, out object v) && v is T t ? t : default;
 
-        void Set(int id, object value)
-        {
-            parameters[id] = value;
-            ApplyTransitions();
-        }
+        void Set(int id, object value) => parameters[id] = value;
 
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => Get<bool>(id) || triggers.Contains(id);
@@ -42,7 +38,7 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => Set(id, value);
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetTrigger(int id) { triggers.Add(id); ApplyTransitions(); }
+        public void SetTrigger(int id) => triggers.Add(id);
 
         public void Play(string stateName) => Play(stateName, -1, 0f);
 
@@ -56,30 +52,13 @@ namespace UnityEngine
         {
             parameters.Clear();
             triggers.Clear();
-            state = runtimeAnimatorController != null ? runtimeAnimatorController.defaultState : null;
+            state = null;
             stateStart = Time.time;
-            ApplyTransitions();
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            ApplyTransitions();
-            if (state == null && runtimeAnimatorController != null && runtimeAnimatorController.defaultState != null) Play(runtimeAnimatorController.defaultState);
             return new AnimatorStateInfo(state, (Time.time - stateStart) * speed);
-        }
-
-        void ApplyTransitions()
-        {
-            if (runtimeAnimatorController == null || !enabled) return;
-            foreach (var t in runtimeAnimatorController.transitions)
-            {
-                int id = StringToHash(t.parameter);
-                bool isTrigger = triggers.Contains(id);
-                if (t.state == state || !(isTrigger || Equals(Get<object>(id), t.value))) continue;
-                if (isTrigger) triggers.Remove(id);
-                Play(t.state);
-                return;
-            }
         }
     }
 }

@@ -10,8 +10,7 @@ namespace UnityEngine
 
 		static Random()
 		{
-			string seed = Environment.GetEnvironmentVariable("GAME_RANDOM_SEED");
-			InitState(int.TryParse(seed, out int s) ? s : Environment.TickCount);
+			InitState(Environment.TickCount);
 		}
 
 		public static void InitState(int seed)
