@@ -9,15 +9,11 @@ namespace Cinemachine
         public struct Waypoint
         {
             public Vector3 position;
-            public Vector3 tangent;
-            public float roll;
         }
 
-        public bool m_Looped;
         public Waypoint[] m_Waypoints = new Waypoint[0];
 
-        public override float MinPos => 0f;
-        public override float MaxPos => m_Waypoints.Length == 0 ? 0f : m_Looped ? m_Waypoints.Length : m_Waypoints.Length - 1;
+        public override float MaxPos => m_Waypoints.Length == 0 ? 0f : m_Waypoints.Length - 1;
 
         public override float PathLength
         {

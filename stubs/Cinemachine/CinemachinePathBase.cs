@@ -7,7 +7,6 @@ namespace Cinemachine
     {
         public enum PositionUnits { PathUnits, Distance, Normalized }
 
-        public abstract float MinPos { get; }
         public abstract float MaxPos { get; }
         public abstract float PathLength { get; }
 

@@ -18,7 +18,6 @@ namespace FullSerializer
 		public fsData(Dictionary<string, fsData> dict) { _value = dict; }
 		public fsData(List<fsData> list) { _value = list; }
 
-		public static fsData Null => new fsData();
 		public static fsData CreateDictionary() => new fsData(new Dictionary<string, fsData>(StringComparer.Ordinal));
 		public static fsData CreateList() => new fsData(new List<fsData>());
 

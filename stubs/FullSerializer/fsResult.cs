@@ -11,7 +11,6 @@ namespace FullSerializer
 		private List<string> _messages;
 
 		public static readonly fsResult Success = new fsResult { _success = true };
-		public static fsResult Warn(string warning) => new fsResult { _success = true, _messages = new List<string> { warning } };
 		public static fsResult Fail(string warning) => new fsResult { _success = false, _messages = new List<string> { warning } };
 
 		public void AddMessage(string message) { (_messages ??= new List<string>()).Add(message); }
@@ -31,7 +30,6 @@ namespace FullSerializer
 		public static fsResult operator +(fsResult a, fsResult b) => a.Merge(b);
 
 		public bool Failed => !_success;
-		public bool Succeeded => _success;
 		public bool HasWarnings => _messages != null && _messages.Count > 0;
 		public IEnumerable<string> RawMessages => (IEnumerable<string>)_messages ?? Array.Empty<string>();
 		public string FormattedMessages => string.Join(",\n", RawMessages);

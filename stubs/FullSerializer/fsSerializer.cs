@@ -77,14 +77,6 @@ namespace FullSerializer
 			}
 		}
 
-		public fsResult TryDeserialize<T>(fsData data, ref T instance)
-		{
-			object boxed = instance;
-			var result = TryDeserialize(data, typeof(T), ref boxed);
-			if (!result.Failed) instance = (T)boxed;
-			return result;
-		}
-
 		public fsResult TryDeserialize(fsData data, Type storageType, ref object result)
 		{
 			_depth++;
@@ -114,8 +106,6 @@ namespace FullSerializer
 			t == typeof(uint) || t == typeof(ulong) || t == typeof(ushort);
 
 		private static bool IsNumber(Type t) => IsInteger(t) || t == typeof(float) || t == typeof(double) || t == typeof(decimal);
-
-		private static bool IsPrimitive(Type t) => IsNumber(t) || t == typeof(bool) || t == typeof(string) || t == typeof(char);
 
 		private static Type GetGenericArgs(Type type, Type openInterface, int index)
 		{

@@ -6,13 +6,8 @@ namespace Opencoding.CommandHandlerSystem
 	[AttributeUsage(AttributeTargets.Parameter)]
 	public class AutocompleteAttribute : Attribute
 	{
-		public readonly Type Type;
-		public readonly string MethodName;
-
 		public AutocompleteAttribute(Type type, string methodName)
 		{
-			Type = type;
-			MethodName = methodName;
 		}
 	}
 }

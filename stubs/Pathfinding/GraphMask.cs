@@ -8,7 +8,6 @@ namespace Pathfinding
 		public GraphMask(int value) { this.value = value; }
 
 		public static implicit operator GraphMask(int mask) => new GraphMask(mask);
-		public static implicit operator int(GraphMask mask) => mask.value;
 
 		public static GraphMask FromGraph(NavGraph graph) => new GraphMask(1 << (int)graph.graphIndex);
 

@@ -14,8 +14,6 @@ namespace Pathfinding
 
 		protected internal abstract IEnumerable<Progress> ScanInternal();
 
-		public NNInfoInternal GetNearest(Vector3 position, NNConstraint constraint) => GetNearest(position, constraint, null);
-
 		public virtual NNInfoInternal GetNearest(Vector3 position, NNConstraint constraint, GraphNode hint) => GetNearestForce(position, constraint);
 
 		// The nearest node, and the nearest one the constraint accepts, over all the nodes the graph enumerates.

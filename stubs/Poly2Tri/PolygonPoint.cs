@@ -3,8 +3,6 @@ namespace Poly2Tri
 {
 	public class PolygonPoint : TriangulationPoint
 	{
-		public int Index;
-
-		public PolygonPoint(double x, double y, int index) : base(x, y) { Index = index; }
+		public PolygonPoint(double x, double y, int index) : base(x, y) { }
 	}
 }

@@ -82,11 +82,5 @@ namespace Steamworks
 
 	public class Callback<T>
 	{
-		public delegate void DispatchDelegate(T param);
-
-		public static Callback<T> Create(DispatchDelegate func)
-		{
-			return new Callback<T>();
-		}
 	}
 }

@@ -29,8 +29,6 @@ namespace Steamworks
 
 	public struct CGameID
 	{
-		public ulong m_GameID;
-		public CGameID(ulong value) { m_GameID = value; }
 	}
 
 	public struct CreateItemResult_t
@@ -49,8 +47,6 @@ namespace Steamworks
 
 	public struct UserStatsReceived_t
 	{
-		public ulong m_nGameID;
-		public EResult m_eResult;
 	}
 
 	public enum EResult

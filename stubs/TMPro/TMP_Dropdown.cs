@@ -1,4 +1,4 @@
-// Stand-in for TMPro's TMP_Dropdown: options and the chosen value (clamped, raising onValueChanged), shown on the caption; the list is only a flag.
+// Stand-in for TMPro's TMP_Dropdown: options and the chosen value (clamped, raising onValueChanged); the list is only a flag.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -11,7 +11,6 @@ namespace TMPro
     {
         public class OptionData
         {
-            public OptionData() { }
             public OptionData(string text) { this.text = text; }
             public OptionData(Sprite image) { this.image = image; }
             public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
@@ -25,15 +24,13 @@ namespace TMPro
         List<OptionData> m_Options = new List<OptionData>();
         int m_Value;
 
-        public TMP_Text captionText { get; set; }
-        public Image captionImage { get; set; }
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
         public bool IsExpanded { get; private set; }
 
         public List<OptionData> options
         {
             get => m_Options;
-            set { m_Options = value ?? new List<OptionData>(); RefreshShownValue(); }
+            set => m_Options = value ?? new List<OptionData>();
         }
 
         public int value { get => m_Value; set => Set(value, true); }
@@ -44,44 +41,30 @@ namespace TMPro
         {
             if (value == m_Value || m_Options.Count == 0) return;
             m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
-            RefreshShownValue();
             if (sendCallback) onValueChanged.Invoke(m_Value);
         }
 
-        public void RefreshShownValue()
-        {
-            OptionData data = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : null;
-            if (captionText != null) captionText.text = data?.text ?? string.Empty;
-            if (captionImage != null)
-            {
-                captionImage.sprite = data?.image;
-                captionImage.enabled = captionImage.sprite != null;
-            }
-        }
+        public void RefreshShownValue() { }
 
         public void AddOptions(List<OptionData> options)
         {
             m_Options.AddRange(options);
-            RefreshShownValue();
         }
 
         public void AddOptions(List<string> options)
         {
             foreach (string option in options) m_Options.Add(new OptionData(option));
-            RefreshShownValue();
         }
 
         public void AddOptions(List<Sprite> options)
         {
             foreach (Sprite option in options) m_Options.Add(new OptionData(option));
-            RefreshShownValue();
         }
 
         public void ClearOptions()
         {
             m_Options.Clear();
             m_Value = 0;
-            RefreshShownValue();
         }
 
         public void Show()

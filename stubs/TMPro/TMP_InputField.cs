@@ -1,4 +1,4 @@
-// Stand-in for TMPro's TMP_InputField: keeps the text (shown on its text component) and raises its change, select, submit and end-edit events; no keyboard editing.
+// Stand-in for TMPro's TMP_InputField: keeps the text and raises its change, select and end-edit events; no keyboard editing.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -14,26 +14,19 @@ namespace TMPro
 
         string m_Text = string.Empty;
 
-        public TMP_Text textComponent { get; set; }
-        public int characterLimit { get; set; }
         public bool isFocused { get; private set; }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
         public SelectionEvent onSelect { get; set; } = new SelectionEvent();
         public SelectionEvent onDeselect { get; set; } = new SelectionEvent();
 
         public string text { get => m_Text; set => SetText(value, true); }
 
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-
         void SetText(string value, bool sendCallback)
         {
             value = value ?? string.Empty;
-            if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
             if (value == m_Text) return;
             m_Text = value;
-            if (textComponent != null) textComponent.text = value;
             if (sendCallback) onValueChanged.Invoke(value);
         }
 
@@ -61,13 +54,6 @@ namespace TMPro
             DeactivateInputField();
             base.OnDeselect(eventData);
             onDeselect.Invoke(m_Text);
-        }
-
-        public void OnSubmit(BaseEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            onSubmit.Invoke(m_Text);
-            DeactivateInputField();
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for TMPro's TMP_Text: keeps the text (rich text as given) and its settings; sizes and bounds are estimates from the character count and font size.
-using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,7 +8,7 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         const float CharWidth = 0.5f, LineHeight = 1.2f;
-        static readonly Regex Tags = new Regex("<[^>]*>"), Placeholders = new Regex(@"\{(\d)(?::(\d+))?\}");
+        static readonly Regex Tags = new Regex("<[^>]*>");
 
         string m_text = string.Empty;
 
@@ -19,7 +18,6 @@ namespace TMPro
         public float fontSizeMax { get; set; } = 72f;
         public bool enableAutoSizing { get; set; }
         public bool enableWordWrapping { get; set; } = true;
-        public bool richText { get; set; } = true;
         public float lineSpacing { get; set; }
         public Vector4 margin { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
@@ -27,24 +25,10 @@ namespace TMPro
         public VertexGradient colorGradient { get; set; } = new VertexGradient(Color.white);
         public TMP_ColorGradient colorGradientPreset { get; set; }
         public TMP_SpriteAsset spriteAsset { get; set; }
-        public TMP_TextInfo textInfo { get; } = new TMP_TextInfo();
 
         internal virtual float UnitScale => 1f;
 
-        public void SetText(string sourceText) => text = sourceText;
-
-        public void SetText(string sourceText, float arg0, float arg1 = 0, float arg2 = 0)
-        {
-            float[] args = { arg0, arg1, arg2 };
-            text = Placeholders.Replace(sourceText ?? string.Empty, m =>
-            {
-                int i = m.Groups[1].Value[0] - '0';
-                float v = i < args.Length ? args[i] : 0f;
-                return m.Groups[2].Success ? v.ToString("F" + m.Groups[2].Value, CultureInfo.InvariantCulture) : v.ToString(CultureInfo.InvariantCulture);
-            });
-        }
-
-        string[] VisibleLines(string source) => (richText ? Tags.Replace(source, string.Empty) : source).Replace("\r", string.Empty).Split('\n');
+        string[] VisibleLines(string source) => Tags.Replace(source, string.Empty).Replace("\r", string.Empty).Split('\n');
 
         Rect Area => rectTransform != null ? rectTransform.rect : default;
 
@@ -65,12 +49,9 @@ namespace TMPro
         }
 
         public Vector2 GetPreferredValues() => GetPreferredValues(m_text, Area.width, 0f);
-        public Vector2 GetPreferredValues(string text) => GetPreferredValues(text, Area.width, 0f);
-        public Vector2 GetPreferredValues(float width, float height) => GetPreferredValues(m_text, width, height);
         public Vector2 GetPreferredValues(string text, float width, float height) => Measure(text, fontSize, width - margin.x - margin.z);
 
         public float preferredWidth => Measure(m_text, fontSize, 0f).x;
-        public float preferredHeight => GetPreferredValues().y;
 
         public Bounds textBounds
         {
@@ -92,10 +73,6 @@ namespace TMPro
                 if (atOne.y > 0 && area.height > 0) size = Mathf.Min(size, (area.height - margin.y - margin.w) / (atOne.y - margin.y - margin.w));
                 fontSize = Mathf.Clamp(size, fontSizeMin, fontSizeMax);
             }
-            string[] lines = VisibleLines(m_text ?? string.Empty);
-            bool empty = string.IsNullOrEmpty(m_text);
-            textInfo.characterCount = empty ? 0 : string.Concat(lines).Length + lines.Length - 1;
-            textInfo.lineCount = empty ? 0 : lines.Length;
         }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public float normalizedTime { get; }
         public float length => 1f;
-        public int shortNameHash => Animator.StringToHash(name ?? string.Empty);
 
         public bool IsName(string name) => this.name != null && (name == this.name || name == "Base Layer." + this.name);
     }

@@ -45,10 +45,5 @@ namespace UnityEngine
 			return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + c.a.ToString("X2");
 		}
 
-		public static string ToHtmlStringRGB(Color color)
-		{
-			Color32 c = color;
-			return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
-		}
 	}
 }

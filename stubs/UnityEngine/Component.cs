@@ -14,7 +14,6 @@ namespace UnityEngine
 		public bool CompareTag(string tag) => go.CompareTag(tag);
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type type) => go.GetComponent(type);
-		public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public void GetComponents<T>(List<T> results) => go.GetComponents(results);
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
@@ -22,6 +21,5 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>() => go.GetComponentsInParent<T>();
 	}
 }

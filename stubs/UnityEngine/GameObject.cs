@@ -30,7 +30,6 @@ namespace UnityEngine
 
 		public Transform transform => (Transform)components[0];
 		public GameObject gameObject => this;
-		public Scene scene => new Scene(transform.root.gameObject.sceneData);
 		public int layer { get; set; }
 		public bool isStatic { get; set; }
 		public string tag { get; set; } = "Untagged";
@@ -59,7 +58,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => Own<T>().FirstOrDefault();
 		public Component GetComponent(Type type) => Own<Component>().FirstOrDefault(type.IsInstanceOfType);
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() => Own<T>().ToArray();
 		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Own<T>()); }
 		public T GetComponentInChildren<T>() => Below<T>(false).FirstOrDefault();
@@ -67,7 +65,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() => Below<T>(false).ToArray();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => Below<T>(includeInactive).ToArray();
 		public T GetComponentInParent<T>() => Above<T>().FirstOrDefault();
-		public T[] GetComponentsInParent<T>() => Above<T>().ToArray();
 
 		public static GameObject Find(string name)
 		{

@@ -52,13 +52,6 @@ namespace UnityEngine
             return obj;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json))
-                return;
-            Overwrite(json, ref objectToOverwrite);
-        }
-
         static void Overwrite(string json, ref object obj)
         {
             JsonDocument doc;

@@ -23,18 +23,6 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int intVal) => new LayerMask { mask = intVal };
 
 		public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
 
-		public static int GetMask(params string[] layerNames)
-		{
-			int result = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer >= 0)
-					result |= 1 << layer;
-			}
-			return result;
-		}
 	}
 }

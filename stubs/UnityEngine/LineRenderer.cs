@@ -17,9 +17,6 @@ namespace UnityEngine
 		public float endWidth { get; set; } = 1f;
 		public float widthMultiplier { get; set; } = 1f;
 		public AnimationCurve widthCurve { get; set; } = new AnimationCurve();
-		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
-		public bool useWorldSpace { get; set; } = true;
 		public bool generateLightingData { get; set; }
 		public LineTextureMode textureMode { get; set; }
 

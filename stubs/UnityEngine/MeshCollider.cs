@@ -6,7 +6,6 @@ namespace UnityEngine
 		Mesh mesh;
 
 		public Mesh sharedMesh { get => mesh ?? FilterMesh(); set => mesh = value; }
-		public bool convex { get; set; }
 
 		public override Bounds bounds => sharedMesh != null ? WorldBoundsOf(sharedMesh.bounds) : base.bounds;
 

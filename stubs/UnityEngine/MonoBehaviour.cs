@@ -11,6 +11,5 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) => Host.StopCoroutines(this, routine, null);
 		public void StopCoroutine(Coroutine routine) { if (routine != null) Host.StopCoroutines(this, null, routine); }
 		public void StopAllCoroutines() => Host.StopCoroutines(this, null, null);
-		public static void print(object message) => Debug.Log(message);
 	}
 }

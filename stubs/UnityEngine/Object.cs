@@ -40,7 +40,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) => Host.Destroy(obj, 0f);
 		public static void Destroy(Object obj, float t) => Host.Destroy(obj, t);
-		public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) => Host.DontDestroyOnLoad(target);
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static int frameCount { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float smoothDeltaTime => deltaTime;
 		public static int captureFramerate { get; set; }
 	}
 }

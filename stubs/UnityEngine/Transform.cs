@@ -30,8 +30,6 @@ namespace UnityEngine
 			set => localRot = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
 		}
 
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentValue == null ? localScl : Vector3.Scale(parentValue.lossyScale, localScl);
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 right => rotation * Vector3.right;
@@ -53,7 +51,6 @@ namespace UnityEngine
 		static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
 		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
 		public void Translate(Vector3 translation) => position += TransformDirection(translation);
 		public void Translate(Vector3 translation, Space relativeTo) => position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
@@ -66,8 +63,6 @@ namespace UnityEngine
 		}
 		public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
 		public void Rotate(Vector3 axis, float angle) => localRot = localRot * Quaternion.AngleAxis(angle, axis);
-		public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
-		public void LookAt(Transform target) => LookAt(target.position);
 
 		public Transform parent { get => parentValue; set => SetParent(value, true); }
 		public void SetParent(Transform parent) => SetParent(parent, true);
@@ -92,7 +87,6 @@ namespace UnityEngine
 		public Transform root { get { var t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public bool IsChildOf(Transform parent) { for (var t = this; t != null; t = t.parentValue) if (t == parent) return true; return false; }
 
 		public Transform Find(string n)
 		{
@@ -120,8 +114,6 @@ namespace UnityEngine
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
 			if (parentValue != null) Host.ChildrenChanged(parentValue);
 		}
-
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
 		public IEnumerator GetEnumerator()
 		{

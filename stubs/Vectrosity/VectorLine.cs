@@ -1,4 +1,4 @@
-// Stand-in for Vectrosity's VectorLine: keeps the line's points, color, width and style on its own object; nothing is drawn.
+// Stand-in for Vectrosity's VectorLine: keeps the line's color, width and style on its own object; nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,8 +13,6 @@ namespace Vectrosity
 		static Camera camera3D;
 
 		readonly GameObject go;
-		public List<Vector3> points3 { get; private set; }
-		public List<Vector2> points2 { get; private set; }
 		public Material material { get; set; }
 		public Texture texture { get; set; }
 		public Color color { get; set; } = Color.white;
@@ -27,12 +25,7 @@ namespace Vectrosity
 
 		public VectorLine(string name, List<Vector3> points, float width) : this(name, points, width, LineType.Discrete, Joins.None) { }
 
-		public VectorLine(string name, List<Vector3> points, float width, LineType lineType, Joins joins) : this(name, width, lineType, joins)
-		{
-			points3 = points;
-		}
-
-		VectorLine(string name, float width, LineType lineType, Joins joins)
+		public VectorLine(string name, List<Vector3> points, float width, LineType lineType, Joins joins)
 		{
 			go = new GameObject(name, typeof(RectTransform));
 			lineWidth = width;
@@ -42,14 +35,14 @@ namespace Vectrosity
 
 		public static VectorLine SetLine(Color color, params Vector2[] points)
 		{
-			var line = new VectorLine("Line", 1f, LineType.Continuous, Joins.None) { points2 = new List<Vector2>(points), color = color };
+			var line = new VectorLine("Line", null, 1f, LineType.Continuous, Joins.None) { color = color };
 			line.Draw();
 			return line;
 		}
 
 		public static VectorLine SetLine3D(Color color, params Vector3[] points)
 		{
-			var line = new VectorLine("Line3D", new List<Vector3>(points), 1f, LineType.Continuous, Joins.None) { color = color };
+			var line = new VectorLine("Line3D", null, 1f, LineType.Continuous, Joins.None) { color = color };
 			line.Draw3D();
 			return line;
 		}
@@ -83,18 +76,6 @@ namespace Vectrosity
 			if (material != null && renderer.sharedMaterial != material) renderer.sharedMaterial = material;
 		}
 
-		// Fills the points with a closed circle of the given segments around origin, in the plane normal to up.
-		public void MakeCircle(Vector3 origin, Vector3 up, float radius, int segments)
-		{
-			Vector3 u = Vector3.Cross(up, Mathf.Abs(Vector3.Dot(up.normalized, Vector3.forward)) > 0.99f ? Vector3.right : Vector3.forward).normalized;
-			Vector3 v = Vector3.Cross(up.normalized, u);
-			points3 ??= new List<Vector3>();
-			points3.Clear();
-			for (int i = 0; i <= segments; i++)
-			{
-				float angle = 2f * Mathf.PI * i / segments;
-				points3.Add(origin + radius * (Mathf.Cos(angle) * u + Mathf.Sin(angle) * v));
-			}
-		}
+		public void MakeCircle(Vector3 origin, Vector3 up, float radius, int segments) { }
 	}
 }

@@ -9,8 +9,6 @@ namespace UnityEngine.Playables
 
         PlayableNode IPlayable.Node => node;
 
-        public static Playable Null => default;
-
         public static Playable Create(PlayableGraph graph, int inputCount = 0) => new Playable(new PlayableNode(graph, null));
     }
 }

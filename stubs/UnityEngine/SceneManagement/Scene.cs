@@ -19,12 +19,9 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData data) { this.data = data; }
 
 		public string name => data?.name;
-		public int buildIndex => data?.buildIndex ?? -1;
 		public bool isLoaded => data != null && data.loaded;
-		public int rootCount => data?.roots.Count ?? 0;
 		public int handle => data == null ? 0 : data.GetHashCode();
 		public bool IsValid() => data != null;
-		public GameObject[] GetRootGameObjects() => data == null ? new GameObject[0] : data.roots.Select(t => t.gameObject).ToArray();
 
 		public bool Equals(Scene other) => data == other.data;
 		public override bool Equals(object other) => other is Scene s && Equals(s);

@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
 		public static int sceneCount => Host.loadedScenes.Count;
-		public static int sceneCountInBuildSettings => Host.sceneBuilds.Count;
 		public static Scene GetActiveScene() => new Scene(Host.activeScene);
 		public static Scene GetSceneAt(int index) => new Scene(Host.loadedScenes[index]);
 		public static Scene GetSceneByName(string name) => new Scene(Host.loadedScenes.FirstOrDefault(s => s.name == name));

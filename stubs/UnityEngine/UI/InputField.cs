@@ -22,17 +22,10 @@ namespace UnityEngine.UI
 
 		public string text { get => m_Text; set => SetText(value, true); }
 
-		public int characterLimit { get => m_CharacterLimit; set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
-
 		public bool isFocused => m_AllowInput;
 
 		public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
 		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-
-		public void SetTextWithoutNotify(string input)
-		{
-			SetText(input, false);
-		}
 
 		void SetText(string value, bool sendCallback)
 		{

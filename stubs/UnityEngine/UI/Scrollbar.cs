@@ -16,11 +16,6 @@ namespace UnityEngine.UI
 
 		public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
-		public virtual void SetValueWithoutNotify(float input)
-		{
-			Set(input, false);
-		}
-
 		void Set(float input, bool sendCallback)
 		{
 			input = Mathf.Clamp01(input);

@@ -5,12 +5,9 @@ namespace UnityEngine.UI
 {
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
-		public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
-
 		protected enum SelectionState { Normal = 0, Highlighted = 1, Pressed = 2, Selected = 3, Disabled = 4 }
 
 		[SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
-		[SerializeField] Transition m_Transition = Transition.ColorTint;
 		[SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 		[SerializeField] SpriteState m_SpriteState;
 		[SerializeField] bool m_Interactable = true;
@@ -21,7 +18,6 @@ namespace UnityEngine.UI
 		bool hasSelection;
 
 		public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
-		public Transition transition { get => m_Transition; set => m_Transition = value; }
 		public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
 		public SpriteState spriteState { get => m_SpriteState; set => m_SpriteState = value; }
 		public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
@@ -100,13 +96,6 @@ namespace UnityEngine.UI
 		{
 			isPointerInside = isPointerDown = hasSelection = false;
 			base.OnDisable();
-		}
-
-		public virtual void Select()
-		{
-			if (EventSystem.current == null || EventSystem.current.alreadySelecting)
-				return;
-			EventSystem.current.SetSelectedGameObject(gameObject);
 		}
 
 		public virtual void OnPointerDown(PointerEventData eventData)

@@ -31,11 +31,6 @@ namespace UnityEngine.UI
 
 		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
-		public virtual void SetValueWithoutNotify(float input)
-		{
-			Set(input, false);
-		}
-
 		protected virtual void Set(float input, bool sendCallback = true)
 		{
 			float newValue = Mathf.Clamp(input, minValue, maxValue);

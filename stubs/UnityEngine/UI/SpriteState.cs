@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's SpriteState: the sprites a Selectable swaps to per state.
+// Stand-in for UnityEngine.UI's SpriteState: the per-state sprites of a Selectable, which the game only copies around.
 using System;
 
 namespace UnityEngine.UI
@@ -6,9 +6,5 @@ namespace UnityEngine.UI
 	[Serializable]
 	public struct SpriteState
 	{
-		public Sprite highlightedSprite { get; set; }
-		public Sprite pressedSprite { get; set; }
-		public Sprite selectedSprite { get; set; }
-		public Sprite disabledSprite { get; set; }
 	}
 }

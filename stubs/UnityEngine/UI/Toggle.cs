@@ -15,8 +15,6 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
 
-		public ToggleGroup group { get => m_Group; set { SetToggleGroup(value, true); } }
-
 		public bool isOn { get => m_IsOn; set => Set(value, true); }
 
 		public void SetIsOnWithoutNotify(bool value)

@@ -42,23 +42,5 @@ namespace UnityEngine.UI
 			return m_Toggles.Any(t => t.isOn);
 		}
 
-		public IEnumerable<Toggle> ActiveToggles()
-		{
-			return m_Toggles.Where(t => t.isOn);
-		}
-
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			bool oldAllowSwitchOff = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (Toggle toggle in m_Toggles.ToArray())
-			{
-				if (sendCallback)
-					toggle.isOn = false;
-				else
-					toggle.SetIsOnWithoutNotify(false);
-			}
-			m_AllowSwitchOff = oldAllowSwitchOff;
-		}
 	}
 }

@@ -10,13 +10,9 @@ namespace UnityEngine.UI
 
 		public int currentVertCount => m_Vertices.Count;
 
-		public void AddVert(UIVertex v) { m_Vertices.Add(v); }
-
 		public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Vertices[i]; }
 
 		public void SetUIVertex(UIVertex vertex, int i) { m_Vertices[i] = vertex; }
-
-		public void Clear() { m_Vertices.Clear(); }
 
 		public void Dispose() { m_Vertices.Clear(); }
 	}
