@@ -1,0 +1,80 @@
+using com.drarezo.operator112.cameras;
+using com.drarezo.operator112.gamelogic.onsite;
+using com.drarezo.operator112.managers;
+using com.drarezo.operator112.UI.common;
+using com.drarezo.operator112.UI.menu;
+using com.drarezo.operator112.UI.menu.options;
+using com.drarezo.operator112.UI.menu.playMenu;
+using com.drarezo.operator112.UI.totd;
+using com.drarezo.utilities;
+using com.drarezo.utilities.SceneLoader;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Video;
+
+namespace com.drarezo.operator112
+{
+    public static partial class Program
+    {
+        static void BuildSplashScreen()
+        {
+            Root("EventSystem").AddComponent<EventSystem>();
+            Root("CoroutineRunner").AddComponent<CoroutineRunner>();
+
+            var menuAudio = Root("MenuAudio").AddComponent<MenuAudio>();
+            Blanks(menuAudio);
+
+            var cameras = Root("CameraManager");
+            var cameraManager = cameras.AddComponent<CameraManager>();
+            var gameCamera = Child(cameras, "GameCamera").AddComponent<GameCamera>();
+            gameCamera.Cam.enabled = false;
+            var menuCamera = Child(cameras, "MenuCamera");
+            menuCamera.AddComponent<Camera>();
+            Blanks(menuCamera.AddComponent<MainMenuBigscreenCamera>());
+            var viewport = Child(cameras, "ViewportCamera");
+            viewport.SetActive(false);
+            Set(cameraManager, "gameCamera", gameCamera);
+            Set(cameraManager, "menuCamera", menuCamera.AddComponent<CameraBase>());
+            Set(cameraManager, "onsiteCamera", Child(cameras, "OnsiteCamera").AddComponent<OnsiteCamera>());
+            Set(cameraManager, "viewportCamera", viewport.AddComponent<DistrictsViewportCamera>());
+            Blanks(cameraManager);
+
+            var loaderObject = Root("SceneLoader");
+            var sceneLoader = loaderObject.AddComponent<SceneLoader>();
+            var tips = Child(loaderObject, "TipsLoader").AddComponent<TipsSceneLoader>();
+            var tipsManager = Child(tips.gameObject, "TipsPanel").AddComponent<TipsManager>();
+            Blanks(tipsManager);
+            Set(tips, "tipsPanel", tipsManager);
+            Blanks(tips);
+            var logo = Child(loaderObject, "LogoLoader").AddComponent<SimpleLogoLoader>();
+            var logoCanvas = Child(logo.gameObject, "Logo");
+            logoCanvas.AddComponent<CanvasGroup>().alpha = 0f;
+            logoCanvas.SetActive(false);
+            Set(logo, "canvasGroup", logoCanvas.GetComponent<CanvasGroup>());
+            var escPopUp = Child(loaderObject, "EscPopUp");
+            escPopUp.SetActive(false);
+            var options = Child(loaderObject, "OptionsPanel");
+            options.SetActive(false);
+            Set(sceneLoader, "tipsLoader", tips);
+            Set(sceneLoader, "logoLoader", logo);
+            Set(sceneLoader, "optionsPanel", options.AddComponent<OptionsPanel>());
+            var saveState = Child(loaderObject, "SaveButtonState").AddComponent<ButtonInteractableChange>();
+            Blanks(saveState);
+            Set(sceneLoader, "saveBtnInteractableChange", saveState);
+            sceneLoader.escPopUp = escPopUp;
+            Blanks(sceneLoader);
+
+            // The launcher's content sits under its (hidden) canvas; the splash plays the intro
+            // once the launcher is gone. The intro video is missing art: it never gets ready, so
+            // a key goes on to the menu.
+            var splash = Root("SplashScreen").AddComponent<SplashScreen>();
+            var launcherCanvas = Child(splash.gameObject, "LauncherCanvas");
+            var launcher = Child(Child(launcherCanvas, "Launcher"), "LauncherContent");
+            Child(launcher, "LauncherPanel");
+            launcherCanvas.SetActive(false);
+            Set(splash, "launcherObj", launcher);
+            Set(splash, "videoPlayer", Child(splash.gameObject, "Intro").AddComponent<VideoPlayer>());
+            Blanks(splash);
+        }
+    }
+}
