@@ -1,5 +1,20 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gamelogic.calls;
+using com.drarezo.operator112.managers;
+using com.drarezo.operator112.UI;
+using com.drarezo.operator112.UI.common;
+using com.drarezo.operator112.UI.ingame;
+using com.drarezo.operator112.UI.mails;
+using com.drarezo.operator112.UI.management;
+using com.drarezo.operator112.UI.management.gearEditor;
+using com.drarezo.utilities;
+using com.drarezo.worldmaker;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace com.drarezo.operator112
 {
@@ -11,7 +26,233 @@ namespace com.drarezo.operator112
         /// </summary>
         static void BuildManagement(GameObject game)
         {
-            Blanks(Root("ManagementController").AddComponent<ManagementController>());
+            var gameManager = game.GetComponent<GameManager>();
+            var prefabs = new GameObject("ManagementPrefabs");
+            prefabs.SetActive(false);
+
+            // The screens: the shops on the right, the info panels on the left, each hidden until
+            // the controller shows it. The shops' panels listen from the start.
+            var ui = Root("ManagementUI").AddComponent<ManagementUI>();
+            var vehicles = Part<VehiclePanel>(ui.gameObject, "VehiclePanel");
+            ui.vehicleShopPanel = Panel(ui, "vehicleShopPanel");
+            vehicles.VehicleShop.transform.SetParent(ui.vehicleShopPanel.transform, false);
+            vehicles.VehicleReserve.transform.SetParent(ui.vehicleShopPanel.transform, false);
+            // The shop's service tabs: a new squad's shop shows nothing until one is picked.
+            foreach (var service in new[] { ManagementObject.ObjectType.POLICE, ManagementObject.ObjectType.MEDICAL, ManagementObject.ObjectType.FIRE })
+                Part<FilterButton>(ui.vehicleShopPanel, service.ToString().ToLowerInvariant() + "ShopButton").filterMode = service;
+            ui.teamMemberShopPanel = Panel(ui, "teamMemberShopPanel");
+            var members = Part<TeamMemberPanel>(ui.teamMemberShopPanel, "TeamMemberPanel");
+            ui.gearShopPanel = Panel(ui, "gearShopPanel");
+            Part<GearPanel>(ui.gearShopPanel, "GearPanel");
+            ui.customGearShopPanel = Panel(ui, "customGearShopPanel");
+            var gearEditor = Part<GearEditor>(ui.customGearShopPanel, "GearEditor");
+            ui.predefinedSquadsPanel = List<PredefinedSquadsPanel>(ui, "predefinedSquadsPanel", "PredefinedSquadLabel");
+            ui.squadsPanel = List<SquadsPanel>(ui, "squadsPanel", "NewSquadLabel");
+            ui.objectivesPanel = List<ObjectivesPanel>(ui, "objectivesPanel", null);
+            ui.mailPanel = List<MailPanel>(ui, "mailPanel", null);
+            ui.incidentStatsPanel = List<IncidentsPanel>(ui, "incidentStatsPanel", "IncidentsTypeCategoryLabel");
+            ui.generalStatsPanel = List<GeneralStatsPanel>(ui, "generalStatsPanel", "GeneralStatLabel");
+            ui.districtsPanel = List<DistrictsPanel>(ui, "districtsPanel", "DistrictLabel", gameManager.cityGameObject);
+            ui.weatherPanel = Panel(ui, "weatherPanel");
+            ui.facilityPanel = Panel(ui, "facilityPanel");
+            ui.map = gameManager.cityGameObject;
+            Fill(ui);
+
+            var controller = Root("ManagementController").AddComponent<ManagementController>();
+            Set(controller, "gearEditor", gearEditor);
+            Set(controller, "teamMemberPanel", members);
+            Set(controller, "incidentsPanel", ui.incidentStatsPanel.GetComponent<IncidentsPanel>());
+            controller.newSquadButtonInteractable = Interactable(controller.gameObject, "newSquadButton");
+            controller.predefinedSquadsButtonInteractable = Interactable(controller.gameObject, "predefinedSquadsButton");
+            var addDistrict = Interactable(controller.gameObject, "addDistrictButton");
+            Set(controller, "addDistrictButtonInteractableChange", addDistrict);
+            controller.addDistrictButton = addDistrict.Button;
+            controller.districtSelectorStatistic = Part<DistrictSelector>(controller.gameObject, "districtSelectorStatistic");
+            Set(controller.districtSelectorStatistic, "districtOnStatistic", true);
+            Fill(controller);
+            Root("ProgressController").AddComponent<ProgressController>();
+
+            // The in-game UI of a duty: its panel on the GameManager, the incident info with the
+            // call window, the radio bar and the map layers.
+            var inGameUI = game.GetComponent<InGameUI>();
+            inGameUI.selectedUnitPanel = Part<SelectedUnitPanel>(game, "selectedUnitPanel", p => p.PrefabName = "SelectedUnitInfo");
+            Fill(inGameUI);
+            Set(gameManager, "incidentInfo", Part<IncidentInfo>(game, "IncidentInfo", i => Set(i, "callWindow", Part<CallWindow>(i.gameObject, "CallWindow"))));
+            Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar"));
+            Set(gameManager, "mapLayers", Part<MapLayerList>(game, "MapLayerList", l => Set(l, "layerIconDatabase", Asset<LayerIconDatabase>())));
+            Part<Tooltip>(ui.gameObject, "Tooltip");
+
+            // The list labels, registered by name.
+            var set = ScriptableObject.CreateInstance<PrefabsSet>();
+            var templates = new Dictionary<string, Component>();
+            foreach (var label in new (string name, Type type)[]
+            {
+                ("VehicleShopGridLabel", typeof(VehicleShopLabel)), ("VehicleGridLabel", typeof(NewVehicleLabel)),
+                ("TeamMemberShopGridLabel", typeof(TeamMemberShopLabel)), ("TeamMemberGridLabel", typeof(TeamMemberLabel)),
+                ("TeamMemberInjuredGridLabel", typeof(TeamMemberInjuredLabel)), ("NewGearGridLabel", typeof(GearShopLabel)),
+                ("TeamMemberTag", typeof(TeamMemberTag)), ("PredefinedTeamMemberTag", typeof(PredefinedSquadTeamMemberTag)),
+                ("NewSquadLabel", typeof(NewSquadLabel)), ("PredefinedSquadLabel", typeof(PredefinedSquadLabel)),
+                ("MailHeadlineLabel", typeof(MailLabel)), ("ObjectiveLabel", typeof(ObjectiveLabel)),
+                ("DistrictLabel", typeof(DistrictLabel)), ("GeneralStatLabel", typeof(GeneralStatLabel)),
+                ("IncidentsTypeCategoryLabel", typeof(IncidentsTypeCategoryLabel)), ("RadioMessageLabel", typeof(RadioMessageLabel)),
+                ("OptionRadioButton", typeof(LayerLabel)), ("UnitInfo", typeof(UnitListInfo)), ("SelectedUnitInfo", typeof(SelectedUnitInfo)),
+            })
+            {
+                // The label is its own button, so that a click on the label's name picks it.
+                var template = UiChild(prefabs, label.name);
+                var button = template.AddComponent<Button>();
+                var element = template.AddComponent(label.type);
+                if (label.type.GetField("button") is FieldInfo f && f.FieldType == typeof(Button))
+                    f.SetValue(element, button);
+                Fill(element);
+                set.Prefabs.Add(new PrefabSetItem(template));
+                templates[label.name] = element;
+            }
+            // A mail's answers show when it is opened; each option's button calls its option.
+            var mail = (MailLabel)templates["MailHeadlineLabel"];
+            mail.answersPanelRectTransform.SetParent(mail.collapseCtrl.transform, false);
+            mail.collapseCtrl.gameObject.SetActive(false);
+            for (int i = 1; i <= 3; i++)
+                Host.AddPersistentListener(UiChild(mail.answersPanelRectTransform.gameObject, "mailOption" + i).AddComponent<Button>().onClick, mail, "SelectOption" + i);
+            UnityEngine.Object.FindObjectOfType<PrefabsDatabase>().PrefabsSources.Add(set);
+        }
+
+        // A hidden panel of the management screen.
+        static GameObject Panel(ManagementUI ui, string name)
+        {
+            var panel = Child(ui.gameObject, name);
+            panel.SetActive(false);
+            return panel;
+        }
+
+        // A hidden info panel that is a list view of labels of the named prefab.
+        static GameObject List<T>(ManagementUI ui, string name, string prefab, CityTileMap map = null) where T : ListViewAbstract
+        {
+            var panel = Panel(ui, name);
+            var list = panel.AddComponent<T>();
+            if (prefab != null)
+                Set(list, "PrefabName", prefab);
+            if (map != null)
+                Set(list, "map", map);
+            Fill(list);
+            return panel;
+        }
+
+        // A button whose interactable state follows the blocking reasons, named for a click.
+        static ButtonInteractableChange Interactable(GameObject parent, string name)
+        {
+            var button = Child(parent, name).AddComponent<Button>();
+            var change = button.gameObject.AddComponent<ButtonInteractableChange>();
+            Set(change, "button", button);
+            Fill(change);
+            return change;
+        }
+
+        // A child holding a component filled as its scene holds it, after the references set first.
+        static T Part<T>(GameObject parent, string name, Action<T> set = null) where T : Component
+        {
+            var part = UiChild(parent, name).AddComponent<T>();
+            set?.Invoke(part);
+            Fill(part);
+            return part;
+        }
+
+        static Component Part(GameObject parent, string name, Type type, HashSet<Type> building)
+        {
+            var part = UiChild(parent, name).AddComponent(type);
+            Fill(part, building);
+            return part;
+        }
+
+        static GameObject UiChild(GameObject parent, string name)
+        {
+            var child = Child(parent, name);
+            child.AddComponent<RectTransform>();
+            return child;
+        }
+
+        // A ScriptableObject as its asset holds it: no art, its serialized classes and lists there.
+        static T Asset<T>() where T : ScriptableObject
+        {
+            var asset = ScriptableObject.CreateInstance<T>();
+            Serialized(asset, new HashSet<Type>());
+            return asset;
+        }
+
+        /// <summary>
+        /// A component as its scene or prefab file holds it: the references to the game's own UI
+        /// components that it leaves unset are children holding such a component, filled the same
+        /// way (the singletons stand on their own; the game's objects are set where the scene
+        /// sets them), object arrays are a few blank children, and what Unity's serializer never
+        /// leaves null (lists, serializable classes, strings, curves) is empty or plain; engine
+        /// references are blanks.
+        /// </summary>
+        static void Fill(Component component, HashSet<Type> building = null)
+        {
+            building = building ?? new HashSet<Type>();
+            building.Add(component.GetType());
+            foreach (FieldInfo f in SerializedFields(component))
+            {
+                Type type = f.FieldType;
+                if (f.GetValue(component) != null)
+                    continue;
+                if (type == typeof(GameObject[]))
+                    f.SetValue(component, Enumerable.Range(0, 6).Select(i => Child(component.gameObject, f.Name + i)).ToArray());
+                else if (type == typeof(Transform) || type == typeof(RectTransform))
+                    f.SetValue(component, UiChild(component.gameObject, f.Name).transform);
+                else if (typeof(MonoBehaviour).IsAssignableFrom(type) && type.Namespace != null && type.Namespace.StartsWith(typeof(ManagementUI).Namespace.Replace(".management", ""))
+                    && !type.IsAbstract && !building.Contains(type) && !IsSingleton(type))
+                    f.SetValue(component, Part(component.gameObject, f.Name, type, building));
+            }
+            building.Remove(component.GetType());
+            // One tooltip key a blocking reason (progress, view only, district, money): none.
+            if (component is ButtonInteractableChange)
+                Set(component, "keys", new List<string> { "", "", "", "" });
+            Serialized(component, new HashSet<Type>());
+            Blanks(component);
+        }
+
+        static void Serialized(object target, HashSet<Type> building)
+        {
+            building.Add(target.GetType());
+            foreach (FieldInfo f in SerializedFields(target))
+            {
+                Type type = f.FieldType;
+                if (f.GetValue(target) != null)
+                    continue;
+                if (type == typeof(string))
+                    f.SetValue(target, string.Empty);
+                else if (type == typeof(AnimationCurve))
+                    f.SetValue(target, new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                    f.SetValue(target, Activator.CreateInstance(type));
+                else if (type.IsArray)
+                    f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+                else if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsAbstract && !building.Contains(type)
+                    && type.Assembly == typeof(Program).Assembly && type.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    var value = Activator.CreateInstance(type);
+                    Serialized(value, building);
+                    f.SetValue(target, value);
+                }
+            }
+            building.Remove(target.GetType());
+        }
+
+        static IEnumerable<FieldInfo> SerializedFields(object target)
+        {
+            for (Type t = target.GetType(); t != null && t.Assembly == typeof(Program).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false))
+                        yield return f;
+        }
+
+        static bool IsSingleton(Type type)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(MonoBehaviourSingleton<>))
+                    return true;
+            return false;
         }
     }
 }

@@ -73,6 +73,13 @@ namespace UnityEngine
 			prefabs[name] = prefab;
 		}
 
+		// A call that the scene or prefab file sets on an event (a button's On Click list): the object's method runs
+		// on each Invoke, before the runtime listeners, and copies of the object keep it.
+		public static void AddPersistentListener(Events.UnityEventBase unityEvent, Object target, string methodName)
+		{
+			unityEvent.AddPersistentCall(target, methodName);
+		}
+
 		public static GameObject FindPrefab(string name) => prefabs.TryGetValue(name, out var p) && p != null ? p : null;
 
 		public static void Reset()

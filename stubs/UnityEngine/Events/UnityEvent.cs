@@ -12,6 +12,7 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			InvokePersistent(null);
 			foreach (Delegate d in PrepareInvoke())
 				((UnityAction)d)();
 		}
