@@ -1,15 +1,20 @@
 using com.drarezo.operator112.cameras;
+using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gamelogic.mails;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.common;
+using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.UI.menu;
 using com.drarezo.operator112.UI.menu.options;
 using com.drarezo.operator112.UI.menu.playMenu;
 using com.drarezo.operator112.UI.totd;
 using com.drarezo.utilities;
+using com.drarezo.utilities.achievements;
 using com.drarezo.utilities.SceneLoader;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.U2D;
 using UnityEngine.Video;
 
 namespace com.drarezo.operator112
@@ -39,11 +44,25 @@ namespace com.drarezo.operator112
             Set(cameraManager, "viewportCamera", viewport.AddComponent<DistrictsViewportCamera>());
             Blanks(cameraManager);
 
+            // The shared assets and the achievements live through every scene.
+            var library = Root("ScriptableObjectLibrary").AddComponent<ScriptableObjectLibrary>();
+            library.radioMessageLibrary = Asset<RadioMessageLibrary>();
+            library.sceneTypeIcons = Asset<SceneTypeIcons>();
+            library.onsiteWorkIconDatabase = Asset<OnsiteWorkIconDatabase>(icons => Set(icons, "tooltipIcons", new SpriteAtlas()));
+            library.stringToSprite = Asset<StringToSprite>();
+            library.audioLibrary = Asset<AudioLibrary>();
+            library.mailIconLibrary = Asset<MailIconLibrary>();
+            Serialized(library);
+            Root("AchievementsManager").AddComponent<AchievementsManager>();
+
             var loaderObject = Root("SceneLoader");
             var sceneLoader = loaderObject.AddComponent<SceneLoader>();
             var tips = Child(loaderObject, "TipsLoader").AddComponent<TipsSceneLoader>();
             var tipsManager = Child(tips.gameObject, "TipsPanel").AddComponent<TipsManager>();
             Blanks(tipsManager);
+            var tipsLibrary = Asset<TipLibrary>();
+            tipsLibrary.Tips = new[] { new TipDefinition { Id = "calls" } };
+            Set(tipsManager, "tipsLibrary", tipsLibrary);
             Set(tips, "tipsPanel", tipsManager);
             Blanks(tips);
             var logo = Child(loaderObject, "LogoLoader").AddComponent<SimpleLogoLoader>();

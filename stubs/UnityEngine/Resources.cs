@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Resources: assets read from Assets/Resources/<path>.<ext> and the prefabs registered with Host.
+// Stand-in for UnityEngine's Resources: assets read from Assets/Resources/<path>.<ext> (a .mat file is a blank material) and the prefabs registered with Host.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,7 +88,7 @@ namespace UnityEngine
             string ext = Path.GetExtension(file).ToLowerInvariant();
             Type kind = textExtensions.Contains(ext) ? typeof(TextAsset)
                 : imageExtensions.Contains(ext) ? (typeof(Sprite) == type ? typeof(Sprite) : typeof(Texture2D))
-                : audioExtensions.Contains(ext) ? typeof(AudioClip) : null;
+                : audioExtensions.Contains(ext) ? typeof(AudioClip) : ext == ".mat" ? typeof(Material) : null;
             if (kind == null || !type.IsAssignableFrom(kind))
                 return null;
             Object asset;
@@ -100,6 +100,8 @@ namespace UnityEngine
                 asset = new TextAsset(bytes);
             else if (kind == typeof(AudioClip))
                 asset = DownloadHandlerAudioClip.Blank(name, bytes);
+            else if (kind == typeof(Material))
+                asset = new Material((Shader)null);
             else
             {
                 Texture2D tex = DownloadHandlerTexture.Decode(name, bytes);
