@@ -147,6 +147,8 @@ namespace com.drarezo.operator112.util
             "12.maps.example/112-webserver",
         };
         public string viewStarsOnEndCallwwwRequestAdres = "1.maps.example/112-webserver/RateCall";
+        public string votesApiAddress = "https://votes-api.example/default/Operator112";
+        public string errorReportAddress = string.Empty;
         public string googleClientID = string.Empty;
         public string googleSecret = string.Empty;
         public string googleRefresh = string.Empty;

@@ -1,4 +1,5 @@
 using com.drarezo.operator112.managers;
+using com.drarezo.operator112.util;
 using com.drarezo.utilities;
 using com.drarezo.utilities.templates;
 using System.Collections;
@@ -26,7 +27,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
     /// </summary>
     public class TwitchIncidentGenerator : MonoBehaviour
     {
-        private const string API_ENDPOINT = "https://votes-api.example/default/Operator112";
+        private static string API_ENDPOINT { get { return Config.instance.devConfig.webService.votesApiAddress; } }
 
         public long IncidentsCount = 0;
         public string ChannelId = "";
