@@ -26,6 +26,7 @@ namespace WebService
         static readonly Random random = new Random();
         static readonly Dictionary<string, int[]> votes = new Dictionary<string, int[]>();
         static int reports;
+        static readonly JsonSerializerOptions plain = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         public static string DataPath = Environment.GetEnvironmentVariable("WEBSERVICE_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "webservice");
         public static string IpCity = Environment.GetEnvironmentVariable("WEBSERVICE_IP_CITY") ?? "Warsaw";
@@ -169,7 +170,7 @@ namespace WebService
                         break;
                 }
                 if (answer != null)
-                    body = JsonSerializer.SerializeToUtf8Bytes(answer, answer.GetType());
+                    body = JsonSerializer.SerializeToUtf8Bytes(answer, answer.GetType(), plain);
                 context.Response.StatusCode = body == null ? 404 : 200;
                 context.Response.ContentType = endpoint.EndsWith("Tile") && endpoint != "CityDataTile" ? "image/png" : "application/json";
             }
