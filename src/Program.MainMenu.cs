@@ -1,11 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Cinemachine;
 using com.drarezo.operator112.credits;
+using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gamelogic.scenarios.Scenarios;
 using com.drarezo.operator112.managers_;
+using com.drarezo.operator112.notifications;
+using com.drarezo.operator112.UI;
 using com.drarezo.operator112.UI.common;
+using com.drarezo.operator112.UI.menu.districtsView;
 using com.drarezo.operator112.UI.menu.earth;
+using com.drarezo.operator112.UI.menu.options;
 using com.drarezo.operator112.UI.menu.playMenu;
 using com.drarezo.operator112.utils;
+using com.drarezo.utilities;
+using com.drarezo.utilities.SceneLoader;
+using com.drarezo.utilities.workshop;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
+using UnityEngine.U2D;
+using UnityEngine.UI;
 
 namespace com.drarezo.operator112
 {
@@ -18,31 +37,16 @@ namespace com.drarezo.operator112
             stateManager.startOption = GameStateManager.StartOption.StartOnMainMenu;
             Root("DevConsole").AddComponent<DevConsoleCommands>();
 
-            var credits = Root("CreditsManager");
-            var creditsCanvas = Child(credits, "CreditsCanvas");
-            creditsCanvas.SetActive(false);
-            Blanks(Child(creditsCanvas, "Credits").AddComponent<Credits>());
-            Set(credits.AddComponent<CreditsManager>(), "CreditsCanvase", creditsCanvas);
+            // Popups spawn from the scene's prefab database; the options' save shows a notification.
+            var popUps = ScriptableObject.CreateInstance<PrefabsSet>();
+            popUps.Prefabs.Add(new PrefabSetItem(PopUpPanelPrefab()));
+            Root("PrefabsDatabase").AddComponent<PrefabsDatabase>().PrefabsSources.Add(popUps);
+            BuildNotifications();
+            Set(Root("CreditsManager").AddComponent<CreditsManager>(), "CreditsCanvase", CreditsCanvasPrefab());
 
             var menu = Root("PlayMenu");
             var playMenu = menu.AddComponent<PlayMenu>();
-            var panels = Child(menu, "Panels").AddComponent<PanelContainer>();
-            var main = Panel<PlayMenuPanelMain>(panels.gameObject, "MainPanel");
-            foreach (string state in new[] { "continueBackGroundSetActivetveChange", "continueBtnSetActivetveChange", "loadGameBtnSetActivetveChange" })
-            {
-                var change = Child(main.gameObject, state).AddComponent<GameObjectSetActivetveChange>();
-                Blanks(change);
-                Set(main, state, change);
-            }
-            panels.playMenuPanel = main;
-            // The other panels (campaign, free game, load, scenarios, extras, districts) are not
-            // built yet: blank panels stand in for them.
-            panels.campaignPanel = Panel<PlayMenuPanel>(panels.gameObject, "CampaignPanel");
-            panels.scenariosPanel = Panel<PlayMenuPanel>(panels.gameObject, "ScenariosPanel");
-            panels.districtsViewPanel = Panel<PlayMenuPanel>(panels.gameObject, "DistrictsPanel");
-            panels.searchPanel = Panel<PlayMenuPanel>(panels.gameObject, "SearchPanel");
-            panels.loadGamePanel = Panel<PlayMenuPanel>(panels.gameObject, "LoadGamePanel");
-            panels.extrasPanel = Panel<PlayMenuPanel>(panels.gameObject, "ExtrasPanel");
+            var canvas = Child(menu, "Canvas").AddComponent<Canvas>();
             var earth = Child(menu, "Earth").AddComponent<MenuEarth>();
             Blanks(earth);
             var globe = Child(menu, "Globe").AddComponent<GlobeClicker>();
@@ -52,23 +56,352 @@ namespace com.drarezo.operator112
             Set(earthCanvas, "rect", earthCanvas.gameObject.AddComponent<RectTransform>());
             Blanks(earthCanvas);
             var room = Child(menu, "RoomCamera").AddComponent<MainMenuRoomCamera>();
+            var track = Child(room.gameObject, "trackCamera").AddComponent<CinemachineVirtualCamera>();
+            // Back from the screen the camera rides a two-point dolly track, then blends to idle.
+            var path = Child(track.gameObject, "path").AddComponent<CinemachinePath>();
+            path.m_Waypoints = new CinemachinePath.Waypoint[2];
+            track.gameObject.AddComponent<CinemachineTrackedDolly>().m_Path = path;
+            var blends = ScriptableObject.CreateInstance<CinemachineBlenderSettings>();
+            blends.m_CustomBlends = new CinemachineBlenderSettings.CustomBlend[2];
+            Set(room, "trackCamera", track);
+            Set(room, "trackCameraSpeed", 1f);
+            Set(room, "blenderSettings", blends);
             Blanks(room);
+
+            Blanks(Child(canvas.gameObject, "Tooltip").AddComponent<Tooltip>());
+            var panels = Child(canvas.gameObject, "Panels").AddComponent<PanelContainer>();
+            // Continue, Load and the continue background are hidden by their state changers.
+            panels.playMenuPanel = Panel<PlayMenuPanelMain>(panels.gameObject, "MainPanel", (main, content) =>
+            {
+                foreach (var (state, shown) in new[] { ("continueBackGroundSetActivetveChange", "continueBackGround"), ("continueBtnSetActivetveChange", "continueBtn"), ("loadGameBtnSetActivetveChange", "loadBtn") })
+                {
+                    var target = Child(content, shown);
+                    if (shown != "continueBackGround")
+                        Set(main, shown, target.AddComponent<Button>());
+                    var change = Child(content, state).AddComponent<GameObjectSetActivetveChange>();
+                    Set(change, "gameObjectToChange", target);
+                    Set(main, state, change);
+                }
+            });
+            // One button a campaign city, named after the city, reading its districts file.
+            panels.campaignPanel = Panel<PlayMenuPanelCampaign>(panels.gameObject, "CampaignPanel", (campaign, content) =>
+            {
+                foreach (string city in (string[])typeof(DevConsoleCommands).GetField("campaignCities", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+                {
+                    var button = Child(content, city).AddComponent<CampaignButton>();
+                    button.gameObject.AddComponent<Button>();
+                    Set(button, "cityName", city);
+                    Set(button, "cityFileName", city);
+                }
+            });
+            panels.scenariosPanel = Panel<PlayMenuPanelScenarios>(panels.gameObject, "ScenariosPanel", (scenarios, content) =>
+            {
+                Set(scenarios, "viewportConent", Child(content, "viewportConent"));
+                Set(scenarios, "scenarioTag", Tag<ScenarioTag>("ScenarioTag"));
+            });
+            panels.districtsViewPanel = BuildDistricts(panels.gameObject, playMenu);
+            panels.searchPanel = Panel<PlayMenuPanelSearch>(panels.gameObject, "SearchPanel", (search, content) =>
+            {
+                var suggestions = Child(content, "suggestionPanel");
+                Set(search, "suggestionPanel", suggestions);
+                Set(search, "suggestionContent", Child(suggestions, "suggestionContent"));
+                Set(search, "suggestionTag", Tag<CitySuggestionTag>("CitySuggestionTag").gameObject);
+                Set(search, "globeClicker", globe);
+                Set(search, "zoomBlocker", Child(content, "zoomBlocker").AddComponent<EarthZoomBlocker>());
+            });
+            panels.loadGamePanel = LoadGamePanel(panels.gameObject, "LoadGamePanel", false, null);
+            // Extras holds the mods list, which the console's UploadMods shows.
+            panels.extrasPanel = Panel<PlayMenuPanel>(panels.gameObject, "ExtrasPanel", (extras, content) =>
+            {
+                var uploader = extras.gameObject.AddComponent<WorkshopUploader>();
+                uploader.parent = content;
+                uploader.modsList = Child(content, "ModsList").AddComponent<ModsList>();
+                uploader.infoPanel = Child(content, "ModInfoPanel").AddComponent<ModInfoPanel>();
+                uploader.infoPanel.uploader = Child(content, "ModUploader").AddComponent<ModUploader>();
+                foreach (Component part in new Component[] { uploader.modsList, uploader.infoPanel, uploader.infoPanel.uploader, uploader })
+                    Blanks(part);
+            });
+
             Set(playMenu, "panels", panels);
+            Set(playMenu, "canvas", canvas);
             Set(playMenu, "earth", earth);
             Set(playMenu, "globeClicker", globe);
             Set(playMenu, "earthCanvas", earthCanvas);
             Set(playMenu, "roomCamera", room);
+            Set(playMenu, "countriesFlags", new SpriteAtlas());
             Blanks(playMenu);
         }
 
-        static T Panel<T>(GameObject parent, string name) where T : PlayMenuPanel
+        /// <summary>
+        /// A play menu panel: what it shows (its blank parts included) sits under its panelObject,
+        /// which Activate shows; fill sets the parts that must be real before the blanks.
+        /// </summary>
+        static T Panel<T>(GameObject parent, string name, Action<T, GameObject> fill = null) where T : PlayMenuPanel
         {
             var panel = Child(parent, name).AddComponent<T>();
             var shown = Child(panel.gameObject, name + "Content");
             shown.SetActive(false);
             Set(panel, "panelObject", shown.transform);
-            Blanks(panel);
+            fill?.Invoke(panel, shown);
+            BlanksUnder(panel, shown);
             return panel;
+        }
+
+        /// <summary>
+        /// Blanks, with the blank objects put under what the component shows.
+        /// </summary>
+        static void BlanksUnder(Component component, GameObject shown)
+        {
+            int before = component.transform.childCount;
+            Blanks(component);
+            while (component.transform.childCount > before)
+                component.transform.GetChild(before).SetParent(shown.transform, false);
+        }
+
+        /// <summary>
+        /// A list row prefab (save, scenario, city suggestion): clicked on its own Button, made once.
+        /// </summary>
+        static T Tag<T>(string name) where T : MonoBehaviour
+        {
+            GameObject made = Host.FindPrefab(name);
+            if (made != null)
+                return made.GetComponent<T>();
+            var tag = Root(name);
+            T row = tag.AddComponent<T>();
+            foreach (Component part in new Component[] { tag.AddComponent<Button>(), tag.AddComponent<OnPointerHandler>() })
+            {
+                string field = part is Button ? "button" : "onPointerHandler";
+                if (typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic) != null)
+                    Set(row, field, part);
+            }
+            Blanks(row);
+            Host.RegisterPrefab(name, tag);
+            return row;
+        }
+
+        static PlayMenuPanelLoadGame LoadGamePanel(GameObject parent, string name, bool saveNotLoad, SceneLoader sceneLoader)
+        {
+            return Panel<PlayMenuPanelLoadGame>(parent, name, (load, content) =>
+            {
+                Set(load, "viewportConent", Child(content, "viewportConent"));
+                Set(load, "savedGameTag", Tag<SavedGameTag>("SavedGameTag"));
+                Set(load, "isSaveNotLoad", saveNotLoad);
+                Set(load, "sceneLoader", sceneLoader);
+                Set(load, "countriesFlags", new SpriteAtlas());
+            });
+        }
+
+        static GameObject PopUpPanelPrefab()
+        {
+            GameObject made = Host.FindPrefab("PopUpPanel");
+            if (made != null)
+                return made;
+            var popUp = Root("PopUpPanel");
+            Blanks(popUp.AddComponent<PopUpWindowVariables>());
+            Host.RegisterPrefab("PopUpPanel", popUp);
+            return popUp;
+        }
+
+        static void BuildNotifications()
+        {
+            var notifications = Root("Notifications").AddComponent<Notifications>();
+            var config = ScriptableObject.CreateInstance<NotificationConfig>();
+            config.Info = new NotificationMessage();
+            config.Success = new NotificationMessage();
+            config.Failure = new NotificationMessage();
+            Set(notifications, "config", config);
+            Set(notifications, "exec", notifications.gameObject.AddComponent<TaskExecuter>());
+            Blanks(notifications);
+        }
+
+        /// <summary>
+        /// The credits overlay, instantiated over the menu: each part plays a page timeline; the
+        /// backers' names come from StreamingAssets/Credits.
+        /// </summary>
+        static GameObject CreditsCanvasPrefab()
+        {
+            var overlay = Root("CreditsCanvas");
+            overlay.AddComponent<Canvas>();
+            var credits = Child(overlay, "Credits").AddComponent<Credits>();
+            var authors = ScriptableObject.CreateInstance<AuthorsLibrary>();
+            authors.creditPersons = new List<CreditPerson>();
+            var backers = ScriptableObject.CreateInstance<KickstartersBackersLibrary>();
+            backers.creditsRows = new List<KickstarterBackers> { new KickstarterBackers { rowTitleKey = "SPECIAL_THANKS", fileWithNames = "backers.txt" } };
+            Set(credits, "authorsLibrary", authors);
+            Set(credits, "kickstartersBackersLibrary", backers);
+            Set(credits, "personsNameRows", Enumerable.Range(1, 4).Select(i => Child(overlay, "personsNameRow" + i).AddComponent<TextMeshProUGUI>()).ToArray());
+            var page = ScriptableObject.CreateInstance<TimelineAsset>();
+            page.CreateTrack<AudioTrack>("Page").CreateClip<AudioPlayableAsset>();
+            foreach (string part in new[] { "authorsDirector", "voiceoverAuthorsDirector", "kickstarterBackersDirector", "additionalTextDirector" })
+            {
+                var director = Child(overlay, part).AddComponent<PlayableDirector>();
+                director.playableAsset = page;
+                Set(credits, part, director);
+            }
+            Blanks(credits);
+            Host.RegisterPrefab("CreditsCanvas", overlay);
+            return overlay;
+        }
+
+        /// <summary>
+        /// The options panel, kept on the SceneLoader: its tabs and buttons sit under the canvas
+        /// that Activate shows.
+        /// </summary>
+        static OptionsPanel BuildOptions(GameObject sceneLoader)
+        {
+            var options = Child(sceneLoader, "OptionsPanel").AddComponent<OptionsPanel>();
+            var shown = Child(options.gameObject, "OptionsCanvas");
+            shown.SetActive(false);
+            Set(options, "canvasGameObject", shown);
+            Set(options, "sceneLoaderCanvas", sceneLoader.GetComponent<Canvas>());
+
+            var graphics = Child(shown, "GraphicsOptions").AddComponent<GraphicsOptionsPanel>();
+            var resolutionHider = Child(graphics.gameObject, "resolutionHider").AddComponent<SetActiveOnHoverCondishion>();
+            Set(graphics, "resolutionHider", resolutionHider);
+            var audio = Child(shown, "AudioOptions").AddComponent<AudioOptionsPanel>();
+            // The language and 3D buildings rows are hidden during a game.
+            var gameplay = Child(shown, "GameplayOptions").AddComponent<GameplayOptionsPanel>();
+            Set(gameplay, "language", Child(Child(gameplay.gameObject, "languageRow"), "language").AddComponent<TMP_Dropdown>());
+            Set(gameplay, "showBuildings3dToggle", Child(Child(gameplay.gameObject, "showBuildings3dRow"), "showBuildings3dToggle").AddComponent<Toggle>());
+            Set(gameplay, "flags", new SpriteAtlas());
+            var controls = Child(shown, "ControlsOptions").AddComponent<ControlsOptionsPanel>();
+            foreach (FieldInfo field in typeof(ControlsOptionsPanel).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(ControlsButton)))
+            {
+                var button = Child(controls.gameObject, field.Name).AddComponent<ControlsButton>();
+                Set(button, "button", button.gameObject.AddComponent<Button>());
+                Set(button, "text", Child(button.gameObject, "text").AddComponent<TextMeshProUGUI>());
+                field.SetValue(controls, button);
+            }
+            Set(options, "graphicsOptions", graphics);
+            Set(options, "audioOptions", audio);
+            Set(options, "gameplayOptions", gameplay);
+            Set(options, "controlsOptions", controls);
+            foreach (Component tab in new Component[] { graphics, resolutionHider, audio, gameplay, controls })
+                Blanks(tab);
+            BlanksUnder(options, shown);
+            return options;
+        }
+
+        /// <summary>
+        /// The ESC popup on the SceneLoader: its window of buttons, and the load and save windows
+        /// that its Load and Save buttons open.
+        /// </summary>
+        static void BuildEscPopUp(SceneLoader sceneLoader)
+        {
+            var escPopUp = Child(sceneLoader.gameObject, "EscPopUp");
+            escPopUp.SetActive(false);
+            var window = Child(escPopUp, "popUp");
+            foreach (string button in new[] { "backBtn", "settingsBtn", "saveBtn", "loadGame", "reportBugBtn", "goToMenuBtn", "exitGameBtn" })
+                Set(sceneLoader, button, Child(window, button).AddComponent<Button>());
+            var saveBtn = window.transform.Find("saveBtn").gameObject;
+            Child(saveBtn, "text").AddComponent<TextMeshProUGUI>();
+            var saveState = Child(window, "SaveButtonState").AddComponent<ButtonInteractableChange>();
+            Set(saveState, "button", saveBtn.GetComponent<Button>());
+            Blanks(saveState);
+            Set(sceneLoader, "saveBtnInteractableChange", saveState);
+            Set(sceneLoader, "popUp", window);
+            Set(sceneLoader, "playMenuPanelLoadGame", LoadGamePanel(escPopUp, "LoadGameWindow", false, sceneLoader));
+            var slots = Child(escPopUp, "saveButtonsWindowSlots");
+            Set(sceneLoader, "saveButtonsWindowSlots", slots);
+            Set(sceneLoader, "playMenuPanelSaveGame", LoadGamePanel(slots, "SaveGameWindow", true, sceneLoader));
+            sceneLoader.escPopUp = escPopUp;
+        }
+
+        /// <summary>
+        /// The districts panel: the districts view (campaign and free game) and the scenario view,
+        /// each showing its own canvas, with the difficulty, career stage and customize windows.
+        /// </summary>
+        static PlayMenuPanelDistricts BuildDistricts(GameObject panels, PlayMenu playMenu)
+        {
+            return Panel<PlayMenuPanelDistricts>(panels, "DistrictsPanel", (districts, content) =>
+            {
+                var view = DistrictsView<DistrictsViewSelectPanel>(districts.gameObject, "DistrictsView");
+                var scenario = DistrictsView<DistrictsViewScenarioPanel>(districts.gameObject, "ScenarioView");
+                var viewCanvas = view.transform.Find("canvas").gameObject;
+
+                var careerStages = Child(viewCanvas, "careerStageWindow");
+                careerStages.SetActive(false);
+                var careerStageWindow = careerStages.AddComponent<CareerStageWindow>();
+                Set(careerStageWindow, "carrerStages", Enum.GetValues(typeof(LevelData.CareerStage)).Cast<LevelData.CareerStage>().Select(stage =>
+                {
+                    var label = Child(careerStages, stage.ToString()).AddComponent<CareerStageLabel>();
+                    label.careerStage = stage;
+                    label.button = label.gameObject.AddComponent<Button>();
+                    label.button.targetGraphic = label.gameObject.AddComponent<Image>();
+                    Blanks(label);
+                    return label;
+                }).ToArray());
+                Set(careerStageWindow, "districtsView", view);
+                careerStageWindow.OnSelect = new CareerStageClickedEvent();
+                careerStageWindow.OnSelect.AddListener(view.SetCareerPointsForStage);
+                Blanks(careerStageWindow);
+
+                var levels = Child(viewCanvas, "levelDificultyWindow");
+                levels.SetActive(false);
+                var levelWindow = levels.AddComponent<LevelDificultyWindow>();
+                var customize = Child(levels, "customizeGameWindow").AddComponent<CustomizeGameWindow>();
+                Set(customize, "districtsView", view);
+                Blanks(customize);
+                Set(levelWindow, "customizeGameWindow", customize);
+                Set(levelWindow, "playMenu", playMenu);
+                Set(levelWindow, "districtsView", view);
+                Set(levelWindow, "levelDificulties", Enum.GetValues(typeof(LevelData.Dificulty)).Cast<LevelData.Dificulty>().Select(dificulty =>
+                {
+                    var label = Child(levels, dificulty.ToString()).AddComponent<LevelDificultyLabel>();
+                    label.dificulty = dificulty;
+                    label.button = label.gameObject.AddComponent<Button>();
+                    Blanks(label);
+                    return label;
+                }).ToArray());
+                Blanks(levelWindow);
+
+                Set(view, "careerStageWindow", careerStageWindow);
+                Set(view, "levelDificultyWindow", levelWindow);
+                Set(view, "playMenu", playMenu);
+                Set(view, "objectsToDeactivateWhenCampaign", new List<GameObject>());
+                Set(districts, "levelDificultyWindow", levelWindow);
+                Set(districts, "scenarioView", scenario);
+                Set(districts, "districtPanel", viewCanvas);
+                BlanksUnder(view, viewCanvas);
+                var scenarioCanvas = scenario.transform.Find("canvas").gameObject;
+                foreach (var (field, dificulty) in new[] { ("easy", LevelData.Dificulty.EASY), ("medium", LevelData.Dificulty.NORMAL), ("hard", LevelData.Dificulty.HARD) })
+                {
+                    var choice = Child(scenarioCanvas, field).AddComponent<ScenarioDifficulty>();
+                    Set(choice, "button", choice.gameObject.AddComponent<Button>());
+                    Set(choice, "dificulty", dificulty);
+                    Blanks(choice);
+                    Set(scenario, field, choice);
+                }
+                BlanksUnder(scenario, scenarioCanvas);
+            });
+        }
+
+        /// <summary>
+        /// A districts view: a RectTransform object whose canvas (shown while it is open) holds the
+        /// viewport of the districts map and the view's controls.
+        /// </summary>
+        static T DistrictsView<T>(GameObject parent, string name) where T : DistrictsViewPanel
+        {
+            var view = Child(parent, name).AddComponent<T>();
+            view.gameObject.AddComponent<RectTransform>();
+            var shown = Child(view.gameObject, "canvas");
+            shown.SetActive(false);
+            Set(view, "canvas", shown.transform);
+            var viewport = Child(shown, "districtsViewport").AddComponent<DistrictsViewport>();
+            foreach (string material in new[] { "lineMaterial", "initialLineMaterial", "foregroundMaterial" })
+                Set(viewport, material, new Material((Shader)null));
+            Set(view, "districtsViewport", viewport);
+            var areaLeftList = Child(shown, "areaLeftList").AddComponent<AreaLeftList>();
+            Blanks(areaLeftList);
+            Set(view, "areaLeftList", areaLeftList);
+            Set(view, "startBtnTooltipTriger", Child(shown, "startBtnTooltipTriger").AddComponent<TooltipTrigger>());
+            Set(view, "tooltipTrigger", Child(shown, "tooltipTrigger").AddComponent<TooltipTrigger>());
+            var startBtn = Child(shown, "startBtn");
+            Set(view, "startBtn", startBtn.AddComponent<Button>());
+            Child(startBtn, "text").AddComponent<TextMeshProUGUI>();
+            Set(view, "tabTurnOffWhenChoseDificulty", new GameObject[0]);
+            Set(view, "tabToActivateWhenChoosingDifficultyInCampaign", new GameObject[0]);
+            return view;
         }
     }
 }

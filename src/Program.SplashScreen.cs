@@ -1,3 +1,4 @@
+using com.drarezo.errorhandler;
 using com.drarezo.operator112.cameras;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.managers;
@@ -36,7 +37,9 @@ namespace com.drarezo.operator112
             Set(cameraManager, "gameCamera", gameCamera);
             Set(cameraManager, "menuCamera", menuCamera.AddComponent<CameraBase>());
             Set(cameraManager, "onsiteCamera", Child(cameras, "OnsiteCamera").AddComponent<OnsiteCamera>());
-            Set(cameraManager, "viewportCamera", viewport.AddComponent<DistrictsViewportCamera>());
+            var viewportCamera = viewport.AddComponent<DistrictsViewportCamera>();
+            Blanks(viewportCamera);
+            Set(cameraManager, "viewportCamera", viewportCamera);
             Blanks(cameraManager);
 
             var loaderObject = Root("SceneLoader");
@@ -51,18 +54,12 @@ namespace com.drarezo.operator112
             logoCanvas.AddComponent<CanvasGroup>().alpha = 0f;
             logoCanvas.SetActive(false);
             Set(logo, "canvasGroup", logoCanvas.GetComponent<CanvasGroup>());
-            var escPopUp = Child(loaderObject, "EscPopUp");
-            escPopUp.SetActive(false);
-            var options = Child(loaderObject, "OptionsPanel");
-            options.SetActive(false);
             Set(sceneLoader, "tipsLoader", tips);
             Set(sceneLoader, "logoLoader", logo);
-            Set(sceneLoader, "optionsPanel", options.AddComponent<OptionsPanel>());
-            var saveState = Child(loaderObject, "SaveButtonState").AddComponent<ButtonInteractableChange>();
-            Blanks(saveState);
-            Set(sceneLoader, "saveBtnInteractableChange", saveState);
-            sceneLoader.escPopUp = escPopUp;
+            Set(sceneLoader, "optionsPanel", BuildOptions(loaderObject));
+            BuildEscPopUp(sceneLoader);
             Blanks(sceneLoader);
+            Blanks(Root("ErrorHandler").AddComponent<ErrorHandler>());
 
             // The launcher's content sits under its (hidden) canvas; the splash plays the intro
             // once the launcher is gone. The intro video is missing art: it never gets ready, so

@@ -110,7 +110,7 @@ namespace com.drarezo.operator112.UI.menu.options
         public void ResetData()
         {
             Singleton<Config>.instance.ResetPlayerOptions();
-            LEManager.CurrentLocSet = CommonLanguages.EN_US;
+            LEManager.CurrentLocSet = Singleton<Config>.instance.playerConfig.preferredLanguage = CommonLanguages.EN_US;
             LEManager.LanguageChanged();
             AudioMixer.LoadFromConfig();
             Activate();
