@@ -1,15 +1,21 @@
+using com.drarezo.errorhandler;
 using com.drarezo.operator112.cameras;
+using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gamelogic.mails;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.common;
+using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.UI.menu;
 using com.drarezo.operator112.UI.menu.options;
 using com.drarezo.operator112.UI.menu.playMenu;
 using com.drarezo.operator112.UI.totd;
 using com.drarezo.utilities;
+using com.drarezo.utilities.achievements;
 using com.drarezo.utilities.SceneLoader;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.U2D;
 using UnityEngine.Video;
 
 namespace com.drarezo.operator112
@@ -36,14 +42,30 @@ namespace com.drarezo.operator112
             Set(cameraManager, "gameCamera", gameCamera);
             Set(cameraManager, "menuCamera", menuCamera.AddComponent<CameraBase>());
             Set(cameraManager, "onsiteCamera", Child(cameras, "OnsiteCamera").AddComponent<OnsiteCamera>());
-            Set(cameraManager, "viewportCamera", viewport.AddComponent<DistrictsViewportCamera>());
+            var viewportCamera = viewport.AddComponent<DistrictsViewportCamera>();
+            Blanks(viewportCamera);
+            Set(cameraManager, "viewportCamera", viewportCamera);
             Blanks(cameraManager);
+
+            // The shared assets and the achievements live through every scene.
+            var library = Root("ScriptableObjectLibrary").AddComponent<ScriptableObjectLibrary>();
+            library.radioMessageLibrary = Asset<RadioMessageLibrary>();
+            library.sceneTypeIcons = Asset<SceneTypeIcons>();
+            library.onsiteWorkIconDatabase = Asset<OnsiteWorkIconDatabase>(icons => Set(icons, "tooltipIcons", new SpriteAtlas()));
+            library.stringToSprite = Asset<StringToSprite>();
+            library.audioLibrary = Asset<AudioLibrary>();
+            library.mailIconLibrary = Asset<MailIconLibrary>();
+            Serialized(library);
+            Root("AchievementsManager").AddComponent<AchievementsManager>();
 
             var loaderObject = Root("SceneLoader");
             var sceneLoader = loaderObject.AddComponent<SceneLoader>();
             var tips = Child(loaderObject, "TipsLoader").AddComponent<TipsSceneLoader>();
             var tipsManager = Child(tips.gameObject, "TipsPanel").AddComponent<TipsManager>();
             Blanks(tipsManager);
+            var tipsLibrary = Asset<TipLibrary>();
+            tipsLibrary.Tips = new[] { new TipDefinition { Id = "calls" } };
+            Set(tipsManager, "tipsLibrary", tipsLibrary);
             Set(tips, "tipsPanel", tipsManager);
             Blanks(tips);
             var logo = Child(loaderObject, "LogoLoader").AddComponent<SimpleLogoLoader>();
@@ -51,18 +73,12 @@ namespace com.drarezo.operator112
             logoCanvas.AddComponent<CanvasGroup>().alpha = 0f;
             logoCanvas.SetActive(false);
             Set(logo, "canvasGroup", logoCanvas.GetComponent<CanvasGroup>());
-            var escPopUp = Child(loaderObject, "EscPopUp");
-            escPopUp.SetActive(false);
-            var options = Child(loaderObject, "OptionsPanel");
-            options.SetActive(false);
             Set(sceneLoader, "tipsLoader", tips);
             Set(sceneLoader, "logoLoader", logo);
-            Set(sceneLoader, "optionsPanel", options.AddComponent<OptionsPanel>());
-            var saveState = Child(loaderObject, "SaveButtonState").AddComponent<ButtonInteractableChange>();
-            Blanks(saveState);
-            Set(sceneLoader, "saveBtnInteractableChange", saveState);
-            sceneLoader.escPopUp = escPopUp;
+            Set(sceneLoader, "optionsPanel", BuildOptions(loaderObject));
+            BuildEscPopUp(sceneLoader);
             Blanks(sceneLoader);
+            Blanks(Root("ErrorHandler").AddComponent<ErrorHandler>());
 
             // The launcher's content sits under its (hidden) canvas; the splash plays the intro
             // once the launcher is gone. The intro video is missing art: it never gets ready, so
