@@ -225,7 +225,6 @@ namespace WebService
                 return null;
             using var reader = new StreamReader(request.InputStream, Encoding.UTF8);
             string report = reader.ReadToEnd();
-            JsonDocument.Parse(report).Dispose();
             Record("error-report-" + DateTime.UtcNow.ToString("yyyyMMdd-HHmmss") + "-" + Interlocked.Increment(ref reports) + ".json", report);
             return Encoding.UTF8.GetBytes("OK");
         }
