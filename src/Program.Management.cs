@@ -47,7 +47,9 @@ namespace com.drarezo.operator112
             ui.customGearShopPanel = Panel(ui, "customGearShopPanel");
             var gearEditor = Part<GearEditor>(ui.customGearShopPanel, "GearEditor");
             ui.predefinedSquadsPanel = List<PredefinedSquadsPanel>(ui, "predefinedSquadsPanel", "PredefinedSquadLabel");
+            // The squads are the panel shown first: it listens from the scene's start.
             ui.squadsPanel = List<SquadsPanel>(ui, "squadsPanel", "NewSquadLabel");
+            ui.squadsPanel.SetActive(true);
             ui.objectivesPanel = List<ObjectivesPanel>(ui, "objectivesPanel", null);
             ui.mailPanel = List<MailPanel>(ui, "mailPanel", null);
             ui.incidentStatsPanel = List<IncidentsPanel>(ui, "incidentStatsPanel", "IncidentsTypeCategoryLabel");
@@ -73,13 +75,12 @@ namespace com.drarezo.operator112
             Root("ProgressController").AddComponent<ProgressController>();
 
             // The in-game UI of a duty: its panel on the GameManager, the incident info with the
-            // call window, the radio bar and the map layers.
+            // call window and the radio bar.
             var inGameUI = game.GetComponent<InGameUI>();
             inGameUI.selectedUnitPanel = Part<SelectedUnitPanel>(game, "selectedUnitPanel", p => p.PrefabName = "SelectedUnitInfo");
             Fill(inGameUI);
             Set(gameManager, "incidentInfo", Part<IncidentInfo>(game, "IncidentInfo", i => Set(i, "callWindow", Part<CallWindow>(i.gameObject, "CallWindow"))));
             Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar"));
-            Set(gameManager, "mapLayers", Part<MapLayerList>(game, "MapLayerList", l => Set(l, "layerIconDatabase", Asset<LayerIconDatabase>())));
             Part<Tooltip>(ui.gameObject, "Tooltip");
 
             // The list labels, registered by name.
@@ -114,7 +115,7 @@ namespace com.drarezo.operator112
             mail.collapseCtrl.gameObject.SetActive(false);
             for (int i = 1; i <= 3; i++)
                 Host.AddPersistentListener(UiChild(mail.answersPanelRectTransform.gameObject, "mailOption" + i).AddComponent<Button>().onClick, mail, "SelectOption" + i);
-            UnityEngine.Object.FindObjectOfType<PrefabsDatabase>().PrefabsSources.Add(set);
+            Resources.FindObjectsOfTypeAll<PrefabsDatabase>()[0].PrefabsSources.Add(set);
         }
 
         // A hidden panel of the management screen.
@@ -171,21 +172,12 @@ namespace com.drarezo.operator112
             return child;
         }
 
-        // A ScriptableObject as its asset holds it: no art, its serialized classes and lists there.
-        static T Asset<T>() where T : ScriptableObject
-        {
-            var asset = ScriptableObject.CreateInstance<T>();
-            Serialized(asset, new HashSet<Type>());
-            return asset;
-        }
-
         /// <summary>
         /// A component as its scene or prefab file holds it: the references to the game's own UI
         /// components that it leaves unset are children holding such a component, filled the same
         /// way (the singletons stand on their own; the game's objects are set where the scene
-        /// sets them), object arrays are a few blank children, and what Unity's serializer never
-        /// leaves null (lists, serializable classes, strings, curves) is empty or plain; engine
-        /// references are blanks.
+        /// sets them), object arrays are a few blank children, the rest as the serializer leaves
+        /// it, and engine references are blanks.
         /// </summary>
         static void Fill(Component component, HashSet<Type> building = null)
         {
@@ -205,38 +197,14 @@ namespace com.drarezo.operator112
                     f.SetValue(component, Part(component.gameObject, f.Name, type, building));
             }
             building.Remove(component.GetType());
-            // One tooltip key a blocking reason (progress, view only, district, money): none.
+            // One tooltip key a blocking reason (progress, view only, district, money): none; a
+            // panel unfolds in a fifth of a second.
             if (component is ButtonInteractableChange)
                 Set(component, "keys", new List<string> { "", "", "", "" });
-            Serialized(component, new HashSet<Type>());
+            if (component is UiCollapse collapse)
+                collapse.expandCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.2f, 1f));
+            Serialized(component);
             Blanks(component);
-        }
-
-        static void Serialized(object target, HashSet<Type> building)
-        {
-            building.Add(target.GetType());
-            foreach (FieldInfo f in SerializedFields(target))
-            {
-                Type type = f.FieldType;
-                if (f.GetValue(target) != null)
-                    continue;
-                if (type == typeof(string))
-                    f.SetValue(target, string.Empty);
-                else if (type == typeof(AnimationCurve))
-                    f.SetValue(target, new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-                    f.SetValue(target, Activator.CreateInstance(type));
-                else if (type.IsArray)
-                    f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
-                else if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsAbstract && !building.Contains(type)
-                    && type.Assembly == typeof(Program).Assembly && type.GetConstructor(Type.EmptyTypes) != null)
-                {
-                    var value = Activator.CreateInstance(type);
-                    Serialized(value, building);
-                    f.SetValue(target, value);
-                }
-            }
-            building.Remove(target.GetType());
         }
 
         static IEnumerable<FieldInfo> SerializedFields(object target)

@@ -1,4 +1,5 @@
-// Stand-in for TMPro's TMP_InputField: keeps the text and raises its change, select and end-edit events; no keyboard editing.
+// Stand-in for TMPro's TMP_InputField: keeps the text and raises its change, select and end-edit events; no keyboard
+// editing; its caret object is made when it is first enabled.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -13,6 +14,7 @@ namespace TMPro
         public class SelectionEvent : UnityEvent<string> { }
 
         string m_Text = string.Empty;
+        TMP_SelectionCaret m_Caret;
 
         public bool isFocused { get; private set; }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
@@ -28,6 +30,18 @@ namespace TMPro
             if (value == m_Text) return;
             m_Text = value;
             if (sendCallback) onValueChanged.Invoke(value);
+        }
+
+        // As TMP does: a caret child that the layout ignores.
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (m_Caret != null) return;
+            var caret = new GameObject(name + " Input Caret", typeof(RectTransform));
+            caret.transform.SetParent(transform, false);
+            caret.transform.SetAsFirstSibling();
+            m_Caret = caret.AddComponent<TMP_SelectionCaret>();
+            caret.AddComponent<LayoutElement>().ignoreLayout = true;
         }
 
         public void ActivateInputField()
