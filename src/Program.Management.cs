@@ -27,6 +27,7 @@ namespace com.drarezo.operator112
         static void BuildManagement(GameObject game)
         {
             var gameManager = game.GetComponent<GameManager>();
+            assets.Clear();
             var prefabs = new GameObject("ManagementPrefabs");
             prefabs.SetActive(false);
 
@@ -96,12 +97,13 @@ namespace com.drarezo.operator112
                 ("MailHeadlineLabel", typeof(MailLabel)), ("ObjectiveLabel", typeof(ObjectiveLabel)),
                 ("DistrictLabel", typeof(DistrictLabel)), ("GeneralStatLabel", typeof(GeneralStatLabel)),
                 ("IncidentsTypeCategoryLabel", typeof(IncidentsTypeCategoryLabel)), ("RadioMessageLabel", typeof(RadioMessageLabel)),
-                ("OptionRadioButton", typeof(LayerLabel)), ("UnitInfo", typeof(UnitListInfo)), ("SelectedUnitInfo", typeof(SelectedUnitInfo)),
+                ("OptionRadioButton", typeof(LayerLabel)), ("UnitInfo", typeof(UnitListInfo)), ("PersonImage", typeof(PersonImage)), ("SelectedUnitInfo", typeof(SelectedUnitInfo)),
             })
             {
                 // The label is its own button, so that a click on the label's name picks it.
                 var template = UiChild(prefabs, label.name);
                 var button = template.AddComponent<Button>();
+                button.image = template.AddComponent<Image>();
                 var element = template.AddComponent(label.type);
                 if (label.type.GetField("button") is FieldInfo f && f.FieldType == typeof(Button))
                     f.SetValue(element, button);
@@ -172,12 +174,15 @@ namespace com.drarezo.operator112
             return child;
         }
 
+        // The scene's assets, one of each type.
+        static readonly Dictionary<Type, ScriptableObject> assets = new Dictionary<Type, ScriptableObject>();
+
         /// <summary>
         /// A component as its scene or prefab file holds it: the references to the game's own UI
         /// components that it leaves unset are children holding such a component, filled the same
         /// way (the singletons stand on their own; the game's objects are set where the scene
-        /// sets them), object arrays are a few blank children, the rest as the serializer leaves
-        /// it, and engine references are blanks.
+        /// sets them), its assets are the scene's assets, object arrays are a few blank children,
+        /// the rest as the serializer leaves it, and engine references are blanks.
         /// </summary>
         static void Fill(Component component, HashSet<Type> building = null)
         {
@@ -192,9 +197,15 @@ namespace com.drarezo.operator112
                     f.SetValue(component, Enumerable.Range(0, 6).Select(i => Child(component.gameObject, f.Name + i)).ToArray());
                 else if (type == typeof(Transform) || type == typeof(RectTransform))
                     f.SetValue(component, UiChild(component.gameObject, f.Name).transform);
-                else if (typeof(MonoBehaviour).IsAssignableFrom(type) && type.Namespace != null && type.Namespace.StartsWith(typeof(ManagementUI).Namespace.Replace(".management", ""))
+                else if (typeof(MonoBehaviour).IsAssignableFrom(type) && (type.Namespace == null || type.Namespace.StartsWith(typeof(ManagementUI).Namespace.Replace(".management", "")))
                     && !type.IsAbstract && !building.Contains(type) && !IsSingleton(type))
                     f.SetValue(component, Part(component.gameObject, f.Name, type, building));
+                else if (typeof(ScriptableObject).IsAssignableFrom(type) && type.Assembly == typeof(Program).Assembly && !type.IsAbstract)
+                {
+                    if (!assets.TryGetValue(type, out ScriptableObject asset))
+                        assets[type] = asset = (ScriptableObject)typeof(Program).GetMethod("Asset", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(type).Invoke(null, new object[] { null });
+                    f.SetValue(component, asset);
+                }
             }
             building.Remove(component.GetType());
             // One tooltip key a blocking reason (progress, view only, district, money): none; a
