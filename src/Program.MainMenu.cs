@@ -37,10 +37,12 @@ namespace com.drarezo.operator112
             stateManager.startOption = GameStateManager.StartOption.StartOnMainMenu;
             Root("DevConsole").AddComponent<DevConsoleCommands>();
 
-            // Popups spawn from the scene's prefab database; the options' save shows a notification.
-            var popUps = ScriptableObject.CreateInstance<PrefabsSet>();
-            popUps.Prefabs.Add(new PrefabSetItem(PopUpPanelPrefab()));
-            Root("PrefabsDatabase").AddComponent<PrefabsDatabase>().PrefabsSources.Add(popUps);
+            // Popups and the districts view's area labels spawn from the scene's prefab database;
+            // the options' save shows a notification.
+            var prefabs = ScriptableObject.CreateInstance<PrefabsSet>();
+            prefabs.Prefabs.Add(new PrefabSetItem(PopUpPanelPrefab()));
+            prefabs.Prefabs.Add(new PrefabSetItem(Tag<AreaLabel>("AreaLabel").gameObject));
+            Root("PrefabsDatabase").AddComponent<PrefabsDatabase>().PrefabsSources.Add(prefabs);
             BuildNotifications();
             Set(Root("CreditsManager").AddComponent<CreditsManager>(), "CreditsCanvase", CreditsCanvasPrefab());
 
@@ -308,99 +310,109 @@ namespace com.drarezo.operator112
         }
 
         /// <summary>
-        /// The districts panel: the districts view (campaign and free game) and the scenario view,
-        /// each showing its own canvas, with the difficulty, career stage and customize windows.
+        /// The districts panel. The districts view (campaign and free game) is found by the panel's
+        /// and the campaign buttons' look-ups at start, so its canvas is active then, its controls
+        /// faded out; it holds the career stage and difficulty windows. The scenario view shows
+        /// with the panel.
         /// </summary>
         static PlayMenuPanelDistricts BuildDistricts(GameObject panels, PlayMenu playMenu)
         {
             return Panel<PlayMenuPanelDistricts>(panels, "DistrictsPanel", (districts, content) =>
             {
-                var view = DistrictsView<DistrictsViewSelectPanel>(districts.gameObject, "DistrictsView");
-                var scenario = DistrictsView<DistrictsViewScenarioPanel>(districts.gameObject, "ScenarioView");
-                var viewCanvas = view.transform.Find("canvas").gameObject;
-
-                var careerStages = Child(viewCanvas, "careerStageWindow");
-                careerStages.SetActive(false);
-                var careerStageWindow = careerStages.AddComponent<CareerStageWindow>();
-                Set(careerStageWindow, "carrerStages", Enum.GetValues(typeof(LevelData.CareerStage)).Cast<LevelData.CareerStage>().Select(stage =>
+                var scenario = DistrictsView<DistrictsViewScenarioPanel>(content, "ScenarioView", false, (view, controls) =>
                 {
-                    var label = Child(careerStages, stage.ToString()).AddComponent<CareerStageLabel>();
-                    label.careerStage = stage;
-                    label.button = label.gameObject.AddComponent<Button>();
-                    label.button.targetGraphic = label.gameObject.AddComponent<Image>();
-                    Blanks(label);
-                    return label;
-                }).ToArray());
-                Set(careerStageWindow, "districtsView", view);
-                careerStageWindow.OnSelect = new CareerStageClickedEvent();
-                careerStageWindow.OnSelect.AddListener(view.SetCareerPointsForStage);
-                Blanks(careerStageWindow);
-
-                var levels = Child(viewCanvas, "levelDificultyWindow");
-                levels.SetActive(false);
-                var levelWindow = levels.AddComponent<LevelDificultyWindow>();
-                var customize = Child(levels, "customizeGameWindow").AddComponent<CustomizeGameWindow>();
-                Set(customize, "districtsView", view);
-                Blanks(customize);
-                Set(levelWindow, "customizeGameWindow", customize);
-                Set(levelWindow, "playMenu", playMenu);
-                Set(levelWindow, "districtsView", view);
-                Set(levelWindow, "levelDificulties", Enum.GetValues(typeof(LevelData.Dificulty)).Cast<LevelData.Dificulty>().Select(dificulty =>
+                    foreach (var (field, dificulty) in new[] { ("easy", LevelData.Dificulty.EASY), ("medium", LevelData.Dificulty.NORMAL), ("hard", LevelData.Dificulty.HARD) })
+                    {
+                        var choice = Child(controls, field).AddComponent<ScenarioDifficulty>();
+                        Set(choice, "button", choice.gameObject.AddComponent<Button>());
+                        Set(choice, "dificulty", dificulty);
+                        Blanks(choice);
+                        Set(view, field, choice);
+                    }
+                });
+                // The scenario view has no continue button.
+                Set(scenario, "continueBtn", null);
+                DistrictsView<DistrictsViewSelectPanel>(districts.gameObject, "DistrictsView", true, (view, controls) =>
                 {
-                    var label = Child(levels, dificulty.ToString()).AddComponent<LevelDificultyLabel>();
-                    label.dificulty = dificulty;
-                    label.button = label.gameObject.AddComponent<Button>();
-                    Blanks(label);
-                    return label;
-                }).ToArray());
-                Blanks(levelWindow);
+                    var shown = controls.transform.parent.gameObject;
+                    var careerStages = Child(shown, "careerStageWindow");
+                    careerStages.SetActive(false);
+                    var careerStageWindow = careerStages.AddComponent<CareerStageWindow>();
+                    Set(careerStageWindow, "carrerStages", Enum.GetValues(typeof(LevelData.CareerStage)).Cast<LevelData.CareerStage>().Select(stage =>
+                    {
+                        var label = Child(careerStages, stage.ToString()).AddComponent<CareerStageLabel>();
+                        label.careerStage = stage;
+                        label.button = label.gameObject.AddComponent<Button>();
+                        label.button.targetGraphic = label.gameObject.AddComponent<Image>();
+                        Blanks(label);
+                        return label;
+                    }).ToArray());
+                    Set(careerStageWindow, "districtsView", view);
+                    careerStageWindow.OnSelect = new CareerStageClickedEvent();
+                    careerStageWindow.OnSelect.AddListener(view.SetCareerPointsForStage);
+                    Blanks(careerStageWindow);
 
-                Set(view, "careerStageWindow", careerStageWindow);
-                Set(view, "levelDificultyWindow", levelWindow);
-                Set(view, "playMenu", playMenu);
-                Set(view, "objectsToDeactivateWhenCampaign", new List<GameObject>());
-                Set(districts, "levelDificultyWindow", levelWindow);
+                    var levels = Child(shown, "levelDificultyWindow");
+                    levels.SetActive(false);
+                    var levelWindow = levels.AddComponent<LevelDificultyWindow>();
+                    var customize = Child(levels, "customizeGameWindow").AddComponent<CustomizeGameWindow>();
+                    Set(customize, "districtsView", view);
+                    Blanks(customize);
+                    Set(levelWindow, "customizeGameWindow", customize);
+                    Set(levelWindow, "playMenu", playMenu);
+                    Set(levelWindow, "districtsView", view);
+                    Set(levelWindow, "levelDificulties", Enum.GetValues(typeof(LevelData.Dificulty)).Cast<LevelData.Dificulty>().Select(dificulty =>
+                    {
+                        var label = Child(levels, dificulty.ToString()).AddComponent<LevelDificultyLabel>();
+                        label.dificulty = dificulty;
+                        label.button = label.gameObject.AddComponent<Button>();
+                        Blanks(label);
+                        return label;
+                    }).ToArray());
+                    Blanks(levelWindow);
+
+                    Set(view, "careerStageWindow", careerStageWindow);
+                    Set(view, "levelDificultyWindow", levelWindow);
+                    Set(view, "playMenu", playMenu);
+                    Set(view, "objectsToDeactivateWhenCampaign", new List<GameObject>());
+                    Set(districts, "levelDificultyWindow", levelWindow);
+                });
                 Set(districts, "scenarioView", scenario);
-                Set(districts, "districtPanel", viewCanvas);
-                BlanksUnder(view, viewCanvas);
-                var scenarioCanvas = scenario.transform.Find("canvas").gameObject;
-                foreach (var (field, dificulty) in new[] { ("easy", LevelData.Dificulty.EASY), ("medium", LevelData.Dificulty.NORMAL), ("hard", LevelData.Dificulty.HARD) })
-                {
-                    var choice = Child(scenarioCanvas, field).AddComponent<ScenarioDifficulty>();
-                    Set(choice, "button", choice.gameObject.AddComponent<Button>());
-                    Set(choice, "dificulty", dificulty);
-                    Blanks(choice);
-                    Set(scenario, field, choice);
-                }
-                BlanksUnder(scenario, scenarioCanvas);
             });
         }
 
         /// <summary>
-        /// A districts view: a RectTransform object whose canvas (shown while it is open) holds the
-        /// viewport of the districts map and the view's controls.
+        /// A districts view: a RectTransform object whose canvas holds the viewport of the districts
+        /// map and, under a canvas group that fades them in, the view's controls.
         /// </summary>
-        static T DistrictsView<T>(GameObject parent, string name) where T : DistrictsViewPanel
+        static T DistrictsView<T>(GameObject parent, string name, bool shownAtStart, Action<T, GameObject> fill) where T : DistrictsViewPanel
         {
             var view = Child(parent, name).AddComponent<T>();
             view.gameObject.AddComponent<RectTransform>();
             var shown = Child(view.gameObject, "canvas");
-            shown.SetActive(false);
+            shown.SetActive(shownAtStart);
             Set(view, "canvas", shown.transform);
             var viewport = Child(shown, "districtsViewport").AddComponent<DistrictsViewport>();
             foreach (string material in new[] { "lineMaterial", "initialLineMaterial", "foregroundMaterial" })
                 Set(viewport, material, new Material((Shader)null));
             Set(view, "districtsViewport", viewport);
-            var areaLeftList = Child(shown, "areaLeftList").AddComponent<AreaLeftList>();
+            Set(view, "districtTagMaterial", new Material((Shader)null));
+            var controls = Child(shown, "controls").AddComponent<CanvasGroup>();
+            controls.alpha = 0f;
+            controls.interactable = false;
+            Set(view, "controls", controls);
+            var areaLeftList = Child(controls.gameObject, "areaLeftList").AddComponent<AreaLeftList>();
             Blanks(areaLeftList);
             Set(view, "areaLeftList", areaLeftList);
-            Set(view, "startBtnTooltipTriger", Child(shown, "startBtnTooltipTriger").AddComponent<TooltipTrigger>());
-            Set(view, "tooltipTrigger", Child(shown, "tooltipTrigger").AddComponent<TooltipTrigger>());
-            var startBtn = Child(shown, "startBtn");
+            Set(view, "startBtnTooltipTriger", Child(controls.gameObject, "startBtnTooltipTriger").AddComponent<TooltipTrigger>());
+            Set(view, "tooltipTrigger", Child(controls.gameObject, "tooltipTrigger").AddComponent<TooltipTrigger>());
+            var startBtn = Child(controls.gameObject, "startBtn");
             Set(view, "startBtn", startBtn.AddComponent<Button>());
             Child(startBtn, "text").AddComponent<TextMeshProUGUI>();
             Set(view, "tabTurnOffWhenChoseDificulty", new GameObject[0]);
             Set(view, "tabToActivateWhenChoosingDifficultyInCampaign", new GameObject[0]);
+            fill(view, controls.gameObject);
+            BlanksUnder(view, controls.gameObject);
             return view;
         }
     }

@@ -37,8 +37,11 @@ namespace com.drarezo.operator112
             Set(cameraManager, "gameCamera", gameCamera);
             Set(cameraManager, "menuCamera", menuCamera.AddComponent<CameraBase>());
             Set(cameraManager, "onsiteCamera", Child(cameras, "OnsiteCamera").AddComponent<OnsiteCamera>());
+            // The districts view's camera: its background picture sets the background's aspect.
             var viewportCamera = viewport.AddComponent<DistrictsViewportCamera>();
-            Blanks(viewportCamera);
+            var background = Child(viewport, "background");
+            background.AddComponent<MeshRenderer>().material = new Material((Shader)null) { mainTexture = new Texture2D(2, 1) };
+            Set(viewportCamera, "background", background);
             Set(cameraManager, "viewportCamera", viewportCamera);
             Blanks(cameraManager);
 

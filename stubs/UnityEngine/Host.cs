@@ -398,7 +398,7 @@ namespace UnityEngine
 			var srcGo = original as GameObject ?? (original as Component)?.gameObject;
 			if (srcGo == null)
 			{
-				var copy = (Object)CreateLike(original.GetType());
+				var copy = original is Material material ? new Material(material) : (Object)CreateLike(original.GetType());
 				map[original] = copy;
 				CopyFields(original, copy, map);
 				copy.name = original.name + "(Clone)";
