@@ -70,7 +70,9 @@ namespace com.drarezo.operator112
             Set(room, "blenderSettings", blends);
             Blanks(room);
 
-            Blanks(Child(canvas.gameObject, "Tooltip").AddComponent<Tooltip>());
+            var tooltip = Child(canvas.gameObject, "Tooltip");
+            tooltip.AddComponent<RectTransform>();
+            Blanks(tooltip.AddComponent<Tooltip>());
             var panels = Child(canvas.gameObject, "Panels").AddComponent<PanelContainer>();
             // Continue, Load and the continue background are hidden by their state changers.
             panels.playMenuPanel = Panel<PlayMenuPanelMain>(panels.gameObject, "MainPanel", (main, content) =>

@@ -49,6 +49,9 @@ namespace com.drarezo.operator112
             var sceneLoader = loaderObject.AddComponent<SceneLoader>();
             var tips = Child(loaderObject, "TipsLoader").AddComponent<TipsSceneLoader>();
             var tipsManager = Child(tips.gameObject, "TipsPanel").AddComponent<TipsManager>();
+            var tipsLibrary = ScriptableObject.CreateInstance<TipLibrary>();
+            tipsLibrary.Tips = new[] { new TipDefinition { Id = "dispatch" } };
+            Set(tipsManager, "tipsLibrary", tipsLibrary);
             Blanks(tipsManager);
             Set(tips, "tipsPanel", tipsManager);
             Blanks(tips);
