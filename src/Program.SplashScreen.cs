@@ -69,9 +69,6 @@ namespace com.drarezo.operator112
             tipsLibrary.Tips = new[] { new TipDefinition { Id = "dispatch" } };
             Set(tipsManager, "tipsLibrary", tipsLibrary);
             Blanks(tipsManager);
-            var tipsLibrary = Asset<TipLibrary>();
-            tipsLibrary.Tips = new[] { new TipDefinition { Id = "calls" } };
-            Set(tipsManager, "tipsLibrary", tipsLibrary);
             Set(tips, "tipsPanel", tipsManager);
             Blanks(tips);
             var logo = Child(loaderObject, "LogoLoader").AddComponent<SimpleLogoLoader>();
