@@ -21,8 +21,6 @@ using com.drarezo.utilities.workshop;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Playables;
-using UnityEngine.Timeline;
 using UnityEngine.U2D;
 using UnityEngine.UI;
 
@@ -44,7 +42,9 @@ namespace com.drarezo.operator112
             prefabs.Prefabs.Add(new PrefabSetItem(Tag<AreaLabel>("AreaLabel").gameObject));
             Root("PrefabsDatabase").AddComponent<PrefabsDatabase>().PrefabsSources.Add(prefabs);
             BuildNotifications();
-            Set(Root("CreditsManager").AddComponent<CreditsManager>(), "CreditsCanvase", CreditsCanvasPrefab());
+            var creditsOverlay = CreditsCanvas();
+            Host.RegisterPrefab("CreditsCanvas", creditsOverlay);
+            Set(Root("CreditsManager").AddComponent<CreditsManager>(), "CreditsCanvase", creditsOverlay);
 
             var menu = Root("PlayMenu");
             var playMenu = menu.AddComponent<PlayMenu>();
@@ -219,35 +219,6 @@ namespace com.drarezo.operator112
         }
 
         /// <summary>
-        /// The credits overlay, instantiated over the menu: each part plays a page timeline; the
-        /// backers' names come from StreamingAssets/Credits.
-        /// </summary>
-        static GameObject CreditsCanvasPrefab()
-        {
-            var overlay = Root("CreditsCanvas");
-            overlay.AddComponent<Canvas>();
-            var credits = Child(overlay, "Credits").AddComponent<Credits>();
-            var authors = ScriptableObject.CreateInstance<AuthorsLibrary>();
-            authors.creditPersons = new List<CreditPerson>();
-            var backers = ScriptableObject.CreateInstance<KickstartersBackersLibrary>();
-            backers.creditsRows = new List<KickstarterBackers> { new KickstarterBackers { rowTitleKey = "SPECIAL_THANKS", fileWithNames = "backers.txt" } };
-            Set(credits, "authorsLibrary", authors);
-            Set(credits, "kickstartersBackersLibrary", backers);
-            Set(credits, "personsNameRows", Enumerable.Range(1, 4).Select(i => Child(overlay, "personsNameRow" + i).AddComponent<TextMeshProUGUI>()).ToArray());
-            var page = ScriptableObject.CreateInstance<TimelineAsset>();
-            page.CreateTrack<AudioTrack>("Page").CreateClip<AudioPlayableAsset>();
-            foreach (string part in new[] { "authorsDirector", "voiceoverAuthorsDirector", "kickstarterBackersDirector", "additionalTextDirector" })
-            {
-                var director = Child(overlay, part).AddComponent<PlayableDirector>();
-                director.playableAsset = page;
-                Set(credits, part, director);
-            }
-            Blanks(credits);
-            Host.RegisterPrefab("CreditsCanvas", overlay);
-            return overlay;
-        }
-
-        /// <summary>
         /// The options panel, kept on the SceneLoader: its tabs and buttons sit under the canvas
         /// that Activate shows.
         /// </summary>
@@ -411,6 +382,10 @@ namespace com.drarezo.operator112
             var startBtn = Child(controls.gameObject, "startBtn");
             Set(view, "startBtn", startBtn.AddComponent<Button>());
             Child(startBtn, "text").AddComponent<TextMeshProUGUI>();
+            // Continue shows only while the city has a campaign autosave.
+            var continueBtn = Child(controls.gameObject, "continueBtn");
+            continueBtn.SetActive(false);
+            Set(view, "continueBtn", continueBtn.AddComponent<Button>());
             Set(view, "tabTurnOffWhenChoseDificulty", new GameObject[0]);
             Set(view, "tabToActivateWhenChoosingDifficultyInCampaign", new GameObject[0]);
             fill(view, controls.gameObject);

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using com.drarezo.operator112;
+using com.drarezo.operator112.gameStates;
+using com.drarezo.operator112.managers_;
+using LocalizationEditor;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The main menu's jobs from the start, as a player gives them: key Space, wait, clicks.
+    [Collection("Host")]
+    public class MenuTests
+    {
+        static string Start(string name, string lines, bool fresh = true)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "menu-tests", name);
+            if (fresh && Directory.Exists(dir))
+                Directory.Delete(dir, true);
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
+            Host.Reset();
+            Program.Run(new StringReader("key Space\nwait 2\n" + lines), false);
+            return dir;
+        }
+
+        // A graphics value and the language saved to the player config, the next start in that
+        // language; Reset (after its popup) brings the defaults back.
+        [Fact]
+        public void OptionsSaveToThePlayerConfigAndReset()
+        {
+            string dir = Start("options", "click optionsBtn\npick quality High\npick language Polski\nclick saveBtn\n");
+            string config = File.ReadAllText(Path.Combine(dir, "Config", "playerConfig.json"));
+            Assert.Contains("\"qualityLevel\": 2", config);
+            Assert.Contains("\"preferredLanguage\": \"pl-PL\"", config);
+
+            Start("options", "click optionsBtn\nclick resetBtn\nclick confirmationButton\nclick saveBtn\n", false);
+            Assert.Equal("en-US", LEManager.CurrentLocSet);
+            Assert.DoesNotContain("pl-PL", File.ReadAllText(Path.Combine(dir, "Config", "playerConfig.json")));
+        }
+
+        // The credits overlay shows over the menu and goes on skip, or at its end.
+        [Fact]
+        public void CreditsShowAndEnd()
+        {
+            Start("credits", "click creditsBtn\nwait 1\n");
+            Assert.NotNull(GameObject.Find("CreditsCanvas(Clone)"));
+            Assert.True(Host.Click("skipButton"));
+            Host.Frame();
+            Assert.Null(GameObject.Find("CreditsCanvas(Clone)"));
+
+            Assert.True(Host.Click("creditsBtn"));
+            Assert.True(Host.RunUntil(() => GameObject.Find("CreditsCanvas(Clone)") == null, 30 * 60));
+            Assert.NotNull(GameObject.Find("creditsBtn"));
+        }
+
+        // With no save, Continue and Load are hidden; a save that can't be read is listed and,
+        // chosen, opens the error popup; a readable one starts the game from it.
+        [Fact]
+        public void SavesAreListedAndLoaded()
+        {
+            Start("saves", "");
+            Assert.Null(GameObject.Find("continueBtn"));
+            Assert.Null(GameObject.Find("loadBtn"));
+
+            string saves = Path.Combine(Path.GetTempPath(), "menu-tests", "saves", "Saves");
+            Directory.CreateDirectory(saves);
+            File.WriteAllText(Path.Combine(saves, "Save_1.json"), "{");
+            Start("saves", "click loadBtn\nclick SavedGameTag(Clone)\n", false);
+            Assert.NotNull(GameObject.Find("PopUpPanel"));
+
+            File.WriteAllText(Path.Combine(saves, "Save_1.json"), "{\"districtsData\": {\"name\": \"Rome\"}}");
+            Start("saves", "click loadBtn\nclick SavedGameTag(Clone)\n", false);
+            Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
+            Assert.True(com.drarezo.utilities.SceneLoader.SceneLoader.instance.IsLoading);
+        }
+    }
+}
