@@ -130,6 +130,7 @@ namespace Game.Tests
                 StoryModulesConfig modules = Config.instance.devConfig.storyModulesConfig;
                 var scenario = new GameObject("scenarios").AddComponent<PlayMenuPanelScenarios>().GetScenarios().Single();
                 Assert.Equal("Ochota", scenario.districtsData.areas.Single().Name);
+                Assert.All(scenario.districtsData.stagesDistricts.Take(3), stage => Assert.Equal(scenario.districtsData.areas[0].id, stage.Single()));
                 var starts = new Dictionary<StoryModuleListData, string[]>
                 {
                     [StoryModuleListData.FromStreamingAssets(modules.freegame.StoryModulesPath)] = new[] { modules.freegame.StartModuleName }
