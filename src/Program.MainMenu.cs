@@ -163,7 +163,8 @@ namespace com.drarezo.operator112
         }
 
         /// <summary>
-        /// A list row prefab (save, scenario, city suggestion): clicked on its own Button, made once.
+        /// A list row prefab (save, scenario, city suggestion, area, story module), made once: the
+        /// row is clicked on its own Toggle or Button, and pointer events go to its handler.
         /// </summary>
         static T Tag<T>(string name) where T : MonoBehaviour
         {
@@ -172,12 +173,11 @@ namespace com.drarezo.operator112
                 return made.GetComponent<T>();
             var tag = Root(name);
             T row = tag.AddComponent<T>();
-            foreach (Component part in new Component[] { tag.AddComponent<Button>(), tag.AddComponent<OnPointerHandler>() })
-            {
-                string field = part is Button ? "button" : "onPointerHandler";
-                if (typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic) != null)
-                    Set(row, field, part);
-            }
+            const BindingFlags fields = BindingFlags.Instance | BindingFlags.NonPublic;
+            FieldInfo toggle = typeof(T).GetField("toggle", fields);
+            Component click = toggle != null ? tag.AddComponent<Toggle>() : (Component)tag.AddComponent<Button>();
+            (toggle ?? typeof(T).GetField("button", fields))?.SetValue(row, click);
+            typeof(T).GetField("onPointerHandler", fields)?.SetValue(row, tag.AddComponent<OnPointerHandler>());
             Blanks(row);
             Host.RegisterPrefab(name, tag);
             return row;
@@ -329,7 +329,8 @@ namespace com.drarezo.operator112
                     levels.SetActive(false);
                     var levelWindow = levels.AddComponent<LevelDificultyWindow>();
                     var customize = Child(levels, "customizeGameWindow").AddComponent<CustomizeGameWindow>();
-                    Set(customize, "districtsView", view);
+                Set(customize, "districtsView", view);
+                    Set(customize, "eventLabel", Tag<EventLabel>("EventLabel"));
                     Blanks(customize);
                     Set(levelWindow, "customizeGameWindow", customize);
                     Set(levelWindow, "playMenu", playMenu);

@@ -74,5 +74,23 @@ namespace Game.Tests
             Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
             Assert.True(com.drarezo.utilities.SceneLoader.SceneLoader.instance.IsLoading);
         }
+
+        // A campaign city opens its districts view; Start, then a difficulty, starts the campaign:
+        // the state is management and the tips loader loads the gameplay scene.
+        [Fact]
+        public void CampaignCityStartsTheGame()
+        {
+            Start("campaign", "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\n");
+            Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
+            Assert.True(com.drarezo.utilities.SceneLoader.SceneLoader.instance.IsLoading);
+        }
+
+        // The shipped scenario is listed; chosen with a difficulty, it starts.
+        [Fact]
+        public void ScenariosAreListedAndStart()
+        {
+            Start("scenarios", "click scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick medium\nclick startBtn\n");
+            Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
+        }
     }
 }
