@@ -21,8 +21,6 @@ using com.drarezo.utilities.workshop;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Playables;
-using UnityEngine.Timeline;
 using UnityEngine.U2D;
 using UnityEngine.UI;
 
@@ -44,7 +42,9 @@ namespace com.drarezo.operator112
             prefabs.Prefabs.Add(new PrefabSetItem(Tag<AreaLabel>("AreaLabel").gameObject));
             Root("PrefabsDatabase").AddComponent<PrefabsDatabase>().PrefabsSources.Add(prefabs);
             BuildNotifications();
-            Set(Root("CreditsManager").AddComponent<CreditsManager>(), "CreditsCanvase", CreditsCanvasPrefab());
+            var creditsOverlay = CreditsCanvas();
+            Host.RegisterPrefab("CreditsCanvas", creditsOverlay);
+            Set(Root("CreditsManager").AddComponent<CreditsManager>(), "CreditsCanvase", creditsOverlay);
 
             var menu = Root("PlayMenu");
             var playMenu = menu.AddComponent<PlayMenu>();
@@ -163,7 +163,8 @@ namespace com.drarezo.operator112
         }
 
         /// <summary>
-        /// A list row prefab (save, scenario, city suggestion): clicked on its own Button, made once.
+        /// A list row prefab (save, scenario, city suggestion, area, story module), made once: the
+        /// row is clicked on its own Toggle or Button, and pointer events go to its handler.
         /// </summary>
         static T Tag<T>(string name) where T : MonoBehaviour
         {
@@ -172,12 +173,11 @@ namespace com.drarezo.operator112
                 return made.GetComponent<T>();
             var tag = Root(name);
             T row = tag.AddComponent<T>();
-            foreach (Component part in new Component[] { tag.AddComponent<Button>(), tag.AddComponent<OnPointerHandler>() })
-            {
-                string field = part is Button ? "button" : "onPointerHandler";
-                if (typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic) != null)
-                    Set(row, field, part);
-            }
+            const BindingFlags fields = BindingFlags.Instance | BindingFlags.NonPublic;
+            FieldInfo toggle = typeof(T).GetField("toggle", fields);
+            Component click = toggle != null ? tag.AddComponent<Toggle>() : (Component)tag.AddComponent<Button>();
+            (toggle ?? typeof(T).GetField("button", fields))?.SetValue(row, click);
+            typeof(T).GetField("onPointerHandler", fields)?.SetValue(row, tag.AddComponent<OnPointerHandler>());
             Blanks(row);
             Host.RegisterPrefab(name, tag);
             return row;
@@ -216,35 +216,6 @@ namespace com.drarezo.operator112
             Set(notifications, "config", config);
             Set(notifications, "exec", notifications.gameObject.AddComponent<TaskExecuter>());
             Blanks(notifications);
-        }
-
-        /// <summary>
-        /// The credits overlay, instantiated over the menu: each part plays a page timeline; the
-        /// backers' names come from StreamingAssets/Credits.
-        /// </summary>
-        static GameObject CreditsCanvasPrefab()
-        {
-            var overlay = Root("CreditsCanvas");
-            overlay.AddComponent<Canvas>();
-            var credits = Child(overlay, "Credits").AddComponent<Credits>();
-            var authors = ScriptableObject.CreateInstance<AuthorsLibrary>();
-            authors.creditPersons = new List<CreditPerson>();
-            var backers = ScriptableObject.CreateInstance<KickstartersBackersLibrary>();
-            backers.creditsRows = new List<KickstarterBackers> { new KickstarterBackers { rowTitleKey = "SPECIAL_THANKS", fileWithNames = "backers.txt" } };
-            Set(credits, "authorsLibrary", authors);
-            Set(credits, "kickstartersBackersLibrary", backers);
-            Set(credits, "personsNameRows", Enumerable.Range(1, 4).Select(i => Child(overlay, "personsNameRow" + i).AddComponent<TextMeshProUGUI>()).ToArray());
-            var page = ScriptableObject.CreateInstance<TimelineAsset>();
-            page.CreateTrack<AudioTrack>("Page").CreateClip<AudioPlayableAsset>();
-            foreach (string part in new[] { "authorsDirector", "voiceoverAuthorsDirector", "kickstarterBackersDirector", "additionalTextDirector" })
-            {
-                var director = Child(overlay, part).AddComponent<PlayableDirector>();
-                director.playableAsset = page;
-                Set(credits, part, director);
-            }
-            Blanks(credits);
-            Host.RegisterPrefab("CreditsCanvas", overlay);
-            return overlay;
         }
 
         /// <summary>
@@ -358,7 +329,8 @@ namespace com.drarezo.operator112
                     levels.SetActive(false);
                     var levelWindow = levels.AddComponent<LevelDificultyWindow>();
                     var customize = Child(levels, "customizeGameWindow").AddComponent<CustomizeGameWindow>();
-                    Set(customize, "districtsView", view);
+                Set(customize, "districtsView", view);
+                    Set(customize, "eventLabel", Tag<EventLabel>("EventLabel"));
                     Blanks(customize);
                     Set(levelWindow, "customizeGameWindow", customize);
                     Set(levelWindow, "playMenu", playMenu);
@@ -411,6 +383,10 @@ namespace com.drarezo.operator112
             var startBtn = Child(controls.gameObject, "startBtn");
             Set(view, "startBtn", startBtn.AddComponent<Button>());
             Child(startBtn, "text").AddComponent<TextMeshProUGUI>();
+            // Continue shows only while the city has a campaign autosave.
+            var continueBtn = Child(controls.gameObject, "continueBtn");
+            continueBtn.SetActive(false);
+            Set(view, "continueBtn", continueBtn.AddComponent<Button>());
             Set(view, "tabTurnOffWhenChoseDificulty", new GameObject[0]);
             Set(view, "tabToActivateWhenChoosingDifficultyInCampaign", new GameObject[0]);
             fill(view, controls.gameObject);
