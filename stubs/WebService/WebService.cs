@@ -28,8 +28,8 @@ namespace WebService
         static int reports;
         static readonly JsonSerializerOptions plain = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-        public static string DataPath = Environment.GetEnvironmentVariable("WEBSERVICE_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "webservice");
-        public static string IpCity = Environment.GetEnvironmentVariable("WEBSERVICE_IP_CITY") ?? "Warsaw";
+        static readonly string DataPath = Environment.GetEnvironmentVariable("WEBSERVICE_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "webservice");
+        static readonly string IpCity = Environment.GetEnvironmentVariable("WEBSERVICE_IP_CITY") ?? "Warsaw";
 
         public static int Main(string[] args)
         {
