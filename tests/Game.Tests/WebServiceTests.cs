@@ -22,10 +22,7 @@ namespace Game.Tests
     {
         public WebServiceTests()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "webservice-tests");
-            if (Directory.Exists(dir))
-                Directory.Delete(dir, true);
-            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "webservice-tests-" + Environment.ProcessId));
             WebService.Server.WriteDevConfig(WebService.Server.Start(0));
             Host.Reset();
             Config.instance.Reload();
@@ -96,7 +93,9 @@ namespace Game.Tests
 
             CityTileMap.END_THREADS = false;
             var loaded = new CityTileMap.LoadedData<CityData>();
-            var loader = new DataLoaderAsync(map, start, DataLoader.DataFormat.JSON, new DataLoadStrategy(DataLoader.DataFormat.JSON, loaded));
+            var strategy = new DataLoadStrategy(DataLoader.DataFormat.JSON, loaded);
+            File.Delete(strategy.FilePathDisk(start));
+            var loader = new DataLoaderAsync(map, start, DataLoader.DataFormat.JSON, strategy);
             map.StartCoroutine(loader.Load());
             RunUntil(() => loader.IsDone);
             Assert.Equal("fromServer", loaded.analyticsLabel);
