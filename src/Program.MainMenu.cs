@@ -21,8 +21,6 @@ using com.drarezo.utilities.workshop;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Playables;
-using UnityEngine.Timeline;
 using UnityEngine.U2D;
 using UnityEngine.UI;
 
@@ -37,12 +35,16 @@ namespace com.drarezo.operator112
             stateManager.startOption = GameStateManager.StartOption.StartOnMainMenu;
             Root("DevConsole").AddComponent<DevConsoleCommands>();
 
-            // Popups spawn from the scene's prefab database; the options' save shows a notification.
-            var popUps = ScriptableObject.CreateInstance<PrefabsSet>();
-            popUps.Prefabs.Add(new PrefabSetItem(PopUpPanelPrefab()));
-            Root("PrefabsDatabase").AddComponent<PrefabsDatabase>().PrefabsSources.Add(popUps);
+            // Popups and the districts view's area labels spawn from the scene's prefab database;
+            // the options' save shows a notification.
+            var prefabs = ScriptableObject.CreateInstance<PrefabsSet>();
+            prefabs.Prefabs.Add(new PrefabSetItem(PopUpPanelPrefab()));
+            prefabs.Prefabs.Add(new PrefabSetItem(Tag<AreaLabel>("AreaLabel").gameObject));
+            Root("PrefabsDatabase").AddComponent<PrefabsDatabase>().PrefabsSources.Add(prefabs);
             BuildNotifications();
-            Set(Root("CreditsManager").AddComponent<CreditsManager>(), "CreditsCanvase", CreditsCanvasPrefab());
+            var creditsOverlay = CreditsCanvas();
+            Host.RegisterPrefab("CreditsCanvas", creditsOverlay);
+            Set(Root("CreditsManager").AddComponent<CreditsManager>(), "CreditsCanvase", creditsOverlay);
 
             var menu = Root("PlayMenu");
             var playMenu = menu.AddComponent<PlayMenu>();
@@ -68,7 +70,9 @@ namespace com.drarezo.operator112
             Set(room, "blenderSettings", blends);
             Blanks(room);
 
-            Blanks(Child(canvas.gameObject, "Tooltip").AddComponent<Tooltip>());
+            var tooltip = Child(canvas.gameObject, "Tooltip");
+            tooltip.AddComponent<RectTransform>();
+            Blanks(tooltip.AddComponent<Tooltip>());
             var panels = Child(canvas.gameObject, "Panels").AddComponent<PanelContainer>();
             // Continue, Load and the continue background are hidden by their state changers.
             panels.playMenuPanel = Panel<PlayMenuPanelMain>(panels.gameObject, "MainPanel", (main, content) =>
@@ -159,7 +163,8 @@ namespace com.drarezo.operator112
         }
 
         /// <summary>
-        /// A list row prefab (save, scenario, city suggestion): clicked on its own Button, made once.
+        /// A list row prefab (save, scenario, city suggestion, area, story module), made once: the
+        /// row is clicked on its own Toggle or Button, and pointer events go to its handler.
         /// </summary>
         static T Tag<T>(string name) where T : MonoBehaviour
         {
@@ -168,12 +173,11 @@ namespace com.drarezo.operator112
                 return made.GetComponent<T>();
             var tag = Root(name);
             T row = tag.AddComponent<T>();
-            foreach (Component part in new Component[] { tag.AddComponent<Button>(), tag.AddComponent<OnPointerHandler>() })
-            {
-                string field = part is Button ? "button" : "onPointerHandler";
-                if (typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic) != null)
-                    Set(row, field, part);
-            }
+            const BindingFlags fields = BindingFlags.Instance | BindingFlags.NonPublic;
+            FieldInfo toggle = typeof(T).GetField("toggle", fields);
+            Component click = toggle != null ? tag.AddComponent<Toggle>() : (Component)tag.AddComponent<Button>();
+            (toggle ?? typeof(T).GetField("button", fields))?.SetValue(row, click);
+            typeof(T).GetField("onPointerHandler", fields)?.SetValue(row, tag.AddComponent<OnPointerHandler>());
             Blanks(row);
             Host.RegisterPrefab(name, tag);
             return row;
@@ -212,35 +216,6 @@ namespace com.drarezo.operator112
             Set(notifications, "config", config);
             Set(notifications, "exec", notifications.gameObject.AddComponent<TaskExecuter>());
             Blanks(notifications);
-        }
-
-        /// <summary>
-        /// The credits overlay, instantiated over the menu: each part plays a page timeline; the
-        /// backers' names come from StreamingAssets/Credits.
-        /// </summary>
-        static GameObject CreditsCanvasPrefab()
-        {
-            var overlay = Root("CreditsCanvas");
-            overlay.AddComponent<Canvas>();
-            var credits = Child(overlay, "Credits").AddComponent<Credits>();
-            var authors = ScriptableObject.CreateInstance<AuthorsLibrary>();
-            authors.creditPersons = new List<CreditPerson>();
-            var backers = ScriptableObject.CreateInstance<KickstartersBackersLibrary>();
-            backers.creditsRows = new List<KickstarterBackers> { new KickstarterBackers { rowTitleKey = "SPECIAL_THANKS", fileWithNames = "backers.txt" } };
-            Set(credits, "authorsLibrary", authors);
-            Set(credits, "kickstartersBackersLibrary", backers);
-            Set(credits, "personsNameRows", Enumerable.Range(1, 4).Select(i => Child(overlay, "personsNameRow" + i).AddComponent<TextMeshProUGUI>()).ToArray());
-            var page = ScriptableObject.CreateInstance<TimelineAsset>();
-            page.CreateTrack<AudioTrack>("Page").CreateClip<AudioPlayableAsset>();
-            foreach (string part in new[] { "authorsDirector", "voiceoverAuthorsDirector", "kickstarterBackersDirector", "additionalTextDirector" })
-            {
-                var director = Child(overlay, part).AddComponent<PlayableDirector>();
-                director.playableAsset = page;
-                Set(credits, part, director);
-            }
-            Blanks(credits);
-            Host.RegisterPrefab("CreditsCanvas", overlay);
-            return overlay;
         }
 
         /// <summary>
@@ -308,99 +283,114 @@ namespace com.drarezo.operator112
         }
 
         /// <summary>
-        /// The districts panel: the districts view (campaign and free game) and the scenario view,
-        /// each showing its own canvas, with the difficulty, career stage and customize windows.
+        /// The districts panel. The districts view (campaign and free game) is found by the panel's
+        /// and the campaign buttons' look-ups at start, so its canvas is active then, its controls
+        /// faded out; it holds the career stage and difficulty windows. The scenario view shows
+        /// with the panel.
         /// </summary>
         static PlayMenuPanelDistricts BuildDistricts(GameObject panels, PlayMenu playMenu)
         {
             return Panel<PlayMenuPanelDistricts>(panels, "DistrictsPanel", (districts, content) =>
             {
-                var view = DistrictsView<DistrictsViewSelectPanel>(districts.gameObject, "DistrictsView");
-                var scenario = DistrictsView<DistrictsViewScenarioPanel>(districts.gameObject, "ScenarioView");
-                var viewCanvas = view.transform.Find("canvas").gameObject;
-
-                var careerStages = Child(viewCanvas, "careerStageWindow");
-                careerStages.SetActive(false);
-                var careerStageWindow = careerStages.AddComponent<CareerStageWindow>();
-                Set(careerStageWindow, "carrerStages", Enum.GetValues(typeof(LevelData.CareerStage)).Cast<LevelData.CareerStage>().Select(stage =>
+                var scenario = DistrictsView<DistrictsViewScenarioPanel>(content, "ScenarioView", false, (view, controls) =>
                 {
-                    var label = Child(careerStages, stage.ToString()).AddComponent<CareerStageLabel>();
-                    label.careerStage = stage;
-                    label.button = label.gameObject.AddComponent<Button>();
-                    label.button.targetGraphic = label.gameObject.AddComponent<Image>();
-                    Blanks(label);
-                    return label;
-                }).ToArray());
-                Set(careerStageWindow, "districtsView", view);
-                careerStageWindow.OnSelect = new CareerStageClickedEvent();
-                careerStageWindow.OnSelect.AddListener(view.SetCareerPointsForStage);
-                Blanks(careerStageWindow);
+                    foreach (var (field, dificulty) in new[] { ("easy", LevelData.Dificulty.EASY), ("medium", LevelData.Dificulty.NORMAL), ("hard", LevelData.Dificulty.HARD) })
+                    {
+                        var choice = Child(controls, field).AddComponent<ScenarioDifficulty>();
+                        Set(choice, "button", choice.gameObject.AddComponent<Button>());
+                        Set(choice, "dificulty", dificulty);
+                        Blanks(choice);
+                        Set(view, field, choice);
+                    }
+                });
+                // The scenario view has no continue button.
+                Set(scenario, "continueBtn", null);
+                DistrictsView<DistrictsViewSelectPanel>(districts.gameObject, "DistrictsView", true, (view, controls) =>
+                {
+                    var shown = controls.transform.parent.gameObject;
+                    var careerStages = Child(shown, "careerStageWindow");
+                    careerStages.SetActive(false);
+                    var careerStageWindow = careerStages.AddComponent<CareerStageWindow>();
+                    Set(careerStageWindow, "carrerStages", Enum.GetValues(typeof(LevelData.CareerStage)).Cast<LevelData.CareerStage>().Select(stage =>
+                    {
+                        var label = Child(careerStages, stage.ToString()).AddComponent<CareerStageLabel>();
+                        label.careerStage = stage;
+                        label.button = label.gameObject.AddComponent<Button>();
+                        label.button.targetGraphic = label.gameObject.AddComponent<Image>();
+                        Blanks(label);
+                        return label;
+                    }).ToArray());
+                    Set(careerStageWindow, "districtsView", view);
+                    careerStageWindow.OnSelect = new CareerStageClickedEvent();
+                    careerStageWindow.OnSelect.AddListener(view.SetCareerPointsForStage);
+                    Blanks(careerStageWindow);
 
-                var levels = Child(viewCanvas, "levelDificultyWindow");
-                levels.SetActive(false);
-                var levelWindow = levels.AddComponent<LevelDificultyWindow>();
-                var customize = Child(levels, "customizeGameWindow").AddComponent<CustomizeGameWindow>();
+                    var levels = Child(shown, "levelDificultyWindow");
+                    levels.SetActive(false);
+                    var levelWindow = levels.AddComponent<LevelDificultyWindow>();
+                    var customize = Child(levels, "customizeGameWindow").AddComponent<CustomizeGameWindow>();
                 Set(customize, "districtsView", view);
-                Blanks(customize);
-                Set(levelWindow, "customizeGameWindow", customize);
-                Set(levelWindow, "playMenu", playMenu);
-                Set(levelWindow, "districtsView", view);
-                Set(levelWindow, "levelDificulties", Enum.GetValues(typeof(LevelData.Dificulty)).Cast<LevelData.Dificulty>().Select(dificulty =>
-                {
-                    var label = Child(levels, dificulty.ToString()).AddComponent<LevelDificultyLabel>();
-                    label.dificulty = dificulty;
-                    label.button = label.gameObject.AddComponent<Button>();
-                    Blanks(label);
-                    return label;
-                }).ToArray());
-                Blanks(levelWindow);
+                    Set(customize, "eventLabel", Tag<EventLabel>("EventLabel"));
+                    Blanks(customize);
+                    Set(levelWindow, "customizeGameWindow", customize);
+                    Set(levelWindow, "playMenu", playMenu);
+                    Set(levelWindow, "districtsView", view);
+                    Set(levelWindow, "levelDificulties", Enum.GetValues(typeof(LevelData.Dificulty)).Cast<LevelData.Dificulty>().Select(dificulty =>
+                    {
+                        var label = Child(levels, dificulty.ToString()).AddComponent<LevelDificultyLabel>();
+                        label.dificulty = dificulty;
+                        label.button = label.gameObject.AddComponent<Button>();
+                        Blanks(label);
+                        return label;
+                    }).ToArray());
+                    Blanks(levelWindow);
 
-                Set(view, "careerStageWindow", careerStageWindow);
-                Set(view, "levelDificultyWindow", levelWindow);
-                Set(view, "playMenu", playMenu);
-                Set(view, "objectsToDeactivateWhenCampaign", new List<GameObject>());
-                Set(districts, "levelDificultyWindow", levelWindow);
+                    Set(view, "careerStageWindow", careerStageWindow);
+                    Set(view, "levelDificultyWindow", levelWindow);
+                    Set(view, "playMenu", playMenu);
+                    Set(view, "objectsToDeactivateWhenCampaign", new List<GameObject>());
+                    Set(districts, "levelDificultyWindow", levelWindow);
+                });
                 Set(districts, "scenarioView", scenario);
-                Set(districts, "districtPanel", viewCanvas);
-                BlanksUnder(view, viewCanvas);
-                var scenarioCanvas = scenario.transform.Find("canvas").gameObject;
-                foreach (var (field, dificulty) in new[] { ("easy", LevelData.Dificulty.EASY), ("medium", LevelData.Dificulty.NORMAL), ("hard", LevelData.Dificulty.HARD) })
-                {
-                    var choice = Child(scenarioCanvas, field).AddComponent<ScenarioDifficulty>();
-                    Set(choice, "button", choice.gameObject.AddComponent<Button>());
-                    Set(choice, "dificulty", dificulty);
-                    Blanks(choice);
-                    Set(scenario, field, choice);
-                }
-                BlanksUnder(scenario, scenarioCanvas);
             });
         }
 
         /// <summary>
-        /// A districts view: a RectTransform object whose canvas (shown while it is open) holds the
-        /// viewport of the districts map and the view's controls.
+        /// A districts view: a RectTransform object whose canvas holds the viewport of the districts
+        /// map and, under a canvas group that fades them in, the view's controls.
         /// </summary>
-        static T DistrictsView<T>(GameObject parent, string name) where T : DistrictsViewPanel
+        static T DistrictsView<T>(GameObject parent, string name, bool shownAtStart, Action<T, GameObject> fill) where T : DistrictsViewPanel
         {
             var view = Child(parent, name).AddComponent<T>();
             view.gameObject.AddComponent<RectTransform>();
             var shown = Child(view.gameObject, "canvas");
-            shown.SetActive(false);
+            shown.SetActive(shownAtStart);
             Set(view, "canvas", shown.transform);
             var viewport = Child(shown, "districtsViewport").AddComponent<DistrictsViewport>();
             foreach (string material in new[] { "lineMaterial", "initialLineMaterial", "foregroundMaterial" })
                 Set(viewport, material, new Material((Shader)null));
             Set(view, "districtsViewport", viewport);
-            var areaLeftList = Child(shown, "areaLeftList").AddComponent<AreaLeftList>();
+            Set(view, "districtTagMaterial", new Material((Shader)null));
+            var controls = Child(shown, "controls").AddComponent<CanvasGroup>();
+            controls.alpha = 0f;
+            controls.interactable = false;
+            Set(view, "controls", controls);
+            var areaLeftList = Child(controls.gameObject, "areaLeftList").AddComponent<AreaLeftList>();
             Blanks(areaLeftList);
             Set(view, "areaLeftList", areaLeftList);
-            Set(view, "startBtnTooltipTriger", Child(shown, "startBtnTooltipTriger").AddComponent<TooltipTrigger>());
-            Set(view, "tooltipTrigger", Child(shown, "tooltipTrigger").AddComponent<TooltipTrigger>());
-            var startBtn = Child(shown, "startBtn");
+            Set(view, "startBtnTooltipTriger", Child(controls.gameObject, "startBtnTooltipTriger").AddComponent<TooltipTrigger>());
+            Set(view, "tooltipTrigger", Child(controls.gameObject, "tooltipTrigger").AddComponent<TooltipTrigger>());
+            var startBtn = Child(controls.gameObject, "startBtn");
             Set(view, "startBtn", startBtn.AddComponent<Button>());
             Child(startBtn, "text").AddComponent<TextMeshProUGUI>();
+            // Continue shows only while the city has a campaign autosave.
+            var continueBtn = Child(controls.gameObject, "continueBtn");
+            continueBtn.SetActive(false);
+            Set(view, "continueBtn", continueBtn.AddComponent<Button>());
             Set(view, "tabTurnOffWhenChoseDificulty", new GameObject[0]);
             Set(view, "tabToActivateWhenChoosingDifficultyInCampaign", new GameObject[0]);
+            fill(view, controls.gameObject);
+            BlanksUnder(view, controls.gameObject);
             return view;
         }
     }

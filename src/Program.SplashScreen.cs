@@ -42,8 +42,11 @@ namespace com.drarezo.operator112
             Set(cameraManager, "gameCamera", gameCamera);
             Set(cameraManager, "menuCamera", menuCamera.AddComponent<CameraBase>());
             Set(cameraManager, "onsiteCamera", Child(cameras, "OnsiteCamera").AddComponent<OnsiteCamera>());
+            // The districts view's camera: its background picture sets the background's aspect.
             var viewportCamera = viewport.AddComponent<DistrictsViewportCamera>();
-            Blanks(viewportCamera);
+            var background = Child(viewport, "background");
+            background.AddComponent<MeshRenderer>().material = new Material((Shader)null) { mainTexture = new Texture2D(2, 1) };
+            Set(viewportCamera, "background", background);
             Set(cameraManager, "viewportCamera", viewportCamera);
             Blanks(cameraManager);
 
@@ -62,10 +65,10 @@ namespace com.drarezo.operator112
             var sceneLoader = loaderObject.AddComponent<SceneLoader>();
             var tips = Child(loaderObject, "TipsLoader").AddComponent<TipsSceneLoader>();
             var tipsManager = Child(tips.gameObject, "TipsPanel").AddComponent<TipsManager>();
-            Blanks(tipsManager);
-            var tipsLibrary = Asset<TipLibrary>();
-            tipsLibrary.Tips = new[] { new TipDefinition { Id = "calls" } };
+            var tipsLibrary = ScriptableObject.CreateInstance<TipLibrary>();
+            tipsLibrary.Tips = new[] { new TipDefinition { Id = "dispatch" } };
             Set(tipsManager, "tipsLibrary", tipsLibrary);
+            Blanks(tipsManager);
             Set(tips, "tipsPanel", tipsManager);
             Blanks(tips);
             var logo = Child(loaderObject, "LogoLoader").AddComponent<SimpleLogoLoader>();
