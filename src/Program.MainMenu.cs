@@ -124,6 +124,7 @@ namespace com.drarezo.operator112
                 uploader.infoPanel.uploader = Child(content, "ModUploader").AddComponent<ModUploader>();
                 foreach (Component part in new Component[] { uploader.modsList, uploader.infoPanel, uploader.infoPanel.uploader, uploader })
                     Blanks(part);
+                BuildInstalledMods(content);
             });
 
             Set(playMenu, "panels", panels);

@@ -81,7 +81,7 @@ namespace com.drarezo.operator112
             Set(sceneLoader, "optionsPanel", BuildOptions(loaderObject));
             BuildEscPopUp(sceneLoader);
             Blanks(sceneLoader);
-            Blanks(Root("ErrorHandler").AddComponent<ErrorHandler>());
+            BuildErrorReport(Root("ErrorHandler").AddComponent<ErrorHandler>());
 
             // The launcher's content sits under its (hidden) canvas; the splash plays the intro
             // once the launcher is gone. The intro video is missing art: it never gets ready, so

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using com.drarezo.utilities.workshop.mods;
 using UnityEngine;
 
 namespace LocalizationEditor
@@ -200,19 +202,34 @@ namespace LocalizationEditor
             return text;
         }
 
+        /// <summary>
+        /// The shipped folder, then the LANGUAGES folders of the enabled mods: a mod's file adds a
+        /// language, or texts to a language of the same code.
+        /// </summary>
+        private static List<string> Folders()
+        {
+            List<string> folders = new List<string> { LanguagesFolder };
+            folders.AddRange(ModsLoader.GetModsOfType(ModType.LANGUAGES).Select(d => d.FullName));
+            return folders;
+        }
+
         private static string GetFilePath(string code)
         {
-            return Path.Combine(LanguagesFolder, code + ".txt");
+            string path = Folders().Select(f => Path.Combine(f, code + ".txt")).FirstOrDefault(File.Exists);
+            return path ?? Path.Combine(LanguagesFolder, code + ".txt");
         }
 
         private static Dictionary<string, string> LoadLanguage(string code)
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
-            Merge(result, GetFilePath(code));
-            if (Directory.Exists(LanguagesFolder))
+            foreach (string folder in Folders().Where(Directory.Exists))
             {
+                if (File.Exists(Path.Combine(folder, code + ".txt")))
+                {
+                    Merge(result, Path.Combine(folder, code + ".txt"));
+                }
                 // The importer's merge files (<prefix>-<code>.txt) add to the language.
-                string[] parts = Directory.GetFiles(LanguagesFolder, "*-" + code + ".txt");
+                string[] parts = Directory.GetFiles(folder, "*-" + code + ".txt");
                 Array.Sort(parts, StringComparer.Ordinal);
                 foreach (string part in parts)
                 {
@@ -248,11 +265,7 @@ namespace LocalizationEditor
         private static List<LanguageFile> FindLanguageFiles()
         {
             List<LanguageFile> result = new List<LanguageFile>();
-            if (!Directory.Exists(LanguagesFolder))
-            {
-                return result;
-            }
-            string[] paths = Directory.GetFiles(LanguagesFolder, "*.txt");
+            string[] paths = Folders().Where(Directory.Exists).SelectMany(f => Directory.GetFiles(f, "*.txt")).ToArray();
             HashSet<string> codes = new HashSet<string>();
             foreach (string path in paths)
             {
