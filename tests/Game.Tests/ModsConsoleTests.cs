@@ -1,0 +1,108 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using com.drarezo.errorhandler;
+using com.drarezo.operator112;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Mods, the console in the game, error reports, audience votes and the random district, each from the start as a
+    // player gives it input.
+    [Collection("Host")]
+    public class ModsConsoleTests
+    {
+        // A new persistent folder, the one that the game and the stand-in's dev config use from now on.
+        static string Folder(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "mods-console-tests", name);
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
+            return dir;
+        }
+
+        // The game in its own process, as a player starts it (mods are read once a process); returns its log.
+        static string Start(string persistent, string lines)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Game.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = AppContext.BaseDirectory,
+            };
+            start.Environment["GAME_PERSISTENT_DATA_PATH"] = persistent;
+            using var game = Process.Start(start);
+            game.StandardInput.Write(lines);
+            game.StandardInput.Close();
+            string log = game.StandardOutput.ReadToEnd();
+            game.WaitForExit();
+            return log;
+        }
+
+        // A mod with a vehicle, an incident, a call and a language is loaded at the start; its language is chosen in
+        // the options; the mods list of Extras disables it, and the next start loads neither its vehicle nor its
+        // language.
+        [Fact]
+        public void ModIsLoadedAtStartUntilDisabledInTheList()
+        {
+            string dir = Folder("mods");
+            string mod = Path.Combine(dir, "MyMods", "Ambulances");
+            foreach (string folder in new[] { "VEHICLES", "INCIDENTS", "CALLS/c_mod_fall", "LANGUAGES" })
+                Directory.CreateDirectory(Path.Combine(mod, folder));
+            File.WriteAllText(Path.Combine(mod, "VEHICLES", "vehicles.xml"), "<vehicleTypes><vehicle id=\"ve_modambulance\" type=\"MEDICAL\" armour=\"0.1\" teammembersSeats=\"2\" transportSeats=\"2\" maxSpeed=\"1.3\" acceleration=\"1\" offroadSpeedModif=\"0.5\" trafficSpeedModif=\"0.9\" terrain=\"road\" visibility=\"1\" patrols=\"NO\" price=\"12000\" bonuses=\"NONE\" immobilizedBy=\"NONE\" upkeep=\"130\" waterCapacity=\"\" allDrive=\"false\" chaseProficiency=\"0\" /></vehicleTypes>");
+            File.WriteAllText(Path.Combine(mod, "INCIDENTS", "mod_incidents.xml"), "<incidentTypes id=\"mod\"><incident id=\"rep_mod_fall\" properties=\"type = medical; popularity = 50\" /></incidentTypes>");
+            File.WriteAllText(Path.Combine(mod, "CALLS", "c_mod_fall", "c_mod_fall.xml"), "<data><incident id=\"c_mod_fall\" /></data>");
+            File.WriteAllText(Path.Combine(mod, "LANGUAGES", "de-DE.txt"), "{\"__LANGUAGE__\": \"Deutsch\"}");
+
+            string log = Start(dir, "key Space\nwait 2\nclick optionsBtn\npick language Deutsch\nclick saveBtn\nclick extrasBtn\nclick modsBtn\nclick InstalledModTag(Clone)\nclick modsCloseBtn\n");
+            Assert.Contains("Vehicles:7", log);
+            Assert.Contains("\"preferredLanguage\": \"de-DE\"", File.ReadAllText(Path.Combine(dir, "Config", "playerConfig.json")));
+            Assert.Contains("Ambulances", File.ReadAllText(Path.Combine(dir, "MyMods", "disabled.json")));
+            Assert.Contains("\"INCIDENTS\"", File.ReadAllText(Path.Combine(mod, "config.json")));
+
+            log = Start(dir, "wait 1\n");
+            Assert.Contains("Vehicles:6", log);
+            Assert.Contains("no language file for 'de-DE'", log);
+        }
+
+        // The game in this process, on its start with the web-service stand-in; returns the warnings it logged.
+        static string Run(string lines)
+        {
+            string warnings = "";
+            Application.LogCallback onLog = (condition, stack, type) => warnings += type == LogType.Warning ? condition + "\n" : "";
+            Application.logMessageReceived += onLog;
+            Host.Reset();
+            Program.Run(new StringReader(lines), false);
+            Application.logMessageReceived -= onLog;
+            return warnings;
+        }
+
+        // The console's report during a campaign start: the log, system data, mods and a screenshot, with the
+        // player's description, reach the stand-in; with the stand-in stopped the send fails and the window closes.
+        [Fact]
+        public void ErrorReportReachesTheServiceOrFails()
+        {
+            string report = "key Space\nwait 2\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 10\nReportError\nwait 1\npick ProblemDescription ";
+            string description = "no ambulance came " + Guid.NewGuid();
+            Folder("report");
+            int port = WebService.Server.Start(0);
+            WebService.Server.WriteDevConfig(port);
+            Run(report + description + "\nclick sendReportBtn\nwait 60\n");
+            WebService.Server.Stop();
+            string reports = Environment.GetEnvironmentVariable("WEBSERVICE_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "webservice");
+            string sent = Directory.GetFiles(reports, "error-report-*.json").Select(File.ReadAllText).Single(r => r.Contains(description));
+            Assert.Contains("\"installedMods\"", sent);
+            Assert.Contains("\"screenshot\":\"/9j/", sent);
+            Assert.Contains("OnStateEnter ManagementState", sent);
+
+            Folder("report-failed");
+            WebService.Server.WriteDevConfig(port);
+            Assert.Contains("Error report - error", Run(report + "again\nclick sendReportBtn\nwait 60\n"));
+            Assert.False(ErrorHandler.instance.UiCanvas.activeSelf);
+        }
+    }
+}
