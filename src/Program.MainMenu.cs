@@ -74,9 +74,12 @@ namespace com.drarezo.operator112
             tooltip.AddComponent<RectTransform>();
             Blanks(tooltip.AddComponent<Tooltip>());
             var panels = Child(canvas.gameObject, "Panels").AddComponent<PanelContainer>();
-            // Continue, Load and the continue background are hidden by their state changers.
+            // Continue, Load and the continue background are hidden by their state changers; the
+            // main panel has no back buttons to show.
             panels.playMenuPanel = Panel<PlayMenuPanelMain>(panels.gameObject, "MainPanel", (main, content) =>
             {
+                Set(main, "backButton", Hidden<Button>(content, "backButton"));
+                Set(main, "millstoneBackButton", Hidden<Button>(content, "millstoneBackButton"));
                 foreach (var (state, shown) in new[] { ("continueBackGroundSetActivetveChange", "continueBackGround"), ("continueBtnSetActivetveChange", "continueBtn"), ("loadGameBtnSetActivetveChange", "loadBtn") })
                 {
                     var target = Child(content, shown);
@@ -122,8 +125,9 @@ namespace com.drarezo.operator112
                 uploader.modsList = Child(content, "ModsList").AddComponent<ModsList>();
                 uploader.infoPanel = Child(content, "ModInfoPanel").AddComponent<ModInfoPanel>();
                 uploader.infoPanel.uploader = Child(content, "ModUploader").AddComponent<ModUploader>();
-                foreach (Component part in new Component[] { uploader.modsList, uploader.infoPanel, uploader.infoPanel.uploader, uploader })
+                foreach (Component part in new Component[] { uploader.modsList, uploader.infoPanel, uploader.infoPanel.uploader })
                     Blanks(part);
+                BlanksUnder(uploader, content);
             });
 
             Set(playMenu, "panels", panels);
@@ -133,6 +137,8 @@ namespace com.drarezo.operator112
             Set(playMenu, "earthCanvas", earthCanvas);
             Set(playMenu, "roomCamera", room);
             Set(playMenu, "countriesFlags", new SpriteAtlas());
+            // The globe's load button shows only for a save shown on the globe.
+            Set(playMenu, "loadGameBtn", Hidden<Button>(canvas.gameObject, "loadGameBtn"));
             Blanks(playMenu);
         }
 
@@ -149,6 +155,16 @@ namespace com.drarezo.operator112
             fill?.Invoke(panel, shown);
             BlanksUnder(panel, shown);
             return panel;
+        }
+
+        /// <summary>
+        /// A part that the scene holds hidden until the code shows it.
+        /// </summary>
+        static T Hidden<T>(GameObject parent, string name) where T : Component
+        {
+            var hidden = Child(parent, name);
+            hidden.SetActive(false);
+            return hidden.AddComponent<T>();
         }
 
         /// <summary>
@@ -384,9 +400,7 @@ namespace com.drarezo.operator112
             Set(view, "startBtn", startBtn.AddComponent<Button>());
             Child(startBtn, "text").AddComponent<TextMeshProUGUI>();
             // Continue shows only while the city has a campaign autosave.
-            var continueBtn = Child(controls.gameObject, "continueBtn");
-            continueBtn.SetActive(false);
-            Set(view, "continueBtn", continueBtn.AddComponent<Button>());
+            Set(view, "continueBtn", Hidden<Button>(controls.gameObject, "continueBtn"));
             Set(view, "tabTurnOffWhenChoseDificulty", new GameObject[0]);
             Set(view, "tabToActivateWhenChoosingDifficultyInCampaign", new GameObject[0]);
             fill(view, controls.gameObject);
