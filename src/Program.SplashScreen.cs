@@ -15,6 +15,7 @@ using com.drarezo.utilities.achievements;
 using com.drarezo.utilities.SceneLoader;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using UnityEngine.U2D;
 using UnityEngine.Video;
 
@@ -70,6 +71,14 @@ namespace com.drarezo.operator112
             Set(tipsManager, "tipsLibrary", tipsLibrary);
             Blanks(tipsManager);
             Set(tips, "tipsPanel", tipsManager);
+            // The Start button shows in its canvas group once the scene is ready; the bar fades
+            // in its own.
+            var startGroup = Child(tips.gameObject, "startBtnCanvas").AddComponent<CanvasGroup>();
+            Set(tips, "startBtnCanvas", startGroup);
+            Set(tips, "startButton", Child(startGroup.gameObject, "startButton").AddComponent<Button>());
+            var loadingBar = Child(tips.gameObject, "loadingBar");
+            loadingBar.AddComponent<CanvasGroup>();
+            Set(tips, "loadingBar", loadingBar.AddComponent<Slider>());
             Blanks(tips);
             var logo = Child(loaderObject, "LogoLoader").AddComponent<SimpleLogoLoader>();
             var logoCanvas = Child(logo.gameObject, "Logo");

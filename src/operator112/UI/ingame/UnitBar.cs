@@ -30,7 +30,7 @@ namespace com.drarezo.operator112.UI.ingame
 
         public void SetCellFill()
         {
-            if (currentSquad != null)
+            if (currentSquad != null && barParts != null)
             {
                 if (mode == UnitBarMode.SEATS)
                 {
