@@ -3,6 +3,7 @@ using System.IO;
 using com.drarezo.operator112;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers_;
+using com.drarezo.operator112.util;
 using LocalizationEditor;
 using UnityEngine;
 using Xunit;
@@ -13,12 +14,17 @@ namespace Game.Tests
     [Collection("Host")]
     public class MenuTests
     {
-        static string Start(string name, string lines, bool fresh = true)
+        static string Start(string name, string lines, bool fresh = true, bool server = false)
         {
             string dir = Path.Combine(Path.GetTempPath(), "menu-tests", name);
             if (fresh && Directory.Exists(dir))
                 Directory.Delete(dir, true);
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
+            if (server)
+            {
+                WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+                Config.instance.Reload();
+            }
             Host.Reset();
             Program.Run(new StringReader("key Space\nwait 2\n" + lines), false);
             return dir;
@@ -83,6 +89,47 @@ namespace Game.Tests
             Start("campaign", "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\n");
             Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
             Assert.True(com.drarezo.utilities.SceneLoader.SceneLoader.instance.IsLoading);
+        }
+
+        // Free game: a city found by name (the web-service stand-in answers), its districts view, a
+        // starting district pressed on the map and Start open the difficulty window.
+        [Fact]
+        public void FreeGameSearchOpensTheCitysDistricts()
+        {
+            string dir = null;
+            try
+            {
+                dir = Start("freegame", "click freeGameBtn\npick searchInput Warsaw\nclick searchBtn\n", server: true);
+                RunUntil(() => GameObject.Find("CitySuggestionTag(Clone)") != null);
+                Host.Frame();
+                Assert.True(Host.Click("CitySuggestionTag(Clone)"));
+                RunUntil(() => GameObject.Find("JUNIOR") != null);
+                Assert.True(Host.Click("JUNIOR"));
+                Host.RunUntil(() => false, 60);
+                Assert.True(Host.Hover("districtsViewport"));
+                Host.TapKey(KeyCode.Mouse0);
+                Host.RunUntil(() => false, 30);
+                Assert.True(Host.Click("startBtn"));
+                Assert.NotNull(GameObject.Find("levelDificultyWindow"));
+            }
+            finally
+            {
+                WebService.Server.Stop();
+                File.Delete(Path.Combine(dir, "Config", "devConfig.json"));
+                Config.instance.Reload();
+            }
+        }
+
+        // Frames at the pace of the server's replies, until the condition holds.
+        static void RunUntil(Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(60))
+            {
+                Host.Frame();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(done());
         }
 
         // The shipped scenario is listed; chosen with a difficulty, it starts.
