@@ -14,6 +14,7 @@ using com.drarezo.operator112.UI.menu.districtsView;
 using com.drarezo.operator112.UI.menu.earth;
 using com.drarezo.operator112.UI.menu.options;
 using com.drarezo.operator112.UI.menu.playMenu;
+using com.drarezo.operator112.updates;
 using com.drarezo.operator112.utils;
 using com.drarezo.utilities;
 using com.drarezo.utilities.SceneLoader;
@@ -42,6 +43,7 @@ namespace com.drarezo.operator112
             prefabs.Prefabs.Add(new PrefabSetItem(Tag<AreaLabel>("AreaLabel").gameObject));
             Root("PrefabsDatabase").AddComponent<PrefabsDatabase>().PrefabsSources.Add(prefabs);
             BuildNotifications();
+            Root("UpdateSystem").AddComponent<UpdateSystem>();
             var creditsOverlay = CreditsCanvas();
             Host.RegisterPrefab("CreditsCanvas", creditsOverlay);
             Set(Root("CreditsManager").AddComponent<CreditsManager>(), "CreditsCanvase", creditsOverlay);
@@ -230,7 +232,9 @@ namespace com.drarezo.operator112
             config.Success = new NotificationMessage();
             config.Failure = new NotificationMessage();
             Set(notifications, "config", config);
-            Set(notifications, "exec", notifications.gameObject.AddComponent<TaskExecuter>());
+            var exec = notifications.gameObject.AddComponent<TaskExecuter>();
+            exec.defaultUpdateCategory = UpdateCategory.NOTIFICATION;
+            Set(notifications, "exec", exec);
             Blanks(notifications);
         }
 
