@@ -80,7 +80,11 @@ namespace com.drarezo.operator112
             var inGameUI = game.GetComponent<InGameUI>();
             inGameUI.selectedUnitPanel = Part<SelectedUnitPanel>(game, "selectedUnitPanel", p => p.PrefabName = "SelectedUnitInfo");
             Fill(inGameUI);
-            Set(gameManager, "incidentInfo", Part<IncidentInfo>(game, "IncidentInfo", i => Set(i, "callWindow", Part<CallWindow>(i.gameObject, "CallWindow"))));
+            Set(gameManager, "incidentInfo", Part<IncidentInfo>(game, "IncidentInfo", i =>
+            {
+                i.gameObject.AddComponent<Animator>();
+                Set(i, "callWindow", Part<CallWindow>(i.gameObject, "CallWindow"));
+            }));
             Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar"));
             Part<Tooltip>(ui.gameObject, "Tooltip");
 
@@ -111,6 +115,13 @@ namespace com.drarezo.operator112
                 set.Prefabs.Add(new PrefabSetItem(template));
                 templates[label.name] = element;
             }
+            // A member's photo and gear show a swap image on hover.
+            var tag = (TeamMemberTag)templates["TeamMemberTag"];
+            foreach (var hover in new Component[] { tag.PhotoProxy, tag.gearButton })
+                Fill(hover.gameObject.AddComponent<ShowSwapImageOnHover>());
+            // A unit's row shows a dot a seat.
+            foreach (string info in new[] { "UnitInfo", "SelectedUnitInfo" })
+                Fill(((GameObject)Get(templates[info], "seatDotPrefab")).AddComponent<SeatDot>());
             // A mail's answers show when it is opened; each option's button calls its option.
             var mail = (MailLabel)templates["MailHeadlineLabel"];
             mail.answersPanelRectTransform.SetParent(mail.collapseCtrl.transform, false);

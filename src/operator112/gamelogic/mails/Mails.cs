@@ -575,6 +575,7 @@ namespace com.drarezo.operator112.gamelogic.mails
         /// Queues a reply built from this mail through LevelDataHelper. It always returns false
         /// whatever happens with the queued mail.
         /// </summary>
+        [ScriptCallable]
         public bool SendReply(string id)
         {
             LevelDataHelper.AddMail(Mails.ReplyTo(this, id));
