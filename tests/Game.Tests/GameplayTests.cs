@@ -25,7 +25,7 @@ namespace Game.Tests
             {
                 Host.Reset();
                 Program.Run(new StringReader(
-                    "wait 1\nkey Space\nwait 3\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 600\nclick startButton\nwait 2\n"), false);
+                    "wait 1\nkey Space\nwait 3\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n"), false);
             }
             finally
             {
