@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.calls;
+using com.drarezo.operator112.gamelogic.equipment;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI;
 using com.drarezo.operator112.UI.common;
@@ -46,7 +47,15 @@ namespace com.drarezo.operator112
             ui.gearShopPanel = Panel(ui, "gearShopPanel");
             Part<GearPanel>(ui.gearShopPanel, "GearPanel");
             ui.customGearShopPanel = Panel(ui, "customGearShopPanel");
-            var gearEditor = Part<GearEditor>(ui.customGearShopPanel, "GearEditor");
+            // The gear editor: a slot a kind of equipment, each picked from its dropdown.
+            var gearEditor = Part<GearEditor>(ui.customGearShopPanel, "GearEditor", editor => Set(editor, "equipmentSlots",
+                Enum.GetValues(typeof(EquipmentSlotType)).Cast<EquipmentSlotType>().Where(slot => slot != EquipmentSlotType.NONE).Select(slot =>
+                    Part<EquipmentSlot>(editor.gameObject, slot.ToString(), s =>
+                    {
+                        Set(s, "equipmentSlot", slot);
+                        Set(s, "slotDropdown", UiChild(s.gameObject, slot.ToString().ToLowerInvariant() + "Dropdown").AddComponent<TMPro.TMP_Dropdown>());
+                        Set(s, "noOptionText", UiChild(UiChild(s.gameObject, "noOption"), "noOptionText").AddComponent<TMPro.TextMeshProUGUI>());
+                    })).ToList()));
             ui.predefinedSquadsPanel = List<PredefinedSquadsPanel>(ui, "predefinedSquadsPanel", "PredefinedSquadLabel");
             // The squads are the panel shown first: it listens from the scene's start.
             ui.squadsPanel = List<SquadsPanel>(ui, "squadsPanel", "NewSquadLabel");
@@ -102,6 +111,7 @@ namespace com.drarezo.operator112
                 ("DistrictLabel", typeof(DistrictLabel)), ("GeneralStatLabel", typeof(GeneralStatLabel)),
                 ("IncidentsTypeCategoryLabel", typeof(IncidentsTypeCategoryLabel)), ("RadioMessageLabel", typeof(RadioMessageLabel)),
                 ("OptionRadioButton", typeof(LayerLabel)), ("UnitInfo", typeof(UnitListInfo)), ("PersonImage", typeof(PersonImage)), ("SelectedUnitInfo", typeof(SelectedUnitInfo)),
+                ("SelectedUnitTeamMemberTag", typeof(SelectedUnitTeamMemberTag)), ("SkillValueBar", typeof(SkillValueBar)),
             })
             {
                 // The label is its own button, so that a click on the label's name picks it.
@@ -192,8 +202,9 @@ namespace com.drarezo.operator112
         /// A component as its scene or prefab file holds it: the references to the game's own UI
         /// components that it leaves unset are children holding such a component, filled the same
         /// way (the singletons stand on their own; the game's objects are set where the scene
-        /// sets them), its assets are the scene's assets, object arrays are a few blank children,
-        /// the rest as the serializer leaves it, and engine references are blanks.
+        /// sets them), its assets are the scene's assets, a required component is the one beside
+        /// it, object arrays are a few blank children, the rest as the serializer leaves it, and
+        /// engine references are blanks.
         /// </summary>
         static void Fill(Component component, HashSet<Type> building = null)
         {
@@ -217,6 +228,8 @@ namespace com.drarezo.operator112
                         assets[type] = asset = (ScriptableObject)typeof(Program).GetMethod("Asset", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(type).Invoke(null, new object[] { null });
                     f.SetValue(component, asset);
                 }
+                else if (component.GetType().GetCustomAttributes<RequireComponent>(true).Any(r => r.m_Type0 == type))
+                    f.SetValue(component, component.GetComponent(type));
             }
             building.Remove(component.GetType());
             // One tooltip key a blocking reason (progress, view only, district, money): none; a
