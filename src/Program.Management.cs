@@ -13,6 +13,7 @@ using com.drarezo.operator112.UI.mails;
 using com.drarezo.operator112.UI.management;
 using com.drarezo.operator112.UI.management.gearEditor;
 using com.drarezo.utilities;
+using com.drarezo.utilities.visual.texteffects;
 using com.drarezo.worldmaker;
 using UnityEngine;
 using UnityEngine.UI;
@@ -88,6 +89,25 @@ namespace com.drarezo.operator112
             // call window and the radio bar.
             var inGameUI = game.GetComponent<InGameUI>();
             inGameUI.selectedUnitPanel = Part<SelectedUnitPanel>(game, "selectedUnitPanel", p => p.PrefabName = "SelectedUnitInfo");
+            // The pause and speed buttons light up as a group, each its own button.
+            var timeButtons = UiChild(game, "timeButtons").AddComponent<TimeButtonHighlightGroup>();
+            inGameUI.pauseButtonInteractableChange = Interactable(timeButtons.gameObject, "pauseButton");
+            timeButtons.gradientsSwitcher = new[] { "pause", "speed1", "speed2", "speed3", "speed4" }.Select(speed =>
+            {
+                var button = inGameUI.pauseButtonInteractableChange.Button;
+                if (speed != "pause")
+                    Set(inGameUI, speed + "Button", button = UiChild(timeButtons.gameObject, speed + "Button").AddComponent<Button>());
+                var switcher = Part<TimeSpeedGradientSwitcher>(button.gameObject, speed + "ButtonSwitcher", s =>
+                {
+                    s.highlightGroup = timeButtons;
+                    s.isToggle = speed == "pause";
+                    Set(s, "button", button);
+                });
+                Set(inGameUI, speed + "ButtonSwitcher", switcher);
+                return switcher;
+            }).ToArray();
+            timeButtons.pause = timeButtons.gradientsSwitcher[0];
+            Fill(timeButtons);
             Fill(inGameUI);
             Set(gameManager, "incidentInfo", Part<IncidentInfo>(game, "IncidentInfo", i =>
             {
@@ -112,6 +132,7 @@ namespace com.drarezo.operator112
                 ("IncidentsTypeCategoryLabel", typeof(IncidentsTypeCategoryLabel)), ("RadioMessageLabel", typeof(RadioMessageLabel)),
                 ("OptionRadioButton", typeof(LayerLabel)), ("UnitInfo", typeof(UnitListInfo)), ("PersonImage", typeof(PersonImage)), ("SelectedUnitInfo", typeof(SelectedUnitInfo)),
                 ("SelectedUnitTeamMemberTag", typeof(SelectedUnitTeamMemberTag)), ("SkillValueBar", typeof(SkillValueBar)),
+                ("ReinforcementsLabel", typeof(ReinforcementsLabel)), ("IncidentListTag", typeof(IncidentListTag)),
             })
             {
                 // The label is its own button, so that a click on the label's name picks it.
@@ -199,8 +220,8 @@ namespace com.drarezo.operator112
         static readonly Dictionary<Type, ScriptableObject> assets = new Dictionary<Type, ScriptableObject>();
 
         /// <summary>
-        /// A component as its scene or prefab file holds it: the references to the game's own UI
-        /// components that it leaves unset are children holding such a component, filled the same
+        /// A component as its scene or prefab file holds it: the references to the game's own
+        /// screen components that it leaves unset are children holding such a component, filled the same
         /// way (the singletons stand on their own; the game's objects are set where the scene
         /// sets them), its assets are the scene's assets, a required component is the one beside
         /// it, object arrays are a few blank children, the rest as the serializer leaves it, and
@@ -219,7 +240,7 @@ namespace com.drarezo.operator112
                     f.SetValue(component, Enumerable.Range(0, 6).Select(i => Child(component.gameObject, f.Name + i)).ToArray());
                 else if (type == typeof(Transform) || type == typeof(RectTransform))
                     f.SetValue(component, UiChild(component.gameObject, f.Name).transform);
-                else if (typeof(MonoBehaviour).IsAssignableFrom(type) && (type.Namespace == null || type.Namespace.StartsWith(typeof(ManagementUI).Namespace.Replace(".management", "")))
+                else if (typeof(MonoBehaviour).IsAssignableFrom(type) && type.Assembly == typeof(Program).Assembly && !World(type)
                     && !type.IsAbstract && !building.Contains(type) && !IsSingleton(type))
                     f.SetValue(component, Part(component.gameObject, f.Name, type, building));
                 else if (typeof(ScriptableObject).IsAssignableFrom(type) && type.Assembly == typeof(Program).Assembly && !type.IsAbstract)
@@ -248,6 +269,13 @@ namespace com.drarezo.operator112
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false))
                         yield return f;
+        }
+
+        // The world's objects (the game's logic, units, map and cameras) are not parts of a screen.
+        static bool World(Type type)
+        {
+            return new[] { typeof(LevelData), typeof(GameManager), typeof(CityTileMap), typeof(com.drarezo.operator112.units.Unit), typeof(com.drarezo.operator112.cameras.MapCamera) }
+                .Any(t => type.Namespace != null && type.Namespace.StartsWith(t.Namespace));
         }
 
         static bool IsSingleton(Type type)
