@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using com.drarezo.errorhandler;
 using com.drarezo.operator112;
+using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gameStates;
+using com.drarezo.operator112.managers_;
 using UnityEngine;
 using Xunit;
 
@@ -69,16 +72,16 @@ namespace Game.Tests
             Assert.Contains("no language file for 'de-DE'", log);
         }
 
-        // The game in this process, on its start with the web-service stand-in; returns the warnings it logged.
+        // The game in this process, on its start with the web-service stand-in; returns what it logged.
         static string Run(string lines)
         {
-            string warnings = "";
-            Application.LogCallback onLog = (condition, stack, type) => warnings += type == LogType.Warning ? condition + "\n" : "";
+            var log = new System.Text.StringBuilder();
+            Application.LogCallback onLog = (condition, stack, type) => log.AppendLine(condition);
             Application.logMessageReceived += onLog;
             Host.Reset();
             Program.Run(new StringReader(lines), false);
             Application.logMessageReceived -= onLog;
-            return warnings;
+            return log.ToString();
         }
 
         // The console's report during a campaign start: the log, system data, mods and a screenshot, with the
@@ -103,6 +106,35 @@ namespace Game.Tests
             WebService.Server.WriteDevConfig(port);
             Assert.Contains("Error report - error", Run(report + "again\nclick sendReportBtn\nwait 60\n"));
             Assert.False(ErrorHandler.instance.UiCanvas.activeSelf);
+        }
+    
+        // In management the locked commands wait for EnableCheats; typed lines then give money, save, start and finish
+        // a duty with an incident spawned, and load the save; an argument of the wrong type is refused.
+        [Fact]
+        public void ConsoleCommandsRunInTheGame()
+        {
+            string dir = Folder("console");
+            WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            string log;
+            try
+            {
+                log = Run("key Space\nwait 2\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n" +
+                    "GiveMeTheMoney\nEnableCheats\nGiveMeTheMoney\nAddCareerPoints many\nSaveGame mysave\nclick startDeploymentButton\nwait 5\n" +
+                    "SpawnIncident rep_theft\nwait 10\nFinishDuty\nwait 10\nLoadGame mysave.json\nwait 5\n");
+            }
+            finally
+            {
+                WebService.Server.Stop();
+            }
+            Assert.Contains("Unknown command: GiveMeTheMoney", log);
+            Assert.Contains("Argument amount of AddCareerPoints: 'many' is not a Int32", log);
+            Assert.Contains("from incident id=<color=green>rep_theft</color>", log);
+            Assert.Contains("levelData.dutyNumber=1", log);
+            Assert.Contains("\"money\": 10", File.ReadAllText(Path.Combine(dir, "Saves", "mysave.json")));
+            // The save from before the duty is the game now.
+            Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
+            Assert.Equal(0, LevelDataHelper.GetLevelData().dutyNumber);
+            Assert.True(LevelDataHelper.GetLevelData().money > 10000000);
         }
     }
 }
