@@ -1,3 +1,4 @@
+using System.Linq;
 using com.drarezo.errorhandler;
 using com.drarezo.operator112.cameras;
 using com.drarezo.operator112.gamelogic;
@@ -53,7 +54,15 @@ namespace com.drarezo.operator112
 
             // The shared assets and the achievements live through every scene.
             var library = Root("ScriptableObjectLibrary").AddComponent<ScriptableObjectLibrary>();
-            library.radioMessageLibrary = Asset<RadioMessageLibrary>();
+            // The units' radio messages, by the ids the code asks for: shown on the radio bar, no voice.
+            library.radioMessageLibrary = Asset<RadioMessageLibrary>(radio => radio.radioMessages = new[]
+            {
+                "attacked", "billgiven", "callall", "cancelled", "cant_inj", "chase_start", "checked", "choose",
+                "deploy_firestation", "deploy_medstation", "deploy_polstation", "deploy_start", "fire", "go", "inhospital", "inprison",
+                "medical", "medreq", "medtranreq", "need_water", "offduty", "officerdown", "patrolonway", "polreq",
+                "poltransreq", "reinforcement", "resolved", "roger", "rtb", "spotted", "stuck", "toomany",
+                "unable", "underfire", "waiting_backup", "wtf",
+            }.Select(id => new RadioMessage { id = id, useRadioBar = true }).ToList());
             library.sceneTypeIcons = Asset<SceneTypeIcons>();
             library.onsiteWorkIconDatabase = Asset<OnsiteWorkIconDatabase>(icons => Set(icons, "tooltipIcons", new SpriteAtlas()));
             library.stringToSprite = Asset<StringToSprite>();

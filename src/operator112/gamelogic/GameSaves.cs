@@ -267,12 +267,12 @@ namespace com.drarezo.operator112.gamelogic
 		/// <summary>
 		/// Only saves progress that has strictly more unlocks than the file on disk, so a run with
 		/// fewer unlocks never lowers global progress. Example: 5 local against 7 stored keeps the
-		/// file. With no readable file, it always writes. GetFiles throws here if the folder is
-		/// missing.
+		/// file. With no readable file, it always writes; a missing folder is made first.
 		/// </summary>
 		public static void SaveGlobalProgress(ProgressData progressData)
 		{
 			string saveDirectory = GetSaveDirectory();
+			Directory.CreateDirectory(saveDirectory);
 			ProgressData progressData2 = null;
 			string[] files = Directory.GetFiles(saveDirectory, "globalProgress.json", SearchOption.TopDirectoryOnly);
 			if (files.Length > 0)
