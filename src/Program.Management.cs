@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gamelogic.audio;
 using com.drarezo.operator112.gamelogic.calls;
 using com.drarezo.operator112.gamelogic.equipment;
 using com.drarezo.operator112.managers;
@@ -116,6 +117,8 @@ namespace com.drarezo.operator112
             }));
             Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar"));
             Part<Tooltip>(ui.gameObject, "Tooltip");
+            // The duty's sounds: a started duty's units speak on the radio through it.
+            Fill(Root("AudioManager").AddComponent<AudioManager>());
 
             // The list labels, registered by name.
             var set = ScriptableObject.CreateInstance<PrefabsSet>();

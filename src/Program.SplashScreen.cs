@@ -27,7 +27,6 @@ namespace com.drarezo.operator112
         static void BuildSplashScreen()
         {
             Root("EventSystem").AddComponent<EventSystem>();
-            Root("CoroutineRunner").AddComponent<CoroutineRunner>();
 
             var menuAudio = Root("MenuAudio").AddComponent<MenuAudio>();
             Blanks(menuAudio);
@@ -73,6 +72,8 @@ namespace com.drarezo.operator112
 
             var loaderObject = Root("SceneLoader");
             var sceneLoader = loaderObject.AddComponent<SceneLoader>();
+            // The shared coroutine runner lives through every scene with the loader.
+            loaderObject.AddComponent<CoroutineRunner>();
             var tips = Child(loaderObject, "TipsLoader").AddComponent<TipsSceneLoader>();
             var tipsManager = Child(tips.gameObject, "TipsPanel").AddComponent<TipsManager>();
             var tipsLibrary = ScriptableObject.CreateInstance<TipLibrary>();
