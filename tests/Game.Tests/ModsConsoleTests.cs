@@ -7,6 +7,7 @@ using com.drarezo.operator112;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers_;
+using com.drarezo.operator112.util;
 using UnityEngine;
 using Xunit;
 
@@ -78,6 +79,7 @@ namespace Game.Tests
             var log = new System.Text.StringBuilder();
             Application.LogCallback onLog = (condition, stack, type) => log.AppendLine(condition);
             Application.logMessageReceived += onLog;
+            Config.instance.Reload();
             Host.Reset();
             Program.Run(new StringReader(lines), false);
             Application.logMessageReceived -= onLog;
@@ -135,6 +137,45 @@ namespace Game.Tests
             Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
             Assert.Equal(0, LevelDataHelper.GetLevelData().dutyNumber);
             Assert.True(LevelDataHelper.GetLevelData().money > 10000000);
+        }
+    
+        // The console's LoadRandomDistrict starts a free game on the district the stand-in picks; with a channel set,
+        // its duty polls the audience: the voted incident spawns, a round without votes logs so.
+        [Fact]
+        public void RandomDistrictFreeGameSpawnsTheVotedIncident()
+        {
+            string dir = Folder("votes"), channel = "channel-" + Guid.NewGuid();
+            Directory.CreateDirectory(Path.Combine(dir, "Config"));
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"overrideProdConfigVersion\": 1, \"devCommands\": true}");
+            int port = WebService.Server.Start(0);
+            WebService.Server.WriteDevConfig(port);
+            Config.instance.Reload();
+            Config.instance.playerConfig.twitch = new TwitchConfig { channelId = channel, incidentsInterval = 15, incidentsLimit = 2 };
+            Config.instance.SavePlayerConfig();
+            // A viewer votes for the second incident as soon as the poll is open.
+            bool stop = false;
+            var viewer = System.Threading.Tasks.Task.Run(() =>
+            {
+                using var http = new System.Net.Http.HttpClient();
+                while (!stop && !http.GetAsync("http://127.0.0.1:" + port + "/Votes?action=vote&option=2&channelId=" + channel).Result.IsSuccessStatusCode)
+                    System.Threading.Thread.Sleep(20);
+            });
+            string log;
+            try
+            {
+                log = Run("wait 1\nkey Space\nwait 3\nLoadRandomDistrict\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 60\n");
+            }
+            finally
+            {
+                stop = true;
+                viewer.Wait();
+                WebService.Server.Stop();
+            }
+            var level = LevelDataHelper.GetLevelData();
+            Assert.Contains("Generating random district: " + level.districtsData.areas.Single().Name, log);
+            Assert.False(level.campaignData.isCampaignPlay);
+            Assert.Contains("from incident id=<color=green>rep_armedassault</color>", log);
+            Assert.Contains("There were no votes for current incident set", log);
         }
     }
 }
