@@ -109,7 +109,7 @@ namespace Game.Tests
             Assert.Contains("Error report - error", Run(report + "again\nclick sendReportBtn\nwait 60\n"));
             Assert.False(ErrorHandler.instance.UiCanvas.activeSelf);
         }
-    
+
         // In management the locked commands wait for EnableCheats; typed lines then give money, save, start and finish
         // a duty with an incident spawned, and load the save; an argument of the wrong type is refused.
         [Fact]
@@ -138,7 +138,7 @@ namespace Game.Tests
             Assert.Equal(0, LevelDataHelper.GetLevelData().dutyNumber);
             Assert.True(LevelDataHelper.GetLevelData().money > 10000000);
         }
-    
+
         // The console's LoadRandomDistrict starts a free game on the district the stand-in picks; with a channel set,
         // its duty polls the audience: the voted incident spawns, a round without votes logs so.
         [Fact]
