@@ -62,6 +62,10 @@ namespace com.drarezo.operator112
             // The squads are the panel shown first: it listens from the scene's start.
             ui.squadsPanel = List<SquadsPanel>(ui, "squadsPanel", "NewSquadLabel");
             ui.squadsPanel.SetActive(true);
+            var squads = ui.squadsPanel.GetComponent<SquadsPanel>();
+            var scroll = (ScrollRect)Get(squads, "scrollRect");
+            scroll.content = (RectTransform)squads.ContentRoot;
+            scroll.verticalScrollbar = UiChild(scroll.gameObject, "scrollbar").AddComponent<Scrollbar>();
             ui.objectivesPanel = List<ObjectivesPanel>(ui, "objectivesPanel", null);
             ui.mailPanel = List<MailPanel>(ui, "mailPanel", null);
             ui.incidentStatsPanel = List<IncidentsPanel>(ui, "incidentStatsPanel", "IncidentsTypeCategoryLabel");
