@@ -124,7 +124,7 @@ namespace com.drarezo.operator112
             // The duty's sounds: a started duty's units speak on the radio through it.
             Fill(Root("AudioManager").AddComponent<AudioManager>());
 
-            // The list labels, registered by name.
+            // The list labels, registered by name; a list's labels go back to the pool.
             var set = ScriptableObject.CreateInstance<PrefabsSet>();
             var templates = new Dictionary<string, Component>();
             foreach (var label in new (string name, Type type)[]
@@ -150,7 +150,7 @@ namespace com.drarezo.operator112
                 if (label.type.GetField("button") is FieldInfo f && f.FieldType == typeof(Button))
                     f.SetValue(element, button);
                 Fill(element);
-                set.Prefabs.Add(new PrefabSetItem(template));
+                set.Prefabs.Add(new PrefabSetItem(template) { isPooled = true, canExpand = true });
                 templates[label.name] = element;
             }
             // A member's photo and gear show a swap image on hover.
