@@ -119,7 +119,7 @@ namespace com.drarezo.operator112
                 i.gameObject.AddComponent<Animator>();
                 Set(i, "callWindow", Part<CallWindow>(i.gameObject, "CallWindow"));
             }));
-            Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar"));
+            Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar", bar => Set(bar, "maxAmountOfMessages", 10)));
             Part<Tooltip>(ui.gameObject, "Tooltip");
             // The duty's sounds: a started duty's units speak on the radio through it.
             Fill(Root("AudioManager").AddComponent<AudioManager>());
