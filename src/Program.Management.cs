@@ -62,6 +62,10 @@ namespace com.drarezo.operator112
             // The squads are the panel shown first: it listens from the scene's start.
             ui.squadsPanel = List<SquadsPanel>(ui, "squadsPanel", "NewSquadLabel");
             ui.squadsPanel.SetActive(true);
+            var squads = ui.squadsPanel.GetComponent<SquadsPanel>();
+            var scroll = (ScrollRect)Get(squads, "scrollRect");
+            scroll.content = (RectTransform)squads.ContentRoot;
+            scroll.verticalScrollbar = UiChild(scroll.gameObject, "scrollbar").AddComponent<Scrollbar>();
             ui.objectivesPanel = List<ObjectivesPanel>(ui, "objectivesPanel", null);
             ui.mailPanel = List<MailPanel>(ui, "mailPanel", null);
             ui.incidentStatsPanel = List<IncidentsPanel>(ui, "incidentStatsPanel", "IncidentsTypeCategoryLabel");
@@ -115,12 +119,12 @@ namespace com.drarezo.operator112
                 i.gameObject.AddComponent<Animator>();
                 Set(i, "callWindow", Part<CallWindow>(i.gameObject, "CallWindow"));
             }));
-            Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar"));
+            Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar", bar => Set(bar, "maxAmountOfMessages", 10)));
             Part<Tooltip>(ui.gameObject, "Tooltip");
             // The duty's sounds: a started duty's units speak on the radio through it.
             Fill(Root("AudioManager").AddComponent<AudioManager>());
 
-            // The list labels, registered by name.
+            // The list labels, registered by name; a list's labels go back to the pool.
             var set = ScriptableObject.CreateInstance<PrefabsSet>();
             var templates = new Dictionary<string, Component>();
             foreach (var label in new (string name, Type type)[]
@@ -146,7 +150,7 @@ namespace com.drarezo.operator112
                 if (label.type.GetField("button") is FieldInfo f && f.FieldType == typeof(Button))
                     f.SetValue(element, button);
                 Fill(element);
-                set.Prefabs.Add(new PrefabSetItem(template));
+                set.Prefabs.Add(new PrefabSetItem(template) { isPooled = true, canExpand = true });
                 templates[label.name] = element;
             }
             // A member's photo and gear show a swap image on hover.
