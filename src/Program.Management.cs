@@ -113,7 +113,7 @@ namespace com.drarezo.operator112
             Set(gameManager, "incidentInfo", Part<IncidentInfo>(game, "IncidentInfo", i =>
             {
                 i.gameObject.AddComponent<Animator>();
-                Set(i, "callWindow", Part<CallWindow>(i.gameObject, "CallWindow"));
+                Set(i, "callWindow", i.gameObject.AddComponent<CallWindow>());
             }));
             Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar"));
             Part<Tooltip>(ui.gameObject, "Tooltip");

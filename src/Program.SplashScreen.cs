@@ -62,7 +62,7 @@ namespace com.drarezo.operator112
                 "poltransreq", "reinforcement", "resolved", "roger", "rtb", "spotted", "stuck", "toomany",
                 "unable", "underfire", "waiting_backup", "wtf",
             }.Select(id => new RadioMessage { id = id, useRadioBar = true }).ToList());
-            library.sceneTypeIcons = Asset<SceneTypeIcons>();
+            library.sceneTypeIcons = Asset<SceneTypeIcons>(icons => icons.defaultBackgroundValue = Asset<SceneTypeBackGround>());
             library.onsiteWorkIconDatabase = Asset<OnsiteWorkIconDatabase>(icons => Set(icons, "tooltipIcons", new SpriteAtlas()));
             library.stringToSprite = Asset<StringToSprite>();
             library.audioLibrary = Asset<AudioLibrary>();
