@@ -34,6 +34,9 @@ namespace com.drarezo.operator112
             var cameras = Root("CameraManager");
             var cameraManager = cameras.AddComponent<CameraManager>();
             var gameCamera = Child(cameras, "GameCamera").AddComponent<GameCamera>();
+            // The map's camera tilts on a child of the game camera, which moves over its curve.
+            Child(gameCamera.gameObject, "Camera").AddComponent<Camera>();
+            Set(gameCamera, "switchMovement", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
             gameCamera.Cam.enabled = false;
             var menuCamera = Child(cameras, "MenuCamera");
             menuCamera.AddComponent<Camera>();
