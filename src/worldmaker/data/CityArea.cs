@@ -147,7 +147,7 @@ namespace com.drarezo.worldmaker.data {
 		}
 
 		public WeatherForecast GetNewWeather(ScriptedWeather scriptedWeather, int month) {
-			return weatherForecastGenerator.Generate(scriptedWeather, month, GameManager.instance.levelData.isNight);
+			return weatherForecastGenerator.Generate(scriptedWeather, month, !GameManager.instance.levelData.isNight);
 		}
 
 
