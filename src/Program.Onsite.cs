@@ -43,6 +43,7 @@ namespace com.drarezo.operator112
             background.spawnAreas = new[] { Child(background.gameObject, "spawnArea").AddComponent<BoxCollider>() };
             background.spawnAreas[0].transform.localPosition = new Vector3(3f, 0f, 0f);
             background.spawnAreas[0].size = new Vector3(6f, 8f, 1f);
+            Part(background);
 
             // A squad's vehicle parks at the scene's edge, its crew on its seats: a model for each
             // vehicle type, and the one that stands in for a missing model.

@@ -60,7 +60,7 @@ namespace com.drarezo.operator112
             library.radioMessageLibrary = Asset<RadioMessageLibrary>(radio => radio.radioMessages = new[]
             {
                 "attacked", "billgiven", "callall", "cancelled", "cant_inj", "chase_start", "checked", "choose",
-                "deploy_firestation", "deploy_medstation", "deploy_polstation", "deploy_start", "fire", "go", "inhospital", "inprison",
+                "deploy_firestation", "deploy_medstation", "deploy_polstation", "deploy_start", "doctorNeeded", "fire", "go", "goToIncident", "inhospital", "inprison",
                 "medical", "medreq", "medtranreq", "need_water", "offduty", "officerdown", "patrolonway", "polreq",
                 "poltransreq", "reinforcement", "resolved", "roger", "rtb", "spotted", "stuck", "toomany",
                 "unable", "underfire", "waiting_backup", "wtf",

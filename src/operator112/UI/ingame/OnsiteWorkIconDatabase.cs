@@ -116,6 +116,14 @@ namespace com.drarezo.operator112.UI.ingame
 				{
 					WorkType.BOMB,
 					bomb
+				},
+				{
+					WorkType.FIRST_AID,
+					medicalWork
+				},
+				{
+					WorkType.FIRST_AID_UNSTABLE,
+					bleed
 				}
 			};
 			// Only these work types have a dedicated tooltip; others fall back to defaultTooltip.

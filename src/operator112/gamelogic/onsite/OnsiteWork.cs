@@ -167,6 +167,8 @@ namespace com.drarezo.operator112.gamelogic.onsite
                 case WorkType.MEDICAL:
                 case WorkType.DEAD:
                 case WorkType.DYING:
+                case WorkType.FIRST_AID:
+                case WorkType.FIRST_AID_UNSTABLE:
                     color = UnitColors.GetColor(unitColors, ManagementObject.ObjectType.MEDICAL);
                     break;
                 case WorkType.SEARCH:
