@@ -36,6 +36,11 @@ namespace com.drarezo.operator112
             sceneTag.boxCollider1.size = new Vector3(0.25f, 0.05f, 0.25f);
             sceneTag.boxCollider2 = sceneTag.gameObject.AddComponent<BoxCollider>();
 
+            // A dispatcher's portrait on the districts he runs; a called reinforcement's mark where it
+            // is bound.
+            Part(Prefab<PersonSprite>(set, PersonSprite.prefabName));
+            Child(Prefab<Transform>(set, "reinforcementIndicator").gameObject, "vehicleIcon").AddComponent<SpriteRenderer>();
+
             // The onsite scene's picture: its images, and the area where its people and works stand.
             Prefab<Transform>(set, "background");
             var background = Prefab<OnsiteBackground>(set, "BasicBackground");
