@@ -228,11 +228,11 @@ namespace com.drarezo.operator112
 
         /// <summary>
         /// A component as its scene or prefab file holds it: the references to the game's own
-        /// screen components that it leaves unset are children holding such a component, filled the same
-        /// way (the singletons stand on their own; the game's objects are set where the scene
-        /// sets them), its assets are the scene's assets, a required component is the one beside
-        /// it, object arrays are a few blank children, the rest as the serializer leaves it, and
-        /// engine references are blanks.
+        /// screen components that it leaves unset are children holding such a component, filled
+        /// the same way (the singletons stand on their own; the game's objects are set where the
+        /// scene sets them), its assets are the scene's assets, a required component is the one
+        /// beside it, object arrays are a few blank children, the rest as the serializer leaves
+        /// it, and engine references are blanks.
         /// </summary>
         static void Fill(Component component, HashSet<Type> building = null)
         {
@@ -253,7 +253,16 @@ namespace com.drarezo.operator112
                 else if (typeof(ScriptableObject).IsAssignableFrom(type) && type.Assembly == typeof(Program).Assembly && !type.IsAbstract)
                 {
                     if (!assets.TryGetValue(type, out ScriptableObject asset))
+                    {
                         assets[type] = asset = (ScriptableObject)typeof(Program).GetMethod("Asset", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(type).Invoke(null, new object[] { null });
+                        // An icon set's icons are blank.
+                        foreach (FieldInfo icon in SerializedFields(asset).Where(i => i.FieldType == typeof(Sprite)))
+                        {
+                            var blank = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+                            blank.name = icon.Name;
+                            icon.SetValue(asset, blank);
+                        }
+                    }
                     f.SetValue(component, asset);
                 }
                 else if (component.GetType().GetCustomAttributes<RequireComponent>(true).Any(r => r.m_Type0 == type))
