@@ -41,6 +41,11 @@ namespace com.drarezo.operator112
             // incident colours its hologram by the scene type (police, fire, medical, search).
             var inGameUI = game.GetComponent<InGameUI>();
             inGameUI.incidentsList.gameObject.AddComponent<Animator>();
+            // A row's count of police, medical and fire units on the way is a badge, hidden at zero.
+            foreach (var row in Resources.FindObjectsOfTypeAll<IncidentListTag>())
+                foreach (string count in new[] { "policeUnitCount", "medicUnitsCountText", "fireUnitsCountText" })
+                    if (((Component)Get(row, count)).transform.parent == row.transform)
+                        ((Component)Get(row, count)).transform.SetParent(UiChild(row.gameObject, count + "Badge").transform, false);
             Set(inGameUI.newIncidentsButtonsPanel, "incidentHologramColor", new Sprite[4]);
 
             // The call window stands on the incident info panel. An answer is a button with its

@@ -53,7 +53,7 @@ namespace Game.Tests
             Assert.All(stats, s => Assert.StartsWith("rep_", s.incidentTypeId));
             Assert.True(stats.Sum(s => s.timedOut) >= 1);
             Assert.NotEmpty(game.incidentList);
-            Assert.Equal(game.incidentList.Count, game.InGameUI.incidentsList.HowMuchElemnts());
+            Assert.Equal(game.incidentList.Count, game.InGameUI.incidentsList.ContentRoot.Cast<Transform>().Count(row => row.gameObject.activeSelf));
             Assert.All(game.sceneList.Where(s => s.Initialized), s => Assert.True(s.timeToReact > 0));
         }
 
