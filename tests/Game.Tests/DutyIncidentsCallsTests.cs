@@ -64,7 +64,7 @@ namespace Game.Tests
         public void CallIsAnsweredBecomesItsIncidentAndIsRated()
         {
             Duty("calls", "{\"dutyTime\": 600, \"showCallsRating\": true}",
-                "wait 30\nclick newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick star4\nclick closeButton\nwait 10\n");
+                "wait 30\nclick newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick star4\nclick GameManager/IncidentInfo/closeButton\nwait 10\n");
 
             var call = GameManager.instance.conversationsPlayedThisDuty.Values.Single();
             Assert.True(call.isLocationSet);
