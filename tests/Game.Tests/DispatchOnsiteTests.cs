@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using com.drarezo.operator112;
+using com.drarezo.operator112.gamelogic.onsite;
+using com.drarezo.operator112.managers;
+using com.drarezo.operator112.UI.ingame;
+using UnityEngine;
+using UnityEngine.U2D;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Host")]
+    public class DispatchOnsiteTests
+    {
+        const string Start = "wait 1\nkey Space\nwait 3\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 150\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\n";
+
+        // A campaign duty whose incidents are put on the map by the tester's SpawnIncident (the
+        // district generator and the calls are off); returns the game's log lines.
+        static List<string> Duty(string name, string input)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "dispatch-tests-" + name + "-" + Environment.ProcessId);
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+            Directory.CreateDirectory(Path.Combine(dir, "Config"));
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"),
+                "{\"devCommands\": true, \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}}");
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
+            WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            var log = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += onLog;
+            try
+            {
+                Host.Reset();
+                Program.Run(new StringReader(Start + input), false);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                WebService.Server.Stop();
+            }
+            return log;
+        }
+
+        // Job 13: the player selects a police unit on the map and sends it to a theft: it drives
+        // the roads there and solves it; a reinforcement is called to the same scene; once the
+        // districts have dispatchers, they send units to a new incident on their own.
+        [Fact]
+        public void PlayerDispatcherAndReinforcementSendUnitsToIncidents()
+        {
+            var log = Duty("dispatch",
+                "SpawnIncident rep_theft\nwait 3\npoint GroundUnit_1\npoint rep_theft/IncidentScene right\nwait 3\n" +
+                "click ReinforcementsLabel\npoint rep_theft/IncidentScene\nwait 60\n" +
+                "AddDispatchersToAllDistrict\nSpawnIncident rep_piracy\nwait 60\n");
+
+            Assert.Contains("going to rep_theft", log);
+            Assert.Contains(log, l => l.StartsWith("Bought predefined squad"));
+            Assert.Contains("Solving scene s1 in rep_theft", log);
+            Assert.Contains("Solving scene s1 in rep_piracy", log);
+            Assert.DoesNotContain(log, l => l.StartsWith("MapMoveTask finding path failed"));
+            var stats = GameManager.instance.levelData.activeStatistics.incidentsStats;
+            Assert.Equal(1, stats.Single(s => s.incidentTypeId == "rep_theft").resolved);
+            Assert.Contains(GameManager.instance.unitList, u => u.ControlledByDispatcher);
+        }
+
+        // Job 14: a medical unit at a collapse treats the unstable injured, does the scene's work
+        // and takes the injured to hospital: the scene is solved and the unit is back on duty. An
+        // order to leave while the injured still needs it is refused on the radio.
+        [Fact]
+        public void OnsiteTeamTreatsTheInjuredAndSolvesTheScene()
+        {
+            var log = Duty("onsite",
+                "SpawnIncident rep_collapse\nwait 3\npoint GroundUnit_5\npoint rep_collapse/IncidentScene right\nwait 40\n" +
+                "SpawnIncident rep_piracy\nwait 2\npoint rep_piracy/IncidentScene right\nwait 120\n");
+
+            Assert.Contains("Solving scene s1 in rep_collapse", log);
+            Assert.Contains("going to rep_piracy", log);
+            Assert.Contains("need key =text.radio.rvoice_unable_1_short", log);
+            Assert.Contains("w1 (WORK_MEDICAL): DONE, work done", log);
+            Assert.Contains("i1 (INJURED_IN_TRANSPORT): DONE, transported to POI", log);
+            Assert.Contains("Unit  enter UnitNormalState, exits UnitGoingToPoiState", log);
+            var collapse = GameManager.instance.levelData.activeStatistics.incidentsStats.Single(s => s.incidentTypeId == "rep_collapse");
+            Assert.Equal(1, collapse.resolved);
+            Assert.Equal(1, collapse.info.healed.Value);
+        }
+
+        // Each kind of work that an onsite task makes (first aid among them) has its icon and its
+        // service's colour; a kind left out throws only when such a work starts.
+        [Fact]
+        public void EveryWorkTypeHasItsIconAndColour()
+        {
+            Host.Reset();
+            var icons = (OnsiteWorkIconDatabase)Activator.CreateInstance(typeof(OnsiteWorkIconDatabase), true);
+            typeof(OnsiteWorkIconDatabase).GetField("tooltipIcons", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons, new SpriteAtlas());
+            icons.Init();
+            var work = new GameObject("work").AddComponent<OnsiteWork>();
+            foreach (string renderer in new[] { "workIconRenderer", "borderRenderer", "progressBarRenderer" })
+                typeof(OnsiteWork).GetField(renderer, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(work, work.gameObject.AddComponent<SpriteRenderer>());
+            typeof(OnsiteWork).GetField("unitColors", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(work, ScriptableObject.CreateInstance<UnitColors>());
+            var setColor = typeof(OnsiteWork).GetMethod("SetColor", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (WorkType type in Enum.GetValues(typeof(WorkType)))
+            {
+                Assert.True(icons.iconsDictionary.ContainsKey(type), type.ToString());
+                setColor.Invoke(work, new object[] { type });
+            }
+        }
+    }
+}
