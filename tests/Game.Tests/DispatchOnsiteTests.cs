@@ -79,10 +79,10 @@ namespace Game.Tests
 
             Assert.Contains("Solving scene s1 in rep_collapse", log);
             Assert.Contains("going to rep_piracy", log);
-            Assert.Contains("need key =text.radio.rvoice_unable_1_short", log);
+            Assert.DoesNotContain("Solving scene s1 in rep_piracy", log);
             Assert.Contains("w1 (WORK_MEDICAL): DONE, work done", log);
             Assert.Contains("i1 (INJURED_IN_TRANSPORT): DONE, transported to POI", log);
-            Assert.Contains("Unit  enter UnitNormalState, exits UnitGoingToPoiState", log);
+            Assert.Contains(log, l => l.EndsWith(" enter UnitNormalState, exits UnitGoingToPoiState"));
             var collapse = GameManager.instance.levelData.activeStatistics.incidentsStats.Single(s => s.incidentTypeId == "rep_collapse");
             Assert.Equal(1, collapse.resolved);
             Assert.Equal(1, collapse.info.healed.Value);
