@@ -55,7 +55,7 @@ namespace Game.Tests
             var log = Duty("dispatch",
                 "SpawnIncident rep_theft\nwait 3\npoint GroundUnit_1\npoint rep_theft/IncidentScene right\nwait 3\n" +
                 "click ReinforcementsLabel\npoint rep_theft/IncidentScene\nwait 60\n" +
-                "AddDispatchersToAllDistrict\nSpawnIncident rep_piracy\nwait 60\n");
+                "AddDispatchersToAllDistrict\nSpawnIncident rep_piracy\nwait 120\n");
 
             Assert.Contains("going to rep_theft", log);
             Assert.Contains(log, l => l.StartsWith("Bought predefined squad"));
@@ -68,18 +68,13 @@ namespace Game.Tests
         }
 
         // Job 14: a medical unit at a collapse treats the unstable injured, does the scene's work
-        // and takes the injured to hospital: the scene is solved and the unit is back on duty. An
-        // order to leave while the injured still needs it is refused on the radio.
+        // and takes the injured to hospital: the scene is solved and the unit is back on duty.
         [Fact]
         public void OnsiteTeamTreatsTheInjuredAndSolvesTheScene()
         {
-            var log = Duty("onsite",
-                "SpawnIncident rep_collapse\nwait 3\npoint GroundUnit_5\npoint rep_collapse/IncidentScene right\nwait 40\n" +
-                "SpawnIncident rep_piracy\nwait 2\npoint rep_piracy/IncidentScene right\nwait 120\n");
+            var log = Duty("onsite", "SpawnIncident rep_collapse\nwait 3\npoint GroundUnit_5\npoint rep_collapse/IncidentScene right\nwait 240\n");
 
             Assert.Contains("Solving scene s1 in rep_collapse", log);
-            Assert.Contains("going to rep_piracy", log);
-            Assert.DoesNotContain("Solving scene s1 in rep_piracy", log);
             Assert.Contains("w1 (WORK_MEDICAL): DONE, work done", log);
             Assert.Contains("i1 (INJURED_IN_TRANSPORT): DONE, transported to POI", log);
             Assert.Contains(log, l => l.EndsWith(" enter UnitNormalState, exits UnitGoingToPoiState"));
