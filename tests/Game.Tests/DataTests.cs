@@ -75,6 +75,7 @@ namespace Game.Tests
                     built.responseObject.Exec(scene, scene.actionOnEnd);
                     Assert.NotEmpty(scene.LastAar);
                 }
+                LevelDataHelper.levelDataProvider = () => new LevelData();
                 var generator = new PerDistrictIncidentGenerator();
                 generator.Init(new List<District>(), types, new List<CountryIncidents>(), cityFunc);
                 generator.Deinit();
