@@ -11,7 +11,7 @@ using Xunit;
 namespace Game.Tests
 {
     [Collection("Host")]
-    public class DutyIncidentsCallsTests
+    public class DutyIncidentsCallsTests : IDisposable
     {
         const string Start = "wait 1\nkey Space\nwait 3\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 150\nclick startButton\nwait 2\nclick startDeploymentButton\n";
 
@@ -38,6 +38,9 @@ namespace Game.Tests
             }
             return dir;
         }
+
+        // The duty's caches (the calls' missing voices) are left as the next level's load clears them.
+        public void Dispose() => com.drarezo.utilities.SceneLoader.SceneLoader.ODCleanStatic1All();
 
         // Job 11: the district generator spawns incidents of the shipped types, each a scene on
         // the map counting down its time to react; the opened list shows them, and a scene left
