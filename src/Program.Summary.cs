@@ -17,8 +17,8 @@ namespace com.drarezo.operator112
         /// <summary>
         /// The end of a duty in the gameplay scene: the duty summary's canvas, with the summary
         /// (its panel hidden until the duty ends) and the add-districts view beside it, the rows
-        /// its lists spawn, the achievements granter and the credits that a finished campaign
-        /// plays on the way to the menu.
+        /// its lists spawn and the popups, the achievements granter and the credits that a
+        /// finished campaign plays on the way to the menu.
         /// </summary>
         static void BuildSummary(List<GameObject> roots, PrefabsDatabase prefabs, GameManager game)
         {
@@ -56,6 +56,8 @@ namespace com.drarezo.operator112
                 Fill(element);
                 set.Prefabs.Add(new PrefabSetItem(template));
             }
+            // The popups of the summary and of the ESC menu's save and load windows.
+            set.Prefabs.Add(new PrefabSetItem(PopUpPanelPrefab()));
             prefabs.PrefabsSources.Add(set);
 
             Scene(roots, "AchievementsGranter").AddComponent<AchievementsGranter>();

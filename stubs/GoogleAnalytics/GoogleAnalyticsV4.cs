@@ -16,9 +16,11 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 		return instance;
 	}
 
+	// The tracker lives through every scene, as the plugin keeps it.
 	private void Awake()
 	{
 		instance = this;
+		DontDestroyOnLoad(gameObject);
 	}
 
 	// The analytics object has started: its listeners (the version checks) run now.

@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using System.Linq;
+using com.drarezo.operator112;
+using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gameStates;
+using com.drarezo.operator112.managers;
+using com.drarezo.operator112.managers_;
+using com.drarezo.operator112.UI.common;
+using com.drarezo.operator112.UI.management;
+using com.drarezo.operator112.UI.menu.playMenu;
+using com.drarezo.utilities.achievements;
+using LocalizationEditor;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Host")]
+    public class SummarySavesTests
+    {
+        const string Menu = "wait 1\nkey Space\nwait 3\n";
+        const string Management = Menu + "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n";
+
+        // A minute's duty (the dev config's duty time) with reputation earned ends in the summary
+        // with its statistics; Continue goes back to management with the duty's profit added. The
+        // duty is started from the menu's Continue, which loads the newest save: the autosave.
+        [Fact]
+        public void ADutyEndsInTheSummaryAndContinueAddsItsProfit()
+        {
+            string dir = Folder("summary");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
+            Play(Management);
+            int money = GameManager.instance.levelData.Money;
+
+            Play(Menu + "click continueBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 50\nwait 120\nclick nextDutyButton\nwait 2\n");
+
+            LevelData level = GameManager.instance.levelData;
+            Assert.Contains("event: DutyResult_REGULAR/Warsaw/dn1/1", GoogleAnalyticsV4.getInstance().recorded);
+            Assert.Contains(LEManager.Get("text.descriptions.Total profit"), DutySummary.instance.detailsText.text);
+            Assert.False(DutySummary.instance.animator.gameObject.activeSelf);
+            Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
+            Assert.Equal(1, level.dutyNumber);
+            Assert.True(level.prevDutyProfit > 0);
+            Assert.Equal(money + level.prevDutyProfit, level.Money);
+            Assert.Contains("\"dutyNumber\":1", File.ReadAllText(Path.Combine(dir, "Saves", "Save_campaign_autosave_Warsaw.info.json")));
+        }
+
+        // A lost duty (no reputation earned) shows the game over; redo reloads the duty's autosave.
+        [Fact]
+        public void ALostDutyShowsTheGameOverAndRedoReloadsItsStart()
+        {
+            string dir = Folder("gameover");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
+            Play(Management + "click startDeploymentButton\nwait 120\nclick redoButton\nwait 60\nclick startButton\nwait 2\n");
+            Assert.Contains("event: DutyResult_GAMEOVER/Warsaw/dn1/1", GoogleAnalyticsV4.getInstance().recorded);
+            Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
+            Assert.Equal(0, GameManager.instance.levelData.dutyNumber);
+        }
+
+        // The ESC menu saves to a new slot; the main menu's Load lists it with the autosave and
+        // loads it back into management with the same money, units and districts.
+        [Fact]
+        public void ASlotSaveLoadsBackFromTheMenu()
+        {
+            string dir = Folder("slot");
+            Play(Management + "EnableCheats\nGiveMeTheMoney\nkey Escape\nclick SceneLoader/EscPopUp/popUp/saveBtn\nclick SavedGameTag(Clone)\nwait 1\n");
+            LevelData saved = GameManager.instance.levelData;
+            int money = saved.Money;
+            string[] squads = saved.squads.Select(s => s.squadId).ToArray();
+            long[] areas = saved.districtsData.areas.Select(a => a.id).ToArray();
+            Assert.True(File.Exists(Path.Combine(dir, "Saves", "Save_slot1.json")));
+
+            Play(Menu + "click loadBtn\nwait 1\n");
+            var rows = UnityEngine.Object.FindObjectsOfType<SavedGameTag>();
+            Assert.Equal(2, rows.Length);
+            Assert.Contains(rows, r => r.transform.Find("saveDate").GetComponent<TMPro.TextMeshProUGUI>().text.StartsWith(LEManager.Get("text.descriptions.autosave")));
+
+            Play(Menu + "click loadBtn\nwait 1\nclick SavedGameTag(Clone)\nwait 60\nclick startButton\nwait 2\n");
+            LevelData loaded = GameManager.instance.levelData;
+            Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
+            Assert.Equal(money, loaded.Money);
+            Assert.Equal(squads, loaded.squads.Select(s => s.squadId).ToArray());
+            Assert.Equal(areas, loaded.districtsData.areas.Select(a => a.id).ToArray());
+        }
+
+        // Without Steam the achievements platform answers as the code's Steam path does: the one
+        // that the granter's management start earns (a first duty in the player's own city) is
+        // reported and unlocked, and the game goes on.
+        [Fact]
+        public void AnAchievementIsReportedWithoutSteam()
+        {
+            string dir = Folder("achievements");
+            // The player's place, as the menu's guess by address leaves it: Warsaw.
+            File.WriteAllText(Path.Combine(dir, "Config", "playerConfig.json"), "{\"lat\": 52.23, \"lon\": 21.01}");
+            Play(Management);
+            Assert.True(AchievementsManager.instance.Platform.GetAchievement(AchievementsConfig.achievement_achiv_local).isUnlocked);
+            Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
+        }
+
+        // A save from another version, or one made with a DLC that is now missing, is listed but
+        // can't be chosen, and Continue (which takes the newest valid save) is hidden.
+        [Fact]
+        public void SavesFromAnotherVersionOrAMissingDlcAreRefused()
+        {
+            string dir = Folder("refused");
+            Save(dir, "Save_old", "{}", "\"saveVersion\":\"0.0\"");
+            Save(dir, "Save_water", "{}", "\"saveVersion\":\"0.1\",\"dlcWater\":true");
+            Play(Menu + "click loadBtn\nwait 1\nclick SavedGameTag(Clone)\nwait 1\n", false);
+
+            var rows = UnityEngine.Object.FindObjectsOfType<SavedGameTag>();
+            Assert.Equal(2, rows.Length);
+            Assert.All(rows, r => Assert.False(r.GetComponent<Button>().interactable));
+            Assert.All(rows, r => Assert.True(r.transform.Find("unsupported").gameObject.activeSelf));
+            Assert.IsType<MainMenuState>(GameStateManager.instance.CurrentState);
+            Assert.Null(GameObject.Find("continueBtn"));
+        }
+
+        // A broken save file: Continue shows the code's error popup and the menu stays.
+        [Fact]
+        public void ABrokenSaveShowsTheErrorPopup()
+        {
+            string dir = Folder("broken");
+            Save(dir, "Save_broken", "{ \"money\": ", "\"saveVersion\":\"0.1\"");
+            Play(Menu + "click continueBtn\nwait 1\n", false);
+
+            var popUp = GameObject.Find("PopUpPanel").GetComponent<PopUpWindowVariables>();
+            Assert.Equal(LEManager.Get("text.descriptions.Sory fail on load Save"), popUp.text.text);
+            Assert.IsType<MainMenuState>(GameStateManager.instance.CurrentState);
+        }
+
+        static string Folder(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "summary-saves-" + name + "-" + Environment.ProcessId);
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+            Directory.CreateDirectory(Path.Combine(dir, "Config"));
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
+            return dir;
+        }
+
+        // One start of the game (its settings read anew from the folder), with the web-service
+        // stand-in beside it.
+        static void Play(string input, bool server = true)
+        {
+            if (server)
+                WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            try
+            {
+                com.drarezo.operator112.util.Config.instance.Reload();
+                Host.Reset();
+                Program.Run(new StringReader(input), false);
+            }
+            finally
+            {
+                WebService.Server.Stop();
+            }
+        }
+
+        static void Save(string dir, string name, string data, string info)
+        {
+            Directory.CreateDirectory(Path.Combine(dir, "Saves"));
+            File.WriteAllText(Path.Combine(dir, "Saves", name + ".json"), data);
+            File.WriteAllText(Path.Combine(dir, "Saves", name + ".info.json"), "{\"fileName\":\"" + name + "\",\"cityName\":\"Warsaw\"," + info + "}");
+        }
+    }
+}
