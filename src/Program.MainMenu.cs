@@ -130,6 +130,7 @@ namespace com.drarezo.operator112
                 foreach (Component part in new Component[] { uploader.modsList, uploader.infoPanel, uploader.infoPanel.uploader })
                     Blanks(part);
                 BlanksUnder(uploader, content);
+                BuildInstalledMods(content);
             });
 
             Set(playMenu, "panels", panels);
