@@ -4,6 +4,7 @@ using com.drarezo.operator112.credits;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.ingame;
+using com.drarezo.operator112.UI;
 using com.drarezo.operator112.UI.management;
 using com.drarezo.operator112.UI.menu.districtsView;
 using com.drarezo.utilities;
@@ -40,7 +41,19 @@ namespace com.drarezo.operator112
             Fill(summary);
             while (summary.transform.childCount > before)
                 summary.transform.GetChild(before).SetParent(panel.transform, false);
-            DistrictsView<DistrictsViewAddPanel>(canvas, "AddDistrictsPanel", false, (view, controls) => { });
+            DistrictsView<DistrictsViewAddPanel>(canvas, "AddDistrictsPanel", false, (view, controls) =>
+            {
+                Set(view, "campaignProgressBar", Part<CampaignProgressSlider>(controls, "campaignProgressBar"));
+                // The view covers the screen and its map stretches over it; outside a campaign
+                // the code takes the side list's width off the map.
+                foreach (var part in new[] { view.gameObject, controls.transform.parent.gameObject, ((Component)Get(view, "districtsViewport")).gameObject })
+                {
+                    var rect = part.GetComponent<RectTransform>() ?? part.AddComponent<RectTransform>();
+                    rect.anchorMin = Vector2.zero;
+                    rect.anchorMax = Vector2.one;
+                    rect.sizeDelta = Vector2.zero;
+                }
+            });
 
             // The rows of the summary's lists: incidents (with their scenes) and the members' events.
             var rows = new GameObject("SummaryPrefabs");
@@ -56,8 +69,10 @@ namespace com.drarezo.operator112
                 Fill(element);
                 set.Prefabs.Add(new PrefabSetItem(template));
             }
-            // The popups of the summary and of the ESC menu's save and load windows.
+            // The popups of the summary and of the ESC menu's save and load windows; the labels
+            // of the districts that the add-districts view lists.
             set.Prefabs.Add(new PrefabSetItem(PopUpPanelPrefab()));
+            set.Prefabs.Add(new PrefabSetItem(Tag<AreaLabel>("AreaLabel").gameObject));
             prefabs.PrefabsSources.Add(set);
 
             Scene(roots, "AchievementsGranter").AddComponent<AchievementsGranter>();

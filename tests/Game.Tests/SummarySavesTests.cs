@@ -59,6 +59,20 @@ namespace Game.Tests
             Assert.Equal(0, GameManager.instance.levelData.dutyNumber);
         }
 
+        // A promotion (the console's Promote) turns Continue into the add-districts view; its start
+        // reloads the game with the campaign's next district added.
+        [Fact]
+        public void APromotionAddsTheNextDistrict()
+        {
+            string dir = Folder("promotion");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"devCommands\": true, \"game\": {\"dutyTime\": 60}}");
+            Play(Management + "Promote\nclick startDeploymentButton\nwait 2\nAddReputation 50\nwait 120\nclick nextDutyButton\nwait 10\nclick startBtn\nwait 60\nclick startButton\nwait 2\n");
+            LevelData level = GameManager.instance.levelData;
+            Assert.Equal(new long[] { 33607501, 33607502 }, level.districtsData.areas.Select(a => a.id).ToArray());
+            Assert.False(level.readyToPromotion);
+            Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
+        }
+
         // The ESC menu saves to a new slot; the main menu's Load lists it with the autosave and
         // loads it back into management with the same money, units and districts.
         [Fact]
