@@ -73,6 +73,20 @@ namespace Game.Tests
             Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
         }
 
+        // A scenario won on hard ends in the congratulations with the gold medal, kept in
+        // scenarios.json.
+        [Fact]
+        public void AWonScenarioKeepsItsMedal()
+        {
+            string dir = Folder("medal");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
+            Play(Menu + "click scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick hard\nclick startBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 50\nwait 120\n");
+            Assert.Contains(GoogleAnalyticsV4.getInstance().recorded, r => r.StartsWith("event: DutyResult_CONGRATS/"));
+            Assert.True(DutySummary.instance.gold.activeSelf);
+            Assert.False(DutySummary.instance.bronze.activeSelf);
+            Assert.Contains("\"difficulty\": \"HARD\"", File.ReadAllText(Path.Combine(dir, "Saves", "scenarios.json")));
+        }
+
         // The ESC menu saves to a new slot; the main menu's Load lists it with the autosave and
         // loads it back into management with the same money, units and districts.
         [Fact]
