@@ -36,9 +36,10 @@ namespace com.drarezo.operator112
             sceneTag.boxCollider1.size = new Vector3(0.25f, 0.05f, 0.25f);
             sceneTag.boxCollider2 = sceneTag.gameObject.AddComponent<BoxCollider>();
 
-            // A dispatcher's portrait on the districts he runs; a called reinforcement's mark where it
-            // is bound.
+            // A dispatcher's portrait on the districts he runs and on his radio bubble; a called
+            // reinforcement's mark where it is bound.
             Part(Prefab<PersonSprite>(set, PersonSprite.prefabName));
+            Part(Host.FindPrefab("RadioTooltipDispatcher").GetComponent<RadioTooltip>(), "personSpriteProxy");
             Child(Prefab<Transform>(set, "reinforcementIndicator").gameObject, "vehicleIcon").AddComponent<SpriteRenderer>();
 
             // The onsite scene's picture: its images, and the area where its people and works stand.
