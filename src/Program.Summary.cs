@@ -64,6 +64,15 @@ namespace com.drarezo.operator112
                 var element = template.AddComponent(row.type);
                 if (row.type.GetField("button") is System.Reflection.FieldInfo f)
                     f.SetValue(element, button);
+                // An incident row's report and dialogue scroll in their viewports, each with its bar.
+                if (element is IncidentLabelNew)
+                    foreach (string name in new[] { "aarTextScrollRect", "dialogueTextScrollRect" })
+                    {
+                        var scroll = UiChild(template, name).AddComponent<ScrollRect>();
+                        scroll.viewport = (RectTransform)UiChild(scroll.gameObject, "viewport").transform;
+                        scroll.verticalScrollbar = UiChild(scroll.gameObject, "scrollbar").AddComponent<Scrollbar>();
+                        Set(element, name, scroll);
+                    }
                 Fill(element);
                 set.Prefabs.Add(new PrefabSetItem(template));
             }
