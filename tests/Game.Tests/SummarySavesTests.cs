@@ -22,10 +22,14 @@ namespace Game.Tests
     {
         const string Menu = "wait 1\nkey Space\nwait 3\n";
         const string Management = Menu + "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n";
+        // The duty's time runs fast; after it, the duty goes on until its scenes and calls are
+        // over, and the player waits for the summary (the lines after this wait for its log).
+        const string DutyEnd = "click speed4Button\nDUTY ENDED\n";
 
         // A minute's duty (the dev config's duty time) with reputation earned ends in the summary
-        // with its statistics; Continue goes back to management with the duty's profit added. The
-        // duty is started from the menu's Continue, which loads the newest save: the autosave.
+        // with its statistics and incidents; Continue goes back to management with the duty's
+        // profit added. The duty is started from the menu's Continue, which loads the newest save:
+        // the autosave.
         [Fact]
         public void ADutyEndsInTheSummaryAndContinueAddsItsProfit()
         {
@@ -34,11 +38,12 @@ namespace Game.Tests
             Play(Management);
             int money = GameManager.instance.levelData.Money;
 
-            Play(Menu + "click continueBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 50\nwait 120\nclick nextDutyButton\nwait 2\n");
+            Play(Menu + "click continueBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\n" + DutyEnd + "click nextDutyButton\nwait 2\n");
 
             LevelData level = GameManager.instance.levelData;
             Assert.Contains("event: DutyResult_REGULAR/Warsaw/dn1/1", GoogleAnalyticsV4.getInstance().recorded);
             Assert.Contains(LEManager.Get("text.descriptions.Total profit"), DutySummary.instance.detailsText.text);
+            Assert.True(DutySummary.instance.incidentList.HowMuchElemnts() > 0);
             Assert.False(DutySummary.instance.animator.gameObject.activeSelf);
             Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
             Assert.Equal(1, level.dutyNumber);
@@ -53,7 +58,7 @@ namespace Game.Tests
         {
             string dir = Folder("gameover");
             File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
-            Play(Management + "click startDeploymentButton\nwait 120\nclick redoButton\nwait 60\nclick startButton\nwait 2\n");
+            Play(Management + "click startDeploymentButton\n" + DutyEnd + "click redoButton\nwait 60\nclick startButton\nwait 2\n");
             Assert.Contains("event: DutyResult_GAMEOVER/Warsaw/dn1/1", GoogleAnalyticsV4.getInstance().recorded);
             Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
             Assert.Equal(0, GameManager.instance.levelData.dutyNumber);
@@ -66,7 +71,7 @@ namespace Game.Tests
         {
             string dir = Folder("promotion");
             File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"devCommands\": true, \"game\": {\"dutyTime\": 60}}");
-            Play(Management + "Promote\nclick startDeploymentButton\nwait 2\nAddReputation 50\nwait 120\nclick nextDutyButton\nwait 10\nclick startBtn\nwait 60\nclick startButton\nwait 2\n");
+            Play(Management + "Promote\nclick startDeploymentButton\nwait 2\nAddReputation 500\n" + DutyEnd + "click nextDutyButton\nwait 10\nclick startBtn\nwait 60\nclick startButton\nwait 2\n");
             LevelData level = GameManager.instance.levelData;
             Assert.Equal(new long[] { 33607501, 33607502 }, level.districtsData.areas.Select(a => a.id).ToArray());
             Assert.False(level.readyToPromotion);
@@ -80,7 +85,7 @@ namespace Game.Tests
         {
             string dir = Folder("medal");
             File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
-            Play(Menu + "click scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick hard\nclick startBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 50\nwait 120\n");
+            Play(Menu + "click scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick hard\nclick startBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\n" + DutyEnd);
             Assert.Contains(GoogleAnalyticsV4.getInstance().recorded, r => r.StartsWith("event: DutyResult_CONGRATS/"));
             Assert.True(DutySummary.instance.gold.activeSelf);
             Assert.False(DutySummary.instance.bronze.activeSelf);
@@ -178,11 +183,42 @@ namespace Game.Tests
             {
                 com.drarezo.operator112.util.Config.instance.Reload();
                 Host.Reset();
-                Program.Run(new StringReader(input), false);
+                using (var player = new Player(input))
+                    Program.Run(player, false);
             }
             finally
             {
                 WebService.Server.Stop();
+            }
+        }
+
+        // The input lines of a player, who waits at the line "DUTY ENDED" until the game logs the
+        // duty's end (at most five minutes), and then two seconds more for its summary.
+        sealed class Player : StringReader
+        {
+            readonly System.Threading.ManualResetEventSlim ended = new System.Threading.ManualResetEventSlim();
+
+            public Player(string input) : base(input) => Application.logMessageReceived += Logged;
+
+            void Logged(string message, string stackTrace, LogType type)
+            {
+                if (message == "DUTY ENDED")
+                    ended.Set();
+            }
+
+            public override string ReadLine()
+            {
+                string line = base.ReadLine();
+                if (line != "DUTY ENDED")
+                    return line;
+                ended.Wait(TimeSpan.FromMinutes(5));
+                return "wait 2";
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                Application.logMessageReceived -= Logged;
+                base.Dispose(disposing);
             }
         }
 
