@@ -27,9 +27,8 @@ namespace Game.Tests
         const string DutyEnd = "click speed4Button\nDUTY ENDED\n";
 
         // A minute's duty (the dev config's duty time) with reputation earned ends in the summary
-        // with its statistics and incidents; Continue goes back to management with the duty's
-        // profit added. The duty is started from the menu's Continue, which loads the newest save:
-        // the autosave.
+        // with its statistics; Continue goes back to management with the duty's profit added. The
+        // duty is started from the menu's Continue, which loads the newest save: the autosave.
         [Fact]
         public void ADutyEndsInTheSummaryAndContinueAddsItsProfit()
         {
@@ -43,7 +42,6 @@ namespace Game.Tests
             LevelData level = GameManager.instance.levelData;
             Assert.Contains("event: DutyResult_REGULAR/Warsaw/dn1/1", GoogleAnalyticsV4.getInstance().recorded);
             Assert.Contains(LEManager.Get("text.descriptions.Total profit"), DutySummary.instance.detailsText.text);
-            Assert.True(DutySummary.instance.incidentList.HowMuchElemnts() > 0);
             Assert.False(DutySummary.instance.animator.gameObject.activeSelf);
             Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
             Assert.Equal(1, level.dutyNumber);
@@ -79,7 +77,7 @@ namespace Game.Tests
         }
 
         // A scenario won on hard ends in the congratulations with the gold medal, kept in
-        // scenarios.json.
+        // scenarios.json, and the duty's incidents listed.
         [Fact]
         public void AWonScenarioKeepsItsMedal()
         {
@@ -89,6 +87,7 @@ namespace Game.Tests
             Assert.Contains(GoogleAnalyticsV4.getInstance().recorded, r => r.StartsWith("event: DutyResult_CONGRATS/"));
             Assert.True(DutySummary.instance.gold.activeSelf);
             Assert.False(DutySummary.instance.bronze.activeSelf);
+            Assert.True(DutySummary.instance.incidentList.HowMuchElemnts() > 0);
             Assert.Contains("\"difficulty\": \"HARD\"", File.ReadAllText(Path.Combine(dir, "Saves", "scenarios.json")));
         }
 
