@@ -36,6 +36,12 @@ namespace com.drarezo.operator112
             sceneTag.boxCollider1.size = new Vector3(0.25f, 0.05f, 0.25f);
             sceneTag.boxCollider2 = sceneTag.gameObject.AddComponent<BoxCollider>();
 
+            // A dispatcher's portrait on the districts he runs and on his radio bubble; a called
+            // reinforcement's mark where it is bound.
+            Part(Prefab<PersonSprite>(set, PersonSprite.prefabName));
+            Part(Host.FindPrefab("RadioTooltipDispatcher").GetComponent<RadioTooltip>(), "personSpriteProxy");
+            Child(Prefab<Transform>(set, "reinforcementIndicator").gameObject, "vehicleIcon").AddComponent<SpriteRenderer>();
+
             // The onsite scene's picture: its images, and the area where its people and works stand.
             Prefab<Transform>(set, "background");
             var background = Prefab<OnsiteBackground>(set, "BasicBackground");
@@ -43,6 +49,7 @@ namespace com.drarezo.operator112
             background.spawnAreas = new[] { Child(background.gameObject, "spawnArea").AddComponent<BoxCollider>() };
             background.spawnAreas[0].transform.localPosition = new Vector3(3f, 0f, 0f);
             background.spawnAreas[0].size = new Vector3(6f, 8f, 1f);
+            Part(background);
 
             // A squad's vehicle parks at the scene's edge, its crew on its seats: a model for each
             // vehicle type, and the one that stands in for a missing model.
