@@ -315,6 +315,9 @@ namespace com.drarezo.worldmaker.data.traffic
 
         private IEnumerator MakeWork()
         {
+            // A pass that ended inside StartCoroutine would leave corutineMakeWork set for good, so
+            // it begins a frame later.
+            yield return null;
             float timeLast = Time.time;
             int countFrame = 0;
             // Each jam gets one step, with frameWaitEachJam frames between steps. The pass ends
