@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using com.drarezo.operator112;
+using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gamelogic.city;
+using com.drarezo.operator112.managers;
+using com.drarezo.operator112.UI;
+using com.drarezo.operator112.util;
+using com.drarezo.utilities;
+using com.drarezo.worldmaker.data.weather;
+using PointNode = Pathfinding.PointNode;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // A duty's fire, weather and traffic, from the menu as a player gives them, with the web-service
+    // stand-in answering the map.
+    [Collection("Host")]
+    public class FireWeatherTrafficTests
+    {
+        // Job 15: a free game at the senior stage (area fires unlocked) in a warm city: a house fire
+        // left alone spreads to the area; the player sends a fire truck to it, which puts cells out;
+        // the weather moves on by the forecast's hours; a tree on the road jams the roads to it.
+        [Fact]
+        public void AreaFireSpreadsAndIsPutOutAsWeatherChangesAndRoadsJam()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "fire-tests-" + Environment.ProcessId);
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+            Directory.CreateDirectory(Path.Combine(dir, "Config"));
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"),
+                "{\"game\": {\"dutyTime\": 1200}, \"optimizationConfig\": {\"hideDebugAnoyingLogs\": false}}");
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
+            WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            var log = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += onLog;
+            Watcher watcher;
+            try
+            {
+                Host.Reset();
+                Config.instance.Reload();
+                watcher = new GameObject("watcher").AddComponent<Watcher>();
+                UnityEngine.Object.DontDestroyOnLoad(watcher.gameObject);
+                Program.Run(new StringReader("wait 1\nkey Space\nwait 3\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Tokyo\n" +
+                    "click searchBtn\nwait 600\nclick CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\npress districtsViewport\nwait 2\n" +
+                    "click startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 30\nEnableCheats\n" +
+                    "SpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\npoint GroundUnit_9\n" +
+                    "point rep_bigfire/IncidentScene right\nwait 150\n"), false);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                WebService.Server.Stop();
+            }
+
+            Assert.Contains("AREA FIRE STARTED from House fire", log);
+            Assert.Contains(log, l => l.Contains("bigfire </color> from incident id=<color=green>rep_bigfire"));
+            Assert.True(watcher.MostBurning > 1);
+            var truck = GameManager.instance.unitList.Single(u => u.name == "GroundUnit_9");
+            Assert.True(truck.Squad.WaterAmount < truck.Squad.VehicleType.WaterCapacity);
+            Assert.True(LevelDataHelper.GetLevelData().activeStatistics.GetExtinguishedCells > 0);
+            Assert.Contains(log, l => l.StartsWith("ROADS TO CONGEST: "));
+            Assert.True(watcher.JammedRoads > 0);
+
+            // Each of the forecast's twelve hours lasts a twelfth of the duty, give or take a tenth.
+            float hour = TimeController.DutyTime / 12f, time = TimeController.TimeSinceDutyStart;
+            Assert.InRange(GameManager.instance.currentWeatherTime, Math.Max(1, (int)(time / hour / 1.1f)), Math.Min(11, (int)(time / hour / 0.9f)));
+            // A story module's scripted weather for a day duty keeps the day's warmth at midday
+            // (without the noise and the rain's cooling that would hide it).
+            var generation = Config.instance.devConfig.weatherConfig.generationConfig;
+            generation.tempNoiseMultiplier = generation.maxTempDecreasedByRain = 0;
+            GameManager.instance.levelData.isNight = false;
+            var weather = GameManager.instance.CityArea.GetNewWeather(new ScriptedWeather { precipitation = new float[12] }, 7);
+            Assert.True(weather.temperature[5] > weather.temperature[0] + 3);
+        }
+
+        // Looks at the duty each frame: the most cells burning at once, and the most roads that the
+        // tree on the road has jammed.
+        class Watcher : MonoBehaviour
+        {
+            public int MostBurning, JammedRoads;
+
+            void Update()
+            {
+                if (GameManager.instance == null || GameManager.instance.GridsParent == null)
+                    return;
+                MostBurning = Math.Max(MostBurning, GameManager.instance.GridsParent.FireGrid.BurningTiles.Count);
+                foreach (var tree in GameManager.instance.sceneList.Where(s => s != null && s.IncidentInstance?.Type.id == "rep_treeonroad" && s.IncidentScene.jamTree.nodes != null))
+                    JammedRoads = Math.Max(JammedRoads, tree.IncidentScene.jamTree.nodes.Values.Count(n => n.road.congestion.Sum() > n.initialCongestion));
+            }
+        }
+
+        // A burning cell passes its heat to the fuelled cell beside it, which catches fire and
+        // closes its roads until it burns out; a burned-out cell (no fuel left) takes no heat, so
+        // the fire stops there.
+        [Fact]
+        public void FireSpreadsByFuelAndNotIntoBurnedOutCells()
+        {
+            Host.Reset();
+            new GameObject("runner").AddComponent<CoroutineRunner>();
+            var grid = new BigFireGrid();
+            var road = new PointNode(null);
+            var burnGrid = new MapGridGenerator();
+            Set(burnGrid, "gridIndex", new com.drarezo.utilities.visual.GridCell[0][]);
+            var curves = ScriptableObject.CreateInstance<BigFireCurvesConfig>();
+            curves.fireDecayOnRain = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(10f, 0f));
+            curves.fireDecayOnFuel = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.1f, 1f));
+            var calm = new float[12];
+            foreach (var (field, value) in new (string, object)[]
+            {
+                ("fire", new double[,] { { 200 }, { 0 }, { 0 }, { 0 } }), ("fuel", new double[,] { { 30 }, { 30 }, { 0 }, { 30 } }),
+                ("initEnergy", new double[,] { { 0 }, { 50 }, { -0.0001 }, { 50 } }), ("hasRoad", new bool[4, 1] { { true }, { true }, { true }, { true } }),
+                ("evacSpawnable", new bool[4, 1]), ("fireCurves", curves), ("fireBurnGrid", burnGrid),
+                ("weather", new WeatherForecast { windSpeed = calm, windDir = calm, precipitation = calm }),
+                ("roadNodesForTiles", new Dictionary<Vector2Int, IEnumerable<PointNode>> { [new Vector2Int(1, 0)] = new[] { road } }),
+            })
+                Set(grid, field, value);
+            grid.BurningTiles.Add(new Vector2Int(0, 0));
+
+            var next = new Vector2Int(1, 0);
+            for (int second = 0; grid.GetFire(next) <= 0 && second < 10; second++)
+                grid.UpdateFire(1);
+            Assert.True(grid.GetFire(next) > 0);
+            Assert.False(road.Walkable);
+
+            for (int second = 0; grid.BurningTiles.Count > 0 && second < 300; second++)
+                grid.UpdateFire(1);
+            Assert.Empty(grid.BurningTiles);
+            Assert.True(road.Walkable);
+            Assert.Equal(0, grid.GetFire(new Vector2Int(2, 0)));
+            Assert.Equal(50, grid.GetInitEnergy(new Vector2Int(3, 0)));
+        }
+
+        static void Set(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+}
