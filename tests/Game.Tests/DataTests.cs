@@ -63,8 +63,9 @@ namespace Game.Tests
                 foreach (string id in new[] { "rep_car_accident", "rep_armedassault", "rep_evacfire", "rep_piracy" })
                     Assert.NotNull(types.GetIncidentTypeByID(id));
                 Assert.Equal(new[] { "road", "medical" }, types.GetIncidentTypeByID("rep_car_accident").type);
-                // Each type builds its scenes and items; the scene's end and its timers' scripts run.
-                foreach (IncidentType type in types.GetIncidentTypes())
+                // Each type builds its scenes and items; the scene's end and its timers' scripts run
+                // (but the area fire's, a scene of the fire grid with no items).
+                foreach (IncidentType type in types.GetIncidentTypes().Where(t => t.id != "rep_bigfire"))
                 {
                     var built = new CoroutineResponse<IncidentInstance>();
                     Run(new IncidentInstance.Builder(type, new OperatorExpressions()).SetFuncLibrary(cityFunc).SetLocationProvider(new ZeroLocationProvider()).Build(built, true));
