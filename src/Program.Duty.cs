@@ -16,7 +16,7 @@ namespace com.drarezo.operator112
     {
         /// <summary>
         /// The duty's parts of the gameplay scene: the incident scene prefab (its map tag and hide
-        /// clip), the incidents list, the new-incident alert, and the call window on the incident
+        /// clip), the incidents list, the new-incident alert, the units and reinforcements tabs, and the call window on the incident
         /// info panel with its dialogue options and the call's report and rating stars.
         /// </summary>
         static void BuildDuty(GameObject game, UnitColors colors)
@@ -47,6 +47,14 @@ namespace com.drarezo.operator112
                     if (((Component)Get(row, count)).transform.parent == row.transform)
                         ((Component)Get(row, count)).transform.SetParent(UiChild(row.gameObject, count + "Badge").transform, false);
             Set(inGameUI.newIncidentsButtonsPanel, "incidentHologramColor", new Sprite[4]);
+            // The side panel's tabs switch between the units list and the reinforcements list
+            // (unitsButton, reinforcementsButton); the reinforcements tab is locked until progress
+            // unlocks it.
+            Part<UnitsReinforcementsPanel>(game, "UnitsReinforcementsPanel", p =>
+            {
+                Set(p, "unitsList", inGameUI.unitsList.gameObject);
+                Set(p, "reinforcementsList", inGameUI.reinforcementsList.gameObject);
+            });
 
             // The call window stands on the incident info panel. An answer is a button with its
             // text; the report of a call ends with its rating, a star a button.
