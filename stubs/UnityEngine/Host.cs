@@ -84,7 +84,10 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (var go in LoadedRoots().Concat(prefabs.Values).ToArray()) DestroyTree(go, false);
+			var roots = LoadedRoots().Concat(prefabs.Values).ToArray();
+			// As the engine closes its scenes: every object is disabled before any is destroyed.
+			foreach (var go in roots) if (!go.destroyed && go.activeInHierarchy) Deactivate(go);
+			foreach (var go in roots) DestroyTree(go, false);
 			foreach (var list in new IList[] { behaviours, coroutines, endOfFrame, destroyQueue, pending, loadedScenes, sceneBuilds }) list.Clear();
 			prefabs.Clear();
 			buildingScene = null;
