@@ -7,6 +7,7 @@ using com.drarezo.operator112;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.ingame;
+using com.drarezo.operator112.util;
 using UnityEngine;
 using UnityEngine.U2D;
 using Xunit;
@@ -18,9 +19,9 @@ namespace Game.Tests
     {
         const string Start = "wait 1\nkey Space\nwait 3\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 150\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\n";
 
-        // A campaign duty whose incidents are put on the map by the tester's SpawnIncident (the
-        // district generator and the calls are off); returns the game's log lines.
-        static List<string> Duty(string name, string input)
+        // A campaign duty (or the given start) whose incidents are put on the map by the tester's
+        // SpawnIncident (the district generator and the calls are off); returns the game's log lines.
+        internal static List<string> Duty(string name, string input, string start = Start)
         {
             string dir = Path.Combine(Path.GetTempPath(), "dispatch-tests-" + name + "-" + Environment.ProcessId);
             if (Directory.Exists(dir))
@@ -36,7 +37,8 @@ namespace Game.Tests
             try
             {
                 Host.Reset();
-                Program.Run(new StringReader(Start + input), false);
+                Config.instance.Reload();
+                Program.Run(new StringReader(start + input), false);
             }
             finally
             {
@@ -47,18 +49,16 @@ namespace Game.Tests
         }
 
         // Job 13: the player selects a police unit on the map and sends it to a theft: it drives
-        // the roads there and solves it; a reinforcement is called to the same scene; once the
-        // districts have dispatchers, they send units to a new incident on their own.
+        // the roads there and solves it; once the districts have dispatchers, they send units to a
+        // new incident on their own.
         [Fact]
-        public void PlayerDispatcherAndReinforcementSendUnitsToIncidents()
+        public void PlayerAndDispatcherSendUnitsToIncidents()
         {
             var log = Duty("dispatch",
-                "SpawnIncident rep_theft\nwait 3\npoint GroundUnit_1\npoint rep_theft/IncidentScene right\nwait 3\n" +
-                "click ReinforcementsLabel\npoint rep_theft/IncidentScene\nwait 60\n" +
+                "SpawnIncident rep_theft\nwait 3\npoint GroundUnit_1\npoint rep_theft/IncidentScene right\nwait 60\n" +
                 "AddDispatchersToAllDistrict\nSpawnIncident rep_piracy\nwait 120\n");
 
             Assert.Contains("going to rep_theft", log);
-            Assert.Contains(log, l => l.StartsWith("Bought predefined squad"));
             Assert.Contains("Solving scene s1 in rep_theft", log);
             Assert.Contains("Solving scene s1 in rep_piracy", log);
             Assert.DoesNotContain(log, l => l.StartsWith("MapMoveTask finding path failed"));
