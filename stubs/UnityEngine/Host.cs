@@ -639,6 +639,7 @@ namespace UnityEngine
 		static void UnloadNow(SceneData sd)
 		{
 			if (!sd.loaded) return;
+			foreach (var root in sd.roots.ToArray()) if (root.gameObject.activeInHierarchy) Deactivate(root.gameObject);
 			foreach (var root in sd.roots.ToArray()) DestroyTree(root.gameObject, false);
 			sd.roots.Clear();
 			sd.loaded = false;
