@@ -20,8 +20,11 @@ namespace Game.Tests
     // A duty's fire, weather and traffic, from the menu as a player gives them, with the web-service
     // stand-in answering the map.
     [Collection("Host")]
-    public class FireWeatherTrafficTests
+    public class FireWeatherTrafficTests : IDisposable
     {
+        // The duty's caches (the weather's missing sounds) are left as the next level's load clears them.
+        public void Dispose() => com.drarezo.utilities.SceneLoader.SceneLoader.ODCleanStatic1All();
+
         // Job 15: a free game at the senior stage (area fires unlocked) in a warm city: a house fire
         // left alone spreads to the area; the player sends a fire truck to it, which puts cells out;
         // the weather moves on by the forecast's hours; a tree on the road jams the roads to it.
