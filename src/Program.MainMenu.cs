@@ -390,6 +390,11 @@ namespace com.drarezo.operator112
             var viewport = Child(shown, "districtsViewport").AddComponent<DistrictsViewport>();
             foreach (string material in new[] { "lineMaterial", "initialLineMaterial", "foregroundMaterial" })
                 Set(viewport, material, new Material((Shader)null));
+            // The districts' animation shows each district's area (and its collider, which the
+            // map's clicks hit) once the district has loaded.
+            var districtAnimation = new RuntimeAnimatorController();
+            districtAnimation.ShowWhile("loaded", "area");
+            Set(viewport, "districtAnimationController", districtAnimation);
             Set(view, "districtsViewport", viewport);
             Set(view, "districtTagMaterial", new Material((Shader)null));
             var controls = Child(shown, "controls").AddComponent<CanvasGroup>();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Animator: a parameter store (by name or StringToHash) and the current state, moved by Play.
+// Stand-in for UnityEngine's Animator: a parameter store (by name or StringToHash) and the current state, moved by Play; the controller's children shown while a bool is set.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -26,7 +26,13 @@ namespace UnityEngine
 
         T Get<T>(int id) => parameters.TryGetValue(id, out object v) && v is T t ? t : default;
 
-        void Set(int id, object value) => parameters[id] = value;
+        void Set(int id, object value)
+        {
+            parameters[id] = value;
+            if (runtimeAnimatorController != null)
+                foreach (var shown in runtimeAnimatorController.shownWhile)
+                    transform.Find(shown.Key)?.gameObject.SetActive(GetBool(shown.Value));
+        }
 
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => Get<bool>(id) || triggers.Contains(id);

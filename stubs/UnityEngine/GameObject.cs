@@ -88,6 +88,8 @@ namespace UnityEngine
 			var go = new GameObject(type.ToString());
 			foreach (var name in new[] { "MeshFilter", "MeshRenderer", type == PrimitiveType.Sphere ? "SphereCollider" : "BoxCollider" })
 				if (typeof(GameObject).Assembly.GetType("UnityEngine." + name) is Type t) go.AddComponent(t);
+			// A quad is flat: its collider has no depth.
+			if (type == PrimitiveType.Quad) go.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 0f);
 			return go;
 		}
 	}
