@@ -68,7 +68,10 @@ namespace com.drarezo.operator112
             library.sceneTypeIcons = Asset<SceneTypeIcons>(icons => icons.defaultBackgroundValue = Asset<SceneTypeBackGround>());
             library.onsiteWorkIconDatabase = Asset<OnsiteWorkIconDatabase>(icons => Set(icons, "tooltipIcons", new SpriteAtlas()));
             library.stringToSprite = Asset<StringToSprite>();
-            library.audioLibrary = Asset<AudioLibrary>();
+            // Missing audio where the code loads it: a blank second of the radio's chatter and of
+            // the operator's generic emergency line.
+            library.audioLibrary = Asset<AudioLibrary>(audio => audio.listAudio = new[] { "Audio/Radio/chatter/chatter", "calls/c_emergency" }
+                .Select(path => new AudioLibrary.StringToAuio { path = path, audioClip = AudioClip.Create(path, 44100, 1, 44100, false) }).ToList());
             library.mailIconLibrary = Asset<MailIconLibrary>();
             Serialized(library);
             Root("AchievementsManager").AddComponent<AchievementsManager>();
