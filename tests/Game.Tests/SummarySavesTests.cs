@@ -76,6 +76,21 @@ namespace Game.Tests
             Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
         }
 
+        // A free game's Continue, with the career points for a neighbour, opens the add-districts
+        // view (the expansion is due); a district that is no neighbour is refused, the neighbour
+        // pressed on the map is bought and the game reloads with it.
+        [Fact]
+        public void AFreeGameAddsTheNeighbourPickedOnTheMap()
+        {
+            string dir = Folder("neighbour");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
+            Play(Menu + "UnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\npause 20\nclick CitySuggestionTag(Clone)\npause 15\nclick SENIOR\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\npause 20\nclick startButton\nwait 2\n" +
+                "click startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\nAddCareerPoints 10\n" + DutyEnd + "click nextDutyButton\nwait 10\npress districtsViewport\nwait 2\npress districtsViewport -53 -53\nwait 2\nclick startBtn\nwait 60\npause 20\nclick startButton\nwait 2\n");
+            LevelData level = GameManager.instance.levelData;
+            Assert.Equal(new long[] { 33607501, 33607503 }, level.districtsData.areas.Select(a => a.id).ToArray());
+            Assert.Equal(3, level.CareerPoints);
+        }
+
         // A scenario won on hard ends in the congratulations with the gold medal, kept in
         // scenarios.json, and the duty's incidents listed.
         [Fact]
@@ -192,7 +207,8 @@ namespace Game.Tests
         }
 
         // The input lines of a player, who waits at the line "DUTY ENDED" until the game logs the
-        // duty's end (at most five minutes), and then two seconds more for its summary.
+        // duty's end (at most five minutes), and then two seconds more for its summary; "pause <n>"
+        // is the player waiting n real seconds (for the web service's answers).
         sealed class Player : StringReader
         {
             readonly System.Threading.ManualResetEventSlim ended = new System.Threading.ManualResetEventSlim();
@@ -208,6 +224,8 @@ namespace Game.Tests
             public override string ReadLine()
             {
                 string line = base.ReadLine();
+                if (line != null && line.StartsWith("pause "))
+                    System.Threading.Thread.Sleep(int.Parse(line.Substring(6)) * 1000);
                 if (line != "DUTY ENDED")
                     return line;
                 ended.Wait(TimeSpan.FromMinutes(5));
