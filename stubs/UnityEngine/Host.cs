@@ -271,7 +271,7 @@ namespace UnityEngine
 		static void Activate(GameObject go)
 		{
 			if (!go.activeInHierarchy) return;
-			foreach (var c in go.components.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed) Wake(mb);
+			foreach (var c in go.components.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed) Wake(mb); else if (c is Playables.PlayableDirector d) d.Activated();
 			foreach (var child in go.transform.children.ToArray()) Activate(child.gameObject);
 		}
 

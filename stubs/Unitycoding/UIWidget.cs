@@ -1,4 +1,4 @@
-// Stand-in for Unitycoding's UIWidget: a UI panel shown and closed through its CanvasGroup.
+// Stand-in for Unitycoding's UIWidget: a UI panel shown and closed through its CanvasGroup; its show and close animations end at once (scale one, scale zero).
 using UnityEngine;
 
 namespace Unitycoding.UIWidgets
@@ -27,6 +27,7 @@ namespace Unitycoding.UIWidgets
 				gameObject.SetActive(true);
 			if (m_CanvasGroup == null)
 				OnEnable();
+			transform.localScale = Vector3.one;
 			m_CanvasGroup.alpha = 1f;
 			m_CanvasGroup.interactable = true;
 			m_CanvasGroup.blocksRaycasts = true;
@@ -37,6 +38,7 @@ namespace Unitycoding.UIWidgets
 		{
 			if (m_CanvasGroup == null)
 				return;
+			transform.localScale = Vector3.zero;
 			m_CanvasGroup.alpha = 0f;
 			m_CanvasGroup.interactable = false;
 			m_CanvasGroup.blocksRaycasts = false;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Playables' PlayableDirector: plays its asset's graph in scaled game time, calling the clips' behaviours, and stops (raising stopped) at the end. A new director's extrapolation is None, so a timeline ends.
+// Stand-in for UnityEngine.Playables' PlayableDirector: plays its asset's graph in scaled game time, calling the clips' behaviours, and stops (raising stopped) at the end. A new director's extrapolation is None, so a timeline ends; it plays on activation only when the scene sets playOnAwake.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Timeline;
@@ -17,6 +17,7 @@ namespace UnityEngine.Playables
 
         public PlayableAsset playableAsset { get; set; }
         public DirectorWrapMode extrapolationMode { get; set; } = DirectorWrapMode.None;
+        public bool playOnAwake { get; set; }
         public double initialTime { get; set; }
         public double time { get; set; }
         public PlayableGraph playableGraph => graph;
@@ -39,6 +40,11 @@ namespace UnityEngine.Playables
         {
             idValid = references.TryGetValue(id, out Object v);
             return v;
+        }
+
+        internal void Activated()
+        {
+            if (playOnAwake && enabled) Play();
         }
 
         public void Play()
