@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using com.drarezo.operator112.gamelogic.audio;
 using com.drarezo.operator112.tutorials;
 using com.drarezo.operator112.updates;
 using TMPro;
@@ -39,9 +40,18 @@ namespace com.drarezo.operator112
             manager.SkipTutorialButton = UiChild(manager.Panel.gameObject, "SkipTutorialButton").AddComponent<Button>();
             manager.confirmButton = UiChild(manager.Panel.gameObject, "confirmButton").AddComponent<Button>();
             manager.confirmButton.gameObject.SetActive(false);
-            Set(manager, "tutorials", typeof(Program).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(GenericTutorial)) && !t.IsAbstract)
-                .Select(t => (GenericTutorial)Part(root, t.Name, t, new HashSet<Type>())).ToList());
+            // The tutorials' references to other objects of the scene stand as hidden blanks.
+            var tutorials = typeof(Program).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(GenericTutorial)) && !t.IsAbstract)
+                .Select(t => (GenericTutorial)Part(root, t.Name, t, new HashSet<Type>())).ToList();
+            foreach (Transform blank in tutorials.SelectMany(t => t.transform.Cast<Transform>()).ToList())
+                blank.gameObject.SetActive(false);
+            Set(manager, "tutorials", tutorials);
             Fill(manager);
+
+            // The game's sound sources, which a tutorial's voice-over and a cutscene mute (one
+            // manager for the scene, whichever part builds it first).
+            if (UnityEngine.Object.FindObjectOfType<AudioManager>() == null)
+                Blanks(Root("AudioManager").AddComponent<AudioManager>());
 
             // The first duty's tutorial can be played again from the in-game menu.
             var replay = UiChild(root, "replayTutorialButton").AddComponent<ReplayTutorialButton>();
