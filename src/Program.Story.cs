@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.drarezo.operator112.gamelogic.audio;
 using com.drarezo.operator112.tutorials;
 using com.drarezo.operator112.updates;
 using TMPro;
@@ -47,11 +46,6 @@ namespace com.drarezo.operator112
                 blank.gameObject.SetActive(false);
             Set(manager, "tutorials", tutorials);
             Fill(manager);
-
-            // The game's sound sources, which a tutorial's voice-over and a cutscene mute (one
-            // manager for the scene, whichever part builds it first).
-            if (UnityEngine.Object.FindObjectOfType<AudioManager>() == null)
-                Blanks(Root("AudioManager").AddComponent<AudioManager>());
 
             // The first duty's tutorial can be played again from the in-game menu.
             var replay = UiChild(root, "replayTutorialButton").AddComponent<ReplayTutorialButton>();
