@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using com.drarezo.operator112.managers;
 using com.drarezo.operator112.tutorials;
+using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.updates;
 using TMPro;
 using UnityEngine;
@@ -44,8 +46,19 @@ namespace com.drarezo.operator112
                 .Select(t => (GenericTutorial)Part(root, t.Name, t, new HashSet<Type>())).ToList();
             foreach (Transform blank in tutorials.SelectMany(t => t.transform.Cast<Transform>()).ToList())
                 blank.gameObject.SetActive(false);
+            // A tutorial with conditions of its own has them checked while it runs; it steps on
+            // when they no longer hold.
+            foreach (var tutorial in tutorials)
+                if (tutorial.GetType().GetMethod("CheckExecutionConditions").DeclaringType != typeof(GenericTutorial))
+                    Set(tutorial, "CheckExecutionCondition", true);
             Set(manager, "tutorials", tutorials);
             Fill(manager);
+
+            // The new call and new incident buttons that the tutorials circle are UI objects.
+            var buttons = Resources.FindObjectsOfTypeAll<GameManager>()[0].GetComponent<InGameUI>().newIncidentsButtonsPanel;
+            foreach (var part in new Component[] { buttons.newCallAnimator, buttons.newIncidentAnimator, buttons.newCallButton, buttons.newIncidentButton })
+                if (!(part.transform is RectTransform))
+                    part.gameObject.AddComponent<RectTransform>();
 
             // The first duty's tutorial can be played again from the in-game menu.
             var replay = UiChild(root, "replayTutorialButton").AddComponent<ReplayTutorialButton>();

@@ -259,6 +259,8 @@ namespace com.drarezo.operator112.tutorials
             ButtonAssignment.Assign(confirmButton, SkipCurrentTutorialStateWithoutParameters, ClickType.NORMAL, null);
 
             //subscribe to events
+            GameManager.instance.DutyStarted += DutyStarted;
+            GameManager.instance.DutyEnded += DutyEnded;
             GameManager.instance.ManagementStarted += ManagementStarted;
             DutySummary.instance.DutySummaryShown += EndDutyTutorial;
             DutySummary.instance.AddDistrictPanelShown += AddDistrictsTutorial;
@@ -571,7 +573,7 @@ namespace com.drarezo.operator112.tutorials
 
         private void DutyStarted()
         {
-
+            StartDutyTutorial();
         }
 
         private void EndDutyTutorial()
