@@ -29,22 +29,22 @@ namespace com.drarezo.operator112
                 var common = cutscene.AddComponent<CommonCutscene>();
                 common.operatorScreenImages = new[] { Child(cutscene, "OperatorScreen").AddComponent<RawImage>() };
                 common.subtitleText = Child(cutscene, "Subtitles").AddComponent<TextMeshProUGUI>();
+                // Its scene: a sound track bound to the cutscene's own source.
                 var timeline = ScriptableObject.CreateInstance<TimelineAsset>();
                 timeline.name = name;
+                var sound = timeline.CreateTrack<AudioTrack>("Sound");
+                sound.CreateClip<AudioPlayableAsset>();
                 var director = cutscene.AddComponent<PlayableDirector>();
                 director.playableAsset = timeline;
+                director.SetGenericBinding(sound, cutscene.AddComponent<AudioSource>());
                 if (name != "cutscene_last")
                 {
-                    timeline.CreateTrack<AudioTrack>("Scene").CreateClip<AudioPlayableAsset>();
                     director.playOnAwake = true;
                     director.stopped += d => cutscenes.EndCutscene();
                     continue;
                 }
-                // The last duty: its voice-over (the audio track, bound to the scene's source) is
-                // loaded when shown, then the final canvas comes up at the end.
-                var sound = timeline.CreateTrack<AudioTrack>("Voice");
-                sound.CreateClip<AudioPlayableAsset>();
-                director.SetGenericBinding(sound, cutscene.AddComponent<AudioSource>());
+                // The last duty's voice-over is loaded when shown; the final canvas comes up at
+                // the end.
                 cutscene.AddComponent<AudioClipLoader>().director = director;
                 var canvas = Child(cutscene, "LastDutyFinalCanvas");
                 canvas.SetActive(false);

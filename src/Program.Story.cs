@@ -46,11 +46,6 @@ namespace com.drarezo.operator112
                 .Select(t => (GenericTutorial)Part(root, t.Name, t, new HashSet<Type>())).ToList();
             foreach (Transform blank in tutorials.SelectMany(t => t.transform.Cast<Transform>()).ToList())
                 blank.gameObject.SetActive(false);
-            // A tutorial with conditions of its own has them checked while it runs; it steps on
-            // when they no longer hold.
-            foreach (var tutorial in tutorials)
-                if (tutorial.GetType().GetMethod("CheckExecutionConditions").DeclaringType != typeof(GenericTutorial))
-                    Set(tutorial, "CheckExecutionCondition", true);
             Set(manager, "tutorials", tutorials);
             Fill(manager);
 
