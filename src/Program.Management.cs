@@ -62,6 +62,10 @@ namespace com.drarezo.operator112
             // The squads are the panel shown first: it listens from the scene's start.
             ui.squadsPanel = List<SquadsPanel>(ui, "squadsPanel", "NewSquadLabel");
             ui.squadsPanel.SetActive(true);
+            var squads = ui.squadsPanel.GetComponent<SquadsPanel>();
+            var scroll = (ScrollRect)Get(squads, "scrollRect");
+            scroll.content = (RectTransform)squads.ContentRoot;
+            scroll.verticalScrollbar = UiChild(scroll.gameObject, "scrollbar").AddComponent<Scrollbar>();
             ui.objectivesPanel = List<ObjectivesPanel>(ui, "objectivesPanel", null);
             ui.mailPanel = List<MailPanel>(ui, "mailPanel", null);
             ui.incidentStatsPanel = List<IncidentsPanel>(ui, "incidentStatsPanel", "IncidentsTypeCategoryLabel");
@@ -115,12 +119,12 @@ namespace com.drarezo.operator112
                 i.gameObject.AddComponent<Animator>();
                 Set(i, "callWindow", Part<CallWindow>(i.gameObject, "CallWindow"));
             }));
-            Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar"));
+            Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar", bar => Set(bar, "maxAmountOfMessages", 10)));
             Part<Tooltip>(ui.gameObject, "Tooltip");
             // The duty's sounds: a started duty's units speak on the radio through it.
             Fill(Root("AudioManager").AddComponent<AudioManager>());
 
-            // The list labels, registered by name.
+            // The list labels, registered by name; a list's labels go back to the pool.
             var set = ScriptableObject.CreateInstance<PrefabsSet>();
             var templates = new Dictionary<string, Component>();
             foreach (var label in new (string name, Type type)[]
@@ -146,7 +150,7 @@ namespace com.drarezo.operator112
                 if (label.type.GetField("button") is FieldInfo f && f.FieldType == typeof(Button))
                     f.SetValue(element, button);
                 Fill(element);
-                set.Prefabs.Add(new PrefabSetItem(template));
+                set.Prefabs.Add(new PrefabSetItem(template) { isPooled = true, canExpand = true });
                 templates[label.name] = element;
             }
             // A member's photo and gear show a swap image on hover.
@@ -224,11 +228,11 @@ namespace com.drarezo.operator112
 
         /// <summary>
         /// A component as its scene or prefab file holds it: the references to the game's own
-        /// screen components that it leaves unset are children holding such a component, filled the same
-        /// way (the singletons stand on their own; the game's objects are set where the scene
-        /// sets them), its assets are the scene's assets, a required component is the one beside
-        /// it, object arrays are a few blank children, the rest as the serializer leaves it, and
-        /// engine references are blanks.
+        /// screen components that it leaves unset are children holding such a component, filled
+        /// the same way (the singletons stand on their own; the game's objects are set where the
+        /// scene sets them), its assets are the scene's assets, a required component is the one
+        /// beside it, object arrays are a few blank children, the rest as the serializer leaves
+        /// it, and engine references are blanks.
         /// </summary>
         static void Fill(Component component, HashSet<Type> building = null)
         {
@@ -249,7 +253,16 @@ namespace com.drarezo.operator112
                 else if (typeof(ScriptableObject).IsAssignableFrom(type) && type.Assembly == typeof(Program).Assembly && !type.IsAbstract)
                 {
                     if (!assets.TryGetValue(type, out ScriptableObject asset))
+                    {
                         assets[type] = asset = (ScriptableObject)typeof(Program).GetMethod("Asset", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(type).Invoke(null, new object[] { null });
+                        // An icon set's icons are blank.
+                        foreach (FieldInfo icon in SerializedFields(asset).Where(i => i.FieldType == typeof(Sprite)))
+                        {
+                            var blank = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+                            blank.name = icon.Name;
+                            icon.SetValue(asset, blank);
+                        }
+                    }
                     f.SetValue(component, asset);
                 }
                 else if (component.GetType().GetCustomAttributes<RequireComponent>(true).Any(r => r.m_Type0 == type))
