@@ -59,7 +59,7 @@ namespace Game.Tests
         public void ScenarioModulesRunTheirEventsAndObjective()
         {
             var log = Run("modules", Scenario + "click SkipTutorialButton\nclick objectivesPanelButton\nwait 1\n" +
-                "click SkipTutorialButton\nclick startDeploymentButton\nwait 2\nclick SkipTutorialButton\nwait 120\nFinishDuty\nwait 5\n");
+                "click SkipTutorialButton\nclick startDeploymentButton\nwait 2\nclick SkipTutorialButton\nwait 120\nEnableCheats\nFinishDuty\nwait 5\n");
 
             Assert.Contains("Activated story module sm_scenario_medium", log);
             Assert.Contains("Unlocked feature NewSquad", log);
