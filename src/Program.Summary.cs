@@ -23,8 +23,6 @@ namespace com.drarezo.operator112
         /// </summary>
         static void BuildSummary(List<GameObject> roots, PrefabsDatabase prefabs, GameManager game)
         {
-            // The duty's incident list folds away through its animator when the duty ends.
-            game.GetComponent<InGameUI>().incidentsList.gameObject.AddComponent<Animator>();
             var canvas = Scene(roots, "DutySummaryCanvas");
             var summary = Child(canvas, "DutySummary").AddComponent<DutySummary>();
             summary.dutySummaryCanvas = canvas.AddComponent<Canvas>();
