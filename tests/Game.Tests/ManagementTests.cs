@@ -33,7 +33,7 @@ namespace Game.Tests
             {
                 Host.Reset();
                 Config.instance.Reload();
-                Program.Run(new PlayerLines("wait 1\nkey Space\nwait 3\n" + lines), false);
+                Program.Run(new PlayerLines("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\n" + lines), false);
             }
             finally
             {

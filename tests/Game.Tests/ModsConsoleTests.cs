@@ -120,7 +120,7 @@ namespace Game.Tests
             string log;
             try
             {
-                log = Run("key Space\nwait 2\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n" +
+                log = Run("key Space\nwait 2\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n" +
                     "GiveMeTheMoney\nEnableCheats\nGiveMeTheMoney\nAddCareerPoints many\nSaveGame mysave\nclick startDeploymentButton\nwait 5\n" +
                     "SpawnIncident rep_theft\nwait 10\nFinishDuty\nwait 10\nLoadGame mysave.json\nwait 5\n");
             }
@@ -163,7 +163,7 @@ namespace Game.Tests
             string log;
             try
             {
-                log = Run("wait 1\nkey Space\nwait 3\nLoadRandomDistrict\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 60\n");
+                log = Run("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nLoadRandomDistrict\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 60\n");
             }
             finally
             {

@@ -36,7 +36,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
             WebService.Server.WriteDevConfig(WebService.Server.Start(0));
             // One process runs every start: the config is read again from this test's folder.
-            Config.instance.Load();
+            Config.instance.Reload();
             var log = new List<string>();
             Application.LogCallback keep = (line, stack, type) => log.Add(line);
             try

@@ -21,7 +21,7 @@ namespace Game.Tests
     public class SummarySavesTests
     {
         const string Menu = "wait 1\nkey Space\nwait 3\n";
-        const string Management = Menu + "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n";
+        const string Management = Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n";
 
         // A minute's duty (the dev config's duty time) with reputation earned ends in the summary
         // with its statistics; Continue goes back to management with the duty's profit added. The
@@ -80,7 +80,7 @@ namespace Game.Tests
         {
             string dir = Folder("medal");
             File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
-            Play(Menu + "click scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick hard\nclick startBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 50\nwait 120\n");
+            Play(Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick hard\nclick startBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 50\nwait 120\n");
             Assert.Contains(GoogleAnalyticsV4.getInstance().recorded, r => r.StartsWith("event: DutyResult_CONGRATS/"));
             Assert.True(DutySummary.instance.gold.activeSelf);
             Assert.False(DutySummary.instance.bronze.activeSelf);
