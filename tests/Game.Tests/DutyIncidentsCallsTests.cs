@@ -13,7 +13,7 @@ namespace Game.Tests
     [Collection("Host")]
     public class DutyIncidentsCallsTests : IDisposable
     {
-        const string Start = "wait 1\nkey Space\nwait 3\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 150\nclick startButton\nwait 2\nclick startDeploymentButton\n";
+        const string Start = "wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 150\nclick startButton\nwait 2\nclick startDeploymentButton\n";
 
         // A duty of the campaign's first district from the menu, the dev config's game settings
         // (when given) beside the web-service stand-in's addresses.
