@@ -7,6 +7,7 @@ using com.drarezo.operator112;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.ingame;
+using com.drarezo.operator112.util;
 using UnityEngine;
 using UnityEngine.U2D;
 using Xunit;
@@ -30,6 +31,7 @@ namespace Game.Tests
                 "{\"devCommands\": true, \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}}");
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
             WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            Config.instance.Reload();
             var log = new List<string>();
             Application.LogCallback onLog = (text, stack, type) => log.Add(text);
             Application.logMessageReceived += onLog;

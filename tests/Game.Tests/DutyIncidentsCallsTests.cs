@@ -27,6 +27,7 @@ namespace Game.Tests
                 File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": " + game + "}");
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
             WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            Config.instance.Reload();
             try
             {
                 Host.Reset();
