@@ -17,7 +17,7 @@ namespace Game.Tests
     [Collection("Host")]
     public class DispatchOnsiteTests
     {
-        const string Start = "wait 1\nkey Space\nwait 3\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 150\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\n";
+        const string Start = "wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 150\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\n";
 
         // A campaign duty (or the given start) whose incidents are put on the map by the tester's
         // SpawnIncident (the district generator and the calls are off); returns the game's log lines.
@@ -31,6 +31,7 @@ namespace Game.Tests
                 "{\"devCommands\": true, \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}}");
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
             WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            Config.instance.Reload();
             var log = new List<string>();
             Application.LogCallback onLog = (text, stack, type) => log.Add(text);
             Application.logMessageReceived += onLog;

@@ -13,7 +13,7 @@ namespace Game.Tests
     [Collection("Host")]
     public class DutyIncidentsCallsTests : IDisposable
     {
-        const string Start = "wait 1\nkey Space\nwait 3\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 150\nclick startButton\nwait 2\nclick startDeploymentButton\n";
+        const string Start = "wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 150\nclick startButton\nwait 2\nclick startDeploymentButton\n";
 
         // A duty of the campaign's first district from the menu, the dev config's game settings
         // (when given) beside the web-service stand-in's addresses.
@@ -27,6 +27,7 @@ namespace Game.Tests
                 File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": " + game + "}");
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
             WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            Config.instance.Reload();
             try
             {
                 Host.Reset();

@@ -21,7 +21,7 @@ namespace Game.Tests
     public class SummarySavesTests
     {
         const string Menu = "wait 1\nkey Space\nwait 3\n";
-        const string Management = Menu + "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n";
+        const string Management = Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n";
         // The duty's time runs fast; after it, the duty goes on until its scenes and calls are
         // over, and the player waits for the summary (the lines after this wait for its log).
         const string DutyEnd = "click speed4Button\nDUTY ENDED\n";
@@ -98,7 +98,7 @@ namespace Game.Tests
         {
             string dir = Folder("medal");
             File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
-            Play(Menu + "click scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick hard\nclick startBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\n" + DutyEnd);
+            Play(Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick hard\nclick startBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\n" + DutyEnd);
             Assert.Contains(GoogleAnalyticsV4.getInstance().recorded, r => r.StartsWith("event: DutyResult_CONGRATS/"));
             Assert.True(DutySummary.instance.gold.activeSelf);
             Assert.False(DutySummary.instance.bronze.activeSelf);
