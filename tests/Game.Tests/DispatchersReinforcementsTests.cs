@@ -15,7 +15,7 @@ namespace Game.Tests
         public void HiredDispatcherSendsUnitsOfHisDistrict()
         {
             var log = DispatchOnsiteTests.Duty("hired-dispatcher", "SpawnIncident rep_theft\nwait 120\n",
-                "wait 1\nkey Space\nwait 3\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\nwait 600\n" +
+                "wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\nwait 600\n" +
                 "click CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\npress districtsViewport\nwait 2\nclick startBtn\nclick NORMAL\n" +
                 "wait 150\nclick startButton\nwait 2\nclick districtsPanelButton\nwait 1\nclick photoProxyButton\nwait 1\n" +
                 "click TeamMemberShopGridLabel\nwait 1\nclick startDeploymentButton\nwait 2\n");

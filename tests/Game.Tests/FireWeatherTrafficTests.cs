@@ -49,7 +49,7 @@ namespace Game.Tests
                 Config.instance.Reload();
                 watcher = new GameObject("watcher").AddComponent<Watcher>();
                 UnityEngine.Object.DontDestroyOnLoad(watcher.gameObject);
-                Program.Run(new StringReader("wait 1\nkey Space\nwait 3\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Tokyo\n" +
+                Program.Run(new StringReader("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Tokyo\n" +
                     "click searchBtn\nwait 600\nclick CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\npress districtsViewport\nwait 2\n" +
                     "click startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 30\nEnableCheats\n" +
                     "SpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\npoint GroundUnit_9\n" +

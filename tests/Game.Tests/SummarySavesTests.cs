@@ -84,7 +84,7 @@ namespace Game.Tests
         {
             string dir = Folder("neighbour");
             File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
-            Play(Menu + "UnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\npause 20\nclick CitySuggestionTag(Clone)\npause 15\nclick SENIOR\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\npause 20\nclick startButton\nwait 2\n" +
+            Play(Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\npause 20\nclick CitySuggestionTag(Clone)\npause 15\nclick SENIOR\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\npause 20\nclick startButton\nwait 2\n" +
                 "click startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\nAddCareerPoints 10\n" + DutyEnd + "click nextDutyButton\nwait 10\npress districtsViewport\nwait 2\npress districtsViewport -53 -53\nwait 2\nclick startBtn\nwait 60\npause 20\nclick startButton\nwait 2\n");
             LevelData level = GameManager.instance.levelData;
             Assert.Equal(new long[] { 33607501, 33607503 }, level.districtsData.areas.Select(a => a.id).ToArray());
