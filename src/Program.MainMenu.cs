@@ -51,15 +51,42 @@ namespace com.drarezo.operator112
             var menu = Root("PlayMenu");
             var playMenu = menu.AddComponent<PlayMenu>();
             var canvas = Child(menu, "Canvas").AddComponent<Canvas>();
+            // The globe stands before the big-screen camera (CameraManager/MenuCamera), above the
+            // districts map's camera; its land turns under the latitude and longitude turns.
             var earth = Child(menu, "Earth").AddComponent<MenuEarth>();
+            earth.transform.position = new Vector3(0f, 100f, 3f);
+            var lat = Child(earth.gameObject, "latTransform");
+            var lon = Child(lat, "lonTransform");
+            Child(lon, "land").AddComponent<MeshCollider>().sharedMesh = GlobeLand();
+            Set(earth, "latTransform", lat.transform);
+            Set(earth, "lonTransform", lon.transform);
             Blanks(earth);
             var globe = Child(menu, "Globe").AddComponent<GlobeClicker>();
             globe.earth = earth;
-            Blanks(globe);
-            var earthCanvas = Child(menu, "EarthCanvas").AddComponent<EarthCanvas>();
+            // The room's screen shows the screen canvas, whose earth image (the globe panel) is the
+            // big-screen camera's picture.
+            var screenCanvas = Child(menu, "ScreenCanvas").AddComponent<RectTransform>();
+            screenCanvas.sizeDelta = new Vector2(1920f, 1080f);
+            var earthCanvas = Child(screenCanvas.gameObject, "EarthCanvas").AddComponent<EarthCanvas>();
             Set(earthCanvas, "rect", earthCanvas.gameObject.AddComponent<RectTransform>());
+            ((RectTransform)earthCanvas.transform).sizeDelta = new Vector2(1280f, 720f);
+            Set(earthCanvas, "speed", 1f);
             Blanks(earthCanvas);
             var room = Child(menu, "RoomCamera").AddComponent<MainMenuRoomCamera>();
+            room.transform.position = new Vector3(0f, 100f, -20f);
+            var screen = Child(menu, "ekran-big");
+            screen.transform.position = new Vector3(0f, 100f, -18f);
+            screen.transform.localScale = new Vector3(3.2f, 1.8f, 1f);
+            screen.AddComponent<MeshCollider>().sharedMesh = new Mesh
+            {
+                vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f), new Vector3(0.5f, -0.5f, 0f) },
+                uv = new[] { new Vector2(0f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f), new Vector2(1f, 0f) },
+                triangles = new[] { 0, 1, 2, 0, 2, 3 },
+            };
+            globe.roomCamera = room.gameObject.AddComponent<Camera>();
+            globe.earthImageCanvas = screenCanvas;
+            globe.earthImage = (RectTransform)earthCanvas.transform;
+            Blanks(globe);
             var track = Child(room.gameObject, "trackCamera").AddComponent<CinemachineVirtualCamera>();
             // Back from the screen the camera rides a two-point dolly track, then blends to idle.
             var path = Child(track.gameObject, "path").AddComponent<CinemachinePath>();
@@ -143,6 +170,67 @@ namespace com.drarezo.operator112
             // The globe's load button shows only for a save shown on the globe.
             Set(playMenu, "loadGameBtn", Hidden<Button>(canvas.gameObject, "loadGameBtn"));
             Blanks(playMenu);
+        }
+
+        // The globe's land, a coarse placeholder: a row a 10 degrees of latitude from the north
+        // pole, a column a 10 degrees of longitude from 180 W; # is land.
+        static readonly string[] GlobeLandMap =
+        {
+            "............##......................",
+            ".....##########....#......######....",
+            "#############...#.##################",
+            "..##########.....###############.#..",
+            ".....#######.....###############....",
+            "......#####......###############....",
+            "......###.......###############.....",
+            "........##......#######..######.....",
+            "..........###....######.....##......",
+            ".........######....###......#####...",
+            "..........####.....####.......###...",
+            "..........####.....###.......#####..",
+            "..........###......##........####...",
+            "..........##......................#.",
+            "..........#.........................",
+            "...........##.........############..",
+            "..###########....###################",
+            "####################################",
+        };
+
+        /// <summary>
+        /// The point of the unit globe at a latitude and longitude: the earth's turns to show a
+        /// place (Euler(-lat, 0, 0) over Euler(0, lon, 0)) bring it to the front, toward -z.
+        /// </summary>
+        static Vector3 GlobePoint(float lat, float lon)
+        {
+            lat *= Mathf.Deg2Rad;
+            lon *= Mathf.Deg2Rad;
+            return new Vector3(Mathf.Cos(lat) * Mathf.Sin(lon), Mathf.Sin(lat), -Mathf.Cos(lat) * Mathf.Cos(lon));
+        }
+
+        /// <summary>
+        /// The globe's land: the map's land cells on the unit globe, facing out, with
+        /// equirectangular texture coordinates (u from the longitude, v from the latitude).
+        /// </summary>
+        static Mesh GlobeLand()
+        {
+            var vertices = new List<Vector3>();
+            var uv = new List<Vector2>();
+            var triangles = new List<int>();
+            for (int row = 0; row < GlobeLandMap.Length; row++)
+                for (int column = 0; column < GlobeLandMap[row].Length; column++)
+                {
+                    if (GlobeLandMap[row][column] != '#')
+                        continue;
+                    int first = vertices.Count;
+                    // South-west, north-west, north-east and south-east corners.
+                    foreach (var (lat, lon) in new[] { (80 - row * 10, column * 10 - 180), (90 - row * 10, column * 10 - 180), (90 - row * 10, column * 10 - 170), (80 - row * 10, column * 10 - 170) })
+                    {
+                        vertices.Add(GlobePoint(lat, lon));
+                        uv.Add(new Vector2(lon / 360f + 0.5f, lat / 180f + 0.5f));
+                    }
+                    triangles.AddRange(new[] { first, first + 1, first + 2, first, first + 2, first + 3 });
+                }
+            return new Mesh { vertices = vertices.ToArray(), uv = uv.ToArray(), triangles = triangles.ToArray() };
         }
 
         /// <summary>

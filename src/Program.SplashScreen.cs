@@ -38,7 +38,9 @@ namespace com.drarezo.operator112
             Child(gameCamera.gameObject, "Camera").AddComponent<Camera>();
             Set(gameCamera, "switchMovement", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
             gameCamera.Cam.enabled = false;
+            // The big-screen camera looks at the menu's globe, above the districts map's camera.
             var menuCamera = Child(cameras, "MenuCamera");
+            menuCamera.transform.position = new Vector3(0f, 100f, 0f);
             menuCamera.AddComponent<Camera>();
             Blanks(menuCamera.AddComponent<MainMenuBigscreenCamera>());
             var viewport = Child(cameras, "ViewportCamera");

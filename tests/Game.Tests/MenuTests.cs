@@ -3,6 +3,7 @@ using System.IO;
 using com.drarezo.operator112;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers_;
+using com.drarezo.operator112.UI.menu.playMenu;
 using com.drarezo.operator112.util;
 using LocalizationEditor;
 using UnityEngine;
@@ -111,6 +112,38 @@ namespace Game.Tests
                 Host.RunUntil(() => false, 30);
                 Assert.True(Host.Click("startBtn"));
                 Assert.NotNull(GameObject.Find("levelDificultyWindow"));
+            }
+            finally
+            {
+                WebService.Server.Stop();
+                File.Delete(Path.Combine(dir, "Config", "devConfig.json"));
+                Config.instance.Reload();
+            }
+        }
+
+        // Free game: a click on the globe's sea and one beside the globe pick nothing; one near
+        // Rome picks the stand-in's nearest city, Rome, whose districts open.
+        [Fact]
+        public void GlobeClickPicksThePlaceThere()
+        {
+            string dir = null;
+            try
+            {
+                dir = Start("globe", "click freeGameBtn\nwait 2\nglobe 35 -40\nwait 1\nglobe 41.9 12.5 400 0\nwait 1\n", server: true);
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (clock.Elapsed < TimeSpan.FromSeconds(2))
+                {
+                    Host.Frame();
+                    System.Threading.Thread.Sleep(1);
+                }
+                Assert.Null(GameObject.Find("CitySuggestionTag(Clone)"));
+
+                Start("globe", "click freeGameBtn\nwait 2\nglobe 41.9 12.5\n", false);
+                RunUntil(() => GameObject.Find("CitySuggestionTag(Clone)") != null);
+                Host.Frame();
+                Assert.True(Host.Click("CitySuggestionTag(Clone)"));
+                RunUntil(() => GameObject.Find("JUNIOR") != null);
+                Assert.Equal("Rome", UnityEngine.Object.FindObjectOfType<PlayMenu>().ChosenArea.name);
             }
             finally
             {
