@@ -160,12 +160,20 @@ namespace com.drarezo.operator112
             // A unit's row shows a dot a seat.
             foreach (string info in new[] { "UnitInfo", "SelectedUnitInfo" })
                 Fill(((GameObject)Get(templates[info], "seatDotPrefab")).AddComponent<SeatDot>());
-            // A mail's answers show when it is opened; each option's button calls its option.
+            // A mail's answers show when it is opened; each option's button, hidden until the row
+            // shows it with its text, calls its option.
             var mail = (MailLabel)templates["MailHeadlineLabel"];
             mail.answersPanelRectTransform.SetParent(mail.collapseCtrl.transform, false);
             mail.collapseCtrl.gameObject.SetActive(false);
             for (int i = 1; i <= 3; i++)
-                Host.AddPersistentListener(UiChild(mail.answersPanelRectTransform.gameObject, "mailOption" + i).AddComponent<Button>().onClick, mail, "SelectOption" + i);
+            {
+                var option = UiChild(mail.answersPanelRectTransform.gameObject, "mailOption" + i);
+                Host.AddPersistentListener(option.AddComponent<Button>().onClick, mail, "SelectOption" + i);
+                UiChild(option, "text").AddComponent<TMPro.TextMeshProUGUI>();
+                option.SetActive(false);
+            }
+            // The tip mail's next-tip button shows and hides with its object.
+            mail.nextTipButton.transform.SetParent(mail.nextTipGO.transform, false);
             Resources.FindObjectsOfTypeAll<PrefabsDatabase>()[0].PrefabsSources.Add(set);
         }
 

@@ -73,6 +73,8 @@ namespace com.drarezo.operator112
             library.audioLibrary = Asset<AudioLibrary>(audio => audio.listAudio = new[] { "Audio/Radio/chatter/chatter", "calls/c_emergency" }
                 .Select(path => new AudioLibrary.StringToAuio { path = path, audioClip = AudioClip.Create(path, 44100, 1, 44100, false) }).ToList());
             library.mailIconLibrary = Asset<MailIconLibrary>();
+            // The mails' inline sprites: none (missing art).
+            library.mailSprites = ScriptableObject.CreateInstance<TMPro.TMP_SpriteAsset>();
             Serialized(library);
             Root("AchievementsManager").AddComponent<AchievementsManager>();
 

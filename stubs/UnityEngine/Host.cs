@@ -265,10 +265,13 @@ namespace UnityEngine
 			return t;
 		}
 
+		// Behaviours inside their Awake: an activation that Awake starts (an Instantiate) leaves their OnEnable to after it.
+		static readonly HashSet<MonoBehaviour> awakening = new HashSet<MonoBehaviour>();
+
 		static void Wake(MonoBehaviour mb)
 		{
-			if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
-			if (!mb.onEnabled && mb.enabled && !mb.destroyed && mb.go.activeInHierarchy) { mb.onEnabled = true; Call(mb, "OnEnable"); }
+			if (!mb.awoken) { mb.awoken = true; awakening.Add(mb); Call(mb, "Awake"); awakening.Remove(mb); }
+			if (!mb.onEnabled && mb.enabled && !mb.destroyed && mb.go.activeInHierarchy && !awakening.Contains(mb)) { mb.onEnabled = true; Call(mb, "OnEnable"); }
 		}
 
 		static void Activate(GameObject go)

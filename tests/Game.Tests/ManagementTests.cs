@@ -9,8 +9,12 @@ using com.drarezo.operator112.gamelogic.mails;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.managers_;
+using com.drarezo.operator112.gamelogic.content;
+using com.drarezo.operator112.UI.mails;
 using com.drarezo.operator112.util;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -22,24 +26,37 @@ namespace Game.Tests
     {
         const string ToManagement = "wait 60\nclick startButton\nwait 2\n";
 
-        static string Run(string name, string lines)
+        static string dir;
+
+        // The game's log lines of the run; at the line "look" (an unknown command to the game) the
+        // test looks at the screen.
+        static List<string> Run(string name, string lines, Action look = null)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "management-tests-" + name + "-" + Environment.ProcessId);
+            dir = Path.Combine(Path.GetTempPath(), "management-tests-" + name + "-" + Environment.ProcessId);
             if (Directory.Exists(dir))
                 Directory.Delete(dir, true);
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
             WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            var log = new List<string>();
+            Application.LogCallback keep = (line, stack, type) =>
+            {
+                log.Add(line);
+                if (line.StartsWith("Unknown command: look "))
+                    look();
+            };
             try
             {
+                Application.logMessageReceived += keep;
                 Host.Reset();
                 Config.instance.Reload();
                 Program.Run(new PlayerLines("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\n" + lines), false);
             }
             finally
             {
+                Application.logMessageReceived -= keep;
                 WebService.Server.Stop();
             }
-            return dir;
+            return log;
         }
 
         // Input lines as a player gives them: "pause <seconds>" is the player waiting in real time
@@ -57,12 +74,20 @@ namespace Game.Tests
             }
         }
 
+        // Each mail row shown: the mail's id and the texts of its answer buttons.
+        static List<string> Answers()
+        {
+            return Resources.FindObjectsOfTypeAll<MailLabel>().Where(l => l.gameObject.activeInHierarchy && l.GetMail() != null)
+                .Select(l => l.GetMail().id + ":" + string.Join("|", l.answersPanelRectTransform.GetComponentsInChildren<Button>(true)
+                    .Where(b => b.gameObject.activeSelf).Select(b => b.GetComponentInChildren<TextMeshProUGUI>(true).text))).ToList();
+        }
+
         // A free game at the senior stage: a new squad, the police tab of the vehicle shop, the
         // first car bought; its price is paid and the squad has it.
         [Fact]
         public void VehicleIsBought()
         {
-            string dir = Run("shop", "UnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\npause 20\n" +
+            Run("shop", "UnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\npause 20\n" +
                 "click CitySuggestionTag(Clone)\npause 15\nclick SENIOR\nwait 5\npress districtsViewport\nwait 2\nclick startBtn\nclick NORMAL\n" +
                 ToManagement + "click newSquadButton\nclick policeShopButton\nclick VehicleShopGridLabel\nwait 1\n");
 
@@ -73,25 +98,44 @@ namespace Game.Tests
             Assert.Contains(level.squads, s => s.vehicle != null && s.vehicle.ofTypeId == "ve_polcar" && s.vehicle.boughtOnDutyNumber == 0);
         }
 
-        // A campaign's start: the welcome mail opened and answered, then the duty started.
+        // A campaign's start: the welcome mail opened and answered, the duty started; after two
+        // duties (a member hired between them), the duties' mails.
         public class Campaign
         {
-            public readonly MailInstance StartMail;
-            public readonly List<string> Queued;
-            public readonly GameState State;
-            public readonly GameMode Mode;
-            public readonly float DutyTime;
+            public readonly List<string> Log;
+            public readonly List<List<string>> Answers = new List<List<string>>();
+            public readonly LevelData Level;
+            public GameState State;
+            public GameMode Mode;
+            public float DutyTime;
 
             public Campaign()
             {
-                Run("campaign", "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\n" + ToManagement +
-                    "click mailPanelButton\nwait 1\nclick MailHeadlineLabel\nwait 1\nclick mailOption1\nwait 1\nclick startDeploymentButton\nwait 30\n");
-                StartMail = LevelDataHelper.GetLevelData().mails.Single(m => m.id == "mail_start");
-                var mailBox = typeof(LevelDataHelper).GetField("mailBox", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-                Queued = ((List<MailToSend>)typeof(MailBox).GetField("mailsToSend", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mailBox)).Select(m => m.mail.id).ToList();
-                State = GameStateManager.instance.CurrentState;
-                Mode = GameManager.instance.GameMode;
-                DutyTime = TimeController.TimeSinceDutyStart;
+                // The duties' mail rules, read once a process: one good duty earns the good-job mail,
+                // and no beer takes its place.
+                var rules = AfterDutyMails.mailConfig;
+                var kept = (rules.goodJobDuties, rules.beerEfficiency);
+                (rules.goodJobDuties, rules.beerEfficiency) = (1, 2f);
+                const string FinishDuty = "AddReputation 500\nFinishDuty\nwait 5\nclick nextDutyButton\nwait 5\n";
+                try
+                {
+                    Log = Run("campaign", "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\n" + ToManagement +
+                        "click mailPanelButton\nwait 1\nclick MailHeadlineLabel\nwait 1\nlook\nclick mailOption1\nwait 1\nlook\nclick mailOption1\n" +
+                        "click startDeploymentButton\nwait 30\nlook\nEnableCheats\n" + FinishDuty +
+                        "click mailPanelButton\nwait 1\nlook\nclick MailHeadlineLabel\nwait 1\nclick mailOption1\nclick mailPanelButton\n" +
+                        "click newSquadButton\nclick policeShopButton\nwait 1\nclick VehicleShopGridLabel\nwait 1\nclick TeamMemberShopGridLabel\nwait 1\n" +
+                        "click startDeploymentButton\nwait 2\n" + FinishDuty, () =>
+                    {
+                        Answers.Add(ManagementTests.Answers());
+                        if (GameManager.instance.GameMode == GameMode.DUTY)
+                            (State, Mode, DutyTime) = (GameStateManager.instance.CurrentState, GameManager.instance.GameMode, TimeController.TimeSinceDutyStart);
+                    });
+                }
+                finally
+                {
+                    (rules.goodJobDuties, rules.beerEfficiency) = kept;
+                }
+                Level = LevelDataHelper.GetLevelData();
             }
         }
 
@@ -102,13 +146,36 @@ namespace Game.Tests
             this.campaign = campaign;
         }
 
-        // The start mail is in the inbox, opened, and its option queued the boss's reply.
+        // The opened start mail shows its answer with its text; answered, it shows none and its
+        // option sent the boss's reply, which has no answer to click.
         [Fact]
-        public void StartMailOptionRuns()
+        public void MailAnswersShowTheMailsOptions()
         {
-            Assert.True(campaign.StartMail.seen);
-            Assert.Equal(1, campaign.StartMail.usedOption);
-            Assert.Contains("mail_start_reply", campaign.Queued);
+            MailInstance start = campaign.Level.mails.Single(m => m.id == "mail_start");
+            Assert.True(start.seen);
+            Assert.Equal(1, start.usedOption);
+            Assert.Equal(new[] { "mail_start:Thank you, I am ready." }, campaign.Answers[0]);
+            Assert.Equal(new[] { "mail_start:" }, campaign.Answers[1]);
+            Assert.Contains("mail_start_reply:", campaign.Answers[3]);
+            Assert.Same(start, campaign.Level.mails.Single(m => m.id == "mail_start_reply").inReplyTo);
+            Assert.Equal(2, campaign.Log.Count(l => l == "Nothing to click named mailOption1"));
+        }
+
+        // The duties' mails: the good job after the first duty, then the hired member's mail from
+        // him and the vehicle unlocked at the third duty, by its name; none is missing.
+        [Fact]
+        public void DutiesSendTheirMails()
+        {
+            var generator = new MailGenerator();
+            Assert.Contains(campaign.Level.mails, m => m.id == "mail_goodjob" && m.dutyNr == 2);
+            MailInstance hired = campaign.Level.mails.Single(m => m.id == "mail_hired");
+            Assert.Contains(hired.mailData.sender, campaign.Level.members.Select(m => m.appearance));
+            Assert.Contains(hired.mailData.sender.FullName, generator.GetMailSection(hired.id, "body", hired.bodyProperties.ToList(), null));
+            MailInstance vehicle = campaign.Level.mails.Single(m => m.id.StartsWith("mail_vehicle_unlocked"));
+            string name = LocalizationEditor.LEManager.Get("text.names." + vehicle.mailData.vehicleInstance[0].ofTypeId);
+            Assert.NotEmpty(name);
+            Assert.Contains(name, generator.GetMailSection(vehicle.id, "body", vehicle.bodyProperties.ToList(), null));
+            Assert.DoesNotContain("Empty mail will not be added", campaign.Log);
         }
 
         // The start-duty button enters the duty, and its clock runs.
@@ -118,6 +185,21 @@ namespace Game.Tests
             Assert.IsType<DutyState>(campaign.State);
             Assert.Equal(GameMode.DUTY, campaign.Mode);
             Assert.True(campaign.DutyTime > 10f);
+        }
+
+        // A scenario's start sends a tip; the tip mail's button sends the next until all are sent,
+        // then it is gone.
+        [Fact]
+        public void TipButtonSendsTheNextTip()
+        {
+            var log = Run("tips", "click scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick medium\nclick startBtn\nwait 60\nclick startButton\nwait 5\n" +
+                "click mailPanelButton\nwait 1\n" + string.Concat(Enumerable.Repeat("click MailHeadlineLabel\nwait 1\nclick nextTipButton\nwait 1\n", 3)));
+
+            var tips = LevelDataHelper.GetLevelData().mails.Where(m => m.id == "mail_tip").Select(m => m.version).ToList();
+            Assert.Equal(GameContent.instance.GetMailOfType("mail_tip").content.Select(c => c.id).OrderBy(v => v), tips.OrderBy(v => v));
+            Assert.Equal(3, log.Count(l => l == "Seen mail mail_tip"));
+            Assert.Equal(new[] { "Nothing to click named nextTipButton" }, log.Where(l => l.StartsWith("Nothing to click")));
+            Assert.DoesNotContain("Empty mail will not be added", log);
         }
     }
 }

@@ -110,8 +110,27 @@ namespace com.drarezo.operator112.UI.mails
             textButton.text = text;
         }
 
+        /// <summary>
+        /// Shows a button for each option of an unanswered mail, with the option's text; the others
+        /// stay hidden.
+        /// </summary>
+        private void ShowOptions(MailType type)
+        {
+            MailOption[] options = { type.option1, type.option2, type.option3 };
+            for (int i = 0; i < options.Length; i++)
+            {
+                Transform answer = answersPanelRectTransform.GetChild(i);
+                answer.gameObject.SetActive(false);
+                if (mail.usedOption == 0 && options[i] != null)
+                {
+                    AddOption(i + 1, answer.GetComponent<Button>(), answer.GetComponentInChildren<TextMeshProUGUI>(true), type);
+                }
+            }
+        }
+
         private void ExecOption(MailOption option)
         {
+            ShowOptions(GameContent.instance.GetMailOfType(mail.id));
             CalculateAnswersLayoutElementPreferredHeight();
 
             this.collapseCtrl.maxHeight = GetMaxHeight(mail);
@@ -192,6 +211,7 @@ namespace com.drarezo.operator112.UI.mails
                 mailBackground.color = color;
             }
             MailType mailType = GameContent.instance.GetMailOfType(mail.id);
+            ShowOptions(mailType);
 
             CheckIfOpened(mail);
 
