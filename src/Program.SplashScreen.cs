@@ -92,6 +92,13 @@ namespace com.drarezo.operator112
             var startGroup = Child(tips.gameObject, "startBtnCanvas").AddComponent<CanvasGroup>();
             Set(tips, "startBtnCanvas", startGroup);
             Set(tips, "startButton", Child(startGroup.gameObject, "startButton").AddComponent<Button>());
+            // The Cancel button shows in its own group only while a scene loads.
+            var cancelGroup = Child(tips.gameObject, "cancelBtnCanvas").AddComponent<CanvasGroup>();
+            cancelGroup.alpha = 0f;
+            cancelGroup.interactable = false;
+            cancelGroup.blocksRaycasts = false;
+            Set(tips, "cancelBtnCanvas", cancelGroup);
+            Set(tips, "cancelButton", Child(cancelGroup.gameObject, "cancelButton").AddComponent<Button>());
             var loadingBar = Child(tips.gameObject, "loadingBar");
             loadingBar.AddComponent<CanvasGroup>();
             Set(tips, "loadingBar", loadingBar.AddComponent<Slider>());

@@ -16,11 +16,15 @@ namespace UnityEngine
 
 		// A left click on the active object with that name: pointer enter (the pointer then stays over it), down to the
 		// nearest parent with a down handler, up, and click when that object is also the nearest click handler.
-		// False when there is no such object or a CanvasGroup above it does not block raycasts (the click passes through).
+		// A click that passes through an object (a CanvasGroup above it does not block raycasts) goes on to the next active
+		// object with that name; false when none receives it.
 		public static bool Click(string objectName)
 		{
 			GameObject go = GameObject.Find(objectName);
-			if (go == null || !ReceivesPointer(go))
+			if (go != null && !ReceivesPointer(go))
+				go = LoadedRoots().Where(r => r.activeInHierarchy).SelectMany(r => r.GetComponentsInChildren<Transform>())
+					.Select(t => t.gameObject).FirstOrDefault(g => g.name == objectName && ReceivesPointer(g));
+			if (go == null)
 				return false;
 			EventSystem es = EventSystem.current;
 			PointerEventData data = PointTo(go);

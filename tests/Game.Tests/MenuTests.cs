@@ -34,7 +34,7 @@ namespace Game.Tests
         }
 
         // A graphics value and the language saved to the player config, the next start in that
-        // language; Reset (after its popup) brings the defaults back.
+        // language; No at Reset's popup closes it and resets nothing, Yes brings the defaults back.
         [Fact]
         public void OptionsSaveToThePlayerConfigAndReset()
         {
@@ -42,6 +42,10 @@ namespace Game.Tests
             string config = File.ReadAllText(Path.Combine(dir, "Config", "playerConfig.json"));
             Assert.Contains("\"qualityLevel\": 2", config);
             Assert.Contains("\"preferredLanguage\": \"pl-PL\"", config);
+
+            Start("options", "click optionsBtn\nclick resetBtn\nclick cancelButton\n", false);
+            Assert.False(PopUpWindow.IsPopUpWindowActive);
+            Assert.Equal("pl-PL", LEManager.CurrentLocSet);
 
             Start("options", "click optionsBtn\nclick resetBtn\nclick confirmationButton\nclick saveBtn\n", false);
             Assert.Equal("en-US", LEManager.CurrentLocSet);
@@ -85,13 +89,19 @@ namespace Game.Tests
         }
 
         // A campaign city opens its districts view; Start, then a difficulty, starts the campaign:
-        // the state is management and the tips loader loads the gameplay scene.
+        // the state is management and the tips loader loads the gameplay scene; its Cancel goes
+        // back to the menu.
         [Fact]
         public void CampaignCityStartsTheGame()
         {
             Start("campaign", "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\n");
             Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
             Assert.True(com.drarezo.utilities.SceneLoader.SceneLoader.instance.IsLoading);
+
+            Host.RunUntil(() => false, 5 * 30);
+            Assert.True(Host.Click("cancelButton"));
+            Assert.IsType<MainMenuState>(GameStateManager.instance.CurrentState);
+            Assert.True(Host.RunUntil(() => GameObject.Find("campaignBtn") != null, 30 * 30));
         }
 
         // Free game: a city found by name (the web-service stand-in answers) opens its districts
