@@ -27,7 +27,8 @@ namespace com.drarezo.operator112
             canvas.AddComponent<Canvas>();
             var credits = Child(canvas, "Credits").AddComponent<Credits>();
             var authors = ScriptableObject.CreateInstance<AuthorsLibrary>();
-            authors.creditPersons = new List<CreditPerson>();
+            // Placeholder authors, as the backers' file has placeholder names.
+            authors.creditPersons = new[] { "Author 1", "Author 2" }.Select(name => new CreditPerson { personName = name, positionKey = "AUTHOR_POSITION" }).ToList();
             var backers = ScriptableObject.CreateInstance<KickstartersBackersLibrary>();
             backers.creditsRows = new List<KickstarterBackers> { new KickstarterBackers { rowTitleKey = "SPECIAL_THANKS", fileWithNames = "backers.txt" } };
             Set(credits, "authorsLibrary", authors);

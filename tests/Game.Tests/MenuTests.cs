@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using com.drarezo.operator112;
@@ -8,7 +9,9 @@ using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.UI.menu.districtsView;
 using com.drarezo.operator112.util;
 using LocalizationEditor;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Playables;
 using Xunit;
 
 namespace Game.Tests
@@ -52,7 +55,8 @@ namespace Game.Tests
             Assert.DoesNotContain("pl-PL", File.ReadAllText(Path.Combine(dir, "Config", "playerConfig.json")));
         }
 
-        // The credits overlay shows over the menu and goes on skip, or at its end.
+        // The credits overlay shows over the menu and goes on skip, or at its end: its pages are
+        // the authors, one at a time, the voice-over, the backers' names and the closing text.
         [Fact]
         public void CreditsShowAndEnd()
         {
@@ -63,7 +67,19 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("CreditsCanvas(Clone)"));
 
             Assert.True(Host.Click("creditsBtn"));
-            Assert.True(Host.RunUntil(() => GameObject.Find("CreditsCanvas(Clone)") == null, 30 * 60));
+            var pages = new List<string>();
+            Assert.True(Host.RunUntil(() =>
+            {
+                var page = UnityEngine.Object.FindObjectsOfType<PlayableDirector>().FirstOrDefault(d => d.state == PlayState.Playing)?.name;
+                if (page == "authorsDirector")
+                    page = GameObject.Find("fullNameText").GetComponent<TextMeshProUGUI>().text + ", " + GameObject.Find("positionText").GetComponent<TextMeshProUGUI>().text;
+                else if (page == "kickstarterBackersDirector")
+                    page = GameObject.Find("personsNameRow1").GetComponent<TextMeshProUGUI>().text.Replace(Environment.NewLine, ";");
+                if (page != null && (pages.Count == 0 || pages[pages.Count - 1] != page))
+                    pages.Add(page);
+                return GameObject.Find("CreditsCanvas(Clone)") == null;
+            }, 30 * 60));
+            Assert.Equal(new[] { "Author 1, Position", "Author 2, Position", "voiceoverAuthorsDirector", "Backer 1; Backer 2;Backer 3;", "additionalTextDirector" }, pages);
             Assert.NotNull(GameObject.Find("creditsBtn"));
         }
 
