@@ -1,12 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using com.drarezo.operator112;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers_;
 using com.drarezo.operator112.UI.menu.playMenu;
+using com.drarezo.operator112.UI.common;
+using com.drarezo.operator112.UI.menu.districtsView;
 using com.drarezo.operator112.util;
 using LocalizationEditor;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Playables;
 using Xunit;
 
 namespace Game.Tests
@@ -32,7 +38,7 @@ namespace Game.Tests
         }
 
         // A graphics value and the language saved to the player config, the next start in that
-        // language; Reset (after its popup) brings the defaults back.
+        // language; No at Reset's popup closes it and resets nothing, Yes brings the defaults back.
         [Fact]
         public void OptionsSaveToThePlayerConfigAndReset()
         {
@@ -41,12 +47,17 @@ namespace Game.Tests
             Assert.Contains("\"qualityLevel\": 2", config);
             Assert.Contains("\"preferredLanguage\": \"pl-PL\"", config);
 
+            Start("options", "click optionsBtn\nclick resetBtn\nclick cancelButton\n", false);
+            Assert.False(PopUpWindow.IsPopUpWindowActive);
+            Assert.Equal("pl-PL", LEManager.CurrentLocSet);
+
             Start("options", "click optionsBtn\nclick resetBtn\nclick confirmationButton\nclick saveBtn\n", false);
             Assert.Equal("en-US", LEManager.CurrentLocSet);
             Assert.DoesNotContain("pl-PL", File.ReadAllText(Path.Combine(dir, "Config", "playerConfig.json")));
         }
 
-        // The credits overlay shows over the menu and goes on skip, or at its end.
+        // The credits overlay shows over the menu and goes on skip, or at its end: its pages are
+        // the authors, one at a time, the voice-over, the backers' names and the closing text.
         [Fact]
         public void CreditsShowAndEnd()
         {
@@ -57,7 +68,19 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("CreditsCanvas(Clone)"));
 
             Assert.True(Host.Click("creditsBtn"));
-            Assert.True(Host.RunUntil(() => GameObject.Find("CreditsCanvas(Clone)") == null, 30 * 60));
+            var pages = new List<string>();
+            Assert.True(Host.RunUntil(() =>
+            {
+                var page = UnityEngine.Object.FindObjectsOfType<PlayableDirector>().FirstOrDefault(d => d.state == PlayState.Playing)?.name;
+                if (page == "authorsDirector")
+                    page = GameObject.Find("fullNameText").GetComponent<TextMeshProUGUI>().text + ", " + GameObject.Find("positionText").GetComponent<TextMeshProUGUI>().text;
+                else if (page == "kickstarterBackersDirector")
+                    page = GameObject.Find("personsNameRow1").GetComponent<TextMeshProUGUI>().text.Replace(Environment.NewLine, ";");
+                if (page != null && (pages.Count == 0 || pages[pages.Count - 1] != page))
+                    pages.Add(page);
+                return GameObject.Find("CreditsCanvas(Clone)") == null;
+            }, 30 * 60));
+            Assert.Equal(new[] { "Author 1, Position", "Author 2, Position", "voiceoverAuthorsDirector", "Backer 1; Backer 2;Backer 3;", "additionalTextDirector" }, pages);
             Assert.NotNull(GameObject.Find("creditsBtn"));
         }
 
@@ -83,35 +106,41 @@ namespace Game.Tests
         }
 
         // A campaign city opens its districts view; Start, then a difficulty, starts the campaign:
-        // the state is management and the tips loader loads the gameplay scene.
+        // the state is management and the tips loader loads the gameplay scene; its Cancel goes
+        // back to the menu.
         [Fact]
         public void CampaignCityStartsTheGame()
         {
             Start("campaign", "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\n");
             Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
             Assert.True(com.drarezo.utilities.SceneLoader.SceneLoader.instance.IsLoading);
+
+            Host.RunUntil(() => false, 5 * 30);
+            Assert.True(Host.Click("cancelButton"));
+            Assert.IsType<MainMenuState>(GameStateManager.instance.CurrentState);
+            Assert.True(Host.RunUntil(() => GameObject.Find("campaignBtn") != null, 30 * 30));
         }
 
-        // Free game: a city found by name (the web-service stand-in answers), its districts view, a
-        // starting district pressed on the map and Start open the difficulty window.
+        // Free game: a city found by name (the web-service stand-in answers) opens its districts
+        // view with its first district chosen; at the senior stage a district pressed on the map
+        // shows its tooltip and is added, pressed again it is removed; with the stage's points
+        // spent, Start and a difficulty start the game. The suggested city's popup, which keeps the
+        // map from the mouse, is closed first.
         [Fact]
-        public void FreeGameSearchOpensTheCitysDistricts()
+        public void FreeGameDistrictsArePressedOnTheMap()
         {
             string dir = null;
             try
             {
-                dir = Start("freegame", "click freeGameBtn\npick searchInput Warsaw\nclick searchBtn\n", server: true);
-                RunUntil(() => GameObject.Find("CitySuggestionTag(Clone)") != null);
-                Host.Frame();
-                Assert.True(Host.Click("CitySuggestionTag(Clone)"));
-                RunUntil(() => GameObject.Find("JUNIOR") != null);
-                Assert.True(Host.Click("JUNIOR"));
-                Host.RunUntil(() => false, 60);
-                Assert.True(Host.Hover("districtsViewport"));
-                Host.TapKey(KeyCode.Mouse0);
-                Host.RunUntil(() => false, 30);
+                dir = Start("freegame", "wait 600\nclick optionalButton\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Tokyo\nclick searchBtn\nwait 600\n" +
+                    "click CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\npress districtsViewport 9 0\nwait 1\npress districtsViewport 9 0\nwait 1\n" +
+                    "press districtsViewport 0 -9\nwait 1\npress districtsViewport -9 0\nwait 1\n", server: true);
+                Assert.Equal(new[] { "Chiyoda", "Minato", "Shinjuku" }, UnityEngine.Object.FindObjectOfType<DistrictsViewSelectPanel>().ChosenDistricts.Select(d => d.name));
+                Assert.True(Tooltip.CurentInstanceTooltip.IsVisible);
+                Assert.Equal("Shinjuku", Tooltip.CurentInstanceTooltip.title.text);
                 Assert.True(Host.Click("startBtn"));
-                Assert.NotNull(GameObject.Find("levelDificultyWindow"));
+                Assert.True(Host.Click("NORMAL"));
+                Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
             }
             finally
             {
