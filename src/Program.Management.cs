@@ -142,11 +142,16 @@ namespace com.drarezo.operator112
                 ("ReinforcementsLabel", typeof(ReinforcementsLabel)), ("IncidentListTag", typeof(IncidentListTag)),
             })
             {
-                // The label is its own button, so that a click on the label's name picks it.
+                // The label is its own button, so that a click on the label's name picks it; a
+                // predefined squad's buy button (buyButton) is inside its buy label, hidden with it.
                 var template = UiChild(prefabs, label.name);
-                var button = template.AddComponent<Button>();
-                button.image = template.AddComponent<Image>();
+                var buyLabel = label.type == typeof(PredefinedSquadLabel) ? UiChild(template, "buyLabel") : null;
+                var holder = buyLabel != null ? UiChild(buyLabel, "buyButton") : template;
+                var button = holder.AddComponent<Button>();
+                button.image = holder.AddComponent<Image>();
                 var element = template.AddComponent(label.type);
+                if (buyLabel != null)
+                    Set(element, "buyLabel", buyLabel);
                 if (label.type.GetField("button") is FieldInfo f && f.FieldType == typeof(Button))
                     f.SetValue(element, button);
                 Fill(element);

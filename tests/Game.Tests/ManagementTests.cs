@@ -5,7 +5,9 @@ using System.Linq;
 using System.Reflection;
 using com.drarezo.operator112;
 using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.gamelogic.mails;
+using com.drarezo.operator112.gamelogic.teammembers;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.managers_;
@@ -58,19 +60,35 @@ namespace Game.Tests
         }
 
         // A free game at the senior stage: a new squad, the police tab of the vehicle shop, the
-        // first car bought; its price is paid and the squad has it.
+        // first car bought; its price is paid and the squad has it. Then predefined squads are bought
+        // (buyButton, the first one shown) until no member is left to crew one: a squad that can't be
+        // crewed shows unavailable and is never bought, a crewable one still is.
         [Fact]
-        public void VehicleIsBought()
+        public void VehicleAndPredefinedSquadsAreBought()
         {
             string dir = Run("shop", "UnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\npause 20\n" +
                 "click CitySuggestionTag(Clone)\npause 15\nclick SENIOR\nwait 5\npress districtsViewport\nwait 2\nclick startBtn\nclick NORMAL\n" +
-                ToManagement + "click newSquadButton\nclick policeShopButton\nclick VehicleShopGridLabel\nwait 1\n");
+                ToManagement + "click newSquadButton\nclick policeShopButton\nclick VehicleShopGridLabel\nwait 1\nclick predefinedSquadsButton\nwait 1\n" +
+                string.Concat(Enumerable.Repeat("click buyButton\nwait 1\n", 10)));
 
-            // The money that entering management saved, less the car's price.
-            string save = File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "Saves"), "Save_free_game_autosave_*_NORMAL.json").Single());
+            // The shop's car is the only squad without a crew; the predefined squads bought after it
+            // (new squads go first) have theirs, and the hireable police, medics and firemen (eight
+            // squads at most) ran out before the last click.
             LevelData level = LevelDataHelper.GetLevelData();
-            Assert.Equal(int.Parse(System.Text.RegularExpressions.Regex.Match(save, "\"money\": (\\d+)").Groups[1].Value) - 8000, level.Money);
-            Assert.Contains(level.squads, s => s.vehicle != null && s.vehicle.ofTypeId == "ve_polcar" && s.vehicle.boughtOnDutyNumber == 0);
+            var car = level.squads.Single(s => s.vehicle != null && s.members.Count == 0);
+            Assert.True(car.vehicle.ofTypeId == "ve_polcar" && car.vehicle.boughtOnDutyNumber == 0);
+            var predefined = level.squads.Take(level.squads.IndexOf(car)).Where(s => s.vehicle != null).ToList();
+            foreach (var (vehicle, member) in new[] { ("ve_polcar", typeof(Policeman)), ("ve_medvan", typeof(Medic)), ("ve_techtruck", typeof(Fireman)) })
+            {
+                Assert.Contains(predefined, s => s.vehicle.ofTypeId == vehicle);
+                Assert.True(LevelDataHelper.BuyableMembers.Count(m => m.GetType() == member) < 2);
+            }
+            // The money that entering management saved, less the car's price and what each
+            // predefined squad's vehicle, members and gear cost.
+            string save = File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "Saves"), "Save_free_game_autosave_*_NORMAL.json").Single());
+            int spent = 8000 + predefined.Sum(s => GameContent.instance.GetVehicleTypeById(s.vehicle.ofTypeId).Price +
+                s.members.Sum(m => m.GetPriceWithoutGear() + m.equippedGear.GearType.Price));
+            Assert.Equal(int.Parse(System.Text.RegularExpressions.Regex.Match(save, "\"money\": (\\d+)").Groups[1].Value) - spent, level.Money);
         }
 
         // A campaign's start: the welcome mail opened and answered, then the duty started.
