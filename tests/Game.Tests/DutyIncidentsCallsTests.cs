@@ -63,12 +63,13 @@ namespace Game.Tests
 
         // Job 12: a ringing call is picked up, the caller's address answered, which sets the
         // location: the call's incident is on the map, and its report's rating goes to the
-        // rating service.
+        // rating service. The README's example: the first call rings about 96 s into a duty of
+        // the default length.
         [Fact]
         public void CallIsAnsweredBecomesItsIncidentAndIsRated()
         {
-            Duty("calls", "{\"dutyTime\": 600, \"showCallsRating\": true}",
-                "wait 30\nclick newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick star4\nclick GameManager/IncidentInfo/closeButton\nwait 10\n");
+            Duty("calls", "{\"showCallsRating\": true}",
+                "wait 100\nclick newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick star4\nclick GameManager/IncidentInfo/closeButton\nwait 10\n");
 
             var call = GameManager.instance.conversationsPlayedThisDuty.Values.Single();
             Assert.True(call.isLocationSet);
