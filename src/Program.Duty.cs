@@ -41,11 +41,16 @@ namespace com.drarezo.operator112
             // incident colours its hologram by the scene type (police, fire, medical, search).
             var inGameUI = game.GetComponent<InGameUI>();
             inGameUI.incidentsList.gameObject.AddComponent<Animator>();
-            // A row's count of police, medical and fire units on the way is a badge, hidden at zero.
-            foreach (var row in Resources.FindObjectsOfTypeAll<IncidentListTag>())
+            // A row's (and a scene row's) count of police, medical and fire units on the way is a
+            // badge, hidden at zero. An incident's scene rows stand in its rows' holder.
+            foreach (var row in Resources.FindObjectsOfTypeAll<IncidentListTag>().Concat<Component>(Resources.FindObjectsOfTypeAll<SceneListTag>()))
+            {
                 foreach (string count in new[] { "policeUnitCount", "medicUnitsCountText", "fireUnitsCountText" })
                     if (((Component)Get(row, count)).transform.parent == row.transform)
                         ((Component)Get(row, count)).transform.SetParent(UiChild(row.gameObject, count + "Badge").transform, false);
+                if (row is IncidentListTag)
+                    ((Component)Get(row, "sceneList")).transform.SetParent(((GameObject)Get(row, "sceneListTagHolder")).transform, false);
+            }
             Set(inGameUI.newIncidentsButtonsPanel, "incidentHologramColor", new Sprite[4]);
             // The side panel's tabs switch between the units list and the reinforcements list
             // (unitsButton, reinforcementsButton); the reinforcements tab is locked until progress

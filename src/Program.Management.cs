@@ -140,6 +140,7 @@ namespace com.drarezo.operator112
                 ("OptionRadioButton", typeof(LayerLabel)), ("UnitInfo", typeof(UnitListInfo)), ("PersonImage", typeof(PersonImage)), ("SelectedUnitInfo", typeof(SelectedUnitInfo)),
                 ("SelectedUnitTeamMemberTag", typeof(SelectedUnitTeamMemberTag)), ("SkillValueBar", typeof(SkillValueBar)),
                 ("ReinforcementsLabel", typeof(ReinforcementsLabel)), ("IncidentListTag", typeof(IncidentListTag)),
+                ("SceneListTag", typeof(SceneListTag)),
             })
             {
                 // The label is its own button, so that a click on the label's name picks it; a

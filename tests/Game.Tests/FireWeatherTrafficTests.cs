@@ -6,8 +6,10 @@ using System.Reflection;
 using com.drarezo.operator112;
 using com.drarezo.operator112.gamelogic;
 using com.drarezo.operator112.gamelogic.city;
+using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI;
+using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities;
 using com.drarezo.worldmaker.data.weather;
@@ -27,7 +29,9 @@ namespace Game.Tests
 
         // Job 15: a free game at the senior stage (area fires unlocked) in a warm city: a house fire
         // left alone spreads to the area; the player sends a fire truck to it, which puts cells out;
-        // the weather moves on by the forecast's hours; a tree on the road jams the roads to it.
+        // the weather moves on by the forecast's hours; a tree on the road jams the roads to it. The
+        // opened incidents list shows the fire's fronts, and the first front's row is clicked now and
+        // then (a longer duty leaves the fire time to split).
         [Fact]
         public void AreaFireSpreadsAndIsPutOutAsWeatherChangesAndRoadsJam()
         {
@@ -36,7 +40,7 @@ namespace Game.Tests
                 Directory.Delete(dir, true);
             Directory.CreateDirectory(Path.Combine(dir, "Config"));
             File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"),
-                "{\"game\": {\"dutyTime\": 1200}, \"optimizationConfig\": {\"hideDebugAnoyingLogs\": false}}");
+                "{\"game\": {\"dutyTime\": 2400}, \"optimizationConfig\": {\"hideDebugAnoyingLogs\": false}}");
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
             WebService.Server.WriteDevConfig(WebService.Server.Start(0));
             var log = new List<string>();
@@ -50,10 +54,10 @@ namespace Game.Tests
                 watcher = new GameObject("watcher").AddComponent<Watcher>();
                 UnityEngine.Object.DontDestroyOnLoad(watcher.gameObject);
                 Program.Run(new StringReader("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Tokyo\n" +
-                    "click searchBtn\nwait 600\nclick CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\npress districtsViewport\nwait 2\n" +
+                    "click searchBtn\nwait 600\nclick CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\n" +
                     "click startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 30\nEnableCheats\n" +
-                    "SpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\npoint GroundUnit_9\n" +
-                    "point rep_bigfire/IncidentScene right\nwait 150\n"), false);
+                    "SpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\nclick GameManager/incidentsList/expandButton\npoint GroundUnit_9\n" +
+                    "point rep_bigfire/IncidentScene right\n" + string.Concat(Enumerable.Repeat("wait 10\nclick SceneListTag\n", 30)) + "wait 10\n"), false);
             }
             finally
             {
@@ -69,6 +73,10 @@ namespace Game.Tests
             Assert.True(LevelDataHelper.GetLevelData().activeStatistics.GetExtinguishedCells > 0);
             Assert.Contains(log, l => l.StartsWith("ROADS TO CONGEST: "));
             Assert.True(watcher.JammedRoads > 0);
+            // Once the fire has split into fronts, its row lists a row a front, and a click on the
+            // first front's row shows that front.
+            Assert.NotNull(watcher.ShownFront);
+            Assert.True(watcher.FrontRowsListed);
 
             // Each of the forecast's twelve hours lasts a twelfth of the duty, give or take a tenth.
             float hour = TimeController.DutyTime / 12f, time = TimeController.TimeSinceDutyStart;
@@ -82,16 +90,26 @@ namespace Game.Tests
             Assert.True(weather.temperature[5] > weather.temperature[0] + 3);
         }
 
-        // Looks at the duty each frame: the most cells burning at once, and the most roads that the
-        // tree on the road has jammed.
+        // Looks at the duty each frame: the most cells burning at once, the most roads that the
+        // tree on the road has jammed, and the first front of a split fire that the incident panel
+        // shows, with whether its incident's row then lists its fronts, the shown one first.
         class Watcher : MonoBehaviour
         {
             public int MostBurning, JammedRoads;
+            public Scene ShownFront;
+            public bool FrontRowsListed;
 
             void Update()
             {
                 if (GameManager.instance == null || GameManager.instance.GridsParent == null)
                     return;
+                var shown = GameManager.instance.incidentInfo.scene;
+                if (ShownFront == null && shown != null && shown.IncidentInstance.Type.id == "rep_bigfire" && shown.incident.scenes.Count > 1)
+                {
+                    ShownFront = shown;
+                    var rows = FindObjectsOfType<IncidentListTag>().Single(t => t.Incident == shown.incident).GetComponentsInChildren<SceneListTag>().Select(r => r.Element).ToList();
+                    FrontRowsListed = rows.SequenceEqual(shown.incident.GetScenes()) && rows[0] == shown;
+                }
                 MostBurning = Math.Max(MostBurning, GameManager.instance.GridsParent.FireGrid.BurningTiles.Count);
                 foreach (var tree in GameManager.instance.sceneList.Where(s => s != null && s.IncidentInstance?.Type.id == "rep_treeonroad" && s.IncidentScene.jamTree.nodes != null))
                     JammedRoads = Math.Max(JammedRoads, tree.IncidentScene.jamTree.nodes.Values.Count(n => n.road.congestion.Sum() > n.initialCongestion));
