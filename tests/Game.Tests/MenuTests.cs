@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using com.drarezo.operator112;
 using com.drarezo.operator112.gameStates;
 using com.drarezo.operator112.managers_;
+using com.drarezo.operator112.UI.common;
+using com.drarezo.operator112.UI.menu.districtsView;
 using com.drarezo.operator112.util;
 using LocalizationEditor;
 using UnityEngine;
@@ -91,26 +94,26 @@ namespace Game.Tests
             Assert.True(com.drarezo.utilities.SceneLoader.SceneLoader.instance.IsLoading);
         }
 
-        // Free game: a city found by name (the web-service stand-in answers), its districts view, a
-        // starting district pressed on the map and Start open the difficulty window.
+        // Free game: a city found by name (the web-service stand-in answers) opens its districts
+        // view with its first district chosen; at the senior stage a district pressed on the map
+        // shows its tooltip and is added, pressed again it is removed; with the stage's points
+        // spent, Start and a difficulty start the game. The suggested city's popup, which keeps the
+        // map from the mouse, is closed first.
         [Fact]
-        public void FreeGameSearchOpensTheCitysDistricts()
+        public void FreeGameDistrictsArePressedOnTheMap()
         {
             string dir = null;
             try
             {
-                dir = Start("freegame", "click freeGameBtn\npick searchInput Warsaw\nclick searchBtn\n", server: true);
-                RunUntil(() => GameObject.Find("CitySuggestionTag(Clone)") != null);
-                Host.Frame();
-                Assert.True(Host.Click("CitySuggestionTag(Clone)"));
-                RunUntil(() => GameObject.Find("JUNIOR") != null);
-                Assert.True(Host.Click("JUNIOR"));
-                Host.RunUntil(() => false, 60);
-                Assert.True(Host.Hover("districtsViewport"));
-                Host.TapKey(KeyCode.Mouse0);
-                Host.RunUntil(() => false, 30);
+                dir = Start("freegame", "wait 600\nclick optionalButton\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Tokyo\nclick searchBtn\nwait 600\n" +
+                    "click CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\npress districtsViewport 9 0\nwait 1\npress districtsViewport 9 0\nwait 1\n" +
+                    "press districtsViewport 0 -9\nwait 1\npress districtsViewport -9 0\nwait 1\n", server: true);
+                Assert.Equal(new[] { "Chiyoda", "Minato", "Shinjuku" }, UnityEngine.Object.FindObjectOfType<DistrictsViewSelectPanel>().ChosenDistricts.Select(d => d.name));
+                Assert.True(Tooltip.CurentInstanceTooltip.IsVisible);
+                Assert.Equal("Shinjuku", Tooltip.CurentInstanceTooltip.title.text);
                 Assert.True(Host.Click("startBtn"));
-                Assert.NotNull(GameObject.Find("levelDificultyWindow"));
+                Assert.True(Host.Click("NORMAL"));
+                Assert.IsType<ManagementState>(GameStateManager.instance.CurrentState);
             }
             finally
             {
@@ -118,18 +121,6 @@ namespace Game.Tests
                 File.Delete(Path.Combine(dir, "Config", "devConfig.json"));
                 Config.instance.Reload();
             }
-        }
-
-        // Frames at the pace of the server's replies, until the condition holds.
-        static void RunUntil(Func<bool> done)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(60))
-            {
-                Host.Frame();
-                System.Threading.Thread.Sleep(1);
-            }
-            Assert.True(done());
         }
 
         // The shipped scenario is listed; chosen with a difficulty, it starts.
