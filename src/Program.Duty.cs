@@ -28,6 +28,8 @@ namespace com.drarezo.operator112
             var scene = Host.FindPrefab("IncidentScene").GetComponent<Scene>();
             scene.gameObject.AddComponent<Animator>();
             scene.gameObject.AddComponent<HideClip>();
+            // A scene that drives the roads (a convoy) finds its path with its own seeker.
+            scene.gameObject.AddComponent<Pathfinding.Seeker>();
             scene.Colors = colors;
             var tag = Child(scene.tagScaler.gameObject, "tag").AddComponent<SceneTag>();
             tag.gameObject.AddComponent<SortingGroup>();

@@ -64,8 +64,8 @@ namespace com.drarezo.operator112
                 var element = template.AddComponent(row.type);
                 if (row.type.GetField("button") is System.Reflection.FieldInfo f)
                     f.SetValue(element, button);
-                // An incident row's report and dialogue scroll in their viewports, each with its bar.
-                if (element is IncidentLabelNew)
+                // An incident's and a scene's row: the report and dialogue scroll in their viewports, each with its bar.
+                if (element is IncidentLabelNew || element is SceneLabel)
                     foreach (string name in new[] { "aarTextScrollRect", "dialogueTextScrollRect" })
                     {
                         var scroll = UiChild(template, name).AddComponent<ScrollRect>();

@@ -1,4 +1,4 @@
-// Stand-in for the game servers' map tiles: the city data of a zoom-14 tile (a street grid, buildings, POIs, the fire grid) and its picture.
+// Stand-in for the game servers' map tiles: the city data of a zoom-14 tile (a street grid, buildings, POIs, a rail crossing, the fire grid) and its picture.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -128,6 +128,11 @@ namespace WebService
                     // Fuel is the share of the cell that burns (buildings, less for parks), out of 100.
                     fuel[(j - ty * Blocks) * FireCells / Blocks][(i - tx * Blocks) * FireCells / Blocks] += share * 100 / 4;
                 }
+            // A railway crosses each tile's streets once: the crossing is a small square in the middle of one street.
+            var (ra, rb) = (Node(tx * Blocks + 5, ty * Blocks + 10), Node(tx * Blocks + 6, ty * Blocks + 10));
+            var (rx, ry, rh) = ((ra.x + rb.x) / 2, (ra.y + rb.y) / 2, 0.05 * D);
+            poi.Add(new { id = -NodeId(tx * Blocks + 5, ty * Blocks + 10), x = new[] { rx - rh, rx + rh, rx + rh, rx - rh }.Select(Round).ToArray(),
+                y = new[] { ry - rh, ry - rh, ry + rh, ry + rh }.Select(Round).ToArray(), tri, type = "rail_crossing", name = "Rail crossing", isBuilding = false });
             fuel = fuel.Select(row => row.Select(f => Math.Round(f, 1)).ToArray()).ToArray();
             return new
             {

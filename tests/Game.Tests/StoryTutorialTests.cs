@@ -26,14 +26,14 @@ namespace Game.Tests
 
         static string dir;
 
-        static List<string> Run(string name, string lines, string game = "{}")
+        static List<string> Run(string name, string lines, string game = "{}", string config = "")
         {
             Host.Reset();
             dir = Path.Combine(Path.GetTempPath(), "story-tests-" + name + "-" + Environment.ProcessId);
             if (Directory.Exists(dir))
                 Directory.Delete(dir, true);
             Directory.CreateDirectory(Path.Combine(dir, "Config"));
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"overrideProdConfigVersion\": 1, \"devCommands\": true, \"game\": " + game + "}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"overrideProdConfigVersion\": 1, \"devCommands\": true, \"game\": " + game + config + "}");
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
             WebService.Server.WriteDevConfig(WebService.Server.Start(0));
             // One process runs every start: the config is read again from this test's folder.
@@ -72,6 +72,59 @@ namespace Game.Tests
             Assert.Contains("Story module sm_scenario COMPLETED", log);
             Assert.Contains("Story module sm_scenario_medium COMPLETED", log);
             Assert.Contains("\"difficulty\": \"NORMAL\"", File.ReadAllText(Path.Combine(dir, "Saves", "scenarios.json")));
+        }
+
+        // The scenario events with the call that each rings and the incidents that it puts on the map
+        // (null: none). The story's event rings its calls only with a story module's parameters, and
+        // no incident is tagged for it.
+        static readonly (string Event, string Call, string[] Incidents)[] Events =
+        {
+            ("event_nuclearwaste", null, new[] { "rep_nuclearewaste" }),
+            ("event_planecrash", "c_pre_planecrash", new[] { "rep_plane" }),
+            ("event_protest", "c_op_riot_protests", new string[0]),
+            ("event_spill", "c_op_spill", new string[0]),
+            ("event_tornado", "c_op_tornado", new string[0]),
+            ("event_traffic", "c_op_traffic", new string[0]),
+            ("event_train_crash", "c_op_railroad", new string[0]),
+            ("event_vip", "c_op_vip", new[] { "rep_vip_protest" }),
+            ("event_pre_vip", "c_pre_vip", new[] { "rep_vip_protest" }),
+            ("campaign_story1", null, null),
+        };
+
+        // Each event started in a campaign duty: its call rings and, answered, ends on its dialog's
+        // end, which puts the call's scene on the map; its incidents come. A fire unit sent to the
+        // first one solves it. The district generator is off; a long duty keeps the other calls
+        // away; the protest's and the convoy's routes are shortened to fit the one district.
+        [Fact]
+        public void ScenarioEventsRingTheirCallsAndSpawnTheirIncidents()
+        {
+            string lines = "";
+            foreach (var e in Events)
+                lines += "StartEvent " + e.Event + "\nwait 3\n" + (e.Call == null ? "" :
+                    "click newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick GameManager/IncidentInfo/closeButton\nwait 2\n") +
+                    (e.Event == Events[0].Event ? "point GroundUnit_9\npoint " + e.Incidents[0] + "/IncidentScene right\n" : "");
+            var log = Run("events", NoTutorials + Campaign + "click startDeploymentButton\nwait 5\nEnableCheats\n" + lines + "wait 60\n", "{\"dutyTime\": 3000}",
+                ", \"incidents\": {\"generateIncidents\": false}, \"eventConfig\": {\"protestEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}, " +
+                "\"vipEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}}");
+
+            Func<string, string, bool> spawned = (line, id) => line.StartsWith("SpawnSceneById") && line.EndsWith("incident id=<color=green>" + id + "</color>");
+            foreach (var e in Events)
+            {
+                int start = log.IndexOf($"<color=red>Scenario event</color> : {e.Event} initialized on duty 0");
+                Assert.True(start >= 0, e.Event);
+                var after = log.Skip(start).ToList();
+                if (e.Incidents == null)
+                    continue;
+                Assert.DoesNotContain("No incident is assigned to event: " + e.Event, log);
+                if (e.Call != null)
+                {
+                    Assert.Contains("Chosen option end in " + e.Call, after);
+                    Assert.Contains(after, l => spawned(l, e.Call));
+                }
+                Assert.All(e.Incidents, id => Assert.Contains(after, l => spawned(l, id)));
+            }
+            Assert.DoesNotContain(log, l => l.StartsWith("No event with id") || l.StartsWith("Failed to load call") || l.StartsWith("no file at"));
+            Assert.Equal(1, GameManager.instance.levelData.activeStatistics.incidentsStats.Single(s => s.incidentTypeId == Events[0].Incidents[0]).resolved);
         }
 
         // A first campaign duty: the deployment tip holds the start once, the first duty's

@@ -310,13 +310,14 @@ namespace com.drarezo.operator112.gamelogic.scenarios
 
             Debug.LogFormat("Initialized vip with id: {0}", index);
 
+            // The convoy drives the roads: the incidents on its path are placed along its road path.
             EnqueueEvent(
                 new EventActions.MoveSceneEventAction(ref incident, 5f, null, moveTo, () =>
                 {
                     CoroutineRunner.instance.StartCoroutine(new EventActions.PlaySoundEventAction("vip_arrived", null).PlayAsOneShoot());
                     incident.responseObject.AutoSolve(ForceFinishType.SOLVE_ALL);
                     spawnIncidentOnPathEventAction.SolveAllIncidentsOnPath();
-                })
+                }, canFly: false)
             );
 
             EnqueueEvent(spawnIncidentOnPathEventAction);
