@@ -94,7 +94,8 @@ namespace Game.Tests
         // Each event started in a campaign duty: its call rings and, answered, ends on its dialog's
         // end, which puts the call's scene on the map; its incidents come. A fire unit sent to the
         // first one solves it. The district generator is off; a long duty keeps the other calls
-        // away; the protest's and the convoy's routes are shortened to fit the one district.
+        // away; the protest's and the convoy's routes are shortened to fit the one district. The
+        // duty ends, as its end clears what the calls left (their clips' cache).
         [Fact]
         public void ScenarioEventsRingTheirCallsAndSpawnTheirIncidents()
         {
@@ -103,7 +104,7 @@ namespace Game.Tests
                 lines += "StartEvent " + e.Event + "\nwait 3\n" + (e.Call == null ? "" :
                     "click newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick GameManager/IncidentInfo/closeButton\nwait 2\n") +
                     (e.Event == Events[0].Event ? "point GroundUnit_9\npoint " + e.Incidents[0] + "/IncidentScene right\n" : "");
-            var log = Run("events", NoTutorials + Campaign + "click startDeploymentButton\nwait 5\nEnableCheats\n" + lines + "wait 60\n", "{\"dutyTime\": 3000}",
+            var log = Run("events", NoTutorials + Campaign + "click startDeploymentButton\nwait 5\nEnableCheats\n" + lines + "wait 60\nFinishDuty\nwait 5\n", "{\"dutyTime\": 3000}",
                 ", \"incidents\": {\"generateIncidents\": false}, \"eventConfig\": {\"protestEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}, " +
                 "\"vipEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}}");
 
@@ -124,7 +125,7 @@ namespace Game.Tests
                 Assert.All(e.Incidents, id => Assert.Contains(after, l => spawned(l, id)));
             }
             Assert.DoesNotContain(log, l => l.StartsWith("No event with id") || l.StartsWith("Failed to load call") || l.StartsWith("no file at"));
-            Assert.Equal(1, GameManager.instance.levelData.activeStatistics.incidentsStats.Single(s => s.incidentTypeId == Events[0].Incidents[0]).resolved);
+            Assert.Equal(1, GameManager.instance.levelData.dutiesStatistics.Last().incidentsStats.Single(s => s.incidentTypeId == Events[0].Incidents[0]).resolved);
         }
 
         // A first campaign duty: the deployment tip holds the start once, the first duty's
