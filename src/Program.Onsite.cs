@@ -26,11 +26,14 @@ namespace com.drarezo.operator112
             Prefab<Transform>(set, "TaskQueueLineEnding");
 
             // The tags are what the player clicks on the map; a unit's status icon shows its state.
-            var unit = Host.FindPrefab("GroundUnit").GetComponent<Unit>();
-            var unitTag = unit.GetComponentInChildren<UnitTag>(true);
-            unitTag.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.25f, 0.05f, 0.25f);
-            unitTag.TagStacker = unit.tagStacker;
-            unit.statusDisplay.unitStatusSprites = Asset<UnitStatusSprites>();
+            foreach (string marker in new[] { "GroundUnit", "AirUnit" })
+            {
+                var unit = Host.FindPrefab(marker).GetComponent<Unit>();
+                var unitTag = unit.GetComponentInChildren<UnitTag>(true);
+                unitTag.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.25f, 0.05f, 0.25f);
+                unitTag.TagStacker = unit.tagStacker;
+                unit.statusDisplay.unitStatusSprites = Asset<UnitStatusSprites>();
+            }
             var sceneTag = Host.FindPrefab("IncidentScene").GetComponent<Scene>().tag;
             sceneTag.boxCollider1 = sceneTag.gameObject.AddComponent<BoxCollider>();
             sceneTag.boxCollider1.size = new Vector3(0.25f, 0.05f, 0.25f);

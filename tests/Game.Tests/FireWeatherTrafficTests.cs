@@ -52,7 +52,7 @@ namespace Game.Tests
                 Program.Run(new StringReader("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Tokyo\n" +
                     "click searchBtn\nwait 600\nclick CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\npress districtsViewport\nwait 2\n" +
                     "click startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 30\nEnableCheats\n" +
-                    "SpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\npoint GroundUnit_9\n" +
+                    "SpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\npoint GroundUnit_12\n" +
                     "point rep_bigfire/IncidentScene right\nwait 150\n"), false);
             }
             finally
@@ -64,7 +64,7 @@ namespace Game.Tests
             Assert.Contains("AREA FIRE STARTED from House fire", log);
             Assert.Contains(log, l => l.Contains("bigfire </color> from incident id=<color=green>rep_bigfire"));
             Assert.True(watcher.MostBurning > 1);
-            var truck = GameManager.instance.unitList.Single(u => u.name == "GroundUnit_9");
+            var truck = GameManager.instance.unitList.Single(u => u.name == "GroundUnit_12");
             Assert.True(truck.Squad.WaterAmount < truck.Squad.VehicleType.WaterCapacity);
             Assert.True(LevelDataHelper.GetLevelData().activeStatistics.GetExtinguishedCells > 0);
             Assert.Contains(log, l => l.StartsWith("ROADS TO CONGEST: "));

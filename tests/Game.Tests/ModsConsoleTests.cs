@@ -63,13 +63,13 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(mod, "LANGUAGES", "de-DE.txt"), "{\"__LANGUAGE__\": \"Deutsch\"}");
 
             string log = Start(dir, "key Space\nwait 2\nclick optionsBtn\npick language Deutsch\nclick saveBtn\nclick extrasBtn\nclick modsBtn\nclick InstalledModTag(Clone)\nclick modsCloseBtn\n");
-            Assert.Contains("Vehicles:7", log);
+            Assert.Contains("Vehicles:22", log);
             Assert.Contains("\"preferredLanguage\": \"de-DE\"", File.ReadAllText(Path.Combine(dir, "Config", "playerConfig.json")));
             Assert.Contains("Ambulances", File.ReadAllText(Path.Combine(dir, "MyMods", "disabled.json")));
             Assert.Contains("\"INCIDENTS\"", File.ReadAllText(Path.Combine(mod, "config.json")));
 
             log = Start(dir, "wait 1\n");
-            Assert.Contains("Vehicles:6", log);
+            Assert.Contains("Vehicles:21", log);
             Assert.Contains("no language file for 'de-DE'", log);
         }
 
