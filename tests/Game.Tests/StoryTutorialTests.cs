@@ -103,7 +103,7 @@ namespace Game.Tests
             foreach (var e in Events)
                 lines += "StartEvent " + e.Event + "\nwait 3\n" + (e.Call == null ? "" :
                     "click newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick GameManager/IncidentInfo/closeButton\nwait 2\n") +
-                    (e.Event == Events[0].Event ? "point GroundUnit_9\npoint " + e.Incidents[0] + "/IncidentScene right\n" : "");
+                    (e.Event == Events[0].Event ? "point GroundUnit_10\npoint " + e.Incidents[0] + "/IncidentScene right\n" : "");
             var log = Run("events", NoTutorials + Campaign + "click startDeploymentButton\nwait 5\nEnableCheats\n" + lines + "wait 60\nFinishDuty\nwait 5\n", "{\"dutyTime\": 3000}",
                 ", \"incidents\": {\"generateIncidents\": false}, \"eventConfig\": {\"protestEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}, " +
                 "\"vipEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}}");
