@@ -72,40 +72,39 @@ namespace Game.Tests
         }
 
         // Job 14: a medical unit at a collapse treats the unstable injured, does the scene's work
-        // and takes the injured to hospital: the scene is solved and the unit is back on duty.
+        // and takes the injured to hospital: the scene is solved and the unit is back on duty. The
+        // hospital's units show their tags fanned out, and the one pointed at (not the first of
+        // them) is the one that goes.
         [Fact]
         public void OnsiteTeamTreatsTheInjuredAndSolvesTheScene()
         {
-            // The medical motorcycle, which carries no one, leaves the hospital, where the
-            // ambulances' tags lie on one another.
-            var log = Duty("onsite", "RemoveSquad \"Squad 9\"\nSpawnIncident rep_collapse\nwait 3\npoint GroundUnit_6\npoint rep_collapse/IncidentScene right\nwait 240\n");
+            var log = Duty("onsite", "SpawnIncident rep_collapse\nwait 3\npoint GroundUnit_8\npoint rep_collapse/IncidentScene right\nwait 240\n");
 
             Assert.Contains("Solving scene s1 in rep_collapse", log);
             Assert.Contains("w1 (WORK_MEDICAL): DONE, work done", log);
             Assert.Contains("i1 (INJURED_IN_TRANSPORT): DONE, transported to POI", log);
-            Assert.Contains(log, l => l.EndsWith(" enter UnitNormalState, exits UnitGoingToPoiState"));
+            Assert.Contains("Unit Squad 8 enter UnitNormalState, exits UnitGoingToPoiState", log);
             var collapse = GameManager.instance.levelData.activeStatistics.incidentsStats.Single(s => s.incidentTypeId == "rep_collapse");
             Assert.Equal(1, collapse.resolved);
             Assert.Equal(1, collapse.info.healed.Value);
         }
 
-        // The career's starting squads each have their vehicle, a police motorcycle among them: left
-        // alone at the police station (the cars removed in management), it solves a theft. An air
-        // ambulance added in management flies to a collapse, treats the injured and flies him to
-        // hospital. Every vehicle that the career's points give is a known type.
+        // The career's starting squads each have their vehicle, a police motorcycle among them: sent
+        // from the police station, it solves a theft. An air ambulance added in management flies to
+        // a collapse, treats the injured and flies him to hospital. Every vehicle that the career's
+        // points give is a known type.
         [Fact]
         public void MotorcycleAndHelicopterSquadsSolveIncidents()
         {
             var log = Duty("vehicles", "SpawnIncident rep_theft\nwait 3\npoint GroundUnit_5\npoint rep_theft/IncidentScene right\nwait 60\n" +
                 "SpawnIncident rep_collapse\nwait 3\npoint AirUnit_13\npoint rep_collapse/IncidentScene right\nwait 240\n",
-                Start.Replace("click startDeploymentButton", "EnableCheats\nAddRandomSquadWithVehicle ve_medheli\nRemoveSquad \"Squad 1\"\n" +
-                    "RemoveSquad \"Squad 2\"\nRemoveSquad \"Squad 3\"\nRemoveSquad \"Squad 4\"\nclick startDeploymentButton"));
+                Start.Replace("click startDeploymentButton", "EnableCheats\nAddRandomSquadWithVehicle ve_medheli\nclick startDeploymentButton"));
 
             Assert.DoesNotContain(log, l => l.StartsWith("Couldn't found vehicle type"));
             string save = Path.Combine(Path.GetTempPath(), "dispatch-tests-vehicles-" + Environment.ProcessId, "Saves", "Save_campaign_autosave_Warsaw.json");
             var vehicles = JsonDocument.Parse(File.ReadAllText(save)).RootElement.GetProperty("squads").EnumerateArray()
                 .Select(s => s.GetProperty("vehicle").GetProperty("ofTypeId").GetString()).ToList();
-            Assert.Equal(new[] { "ve_firetruck", "ve_firetruck", "ve_medbike", "ve_medheli", "ve_medtrans", "ve_medvan", "ve_medvan", "ve_polbike", "ve_techtruck" }, vehicles.OrderBy(v => v));
+            Assert.Equal(new[] { "ve_firetruck", "ve_firetruck", "ve_medbike", "ve_medheli", "ve_medtrans", "ve_medvan", "ve_medvan", "ve_polbike", "ve_polcar", "ve_polcar", "ve_polcar", "ve_polvan", "ve_techtruck" }, vehicles.OrderBy(v => v));
             Assert.Equal("ve_polbike", GameManager.instance.unitList.Single(u => u.name == "GroundUnit_5").Squad.vehicle.ofTypeId);
             Assert.IsType<AirFollower>(GameManager.instance.unitList.Single(u => u.name == "AirUnit_13"));
             var stats = GameManager.instance.levelData.activeStatistics.incidentsStats;
