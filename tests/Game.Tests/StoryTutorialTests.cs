@@ -88,6 +88,8 @@ namespace Game.Tests
             ("event_train_crash", "c_op_railroad", new string[0]),
             ("event_vip", "c_op_vip", new[] { "rep_vip_protest" }),
             ("event_pre_vip", "c_pre_vip", new[] { "rep_vip_protest" }),
+            ("event_bus", "c_op_bus", new string[0]),
+            ("event_concert", null, new[] { "rep_concert" }),
             ("campaign_story1", null, null),
         };
 
