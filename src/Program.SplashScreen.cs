@@ -73,7 +73,7 @@ namespace com.drarezo.operator112
             // Missing audio where the code loads it: a blank second of the radio's chatter and of
             // the operator's generic emergency line, and the scenario events' sounds in their three variants.
             library.audioLibrary = Asset<AudioLibrary>(audio => audio.listAudio = new[] { "Audio/Radio/chatter/chatter", "calls/c_emergency" }
-                .Concat(new[] { "riot_peaceful", "riot_aggressive", "vip", "vip_second", "vip_third", "vip_arrived", "planecrash_impact" }
+                .Concat(new[] { "riot_peaceful", "riot_aggressive", "vip", "vip_second", "vip_third", "vip_arrived", "planecrash_impact", "final_chase_start", "final_chase_escaped" }
                     .SelectMany(id => new[] { 1, 2, 3 }.Select(n => "Audio/Radio/Scenarios/" + id + n)))
                 .Select(path => new AudioLibrary.StringToAuio { path = path, audioClip = AudioClip.Create(path, 44100, 1, 44100, false) }).ToList());
             library.mailIconLibrary = Asset<MailIconLibrary>();

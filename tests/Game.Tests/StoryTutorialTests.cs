@@ -76,7 +76,8 @@ namespace Game.Tests
 
         // The scenario events with the call that each rings and the incidents that it puts on the map
         // (null: none). The story's event rings its calls only with a story module's parameters, and
-        // no incident is tagged for it.
+        // no incident is tagged for it; the final chase rings its call only from a story module's
+        // map cell.
         static readonly (string Event, string Call, string[] Incidents)[] Events =
         {
             ("event_nuclearwaste", null, new[] { "rep_nuclearewaste" }),
@@ -88,6 +89,10 @@ namespace Game.Tests
             ("event_train_crash", "c_op_railroad", new string[0]),
             ("event_vip", "c_op_vip", new[] { "rep_vip_protest" }),
             ("event_pre_vip", "c_pre_vip", new[] { "rep_vip_protest" }),
+            ("event_backup_notCheckPrerequisites", "c_op_backup", new string[0]),
+            ("event_backup", "c_op_backup", new string[0]),
+            ("event_gunfight", "c_op_gunfight", new string[0]),
+            ("event_final_chase", null, new string[0]),
             ("campaign_story1", null, null),
         };
 
@@ -95,6 +100,7 @@ namespace Game.Tests
         // end, which puts the call's scene on the map; its incidents come. A fire unit sent to the
         // first one solves it. The district generator is off; a long duty keeps the other calls
         // away; the protest's and the convoy's routes are shortened to fit the one district. The
+        // backup asks for 3 to 6 crews of one service, so each service gets six squads. The
         // duty ends, as its end clears what the calls left (their clips' cache).
         [Fact]
         public void ScenarioEventsRingTheirCallsAndSpawnTheirIncidents()
@@ -104,7 +110,9 @@ namespace Game.Tests
                 lines += "StartEvent " + e.Event + "\nwait 3\n" + (e.Call == null ? "" :
                     "click newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick GameManager/IncidentInfo/closeButton\nwait 2\n") +
                     (e.Event == Events[0].Event ? "point GroundUnit_10\npoint " + e.Incidents[0] + "/IncidentScene right\n" : "");
-            var log = Run("events", NoTutorials + Campaign + "click startDeploymentButton\nwait 5\nEnableCheats\n" + lines + "wait 60\nFinishDuty\nwait 5\n", "{\"dutyTime\": 3000}",
+            var log = Run("events", NoTutorials + Campaign + "click startDeploymentButton\nwait 5\nEnableCheats\n" +
+                "AddRandomSquadWithVehicle ve_polcar\n" + string.Concat(Enumerable.Repeat("AddRandomSquadWithVehicle ve_medvan\n", 2)) +
+                string.Concat(Enumerable.Repeat("AddRandomSquadWithVehicle ve_firetruck\n", 3)) + lines + "wait 60\nFinishDuty\nwait 5\n", "{\"dutyTime\": 3000}",
                 ", \"incidents\": {\"generateIncidents\": false}, \"eventConfig\": {\"protestEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}, " +
                 "\"vipEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}}");
 
