@@ -49,6 +49,9 @@ namespace com.drarezo.operator112
             Prefab<Transform>(set, "background");
             var background = Prefab<OnsiteBackground>(set, "BasicBackground");
             background.imagesContainer = Child(background.gameObject, "Image").transform;
+            // The picture's parts that an event shows or hides by name (a building site's).
+            foreach (string part in new[] { "Building", "Road", "Pipe", "Water", "Electric", "ElectricBox" })
+                Child(background.imagesContainer.gameObject, part);
             background.spawnAreas = new[] { Child(background.gameObject, "spawnArea").AddComponent<BoxCollider>() };
             background.spawnAreas[0].transform.localPosition = new Vector3(3f, 0f, 0f);
             background.spawnAreas[0].size = new Vector3(6f, 8f, 1f);

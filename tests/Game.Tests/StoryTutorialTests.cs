@@ -88,13 +88,16 @@ namespace Game.Tests
             ("event_train_crash", "c_op_railroad", new string[0]),
             ("event_vip", "c_op_vip", new[] { "rep_vip_protest" }),
             ("event_pre_vip", "c_pre_vip", new[] { "rep_vip_protest" }),
+            ("event_blackout", "c_op_blackout", new string[0]),
+            ("event_construction", "c_op_constr", new string[0]),
             ("campaign_story1", null, null),
         };
 
         // Each event started in a campaign duty: its call rings and, answered, ends on its dialog's
         // end, which puts the call's scene on the map; its incidents come. A fire unit sent to the
         // first one solves it. The district generator is off; a long duty keeps the other calls
-        // away; the protest's and the convoy's routes are shortened to fit the one district. The
+        // away; the protest's and the convoy's routes are shortened to fit the one district; the
+        // blackout starts at once, and its cutscene leaves the time paused until a speed button. The
         // duty ends, as its end clears what the calls left (their clips' cache).
         [Fact]
         public void ScenarioEventsRingTheirCallsAndSpawnTheirIncidents()
@@ -103,10 +106,11 @@ namespace Game.Tests
             foreach (var e in Events)
                 lines += "StartEvent " + e.Event + "\nwait 3\n" + (e.Call == null ? "" :
                     "click newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick GameManager/IncidentInfo/closeButton\nwait 2\n") +
+                    (e.Event == "event_blackout" ? "click speed2Button\n" : "") +
                     (e.Event == Events[0].Event ? "point GroundUnit_10\npoint " + e.Incidents[0] + "/IncidentScene right\n" : "");
             var log = Run("events", NoTutorials + Campaign + "click startDeploymentButton\nwait 5\nEnableCheats\n" + lines + "wait 60\nFinishDuty\nwait 5\n", "{\"dutyTime\": 3000}",
                 ", \"incidents\": {\"generateIncidents\": false}, \"eventConfig\": {\"protestEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}, " +
-                "\"vipEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}}");
+                "\"vipEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}, \"blackoutEventConfig\": {\"delayBeforeEventStarts\": 0}}");
 
             Func<string, string, bool> spawned = (line, id) => line.StartsWith("SpawnSceneById") && line.EndsWith("incident id=<color=green>" + id + "</color>");
             foreach (var e in Events)
