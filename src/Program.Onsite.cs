@@ -77,7 +77,7 @@ namespace com.drarezo.operator112
             Part(Onsite<OnsiteInjured>(set, "Injured"));
             Part(Onsite<OnsiteSuspect>(set, "Suspect"));
             // A work shows its icon and progress; the work on a person (the dead) stands over it.
-            foreach (string work in new[] { "TechWork", "FireWork", "PoliceWork", "MedicalWork" })
+            foreach (string work in new[] { "TechWork", "FireWork", "PoliceWork", "MedicalWork", "SearchWork", "DefuseWork" })
                 WorkIcon(Onsite<OnsiteWork>(set, work), colors);
             WorkIcon(Prefab<OnsiteWork>(set, "OnsiteWork"), colors);
             Part(Prefab<OnSiteBullet>(set, "OnsiteBullet"));

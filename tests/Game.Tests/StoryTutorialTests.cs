@@ -76,7 +76,9 @@ namespace Game.Tests
 
         // The scenario events with the call that each rings and the incidents that it puts on the map
         // (null: none). The story's event rings its calls only with a story module's parameters, and
-        // no incident is tagged for it.
+        // no incident is tagged for it. The area fires come last, as their fire spreads. The
+        // evacuation is left out: one time in four it is at a hospital, which needs a district with
+        // two hospitals (the map stand-in has one), and then it does not start.
         static readonly (string Event, string Call, string[] Incidents)[] Events =
         {
             ("event_nuclearwaste", null, new[] { "rep_nuclearewaste" }),
@@ -89,6 +91,8 @@ namespace Game.Tests
             ("event_vip", "c_op_vip", new[] { "rep_vip_protest" }),
             ("event_pre_vip", "c_pre_vip", new[] { "rep_vip_protest" }),
             ("campaign_story1", null, null),
+            ("event_bigfire", "c_op_areafire", new[] { "rep_bigfire" }),
+            ("campaign_bigfire", "c_sm_areafire", new[] { "rep_bigfire" }),
         };
 
         // Each event started in a campaign duty: its call rings and, answered, ends on its dialog's
