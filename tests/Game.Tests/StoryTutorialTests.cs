@@ -77,7 +77,8 @@ namespace Game.Tests
         // The scenario events with the call that each rings and the incidents that it puts on the map
         // (null: none). The story's event rings its calls only with a story module's parameters, and
         // no incident is tagged for it; the final chase rings its call only from a story module's
-        // map cell. The area fires come last, as their fire spreads. The evacuation is left out:
+        // map cell. The area fires come last, as their fire spreads; both start among the densest park
+        // cells, so the campaign's fire may join the one still burning. The evacuation is left out:
         // one time in four it is at a hospital, which needs a district with two hospitals (the map
         // stand-in has one), and then it does not start.
         static readonly (string Event, string Call, string[] Incidents)[] Events =
@@ -101,7 +102,7 @@ namespace Game.Tests
             ("event_construction", "c_op_constr", new string[0]),
             ("campaign_story1", null, null),
             ("event_bigfire", "c_op_areafire", new[] { "rep_bigfire" }),
-            ("campaign_bigfire", "c_sm_areafire", new[] { "rep_bigfire" }),
+            ("campaign_bigfire", "c_sm_areafire", new string[0]),
         };
 
         // Each event started in a campaign duty: its call rings and, answered, ends on its dialog's
