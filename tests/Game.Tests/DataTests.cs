@@ -64,8 +64,9 @@ namespace Game.Tests
                     Assert.NotNull(types.GetIncidentTypeByID(id));
                 Assert.Equal(new[] { "road", "medical" }, types.GetIncidentTypeByID("rep_car_accident").type);
                 // Each type builds its scenes and items; the scene's end and its timers' scripts run
-                // (but the area fire's, a scene of the fire grid with no items).
-                foreach (IncidentType type in types.GetIncidentTypes().Where(t => t.id != "rep_bigfire"))
+                // (but the area fire's, a scene of the fire grid with no items, and the generic scenes',
+                // whose items are the suspects that run away to them).
+                foreach (IncidentType type in types.GetIncidentTypes().Where(t => t.id != "rep_bigfire" && t.id != "generic_scenes"))
                 {
                     var built = new CoroutineResponse<IncidentInstance>();
                     Run(new IncidentInstance.Builder(type, new OperatorExpressions()).SetFuncLibrary(cityFunc).SetLocationProvider(new ZeroLocationProvider()).Build(built, true));
@@ -76,6 +77,12 @@ namespace Game.Tests
                     built.responseObject.Exec(scene, scene.actionOnEnd);
                     Assert.NotEmpty(scene.LastAar);
                 }
+                // The generic scenes hold the scenes that a suspect runs away to, both on the move.
+                var generic = new CoroutineResponse<IncidentInstance>();
+                Run(new IncidentInstance.Builder(types.GetIncidentTypeByID(Config.instance.devConfig.incidents.genericScenesIncidentId), new OperatorExpressions()).SetFuncLibrary(cityFunc).SetLocationProvider(new ZeroLocationProvider()).Build(generic, true));
+                var special = Config.instance.devConfig.game.specialIncidents;
+                Assert.Equal(new[] { special.incidentOccuringWhenSuspectRunAway, special.incidentOccuringWhenSuspectRunAwayFromFinalChase }, generic.responseObject.Scenes.Select(s => s.id));
+                Assert.All(generic.responseObject.Scenes, s => Assert.True(s.onMove));
                 LevelDataHelper.levelDataProvider = () => new LevelData();
                 var generator = new PerDistrictIncidentGenerator();
                 generator.Init(new List<District>(), types, new List<CountryIncidents>(), cityFunc);

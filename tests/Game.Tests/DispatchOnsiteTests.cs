@@ -4,8 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
+using System.Threading;
 using com.drarezo.operator112;
 using com.drarezo.operator112.gamelogic.content;
+using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.onsite;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.ingame;
@@ -26,6 +28,11 @@ namespace Game.Tests
         // SpawnIncident (the district generator and the calls are off); returns the game's log lines.
         internal static List<string> Duty(string name, string input, string start = Start)
         {
+            return Duty(name, new StringReader(start + input));
+        }
+
+        static List<string> Duty(string name, TextReader input)
+        {
             string dir = Path.Combine(Path.GetTempPath(), "dispatch-tests-" + name + "-" + Environment.ProcessId);
             if (Directory.Exists(dir))
                 Directory.Delete(dir, true);
@@ -42,7 +49,7 @@ namespace Game.Tests
             {
                 Host.Reset();
                 Config.instance.Reload();
-                Program.Run(new StringReader(start + input), false);
+                Program.Run(input, false);
             }
             finally
             {
@@ -113,6 +120,47 @@ namespace Game.Tests
             Assert.Contains("Unit Squad 13 enter UnitNormalState, exits UnitGoingToPoiState", log);
             Assert.All(Config.instance.devConfig.game.vehicleAssigmentPerCareerPoints.vehiclePerCareerPoints.SelectMany(v => v.vehicleToAdd),
                 id => Assert.NotNull(GameContent.instance.GetVehicleTypeById(id)));
+        }
+
+        // A police squad killed at an armed assault lets its suspect run away: the suspect is taken
+        // into the run-away scene of the generic scenes, which drives off through the city.
+        [Fact]
+        public void SuspectRunsAwayFromAKilledSquad()
+        {
+            var log = Duty("runaway", new HeldInput(Start + "EnableCheats\nSpawnIncident rep_armedassault\nwait 3\npoint GroundUnit_1\npoint rep_armedassault/IncidentScene right\n",
+                "Solving scene s1 in rep_armedassault", "wait 3\npoint GroundUnit_1\nDealDamageToOnSiteMembers 1000\nwait 15\n"));
+
+            Assert.Contains("Unit Squad 1 enter UnitDeadState, exits UnitNormalState", log);
+            Assert.DoesNotContain(log, l => l.StartsWith("No such ID!") || l.StartsWith("Couldn't get"));
+            Assert.Contains("SpawnSceneById id=<color=green> rep_run_away </color> from incident id=<color=green>generic_scenes</color>", log);
+            Scene runAway = GameManager.instance.sceneList.Single(s => s.IncidentScene.id == "rep_run_away");
+            Assert.NotNull(runAway.sceneMovement);
+            Assert.Contains(runAway.IncidentScene.onsiteItems, i => i.id == "p1");
+            Assert.NotEqual(GameManager.instance.sceneList.Single(s => s.IncidentScene.id == "s1").transform.position, runAway.transform.position);
+        }
+
+        // Input whose later lines wait until the game logs the given line, as a player waits to see
+        // a unit arrive before acting.
+        class HeldInput : TextReader
+        {
+            readonly StringReader first, held;
+            readonly ManualResetEventSlim seen = new ManualResetEventSlim();
+
+            public HeldInput(string first, string awaited, string held)
+            {
+                this.first = new StringReader(first);
+                this.held = new StringReader(held);
+                Application.logMessageReceived += (line, stack, type) => { if (line == awaited) seen.Set(); };
+            }
+
+            public override string ReadLine()
+            {
+                string line = first.ReadLine();
+                if (line != null)
+                    return line;
+                seen.Wait(TimeSpan.FromMinutes(5));
+                return held.ReadLine();
+            }
         }
 
         // Each kind of work that an onsite task makes (first aid among them) has its icon and its

@@ -1737,7 +1737,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
 
         public void DealDamageToAllMembersOnSite(int amount)
         {
-            foreach (TeamMemberObject logicMember in teamMembers)
+            foreach (TeamMemberObject logicMember in teamMembers.ToList())
             {
                 logicMember.TakeDamage(amount, DamageType.DEBUG_PUNISHMENT);
             }
