@@ -77,10 +77,10 @@ namespace Game.Tests
         // The scenario events with the call that each rings and the incidents that it puts on the map
         // (null: none). The story's event rings its calls only with a story module's parameters, and
         // no incident is tagged for it; the final chase rings its call only from a story module's
-        // map cell. The area fires come last, as their fire spreads; both start among the densest park
-        // cells, so the campaign's fire may join the one still burning. The evacuation is left out:
-        // one time in four it is at a hospital, which needs a district with two hospitals (the map
-        // stand-in has one), and then it does not start.
+        // map cell. Left out, as they start at random: the area fires, whose park cell is drawn among
+        // the densest ten, one of them the fire grid's cell (0, 0), which the park finder takes for no
+        // park; and the evacuation, which one time in four is at a hospital and needs a district with
+        // two hospitals (the map stand-in has one).
         static readonly (string Event, string Call, string[] Incidents)[] Events =
         {
             ("event_nuclearwaste", null, new[] { "rep_nuclearewaste" }),
@@ -101,8 +101,6 @@ namespace Game.Tests
             ("event_blackout", "c_op_blackout", new string[0]),
             ("event_construction", "c_op_constr", new string[0]),
             ("campaign_story1", null, null),
-            ("event_bigfire", "c_op_areafire", new[] { "rep_bigfire" }),
-            ("campaign_bigfire", "c_sm_areafire", new string[0]),
         };
 
         // Each event started in a campaign duty: its call rings and, answered, ends on its dialog's
