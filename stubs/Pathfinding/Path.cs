@@ -1,4 +1,4 @@
-// Stand-in for A* Pathfinding's Path: a search from a start to an end point: A* over the nodes' connections, honouring walkability, tags and the graph mask.
+// Stand-in for A* Pathfinding's Path: a search from a start to an end point (the nearest node to it in the start node's connected area): A* over the nodes' connections, honouring walkability, tags and the graph mask.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,7 +52,11 @@ namespace Pathfinding
 			var startInfo = astar.GetNearest(startPoint, constraint);
 			if (startInfo.node == null) { Fail("Couldn't find a node close to the start point"); return; }
 			if (!CanTraverse(startInfo.node)) { Fail("The node closest to the start point could not be traversed"); return; }
-			var endInfo = astar.GetNearest(endPoint, constraint);
+			var area = new HashSet<GraphNode> { startInfo.node };
+			for (var queue = new Queue<GraphNode>(area); queue.Count > 0;)
+				foreach (var link in queue.Dequeue().Links ?? new Connection[0])
+					if (link.node != null && link.node.Walkable && area.Add(link.node)) queue.Enqueue(link.node);
+			var endInfo = astar.GetNearest(endPoint, new AreaConstraint { graphMask = graphMask, tags = enabledTags, area = area });
 			if (endInfo.node == null) { Fail("Couldn't find a node close to the end point"); return; }
 			if (!CanTraverse(endInfo.node)) { Fail("The node closest to the end point could not be traversed"); return; }
 			if (AstarPath.TryReuse(this)) return;
@@ -85,6 +89,14 @@ namespace Pathfinding
 			path.Reverse();
 			if (start is TriangleMeshNode) vectorPath = NavMeshGraph.Funnel(path, startInfo.position, endInfo.position);
 			else vectorPath = path.Select(n => (Vector3)n.position).ToList();
+		}
+
+		// The end's constraint, as the library's path constraint: only nodes in the start node's connected area (walkable links).
+		class AreaConstraint : NNConstraint
+		{
+			public HashSet<GraphNode> area;
+
+			public override bool Suitable(GraphNode node) => base.Suitable(node) && area.Contains(node);
 		}
 
 		static ulong Heuristic(GraphNode node, GraphNode target) => (ulong)(node.position - target.position).costMagnitude;
