@@ -54,7 +54,7 @@ namespace Pathfinding
 			if (!CanTraverse(startInfo.node)) { Fail("The node closest to the start point could not be traversed"); return; }
 			var area = new HashSet<GraphNode> { startInfo.node };
 			for (var queue = new Queue<GraphNode>(area); queue.Count > 0;)
-				foreach (var link in queue.Dequeue().Links ?? new Connection[0])
+				foreach (var link in queue.Dequeue().Links ?? Array.Empty<Connection>())
 					if (link.node != null && link.node.Walkable && area.Add(link.node)) queue.Enqueue(link.node);
 			var endInfo = astar.GetNearest(endPoint, new AreaConstraint { graphMask = graphMask, tags = enabledTags, area = area });
 			if (endInfo.node == null) { Fail("Couldn't find a node close to the end point"); return; }

@@ -145,12 +145,14 @@ namespace Game.Tests
         {
             readonly StringReader first, held;
             readonly ManualResetEventSlim seen = new ManualResetEventSlim();
+            readonly Application.LogCallback onLog;
 
             public HeldInput(string first, string awaited, string held)
             {
                 this.first = new StringReader(first);
                 this.held = new StringReader(held);
-                Application.logMessageReceived += (line, stack, type) => { if (line == awaited) seen.Set(); };
+                onLog = (line, stack, type) => { if (line == awaited) seen.Set(); };
+                Application.logMessageReceived += onLog;
             }
 
             public override string ReadLine()
@@ -159,6 +161,7 @@ namespace Game.Tests
                 if (line != null)
                     return line;
                 seen.Wait(TimeSpan.FromMinutes(5));
+                Application.logMessageReceived -= onLog;
                 return held.ReadLine();
             }
         }
