@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using com.drarezo.operator112.animation;
 using com.drarezo.utilities;
 using com.drarezo.utilities.dlc;
@@ -47,6 +49,28 @@ namespace Game.Tests
 
             LEManager.CurrentLocSet = CommonLanguages.EN_US;
             Assert.Equal("Campaign", label.translateText.text);
+            Host.Reset();
+        }
+
+        // Every key that src reads by a fixed string (Program*.cs, the scenes, aside) has its text
+        // in both shipped languages, so no label, button or notice that asks for it stays empty.
+        [Fact]
+        public void EveryFixedKeyOfTheCodeHasItsTextInBothLanguages()
+        {
+            Host.Reset();
+            var call = new Regex("(?<!\")LEManager\\s*\\.\\s*(?:Get|GetFormat|TryGet)\\s*\\(\\s*\"([^\"]*)\"\\s*[,)]");
+            var keys = new SortedSet<string>();
+            foreach (string file in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(Application.dataPath), "src"), "*.cs", SearchOption.AllDirectories))
+                if (!Path.GetFileName(file).StartsWith("Program"))
+                    foreach (Match match in call.Matches(File.ReadAllText(file)))
+                        keys.Add(match.Groups[1].Value);
+            Assert.NotEmpty(keys);
+            foreach (string language in new[] { CommonLanguages.EN_US, CommonLanguages.PL })
+            {
+                LEManager.CurrentLocSet = language;
+                Assert.Empty(keys.Where(key => string.IsNullOrWhiteSpace(LEManager.Get(key))).Select(key => language + ": " + key));
+            }
+            LEManager.CurrentLocSet = CommonLanguages.EN_US;
             Host.Reset();
         }
 
