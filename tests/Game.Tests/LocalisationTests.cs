@@ -1,6 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using com.drarezo.operator112;
 using com.drarezo.operator112.animation;
+using com.drarezo.operator112.gamelogic;
+using com.drarezo.operator112.gamelogic.calls;
+using com.drarezo.operator112.gamelogic.content;
+using com.drarezo.operator112.gamelogic.incidents;
+using com.drarezo.operator112.gamelogic.storyModules;
+using com.drarezo.operator112.UI.menu.playMenu;
+using com.drarezo.operator112.UI.totd;
+using com.drarezo.operator112.util;
 using com.drarezo.utilities;
 using com.drarezo.utilities.dlc;
 using com.drarezo.utilities.dlc.platforms;
@@ -72,6 +84,69 @@ namespace Game.Tests
             finally
             {
                 File.Delete(file);
+                Host.Reset();
+            }
+        }
+
+        // Every key made from the shipped data's ids has a text in both languages: the vehicles', gear types',
+        // equipment's and squads' names and descriptions, each incident type's and call's name, description,
+        // reports, scenes and people on site, the story modules' objectives and the splash screen's tips.
+        [Fact]
+        public void DataIdsHaveTheirTexts()
+        {
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "localisation-tests-" + Environment.ProcessId));
+            Host.Reset();
+            Config.instance.Reload();
+            Program.Boot();
+            try
+            {
+                GameContent content = GameContent.instance;
+                var keys = content.GetAllVehicles().SelectMany(v => new[] { "text.names.", "management.vehicle.name.", "text.descriptions." }.Select(k => k + v.Id))
+                    .Concat(content.GetAllGears().Select(g => g.Id).Concat(content.allTypeEquipent.Select(e => e.Id))
+                        .Concat(content.GetPredefinedSquads().Concat(content.GetReinforcements()).Select(s => s.id))
+                        .SelectMany(id => new[] { "text.names." + id, "text.descriptions." + id })).ToList();
+
+                var cityFunc = new CityDataFuncLibrary();
+                var conversations = new ScenarioConversations(cityFunc);
+                var calls = conversations.callIds.Select(id =>
+                {
+                    string path = conversations.GetConversationPath(id, ScenarioConversations.IsCallFrom911(id) ? "Calls_911" : "Calls");
+                    return IncidentListData.FromString(File.ReadAllText(path + id + ".xml"), path).items[0];
+                });
+                foreach (IncidentType type in new IncidentTypes(cityFunc, null, null).GetIncidentTypes().Concat(calls))
+                {
+                    string key = "incident." + type.id + ".";
+                    keys.Add(key + type.id);
+                    keys.Add(key + "description");
+                    keys.AddRange((type.aar?.items ?? new IncidentElement[0]).Select(r => key + "aar." + r.id));
+                    foreach (IncidentSceneTemplate scene in type.scenes)
+                    {
+                        if (type.scenes.Length > 1)
+                            keys.Add(key + scene.id + "." + scene.id);
+                        var people = new[] { scene.suspects, scene.injured, scene.dead }.Where(p => p != null).SelectMany(p => p);
+                        keys.AddRange(people.Select(p => key + scene.id + "." + p.id));
+                    }
+                }
+
+                StoryModulesConfig modules = Config.instance.devConfig.storyModulesConfig;
+                var storyModules = new[] { modules.freegame.StoryModulesPath, modules.campaign.StoryModulesPath }.Select(StoryModuleListData.FromStreamingAssets)
+                    .Concat(new GameObject("scenarios").AddComponent<PlayMenuPanelScenarios>().GetScenarios()
+                        .Select(s => StoryModuleListData.FromText(s.filesProvider.GetText(modules.sc.StoryModulesPath))));
+                keys.AddRange(storyModules.SelectMany(l => l.storyModules).Where(m => m.objectives != null).SelectMany(m => m.objectives)
+                    .SelectMany(o => new[] { "text.names." + o.id, "text.descriptions." + o.id }));
+
+                var tips = (TipLibrary)typeof(TipsManager).GetField("tipsLibrary", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .GetValue(Resources.FindObjectsOfTypeAll<TipsManager>().Single());
+                keys.AddRange(tips.Tips.Select(t => "tips_" + Path.GetFileNameWithoutExtension(t.Id)).SelectMany(id => new[] { "text.names." + id, "text.descriptions." + id }));
+
+                foreach (string language in new[] { CommonLanguages.PL, CommonLanguages.EN_US })
+                {
+                    LEManager.CurrentLocSet = language;
+                    Assert.Empty(keys.Where(k => string.IsNullOrEmpty(LEManager.Get(k))));
+                }
+            }
+            finally
+            {
                 Host.Reset();
             }
         }

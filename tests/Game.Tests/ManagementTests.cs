@@ -180,7 +180,7 @@ namespace Game.Tests
         }
 
         // The duties' mails: the good job after the first duty, then the hired member's mail from
-        // him and the vehicle unlocked at the third duty, by its name; none is missing.
+        // him and the vehicle unlocked at the third duty, by its name and its description; none is missing.
         [Fact]
         public void DutiesSendTheirMails()
         {
@@ -191,8 +191,10 @@ namespace Game.Tests
             Assert.Contains(hired.mailData.sender.FullName, generator.GetMailSection(hired.id, "body", hired.bodyProperties.ToList(), null));
             MailInstance vehicle = campaign.Level.mails.Single(m => m.id.StartsWith("mail_vehicle_unlocked"));
             string name = LocalizationEditor.LEManager.Get("text.names." + vehicle.mailData.vehicleInstance[0].ofTypeId);
+            string description = LocalizationEditor.LEManager.Get("text.descriptions." + vehicle.mailData.vehicleInstance[0].ofTypeId);
             Assert.NotEmpty(name);
-            Assert.Contains(name, generator.GetMailSection(vehicle.id, "body", vehicle.bodyProperties.ToList(), null));
+            Assert.NotEmpty(description);
+            Assert.Contains(name + Environment.NewLine + description, generator.GetMailSection(vehicle.id, "body", vehicle.bodyProperties.ToList(), null));
             Assert.DoesNotContain("Empty mail will not be added", campaign.Log);
         }
 
