@@ -11,6 +11,7 @@ using com.drarezo.operator112.gamelogic.calls;
 using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.storyModules;
+using com.drarezo.operator112.tutorials;
 using com.drarezo.operator112.UI.menu.playMenu;
 using com.drarezo.operator112.UI.totd;
 using com.drarezo.operator112.util;
@@ -148,6 +149,9 @@ namespace Game.Tests
                             keys.Add(key + scene.id + "." + scene.id);
                         var people = new[] { scene.suspects, scene.injured, scene.dead }.Where(p => p != null).SelectMany(p => p);
                         keys.AddRange(people.Select(p => key + scene.id + "." + p.id));
+                        // Hurt, a suspect stays on site as "<id>_injured"; an injured person who dies, as "<id>_dead".
+                        keys.AddRange((scene.suspects ?? new GenericIncidentElementTemplate[0]).SelectMany(p => new[] { "_injured", "_injured_dead" }.Select(s => key + scene.id + "." + p.id + s))
+                            .Concat((scene.injured ?? new GenericIncidentElementTemplate[0]).Select(p => key + scene.id + "." + p.id + "_dead")));
                     }
                 }
 
@@ -161,6 +165,14 @@ namespace Game.Tests
                 var tips = (TipLibrary)typeof(TipsManager).GetField("tipsLibrary", BindingFlags.Instance | BindingFlags.NonPublic)
                     .GetValue(Resources.FindObjectsOfTypeAll<TipsManager>().Single());
                 keys.AddRange(tips.Tips.Select(t => "tips_" + Path.GetFileNameWithoutExtension(t.Id)).SelectMany(id => new[] { "text.names." + id, "text.descriptions." + id }));
+
+                // The tutorials that the game starts by TutorialManager's ids, as its list holds them; the first
+                // duty's shows only its steps (tutorial_duty_<step>).
+                var started = typeof(TutorialManager).GetFields().Where(f => f.IsLiteral).Select(f => (string)f.GetRawConstantValue());
+                var tutorials = new GameObject("tutorials");
+                keys.AddRange(typeof(GenericTutorial).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(GenericTutorial)) && !t.IsAbstract)
+                    .Select(t => ((GenericTutorial)tutorials.AddComponent(t)).Id).Intersect(started)
+                    .Where(id => id != TutorialManager.TUTORIAL_V2_FIRST_DUTY).Select(id => "text.descriptions." + id));
 
                 foreach (string language in new[] { CommonLanguages.PL, CommonLanguages.EN_US })
                 {

@@ -5,6 +5,7 @@ using System.Linq;
 using com.drarezo.operator112;
 using com.drarezo.operator112.animation;
 using com.drarezo.operator112.managers;
+using com.drarezo.operator112.tutorials;
 using com.drarezo.operator112.UI.management;
 using com.drarezo.operator112.util;
 using TMPro;
@@ -148,19 +149,24 @@ namespace Game.Tests
         // A first campaign duty: the deployment tip holds the start once, the first duty's
         // tutorial shows its steps one confirm at a time; the replay button starts it again and
         // the skip button ends it. Then the first incident's tutorial shows and the tutorial call
-        // rings. The played tutorials stay in the player config.
+        // rings. The played tutorials stay in the player config. A unit selected then shows its
+        // tutorial's text on the panel.
         [Fact]
         public void FirstCampaignDutyRunsTheTutorial()
         {
             var log = Run("tutorial", Campaign + "click startDeploymentButton\nwait 1\nclick confirmButton\nclick startDeploymentButton\nwait 2\n" +
                 "click confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\nwait 1\n" +
-                "click replayTutorialButton\nwait 1\nclick SkipTutorialButton\nclick speed4Button\nwait 20\nclick confirmButton\nwait 40\n");
+                "click replayTutorialButton\nwait 1\nclick SkipTutorialButton\nclick speed4Button\nwait 20\nclick confirmButton\nwait 40\n" +
+                "point GroundUnit_1\nwait 1\n");
 
             Assert.Contains("New duty not started", log);
             var steps = log.Where(l => l.StartsWith("Missing audio file for tutorial")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)).ToList();
             Assert.Equal(new[] { "tutorial_v2_deploy_tip", "tutorial_duty_cutscene1_alpha", "tutorial_duty_map", "tutorial_duty_teams",
                 "tutorial_duty_wait_incident", "tutorial_duty_cutscene1_alpha" }, steps.Take(6));
             Assert.Contains("tutorial_v2_new_incident", steps);
+            // The panel shows the step's text, not its key.
+            Assert.Contains(Resources.FindObjectsOfTypeAll<TutorialPanel>().Single().GetComponentsInChildren<TextMeshProUGUI>(true),
+                t => t.text == "This unit is selected. Right-click an incident on the map to send it there.");
             Assert.Contains(log, l => new[] { "c_tutorial", "c_elevator_stuck", "c_followed_remastered", "c_schoolbomb_false" }.Any(c => l == "starting call " + c));
             string config = File.ReadAllText(Path.Combine(dir, "Config", "playerConfig.json"));
             Assert.Contains("\"tutorial_duty\"", config);
