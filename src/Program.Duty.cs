@@ -54,6 +54,17 @@ namespace com.drarezo.operator112
                     ((Component)Get(row, "sceneList")).transform.SetParent(((GameObject)Get(row, "sceneListTagHolder")).transform, false);
             }
             Set(inGameUI.newIncidentsButtonsPanel, "incidentHologramColor", new Sprite[4]);
+            // The new call and new incident buttons stand in their animators, whose clips show
+            // them while IsShown is set: while a call rings, while an incident waits to be opened.
+            var alerts = inGameUI.newIncidentsButtonsPanel;
+            foreach (var (animator, button) in new[] { (alerts.newCallAnimator, alerts.newCallButton), (alerts.newIncidentAnimator, alerts.newIncidentButton) })
+            {
+                var clips = new RuntimeAnimatorController();
+                clips.ShowWhile("IsShown", button.name);
+                animator.runtimeAnimatorController = clips;
+                button.transform.SetParent(animator.transform, false);
+                button.gameObject.SetActive(false);
+            }
             // The side panel's tabs switch between the units list and the reinforcements list
             // (unitsButton, reinforcementsButton); the reinforcements tab is locked until progress
             // unlocks it.

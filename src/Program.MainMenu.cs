@@ -99,22 +99,7 @@ namespace com.drarezo.operator112
             Set(room, "blenderSettings", blends);
             Blanks(room);
 
-            // The tooltip as its prefab holds it: each icon in its frame, the frames in one icons row
-            // (hidden together for a tooltip without icons), the status text in its block, the
-            // skill, team member and transported lists.
-            var tooltip = Child(canvas.gameObject, "Tooltip");
-            tooltip.AddComponent<RectTransform>();
-            var tip = tooltip.AddComponent<Tooltip>();
-            var icons = Child(tooltip, "icons");
-            foreach (var (frame, images) in new[] { ("primaryIcon", new[] { "primaryIconPartOne", "primaryIconPartTwo", "primaryIconPartThree" }), ("secondaryIcon", new[] { "secondaryIconPartOne" }), ("rank", new[] { "rankImage" }) })
-            {
-                var shown = Child(icons, frame);
-                foreach (string image in images)
-                    Set(tip, image, Child(shown, image).AddComponent<Image>());
-            }
-            tip.statusGO = Child(tooltip, "statusGO");
-            tip.status = Child(tip.statusGO, "status").AddComponent<TextMeshProUGUI>();
-            Fill(tip);
+            MouseTooltip(canvas.gameObject);
             var panels = Child(canvas.gameObject, "Panels").AddComponent<PanelContainer>();
             // Continue, Load and the continue background are hidden by their state changers; the
             // main panel has no back buttons to show.
@@ -259,6 +244,28 @@ namespace com.drarezo.operator112
             fill?.Invoke(panel, shown);
             BlanksUnder(panel, shown);
             return panel;
+        }
+
+        /// <summary>
+        /// The tooltip as its prefab holds it: each icon in its frame, the frames in one icons row
+        /// (hidden together for a tooltip without icons), the status text in its block, the
+        /// skill, team member and transported lists.
+        /// </summary>
+        static void MouseTooltip(GameObject canvas)
+        {
+            var tooltip = Child(canvas, "Tooltip");
+            tooltip.AddComponent<RectTransform>();
+            var tip = tooltip.AddComponent<Tooltip>();
+            var icons = Child(tooltip, "icons");
+            foreach (var (frame, images) in new[] { ("primaryIcon", new[] { "primaryIconPartOne", "primaryIconPartTwo", "primaryIconPartThree" }), ("secondaryIcon", new[] { "secondaryIconPartOne" }), ("rank", new[] { "rankImage" }) })
+            {
+                var shown = Child(icons, frame);
+                foreach (string image in images)
+                    Set(tip, image, Child(shown, image).AddComponent<Image>());
+            }
+            tip.statusGO = Child(tooltip, "statusGO");
+            tip.status = Child(tip.statusGO, "status").AddComponent<TextMeshProUGUI>();
+            Fill(tip);
         }
 
         /// <summary>

@@ -120,7 +120,9 @@ namespace com.drarezo.operator112
                 Set(i, "callWindow", i.gameObject.AddComponent<CallWindow>());
             }));
             Set(gameManager, "radioBar", Part<RadioBar>(game, "RadioBar", bar => Set(bar, "maxAmountOfMessages", 10)));
-            Part<Tooltip>(ui.gameObject, "Tooltip");
+            // The tooltip of what the mouse is over stands on its own canvas, beside the management's
+            // screens, which a duty hides: it shows over both.
+            MouseTooltip(Root("TooltipCanvas").AddComponent<Canvas>().gameObject);
             // The duty's sounds: a started duty's units speak on the radio through it.
             Fill(Root("AudioManager").AddComponent<AudioManager>());
 

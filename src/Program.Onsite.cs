@@ -2,7 +2,6 @@ using System.Linq;
 using com.drarezo.operator112.gamelogic.content;
 using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.gamelogic.onsite;
-using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.units;
 using com.drarezo.utilities;
@@ -86,11 +85,6 @@ namespace com.drarezo.operator112
             Part(Prefab<OnSiteBullet>(set, "OnsiteBullet"));
 
             prefabs.PrefabsSources.Add(set);
-
-            // The tooltip of what the mouse is over follows it on its own canvas.
-            foreach (var tooltip in Resources.FindObjectsOfTypeAll<Tooltip>())
-                if (tooltip.GetComponentInParent<Canvas>() == null)
-                    tooltip.gameObject.AddComponent<Canvas>();
         }
 
         static void WorkIcon(OnsiteWork icon, UnitColors colors)

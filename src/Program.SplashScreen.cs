@@ -55,6 +55,9 @@ namespace com.drarezo.operator112
             Set(viewportCamera, "background", background);
             Set(cameraManager, "viewportCamera", viewportCamera);
             Blanks(cameraManager);
+            // The UI's and the tags' cameras see only their layers, not the map under the mouse.
+            cameraManager.UiCamera.cullingMask = 1 << LayerMask.NameToLayer("UI");
+            cameraManager.TagCamera.cullingMask = 1 << LayerMask.NameToLayer("Tag");
 
             // The shared assets and the achievements live through every scene.
             var library = Root("ScriptableObjectLibrary").AddComponent<ScriptableObjectLibrary>();
