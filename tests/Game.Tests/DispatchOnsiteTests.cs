@@ -139,6 +139,35 @@ namespace Game.Tests
             Assert.NotEqual(GameManager.instance.sceneList.Single(s => s.IncidentScene.id == "s1").transform.position, runAway.transform.position);
         }
 
+        // A police unit reaches a riot of the convoy's route, whose suspect has no weapon: made to
+        // fight (his aggressiveness, 0.7, set to 1 as the unit arrives), he fights with his fists
+        // (e_fist) until he is wounded; a medical unit sent then takes him and the scene ends, with
+        // no exception.
+        [Fact]
+        public void SuspectWithNoWeaponFightsWithHisFists()
+        {
+            Application.LogCallback fight = (line, stack, type) =>
+            {
+                if (line == "Solving scene s1 in rep_vip_riot")
+                    GameManager.instance.sceneList.Single(s => s.incident.name == "rep_vip_riot").IncidentScene.onsiteItems.OfType<IncidentSuspect>().Single().aggressiveness = 1f;
+            };
+            Application.logMessageReceived += fight;
+            List<string> log;
+            try
+            {
+                log = Duty("fist", new HeldInput(Start + "EnableCheats\nSpawnIncident rep_vip_riot\nwait 3\npoint GroundUnit_1\npoint rep_vip_riot/IncidentScene right\n",
+                    "p1 (SUSPECT_FIGHTING): DONE, wounded", "wait 3\npoint GroundUnit_8\npoint rep_vip_riot/IncidentScene right\nwait 240\n"));
+            }
+            finally
+            {
+                Application.logMessageReceived -= fight;
+            }
+
+            Assert.DoesNotContain(log.SkipWhile(l => !l.EndsWith("rep_vip_riot</color>")), l => l.StartsWith("No equipment with id") || l.Contains("Exception"));
+            Assert.Contains("p1 (SUSPECT_FIGHTING): DONE, wounded", log);
+            Assert.Equal(1, GameManager.instance.levelData.activeStatistics.incidentsStats.Single(s => s.incidentTypeId == "rep_vip_riot").resolved);
+        }
+
         // Input whose later lines wait until the game logs the given line, as a player waits to see
         // a unit arrive before acting.
         class HeldInput : TextReader
