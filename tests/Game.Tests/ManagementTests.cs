@@ -116,8 +116,8 @@ namespace Game.Tests
             Assert.Equal(int.Parse(System.Text.RegularExpressions.Regex.Match(save, "\"money\": (\\d+)").Groups[1].Value) - spent, level.Money);
         }
 
-        // A campaign's start: the welcome mail opened and answered, the duty started; after two
-        // duties (a member hired between them), the duties' mails.
+        // A campaign's start: the welcome mail opened and answered, the duty started; after three
+        // duties (a member hired before each of the last two), the duties' mails.
         public class Campaign
         {
             public readonly List<string> Log;
@@ -135,14 +135,15 @@ namespace Game.Tests
                 var kept = (rules.goodJobDuties, rules.beerEfficiency);
                 (rules.goodJobDuties, rules.beerEfficiency) = (1, 2f);
                 const string FinishDuty = "AddReputation 500\nFinishDuty\nwait 5\nclick nextDutyButton\nwait 5\n";
+                const string Hire = "click newSquadButton\nclick policeShopButton\nwait 1\nclick VehicleShopGridLabel\nwait 1\nclick TeamMemberShopGridLabel\nwait 1\n" +
+                    "click startDeploymentButton\nwait 2\n";
                 try
                 {
                     Log = Run("campaign", "click campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\n" + ToManagement +
                         "click mailPanelButton\nwait 1\nclick MailHeadlineLabel\nwait 1\nlook\nclick mailOption1\nwait 1\nlook\nclick mailOption1\n" +
                         "click startDeploymentButton\nwait 30\nlook\nEnableCheats\n" + FinishDuty +
                         "click mailPanelButton\nwait 1\nlook\nclick MailHeadlineLabel\nwait 1\nclick mailOption1\nclick mailPanelButton\n" +
-                        "click newSquadButton\nclick policeShopButton\nwait 1\nclick VehicleShopGridLabel\nwait 1\nclick TeamMemberShopGridLabel\nwait 1\n" +
-                        "click startDeploymentButton\nwait 2\n" + FinishDuty, () =>
+                        Hire + FinishDuty + Hire + FinishDuty, () =>
                     {
                         Answers.Add(ManagementTests.Answers());
                         if (GameManager.instance.GameMode == GameMode.DUTY)
@@ -179,17 +180,24 @@ namespace Game.Tests
             Assert.Equal(2, campaign.Log.Count(l => l == "Nothing to click named mailOption1"));
         }
 
-        // The duties' mails: the good job after the first duty, then the hired member's mail from
-        // him and the vehicle unlocked at the third duty, by its name; none is missing.
+        // The duties' mails: the good job after the first duty, then each hired member's mail from
+        // him after the duty that followed his hire, and the vehicle unlocked at the third duty, by
+        // its name; none is missing.
         [Fact]
         public void DutiesSendTheirMails()
         {
             var generator = new MailGenerator();
             Assert.Contains(campaign.Level.mails, m => m.id == "mail_goodjob" && m.dutyNr == 2);
-            MailInstance hired = campaign.Level.mails.Single(m => m.id == "mail_hired");
-            Assert.Contains(hired.mailData.sender, campaign.Level.members.Select(m => m.appearance));
-            Assert.Contains(hired.mailData.sender.FullName, generator.GetMailSection(hired.id, "body", hired.bodyProperties.ToList(), null));
-            MailInstance vehicle = campaign.Level.mails.Single(m => m.id.StartsWith("mail_vehicle_unlocked"));
+            var hired = campaign.Level.mails.Where(m => m.id == "mail_hired").OrderBy(m => m.dutyNr).ToList();
+            Assert.Equal(new[] { 3, 4 }, hired.Select(m => m.dutyNr));
+            Assert.Equal(campaign.Log.Where(l => l.StartsWith("Bought new temmember ")).Select(l => l.Substring(21, l.LastIndexOf(" (") - 21)),
+                hired.Select(m => m.mailData.sender.FullName));
+            foreach (MailInstance mail in hired)
+            {
+                Assert.Contains(mail.mailData.sender, campaign.Level.members.Select(m => m.appearance));
+                Assert.Contains(mail.mailData.sender.FullName, generator.GetMailSection(mail.id, "body", mail.bodyProperties.ToList(), null));
+            }
+            MailInstance vehicle = campaign.Level.mails.Single(m => m.id.StartsWith("mail_vehicle_unlocked") && m.dutyNr == 3);
             string name = LocalizationEditor.LEManager.Get("text.names." + vehicle.mailData.vehicleInstance[0].ofTypeId);
             Assert.NotEmpty(name);
             Assert.Contains(name, generator.GetMailSection(vehicle.id, "body", vehicle.bodyProperties.ToList(), null));
