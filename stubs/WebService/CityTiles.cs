@@ -50,11 +50,14 @@ namespace WebService
         static (double x, double y) Node(long i, long j) =>
             (i * D - Shift + (i % 4 == 0 ? 0 : (Unit(i, j, 1) - 0.5) * 0.2 * D), Shift - j * D + (j % 4 == 0 ? 0 : (Unit(i, j, 2) - 0.5) * 0.2 * D));
 
-        // The service (0..3) whose block this is, -1 for none: one of each in every quarter of a tile.
+        // The service (0..3) whose block this is, -1 for none: one of each in every quarter of a tile, and a second
+        // hospital in the fire station's quarter, a row south of it.
         static int Service(long i, long j)
         {
             long tx = Math.DivRem(i, Blocks, out long k), ty = Math.DivRem(j, Blocks, out long l);
             int s = (int)(l / 8 * 2 + k / 8);
+            if (s == 2 && k % 8 == 2 + (int)(Unit(tx, ty, 14) * 5) && l % 8 == 3 + (int)(Unit(tx, ty, 20 + s) * 5))
+                return 1;
             return k % 8 == 2 + (int)(Unit(tx, ty, 10 + s) * 5) && l % 8 == 2 + (int)(Unit(tx, ty, 20 + s) * 5) ? s : -1;
         }
 

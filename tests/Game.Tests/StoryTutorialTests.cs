@@ -7,6 +7,7 @@ using com.drarezo.operator112.animation;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.UI.management;
 using com.drarezo.operator112.util;
+using com.drarezo.worldmaker.data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -79,8 +80,7 @@ namespace Game.Tests
         // no incident is tagged for it; the final chase rings its call only from a story module's
         // map cell. Left out, as they start at random: the area fires, whose park cell is drawn among
         // the densest ten, one of them the fire grid's cell (0, 0), which the park finder takes for no
-        // park; and the evacuation, which one time in four is at a hospital and needs a district with
-        // two hospitals (the map stand-in has one).
+        // park.
         static readonly (string Event, string Call, string[] Incidents)[] Events =
         {
             ("event_nuclearwaste", null, new[] { "rep_nuclearewaste" }),
@@ -100,6 +100,7 @@ namespace Game.Tests
             ("event_final_chase", null, new string[0]),
             ("event_blackout", "c_op_blackout", new string[0]),
             ("event_construction", "c_op_constr", new string[0]),
+            ("event_evacuation", "c_op_evac", new string[0]),
             ("campaign_story1", null, null),
         };
 
@@ -109,6 +110,8 @@ namespace Game.Tests
         // away; the protest's and the convoy's routes are shortened to fit the one district; the
         // blackout starts at once, and its cutscene leaves the time paused until a speed button. The
         // backup asks for 3 to 6 crews of one service, so each service gets six squads. The
+        // evacuation draws its place first as it is made: seeded then, the game's random draws the
+        // hospital, and its call is at one of the district's two hospitals, taken off the map. The
         // duty ends, as its end clears what the calls left (their clips' cache).
         [Fact]
         public void ScenarioEventsRingTheirCallsAndSpawnTheirIncidents()
@@ -119,11 +122,26 @@ namespace Game.Tests
                     "click newCallButton\nwait 5\nclick DialogueOption(Clone)\nwait 10\nclick GameManager/IncidentInfo/closeButton\nwait 2\n") +
                     (e.Event == "event_blackout" ? "click speed2Button\n" : "") +
                     (e.Event == Events[0].Event ? "point GroundUnit_10\npoint " + e.Incidents[0] + "/IncidentScene right\n" : "");
+            IObjectOnMap[] hospitals = null, left = null;
+            Vector3 evacuation = Vector3.zero;
+            Application.LogCallback hospital = (line, stack, type) =>
+            {
+                if (line == "<color=red>Scenario event</color> : event_evacuation initialized on duty 0")
+                    UnityEngine.Random.InitState(3);
+                if (line == "Scheduling call 'c_op_evac'")
+                {
+                    var poi = (POI)GameManager.instance.CityArea.Districts.Single().POI;
+                    (hospitals, left) = (poi.dictionaryHospital.Keys.ToArray(), poi.TypeToArrayMap[PoiType.HOSPITAL]);
+                    evacuation = GameManager.instance.IncidentSpawner.locationCluster["c_op_evac"].position;
+                }
+            };
+            Application.logMessageReceived += hospital;
             var log = Run("events", NoTutorials + Campaign + "click startDeploymentButton\nwait 5\nEnableCheats\n" +
                 "AddRandomSquadWithVehicle ve_polcar\n" + string.Concat(Enumerable.Repeat("AddRandomSquadWithVehicle ve_medvan\n", 2)) +
                 string.Concat(Enumerable.Repeat("AddRandomSquadWithVehicle ve_firetruck\n", 3)) + lines + "wait 60\nFinishDuty\nwait 5\n", "{\"dutyTime\": 3000}",
                 ", \"incidents\": {\"generateIncidents\": false}, \"eventConfig\": {\"protestEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}, " +
                 "\"vipEventConfig\": {\"distanceFromStartPositionToEndPosition\": 2}, \"blackoutEventConfig\": {\"delayBeforeEventStarts\": 0}}");
+            Application.logMessageReceived -= hospital;
 
             Func<string, string, bool> spawned = (line, id) => line.StartsWith("SpawnSceneById") && line.EndsWith("incident id=<color=green>" + id + "</color>");
             foreach (var e in Events)
@@ -143,6 +161,8 @@ namespace Game.Tests
             }
             Assert.DoesNotContain(log, l => l.StartsWith("No event with id") || l.StartsWith("Failed to load call") || l.StartsWith("no file at"));
             Assert.Equal(1, GameManager.instance.levelData.dutiesStatistics.Last().incidentsStats.Single(s => s.incidentTypeId == Events[0].Incidents[0]).resolved);
+            Assert.Equal(2, hospitals.Length);
+            Assert.Same(hospitals.OrderBy(h => Vector3.Distance(h.GetPoint(), evacuation)).First(), hospitals.Except(left).Single());
         }
 
         // A first campaign duty: the deployment tip holds the start once, the first duty's

@@ -320,6 +320,12 @@ namespace com.drarezo.operator112.gamelogic.scenarios
                     // Set even when no hospital is found; the event then fails through the null
                     // return.
                     injuredActive = true;
+                    // The event's start looks again after the constructor did: the hospital taken
+                    // then stays the site, rather than a second one being taken.
+                    if (hospital != null)
+                    {
+                        return startingLocation;
+                    }
                     // Only districts with more than one hospital qualify, so the hospital removed
                     // below is never a district's last.
                     if (GameManager.instance.CityArea.Districts.Count(d => d.POI.TypeToArrayMap[PoiType.HOSPITAL].Length > 1) >= 1)
