@@ -182,7 +182,7 @@ namespace Game.Tests
 
         // The duties' mails: the good job after the first duty, then each hired member's mail from
         // him after the duty that followed his hire, and the vehicle unlocked at the third duty, by
-        // its name; none is missing.
+        // its name and its description; none is missing.
         [Fact]
         public void DutiesSendTheirMails()
         {
