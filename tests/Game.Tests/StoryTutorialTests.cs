@@ -112,8 +112,9 @@ namespace Game.Tests
         // blackout starts at once, and its cutscene leaves the time paused until a speed button. The
         // backup asks for 3 to 6 crews of one service, so each service gets six squads. The
         // evacuation draws its place first as it is made: seeded then, the game's random draws the
-        // hospital, and its call is at one of the district's two hospitals, taken off the map. The
-        // duty ends, as its end clears what the calls left (their clips' cache).
+        // hospital, and its call is at one of the district's two hospitals, taken off the map until
+        // its scene is over (the duty's end solves it). The duty ends, as its end clears what the
+        // calls left (their clips' cache).
         [Fact]
         public void ScenarioEventsRingTheirCallsAndSpawnTheirIncidents()
         {
@@ -164,6 +165,7 @@ namespace Game.Tests
             Assert.Equal(1, GameManager.instance.levelData.dutiesStatistics.Last().incidentsStats.Single(s => s.incidentTypeId == Events[0].Incidents[0]).resolved);
             Assert.Equal(2, hospitals.Length);
             Assert.Same(hospitals.OrderBy(h => Vector3.Distance(h.GetPoint(), evacuation)).First(), hospitals.Except(left).Single());
+            Assert.Equal(2, ((POI)GameManager.instance.CityArea.Districts.Single().POI).TypeToArrayMap[PoiType.HOSPITAL].Length);
         }
 
         // A first campaign duty: the deployment tip holds the start once, the first duty's

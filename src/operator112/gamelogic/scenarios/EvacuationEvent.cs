@@ -115,6 +115,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios
                 EnqueueEvent(new StartCallEventAction(callId, planedAnswered, "1",
                     Utils.WaitByGameplayTime(delayBeforeStart), false, useCallScheduling));
                 EnqueueEvent(new WaitForCallSceneEventAction(callId, ChangeValueOfScene, false));
+                // The event ends, and puts its hospital back, once the call's scene is over.
+                EnqueueEvent(new StopScenarioEvent(this, new WaitWhile(() => !scene.Ended)));
             }
             else
             {
@@ -126,6 +128,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios
                         EnqueueEvent(new SetLocationForCall(eventConversation, out evacuationIncident));
                         EnqueueEvent(new WaitUntilEventAction(() => evacuationIncident != null,
                             ChangeValueOfScene, true));
+                        EnqueueEvent(new StopScenarioEvent(this, new WaitWhile(() => !scene.Ended)));
                     }, true));
             }
         }
