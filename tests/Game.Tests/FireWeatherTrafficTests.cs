@@ -116,6 +116,82 @@ namespace Game.Tests
             }
         }
 
+        // Issue 40: the area fire's heat reaching a street cell that has nothing to burn (the fire
+        // grid spawns its burning cars there) puts a burning car on the map; a fire truck sent to
+        // it puts it out and clears the wreck. Two house fires, as one in a cell with little fuel
+        // starts no area fire; the truck is sent to the car now and then from before it comes,
+        // as a player who watches the fire would do.
+        [Fact]
+        public void AreaFireSetsACarOnFireThatAFireTruckPutsOut()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "burning-car-tests-" + Environment.ProcessId);
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+            Directory.CreateDirectory(Path.Combine(dir, "Config"));
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 2400}, \"optimizationConfig\": {\"hideDebugAnoyingLogs\": false}, " +
+                "\"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}, \"bigFire\": {\"spawnChance\": 1}}");
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
+            WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            var log = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += onLog;
+            StreetWatcher watcher;
+            try
+            {
+                Host.Reset();
+                Config.instance.Reload();
+                watcher = new GameObject("watcher").AddComponent<StreetWatcher>();
+                UnityEngine.Object.DontDestroyOnLoad(watcher.gameObject);
+                Program.Run(new StringReader("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\n" +
+                    "pick searchInput Tokyo\nclick searchBtn\nwait 600\nclick CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\n" +
+                    "click startButton\nwait 2\nclick startDeploymentButton\nwait 30\nEnableCheats\nSpawnIncident rep_housefire\nSpawnIncident rep_housefire\nwait 30\n" +
+                    string.Concat(Enumerable.Repeat("wait 5\npoint GroundUnit_13\npoint rep_burningcar/IncidentScene right\n", 20)) + "wait 150\n"), false);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                WebService.Server.Stop();
+            }
+
+            Assert.Contains("AREA FIRE STARTED from House fire", log);
+            Assert.DoesNotContain(log, l => l.StartsWith("No such ID!"));
+            Assert.Contains($"Scene Burning car spawned at {watcher.Street} of fire grid", log);
+            Assert.Contains("Solving scene s1 in rep_burningcar", log);
+            Assert.Equal(IncidentScene.SolveType.SOLVED, watcher.CarEnd);
+        }
+
+        // Once a cell of the fire burns well past the heat that it needs to spread, a road cell
+        // beside it that has not caught fire (its road point in it, no scene or unit near) is
+        // left with nothing to burn, as a street with no buildings is on a real map (the map
+        // stand-in puts buildings in every cell); keeps how the first burning car ends.
+        class StreetWatcher : MonoBehaviour
+        {
+            public Vector2Int? Street;
+            public Scene Car;
+            public IncidentScene.SolveType CarEnd = IncidentScene.SolveType.IN_PROGRESS;
+
+            void Update()
+            {
+                if (GameManager.instance == null || GameManager.instance.GridsParent == null)
+                    return;
+                var grid = GameManager.instance.GridsParent.FireGrid;
+                if (Street == null && (Street = grid.BurningTiles.Where(c => grid.GetFire(c) >= 1.5 * Config.instance.devConfig.bigFire.propagationThreshold)
+                    .SelectMany(c => grid.FireGridCellsInRange(c, 1).Where(n => (n - c).sqrMagnitude == 1))
+                    .Where(n => grid.HasRoad(n) && grid.GetFire(n) <= 0 && grid.GetFuel(n) > 0 && Clear(grid, n)).Select(n => (Vector2Int?)n).FirstOrDefault()) != null)
+                    foreach (string field in new[] { "fuel", "initEnergy" })
+                        ((double[,])typeof(BigFireGrid).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(grid))[Street.Value.x, Street.Value.y] = 0;
+                if (Car is null && (Car = GameManager.instance.sceneList.FirstOrDefault(s => s != null && s.IncidentInstance?.Type.id == "rep_burningcar")) != null)
+                    Car.OnSceneFinished += end => CarEnd = end;
+            }
+
+            static bool Clear(BigFireGrid grid, Vector2Int cell)
+            {
+                Vector3 road = IncidentLocation.GetNearestPath(grid.FireGridCellCenter(cell));
+                return grid.FireGridCell(road) == cell && GameManager.instance.sceneList.Where(s => s != null).Select(s => s.transform)
+                    .Concat(GameManager.instance.unitList.Select(u => u.transform)).All(t => (t.position - road).magnitude > 0.5f);
+            }
+        }
+
         // A burning cell passes its heat to the fuelled cell beside it, which catches fire and
         // closes its roads until it burns out; a burned-out cell (no fuel left) takes no heat, so
         // the fire stops there.
