@@ -35,35 +35,9 @@ namespace Game.Tests
         [Fact]
         public void AreaFireSpreadsAndIsPutOutAsWeatherChangesAndRoadsJam()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "fire-tests-" + Environment.ProcessId);
-            if (Directory.Exists(dir))
-                Directory.Delete(dir, true);
-            Directory.CreateDirectory(Path.Combine(dir, "Config"));
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"),
-                "{\"game\": {\"dutyTime\": 2400}, \"optimizationConfig\": {\"hideDebugAnoyingLogs\": false}}");
-            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
-            WebService.Server.WriteDevConfig(WebService.Server.Start(0));
-            var log = new List<string>();
-            Application.LogCallback onLog = (text, stack, type) => log.Add(text);
-            Application.logMessageReceived += onLog;
-            Watcher watcher;
-            try
-            {
-                Host.Reset();
-                Config.instance.Reload();
-                watcher = new GameObject("watcher").AddComponent<Watcher>();
-                UnityEngine.Object.DontDestroyOnLoad(watcher.gameObject);
-                Program.Run(new StringReader("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Tokyo\n" +
-                    "click searchBtn\nwait 600\nclick CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\n" +
-                    "click startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 30\nEnableCheats\n" +
-                    "SpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\nclick GameManager/incidentsList/expandButton\npoint GroundUnit_12\n" +
-                    "point rep_bigfire/IncidentScene right\n" + string.Concat(Enumerable.Repeat("wait 10\nclick SceneListTag\n", 30)) + "wait 10\n"), false);
-            }
-            finally
-            {
-                Application.logMessageReceived -= onLog;
-                WebService.Server.Stop();
-            }
+            var log = Run("fire-tests-", "", "SpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\n" +
+                "click GameManager/incidentsList/expandButton\npoint GroundUnit_12\npoint rep_bigfire/IncidentScene right\n" +
+                string.Concat(Enumerable.Repeat("wait 10\nclick SceneListTag\n", 30)) + "wait 10\n", out Watcher watcher);
 
             Assert.Contains("AREA FIRE STARTED from House fire", log);
             Assert.Contains(log, l => l.Contains("bigfire </color> from incident id=<color=green>rep_bigfire"));
@@ -124,34 +98,9 @@ namespace Game.Tests
         [Fact]
         public void AreaFireSetsACarOnFireThatAFireTruckPutsOut()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "burning-car-tests-" + Environment.ProcessId);
-            if (Directory.Exists(dir))
-                Directory.Delete(dir, true);
-            Directory.CreateDirectory(Path.Combine(dir, "Config"));
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 2400}, \"optimizationConfig\": {\"hideDebugAnoyingLogs\": false}, " +
-                "\"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}, \"bigFire\": {\"spawnChance\": 1}}");
-            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
-            WebService.Server.WriteDevConfig(WebService.Server.Start(0));
-            var log = new List<string>();
-            Application.LogCallback onLog = (text, stack, type) => log.Add(text);
-            Application.logMessageReceived += onLog;
-            StreetWatcher watcher;
-            try
-            {
-                Host.Reset();
-                Config.instance.Reload();
-                watcher = new GameObject("watcher").AddComponent<StreetWatcher>();
-                UnityEngine.Object.DontDestroyOnLoad(watcher.gameObject);
-                Program.Run(new StringReader("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\n" +
-                    "pick searchInput Tokyo\nclick searchBtn\nwait 600\nclick CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\n" +
-                    "click startButton\nwait 2\nclick startDeploymentButton\nwait 30\nEnableCheats\nSpawnIncident rep_housefire\nSpawnIncident rep_housefire\nwait 30\n" +
-                    string.Concat(Enumerable.Repeat("wait 5\npoint GroundUnit_13\npoint rep_burningcar/IncidentScene right\n", 20)) + "wait 150\n"), false);
-            }
-            finally
-            {
-                Application.logMessageReceived -= onLog;
-                WebService.Server.Stop();
-            }
+            var log = Run("burning-car-tests-", ", \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}, \"bigFire\": {\"spawnChance\": 1}",
+                "SpawnIncident rep_housefire\nSpawnIncident rep_housefire\nwait 30\n" +
+                string.Concat(Enumerable.Repeat("wait 5\npoint GroundUnit_13\npoint rep_burningcar/IncidentScene right\n", 20)) + "wait 150\n", out StreetWatcher watcher);
 
             Assert.Contains("AREA FIRE STARTED from House fire", log);
             Assert.DoesNotContain(log, l => l.StartsWith("No such ID!"));
@@ -231,6 +180,40 @@ namespace Game.Tests
             Assert.True(road.Walkable);
             Assert.Equal(0, grid.GetFire(new Vector2Int(2, 0)));
             Assert.Equal(50, grid.GetInitEnergy(new Vector2Int(3, 0)));
+        }
+
+        // A free game at the senior stage (area fires unlocked) in Tokyo, from the menu to a started
+        // duty with cheats on, then the test's lines; a long duty, the fire's logs shown, and the
+        // dev config's other settings (after a comma). The watcher looks on from the start.
+        static List<string> Run<T>(string name, string settings, string lines, out T watcher) where T : MonoBehaviour
+        {
+            string dir = Path.Combine(Path.GetTempPath(), name + Environment.ProcessId);
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+            Directory.CreateDirectory(Path.Combine(dir, "Config"));
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"),
+                "{\"game\": {\"dutyTime\": 2400}, \"optimizationConfig\": {\"hideDebugAnoyingLogs\": false}" + settings + "}");
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dir);
+            WebService.Server.WriteDevConfig(WebService.Server.Start(0));
+            var log = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += onLog;
+            try
+            {
+                Host.Reset();
+                Config.instance.Reload();
+                watcher = new GameObject("watcher").AddComponent<T>();
+                UnityEngine.Object.DontDestroyOnLoad(watcher.gameObject);
+                Program.Run(new StringReader("wait 1\nkey Space\nwait 3\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Tokyo\n" +
+                    "click searchBtn\nwait 600\nclick CitySuggestionTag(Clone)\nwait 600\nclick SENIOR\nwait 5\n" +
+                    "click startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 30\nEnableCheats\n" + lines), false);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                WebService.Server.Stop();
+            }
+            return log;
         }
 
         static void Set(object target, string field, object value) =>
