@@ -123,11 +123,12 @@ namespace Game.Tests
         }
 
         // A police squad killed at an armed assault lets its suspect run away: the suspect is taken
-        // into the run-away scene of the generic scenes, which drives off through the city.
+        // into the run-away scene of the generic scenes, which drives off through the city. The
+        // suspect is made immortal first, so the squad's shots cannot wound him before it is killed.
         [Fact]
         public void SuspectRunsAwayFromAKilledSquad()
         {
-            var log = Duty("runaway", new HeldInput(Start + "EnableCheats\nSpawnIncident rep_armedassault\nwait 3\npoint GroundUnit_1\npoint rep_armedassault/IncidentScene right\n",
+            var log = Duty("runaway", new HeldInput(Start + "EnableCheats\nSpawnIncident rep_armedassault\nwait 3\nMakeOnSiteSuspectsImmortal rep_armedassault\npoint GroundUnit_1\npoint rep_armedassault/IncidentScene right\n",
                 "Solving scene s1 in rep_armedassault", "wait 3\npoint GroundUnit_1\nDealDamageToOnSiteMembers 1000\nwait 15\n"));
 
             Assert.Contains("Unit Squad 1 enter UnitDeadState, exits UnitNormalState", log);
