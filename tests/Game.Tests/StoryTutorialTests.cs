@@ -199,14 +199,14 @@ namespace Game.Tests
         // the gameplay, its timeline ends it and the duty runs on to its end. The campaign's
         // congratulations (the dev config's finished game) play the end-game cutscene, then the
         // summary. The last duty's cutscene (which the last station's fall runs) ends on its final
-        // canvas's Continue. Exit goes to the menu, where the credits roll. A call that rings as the
-        // cutscene pauses the time refuses the speed click and brings the pause back when it ends, so
-        // the speed is clicked again after it.
+        // canvas's Continue. Exit goes to the menu, where the credits roll. No calls ring: one that
+        // rings as the cutscene pauses the time refuses the speed click and brings the pause back.
         [Fact]
         public void CutscenesPlayAndTheGameGoesOn()
         {
             var log = Run("cutscene", NoTutorials + Campaign +
-                "click startDeploymentButton\nwait 5\nStartEvent event_earthquake\nwait 10\nclick speed4Button\nwait 60\nclick speed4Button\nwait 240\n", "{\"dutyTime\": 60, \"finishGameAfterDuty\": true}");
+                "click startDeploymentButton\nwait 5\nStartEvent event_earthquake\nwait 10\nclick speed4Button\nwait 300\n", "{\"dutyTime\": 60, \"finishGameAfterDuty\": true}",
+                ", \"incidents\": {\"generateCalls\": false}");
 
             int earthquake = log.IndexOf("run cutscene name=cutscene_earthquake"), endgame = log.IndexOf("run cutscene name=cutscene_endgame");
             Assert.True(earthquake >= 0 && earthquake < log.IndexOf("DUTY ENDED") && log.IndexOf("DUTY ENDED") < endgame);
