@@ -27,15 +27,18 @@ namespace Game.Tests
         // The duty's caches (the weather's missing sounds) are left as the next level's load clears them.
         public void Dispose() => com.drarezo.utilities.SceneLoader.SceneLoader.ODCleanStatic1All();
 
-        // Job 15: a free game at the senior stage (area fires unlocked) in a warm city: a house fire
-        // left alone spreads to the area; the player sends a fire truck to it, which puts cells out;
-        // the weather moves on by the forecast's hours; a tree on the road jams the roads to it. The
-        // opened incidents list shows the fire's fronts, and the first front's row is clicked now and
-        // then (a longer duty leaves the fire time to split).
+        // Job 15: a free game at the senior stage (area fires unlocked) in a warm city: house fires
+        // left alone spread to the area (three, as one on the map's edge, off the fire grid, or in a
+        // cell with little fuel starts none; no random incidents or calls); the player sends a fire
+        // truck to it, which puts cells out; the weather moves on by the forecast's hours; a tree on
+        // the road jams the roads to it. The opened incidents list shows the fire's fronts, and the
+        // first front's row is clicked now and then (the dev config's split distance suits the
+        // one-tile map, whose fire grid is 4 units wide).
         [Fact]
         public void AreaFireSpreadsAndIsPutOutAsWeatherChangesAndRoadsJam()
         {
-            var log = Run("fire-tests-", "", "SpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\n" +
+            var log = Run("fire-tests-", ", \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}, \"bigFire\": {\"sceneSplitDistance\": 1.5}",
+                "SpawnIncident rep_housefire\nSpawnIncident rep_housefire\nSpawnIncident rep_housefire\nSpawnIncident rep_treeonroad\nwait 100\n" +
                 "click GameManager/incidentsList/expandButton\npoint GroundUnit_12\npoint rep_bigfire/IncidentScene right\n" +
                 string.Concat(Enumerable.Repeat("wait 10\nclick SceneListTag\n", 30)) + "wait 10\n", out Watcher watcher);
 

@@ -131,6 +131,8 @@ namespace com.drarezo.operator112.gamelogic.city
             SPAWNCHANCE = Config.instance.devConfig.bigFire.spawnChance;
             SLOWDOWN_CAP = Config.instance.devConfig.bigFire.slowdownCap;
             AMOUNT_OF_GRID_TO_CHECK_POTENTIAL = Config.instance.devConfig.bigFire.amountOfGridToCheckPotential;
+            SCENE_SPLIT_DISTANCE = Config.instance.devConfig.bigFire.sceneSplitDistance;
+            SCENE_MERGE_DISTANCE = Config.instance.devConfig.bigFire.sceneMergeDistance;
             this.fireCurves = fireCurves;
             if (data == null)
             {
