@@ -173,13 +173,26 @@ namespace Game.Tests
         // the skip button ends it. Then the first incident's tutorial shows and the tutorial call
         // rings. The played tutorials stay in the player config. A unit selected then shows its
         // tutorial's text on the panel.
+        // The replay follows the last step at once, so the first incident (5 to 15 s in) comes
+        // after the skip, which would end its tutorial too. The tutorial call and the first random
+        // call are due together, each waiting a random 0 to 0.5 s more: seeded as the tutorial call
+        // is scheduled (42 draws 0.0009 first), its wait is the shorter, so it rings first. The unit
+        // is a fire truck waiting at its station: a patrolling police car's tag may lie under a
+        // scene's, which takes the click.
         [Fact]
         public void FirstCampaignDutyRunsTheTutorial()
         {
+            Application.LogCallback seed = (line, stack, type) =>
+            {
+                if (line.StartsWith("Scheduling call 'c_"))
+                    UnityEngine.Random.InitState(42);
+            };
+            Application.logMessageReceived += seed;
             var log = Run("tutorial", Campaign + "click startDeploymentButton\nwait 1\nclick confirmButton\nclick startDeploymentButton\nwait 2\n" +
-                "click confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\nwait 1\n" +
+                "click confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\n" +
                 "click replayTutorialButton\nwait 1\nclick SkipTutorialButton\nclick speed4Button\nwait 20\nclick confirmButton\nwait 40\n" +
-                "point GroundUnit_1\nwait 1\n");
+                "point GroundUnit_10\nwait 1\n");
+            Application.logMessageReceived -= seed;
 
             Assert.Contains("New duty not started", log);
             var steps = log.Where(l => l.StartsWith("Missing audio file for tutorial")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)).ToList();
