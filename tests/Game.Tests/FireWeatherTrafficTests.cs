@@ -92,14 +92,14 @@ namespace Game.Tests
 
         // Issue 40: the area fire's heat reaching a street cell that has nothing to burn (the fire
         // grid spawns its burning cars there) puts a burning car on the map; a fire truck sent to
-        // it puts it out and clears the wreck. Two house fires, as one in a cell with little fuel
-        // starts no area fire; the truck is sent to the car now and then from before it comes,
-        // as a player who watches the fire would do.
+        // it puts it out and clears the wreck. Three house fires, as one in a cell with little fuel
+        // starts no area fire and one alone may not spread; the truck is sent to the car now and
+        // then from before it comes, as a player who watches the fire would do.
         [Fact]
         public void AreaFireSetsACarOnFireThatAFireTruckPutsOut()
         {
             var log = Run("burning-car-tests-", ", \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}, \"bigFire\": {\"spawnChance\": 1}",
-                "SpawnIncident rep_housefire\nSpawnIncident rep_housefire\nwait 30\n" +
+                "SpawnIncident rep_housefire\nSpawnIncident rep_housefire\nSpawnIncident rep_housefire\nwait 30\n" +
                 string.Concat(Enumerable.Repeat("wait 5\npoint GroundUnit_13\npoint rep_burningcar/IncidentScene right\n", 20)) + "wait 150\n", out StreetWatcher watcher);
 
             Assert.Contains("AREA FIRE STARTED from House fire", log);
@@ -109,10 +109,10 @@ namespace Game.Tests
             Assert.Equal(IncidentScene.SolveType.SOLVED, watcher.CarEnd);
         }
 
-        // Once a cell of the fire burns well past the heat that it needs to spread, a road cell
-        // beside it that has not caught fire (its road point in it, no scene or unit near) is
-        // left with nothing to burn, as a street with no buildings is on a real map (the map
-        // stand-in puts buildings in every cell); keeps how the first burning car ends.
+        // Once a cell of the fire burns well past the heat that it needs to spread, the road cell
+        // beside it nearest to the truck that has not caught fire (its road point in it, no scene
+        // or unit near) is left with nothing to burn, as a street with no buildings is on a real
+        // map (the map stand-in puts buildings in every cell); keeps how the first burning car ends.
         class StreetWatcher : MonoBehaviour
         {
             public Vector2Int? Street;
@@ -126,7 +126,8 @@ namespace Game.Tests
                 var grid = GameManager.instance.GridsParent.FireGrid;
                 if (Street == null && (Street = grid.BurningTiles.Where(c => grid.GetFire(c) >= 1.5 * Config.instance.devConfig.bigFire.propagationThreshold)
                     .SelectMany(c => grid.FireGridCellsInRange(c, 1).Where(n => (n - c).sqrMagnitude == 1))
-                    .Where(n => grid.HasRoad(n) && grid.GetFire(n) <= 0 && grid.GetFuel(n) > 0 && Clear(grid, n)).Select(n => (Vector2Int?)n).FirstOrDefault()) != null)
+                    .Where(n => grid.HasRoad(n) && grid.GetFire(n) <= 0 && grid.GetFuel(n) > 0 && Clear(grid, n)).Select(n => (Vector2Int?)n)
+                    .OrderBy(n => (grid.FireGridCellCenter(n.Value) - GameManager.instance.unitList.Find(u => u.name == "GroundUnit_13").transform.position).sqrMagnitude).FirstOrDefault()) != null)
                     foreach (string field in new[] { "fuel", "initEnergy" })
                         ((double[,])typeof(BigFireGrid).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(grid))[Street.Value.x, Street.Value.y] = 0;
                 if (Car is null && (Car = GameManager.instance.sceneList.FirstOrDefault(s => s != null && s.IncidentInstance?.Type.id == "rep_burningcar")) != null)
