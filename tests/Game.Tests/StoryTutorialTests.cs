@@ -188,11 +188,18 @@ namespace Game.Tests
                     UnityEngine.Random.InitState(42);
             };
             Application.logMessageReceived += seed;
-            var log = Run("tutorial", Campaign + "click startDeploymentButton\nwait 1\nclick confirmButton\nclick startDeploymentButton\nwait 2\n" +
-                "click confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\n" +
-                "click replayTutorialButton\nwait 1\nclick SkipTutorialButton\nclick speed4Button\nwait 20\nclick confirmButton\nwait 40\n" +
-                "point GroundUnit_10\nwait 1\n");
-            Application.logMessageReceived -= seed;
+            List<string> log;
+            try
+            {
+                log = Run("tutorial", Campaign + "click startDeploymentButton\nwait 1\nclick confirmButton\nclick startDeploymentButton\nwait 2\n" +
+                    "click confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\nwait 1\nclick confirmButton\n" +
+                    "click replayTutorialButton\nwait 1\nclick SkipTutorialButton\nclick speed4Button\nwait 20\nclick confirmButton\nwait 40\n" +
+                    "point GroundUnit_10\nwait 1\n");
+            }
+            finally
+            {
+                Application.logMessageReceived -= seed;
+            }
 
             Assert.Contains("New duty not started", log);
             var steps = log.Where(l => l.StartsWith("Missing audio file for tutorial")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)).ToList();
