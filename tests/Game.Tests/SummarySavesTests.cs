@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using com.drarezo.operator112;
@@ -24,22 +25,28 @@ namespace Game.Tests
         const string Management = Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n";
         // The duty's time runs fast; after it, the duty goes on until its scenes and calls are
         // over, and the player waits for the summary (the lines after this wait for its log).
+        // Tests that need no incidents turn them off: a scene that a unit at its station takes up
+        // on its own (an armed assault whose injured wait for an ambulance) keeps the duty open.
         const string DutyEnd = "click speed4Button\nDUTY ENDED\n";
 
         // A minute's duty (the dev config's duty time) with reputation earned ends in the summary
         // with its statistics; Continue goes back to management with the duty's profit added. The
-        // duty is started from the menu's Continue, which loads the newest save: the autosave.
+        // duty is started from the menu's Continue, which loads the newest save: the autosave. Its
+        // police unit, sent to a theft, gives the suspect his bill (the members know their squad
+        // again after the load).
         [Fact]
         public void ADutyEndsInTheSummaryAndContinueAddsItsProfit()
         {
             string dir = Folder("summary");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false}}");
             Play(Management);
             int money = GameManager.instance.levelData.Money;
 
-            Play(Menu + "click continueBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\n" + DutyEnd + "click nextDutyButton\nwait 2\n");
+            var log = Play(Menu + "click continueBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\n" +
+                "SpawnIncident rep_theft\nwait 2\npoint GroundUnit_1\npoint rep_theft/IncidentScene right\n" + DutyEnd + "click nextDutyButton\nwait 2\n");
 
             LevelData level = GameManager.instance.levelData;
+            Assert.Contains("p1 (SUSPECT): DONE, bill given", log);
             Assert.Contains("event: DutyResult_REGULAR/Warsaw/dn1/1", GoogleAnalyticsV4.getInstance().recorded);
             Assert.Contains(LEManager.Get("text.descriptions.Total profit"), DutySummary.instance.detailsText.text);
             Assert.False(DutySummary.instance.animator.gameObject.activeSelf);
@@ -55,7 +62,7 @@ namespace Game.Tests
         public void ALostDutyShowsTheGameOverAndRedoReloadsItsStart()
         {
             string dir = Folder("gameover");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false}}");
             Play(Management + "click startDeploymentButton\n" + DutyEnd + "click redoButton\nwait 60\nclick startButton\nwait 2\n");
             Assert.Contains("event: DutyResult_GAMEOVER/Warsaw/dn1/1", GoogleAnalyticsV4.getInstance().recorded);
             Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
@@ -68,7 +75,7 @@ namespace Game.Tests
         public void APromotionAddsTheNextDistrict()
         {
             string dir = Folder("promotion");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"devCommands\": true, \"game\": {\"dutyTime\": 60}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"devCommands\": true, \"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false}}");
             Play(Management + "Promote\nclick startDeploymentButton\nwait 2\nAddReputation 500\n" + DutyEnd + "click nextDutyButton\nwait 10\nclick startBtn\nwait 60\nclick startButton\nwait 2\n");
             LevelData level = GameManager.instance.levelData;
             Assert.Equal(new long[] { 33607501, 33607502 }, level.districtsData.areas.Select(a => a.id).ToArray());
@@ -83,7 +90,7 @@ namespace Game.Tests
         public void AFreeGameAddsTheNeighbourPickedOnTheMap()
         {
             string dir = Folder("neighbour");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false}}");
             Play(Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\npause 20\nclick CitySuggestionTag(Clone)\npause 15\nclick SENIOR\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\npause 20\nclick startButton\nwait 2\n" +
                 "click startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\nAddCareerPoints 10\n" + DutyEnd + "click nextDutyButton\nwait 10\npress districtsViewport\nwait 2\npress districtsViewport -53 -53\nwait 2\nclick startBtn\nwait 60\npause 20\nclick startButton\nwait 2\n");
             LevelData level = GameManager.instance.levelData;
@@ -188,8 +195,8 @@ namespace Game.Tests
         }
 
         // One start of the game (its settings read anew from the folder), with the web-service
-        // stand-in beside it.
-        static void Play(string input, bool server = true)
+        // stand-in beside it; returns the lines that it logged.
+        static List<string> Play(string input, bool server = true)
         {
             if (server)
                 WebService.Server.WriteDevConfig(WebService.Server.Start(0));
@@ -198,7 +205,10 @@ namespace Game.Tests
                 com.drarezo.operator112.util.Config.instance.Reload();
                 Host.Reset();
                 using (var player = new Player(input))
+                {
                     Program.Run(player, false);
+                    return player.log;
+                }
             }
             finally
             {
@@ -212,11 +222,13 @@ namespace Game.Tests
         sealed class Player : StringReader
         {
             readonly System.Threading.ManualResetEventSlim ended = new System.Threading.ManualResetEventSlim();
+            public readonly List<string> log = new List<string>();
 
             public Player(string input) : base(input) => Application.logMessageReceived += Logged;
 
             void Logged(string message, string stackTrace, LogType type)
             {
+                lock (log) log.Add(message);
                 if (message == "DUTY ENDED")
                     ended.Set();
             }

@@ -1788,6 +1788,10 @@ namespace com.drarezo.operator112.managers
                 {
                     squad.SetName();
                 }
+                // A member's squad is not saved ([NonSerialized]): a loaded save sets it again
+                // from the squad's list.
+                foreach (TeamMember member in squad.members)
+                    member.assignedSquad = squad;
                 var districts=CityArea.GetAllDistricts().Where(d => d.DistrictBounds.id == squad.districtId);
 
                 // A squad whose district id matches no district is spawned without a district.
