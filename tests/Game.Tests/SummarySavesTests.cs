@@ -25,8 +25,9 @@ namespace Game.Tests
         const string Management = Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n";
         // The duty's time runs fast; after it, the duty goes on until its scenes and calls are
         // over, and the player waits for the summary (the lines after this wait for its log).
-        // Tests that need no incidents turn them off: a scene that a unit at its station takes up
-        // on its own (an armed assault whose injured wait for an ambulance) keeps the duty open.
+        // The summary, promotion and neighbour tests turn random incidents off: a scene that a unit
+        // at its station takes up on its own (an armed assault whose injured wait for an
+        // ambulance) keeps the duty open.
         const string DutyEnd = "click speed4Button\nDUTY ENDED\n";
 
         // A minute's duty (the dev config's duty time) with reputation earned ends in the summary
@@ -62,7 +63,7 @@ namespace Game.Tests
         public void ALostDutyShowsTheGameOverAndRedoReloadsItsStart()
         {
             string dir = Folder("gameover");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
             Play(Management + "click startDeploymentButton\n" + DutyEnd + "click redoButton\nwait 60\nclick startButton\nwait 2\n");
             Assert.Contains("event: DutyResult_GAMEOVER/Warsaw/dn1/1", GoogleAnalyticsV4.getInstance().recorded);
             Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
