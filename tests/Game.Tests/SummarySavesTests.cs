@@ -25,10 +25,11 @@ namespace Game.Tests
         const string Management = Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n";
         // The duty's time runs fast; after it, the duty goes on until its scenes and calls are
         // over, and the player waits for the summary (the lines after this wait for its log).
-        // Tests that need no incidents or calls turn them off: a scene that a unit at its station
-        // takes up on its own (an armed assault whose injured wait for an ambulance) keeps the
-        // duty open.
         const string DutyEnd = "click speed4Button\nDUTY ENDED\n";
+        // A minute's duty for the dev config. Tests that need no incidents or calls turn them off:
+        // a scene that a unit at its station takes up on its own (an armed assault whose injured
+        // wait for an ambulance) keeps the duty open.
+        const string QuietDuty = "\"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}";
 
         // A minute's duty (the dev config's duty time) with reputation earned ends in the summary
         // with its statistics; Continue goes back to management with the duty's profit added. The
@@ -39,7 +40,7 @@ namespace Game.Tests
         public void ADutyEndsInTheSummaryAndContinueAddsItsProfit()
         {
             string dir = Folder("summary");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{" + QuietDuty + "}");
             Play(Management);
             int money = GameManager.instance.levelData.Money;
 
@@ -63,7 +64,7 @@ namespace Game.Tests
         public void ALostDutyShowsTheGameOverAndRedoReloadsItsStart()
         {
             string dir = Folder("gameover");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{" + QuietDuty + "}");
             Play(Management + "click startDeploymentButton\n" + DutyEnd + "click redoButton\nwait 60\nclick startButton\nwait 2\n");
             Assert.Contains("event: DutyResult_GAMEOVER/Warsaw/dn1/1", GoogleAnalyticsV4.getInstance().recorded);
             Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
@@ -76,7 +77,7 @@ namespace Game.Tests
         public void APromotionAddsTheNextDistrict()
         {
             string dir = Folder("promotion");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"devCommands\": true, \"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"devCommands\": true, " + QuietDuty + "}");
             Play(Management + "Promote\nclick startDeploymentButton\nwait 2\nAddReputation 500\n" + DutyEnd + "click nextDutyButton\nwait 10\nclick startBtn\nwait 60\nclick startButton\nwait 2\n");
             LevelData level = GameManager.instance.levelData;
             Assert.Equal(new long[] { 33607501, 33607502 }, level.districtsData.areas.Select(a => a.id).ToArray());
@@ -91,7 +92,7 @@ namespace Game.Tests
         public void AFreeGameAddsTheNeighbourPickedOnTheMap()
         {
             string dir = Folder("neighbour");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}, \"incidents\": {\"generateIncidents\": false, \"generateCalls\": false}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{" + QuietDuty + "}");
             Play(Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nUnlockAllCareerStages\nclick freeGameBtn\npick searchInput Warsaw\nclick searchBtn\npause 20\nclick CitySuggestionTag(Clone)\npause 15\nclick SENIOR\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\npause 20\nclick startButton\nwait 2\n" +
                 "click startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\nAddCareerPoints 10\n" + DutyEnd + "click nextDutyButton\nwait 10\npress districtsViewport\nwait 2\npress districtsViewport -53 -53\nwait 2\nclick startBtn\nwait 60\npause 20\nclick startButton\nwait 2\n");
             LevelData level = GameManager.instance.levelData;
