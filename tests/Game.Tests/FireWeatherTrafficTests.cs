@@ -68,8 +68,9 @@ namespace Game.Tests
         }
 
         // Looks at the duty each frame: the most cells burning at once, the most roads that the
-        // tree on the road has jammed, and the first front of a split fire that the incident panel
-        // shows, with whether its incident's row then lists its fronts, the shown one first.
+        // tree on the road has jammed, the first front of a split fire that the incident panel
+        // shows, and whether, while it shows a front, its incident's row comes to list the fronts,
+        // the shown one first (the row follows a new front a frame or two after it spawns).
         class Watcher : MonoBehaviour
         {
             public int MostBurning, JammedRoads;
@@ -81,9 +82,10 @@ namespace Game.Tests
                 if (GameManager.instance == null || GameManager.instance.GridsParent == null)
                     return;
                 var shown = GameManager.instance.incidentInfo.scene;
-                if (ShownFront == null && shown != null && shown.IncidentInstance.Type.id == "rep_bigfire" && shown.incident.scenes.Count > 1)
+                if (shown != null && shown.IncidentInstance.Type.id == "rep_bigfire" && shown.incident.scenes.Count > 1 && !FrontRowsListed)
                 {
-                    ShownFront = shown;
+                    if (ShownFront == null)
+                        ShownFront = shown;
                     var rows = FindObjectsOfType<IncidentListTag>().Single(t => t.Incident == shown.incident).GetComponentsInChildren<SceneListTag>().Select(r => r.Element).ToList();
                     FrontRowsListed = rows.SequenceEqual(shown.incident.GetScenes()) && rows[0] == shown;
                 }
