@@ -244,9 +244,9 @@ namespace Assets.Scripts.com.drarezo.worldmaker.rendering
                 textMesh.anchor = TextAnchor.MiddleCenter;
             }
 
-            // The mesh is built in the XY plane, so every vertex is rotated by 90° around X to lay
-            // it flat on the map.
-            Quaternion rot = Quaternion.Euler(90, 0, 0);
+            // The mesh is built in the XY plane; the object's 90° rotation around X already lays
+            // it flat on the map, so the vertices get no further rotation.
+            Quaternion rot = Quaternion.identity;
             Vector3 piv = Vector3.zero;
             List<Vector3> vertices = new List<Vector3>();
             foreach (Vector3 vertex in meshFilter.mesh.vertices)
