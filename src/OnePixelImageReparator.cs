@@ -46,8 +46,8 @@ public class OnePixelImageReparator : MonoBehaviour {
             }
 
             offset = i * (0.1f / pricision);
-            // Sets an absolute x, so the original anchored x is discarded rather than nudged.
-            rectTransform.anchoredPosition = new Vector2(offset, rectTransform.anchoredPosition.y);
+            // Nudges the original anchored x by the offset.
+            rectTransform.anchoredPosition = new Vector2(orginalAnchorposition.x + offset, rectTransform.anchoredPosition.y);
         }
 
         if (done == false)
