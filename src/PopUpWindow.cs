@@ -15,8 +15,8 @@ using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 
 /// <summary>
-/// One shared pop-up at a time: a second Create replaces the tracked panel without despawning the
-/// previous one.
+/// One shared pop-up at a time: a second Create hides and despawns the previous panel before
+/// showing the new one.
 /// </summary>
 public static class PopUpWindow
 {
@@ -46,6 +46,10 @@ public static class PopUpWindow
                                        string optionalButtonText = "", bool showVersion = false)
   {
     Debug.Log("CreatePopUpWindow");
+    if (IsPopUpWindowActive)
+    {
+      Hide();
+    }
     try
     {
       listCreateBy.Add(Environment.StackTrace);

@@ -47,8 +47,10 @@ namespace Game.Tests
             Assert.Contains("\"qualityLevel\": 2", config);
             Assert.Contains("\"preferredLanguage\": \"pl-PL\"", config);
 
-            Start("options", "click optionsBtn\nclick resetBtn\nclick cancelButton\n", false);
+            Start("options", "click optionsBtn\nclick resetBtn\nclick resetBtn\nclick cancelButton\n", false);
             Assert.False(PopUpWindow.IsPopUpWindowActive);
+            // Reset clicked twice put a second popup over the first: No closes the one that is left.
+            Assert.False(Host.Click("cancelButton"));
             Assert.Equal("pl-PL", LEManager.CurrentLocSet);
 
             Start("options", "click optionsBtn\nclick resetBtn\nclick confirmationButton\nclick saveBtn\n", false);
