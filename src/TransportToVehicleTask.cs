@@ -168,13 +168,13 @@ public class TransportToVehicleTask : BaseOnsiteTask
 		{
 			TakeCareOfTransport(OnsiteLogic.CountItemsForPolice(onsiteScene), OnsiteLogic.GetSuspectsToTransportCount(onsiteScene), squadObject.squad.HasFreeSuspectSeats, onsiteScene.LeaveWithSuspects);
 		}
-		// Both checks pass the injured count as the needing-transport figure, the police one
-		// included.
+		// The medical check passes the injured count as the needing-transport figure, the police
+		// one the count of suspects waiting for transport.
 		NotifyTransportNeeded(medic: true, OnsiteLogic.CountItemsForMedics(onsiteScene), OnsiteLogic.GetInjuredCount(onsiteScene), onsiteScene.squads.Any((SquadObject s) => s.squad.HasFreeInjuredSeats), delegate
 		{
 			onsiteScene.NotifiedMedTransportNeededOnce(squadUnit.Squad);
 		});
-		NotifyTransportNeeded(medic: false, OnsiteLogic.CountSuspectInChains(onsiteScene), OnsiteLogic.GetInjuredCount(onsiteScene), onsiteScene.squads.Any((SquadObject s) => s.squad.HasFreeSuspectSeats), delegate
+		NotifyTransportNeeded(medic: false, OnsiteLogic.CountSuspectInChains(onsiteScene), OnsiteLogic.GetSuspectsToTransportCount(onsiteScene), onsiteScene.squads.Any((SquadObject s) => s.squad.HasFreeSuspectSeats), delegate
 		{
 			onsiteScene.NotifiedPolTransportNeededOnce(squadUnit.Squad);
 		});
