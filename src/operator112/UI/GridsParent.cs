@@ -89,9 +89,9 @@ namespace com.drarezo.operator112.UI
 
         void OnDestroy()
         {
-            // Only the fire grid is removed from the update system here; the search grids remain
-            // registered.
+            // The fire grid and the search grids are removed from the update system here.
             UpdateSystem.RemoveUpdateable(FireGrid);
+            UpdateSystem.RemoveUpdateable(SearchGrids);
             ViewData.LayerVisibilityChanged    -= LayerChanged;
             LevelDataHelper.WeatherForecastChanged -= FireGrid.UpdateWeatherForecast;
             LevelDataHelper.WeatherTimeChanged     -= FireGrid.UpdateWeatherTime;
