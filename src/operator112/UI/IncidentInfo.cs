@@ -227,8 +227,9 @@ namespace com.drarezo.operator112.UI
                 scene.SetActivitySelection(false);
                 if (scene.OnPlayerReacted != null)
                 {
-                    scene.OnPlayerReacted -= EnableDialogueButton;
+                    scene.OnPlayerReacted -= EnableOnSiteButton;
                 }
+                scene.OnInCameraRangeChange -= ToggleOnSite;
 
                 MonoBehaviourSingleton<CameraManager>.instance.OnsiteCamera.HideTooltipOnScrollOut();
             }
