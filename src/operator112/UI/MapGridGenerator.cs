@@ -310,11 +310,16 @@ namespace com.drarezo.operator112.UI {
 
           coloringFunc(singleIX, singleIY, sprite);
 
-          // Only spawned cells count toward the budget. The cursor stays on the cell just updated,
-          // so the next call repeats that cell first.
+          // Only spawned cells count toward the budget. The cursor moves past the cell just updated,
+          // so the next call starts with the following cell.
           cellsToUpdate--;
 
           if (cellsToUpdate <= 0) {
+            singleIY++;
+            if (singleIY >= lengthY) {
+              singleIY = 0;
+              singleIX++;
+            }
             return;
           }
         }
@@ -408,13 +413,22 @@ namespace com.drarezo.operator112.UI {
 
     public void ChangeGridResolution(int cellsPerTile) {
       if (this.cellsPerTile != cellsPerTile) {
-        // The index arrays are not resized here, so a higher resolution than the one passed to
-        // Init overruns them.
+        // The index arrays are rebuilt for the new resolution once the old cells are despawned.
         for (int i = 0; i < mapGrid.transform.childCount; i++) {
           PrefabsDatabase.Despawn(mapGrid.transform.GetChild(i).gameObject);
         }
 
         this.cellsPerTile = cellsPerTile;
+        gridIndex = new GridCell[gridSpanW * cellsPerTile][];
+        for (int x = 0; x < gridIndex.Length; x++) {
+          gridIndex[x] = new GridCell[gridSpanH * cellsPerTile];
+        }
+
+        gridIndexBool = new bool[gridSpanW * cellsPerTile][];
+        for (int x = 0; x < gridIndexBool.Length; x++) {
+          gridIndexBool[x] = new bool[gridSpanH * cellsPerTile];
+        }
+
         // Uses integer division, unlike CellSize. For example, quadSize 100 at 3 cells gives 33,
         // but cells are still placed using CellSize (33.33).
         SpawnMapGridCells(gridSpanW * cellsPerTile, gridSpanH * cellsPerTile, quadSize / cellsPerTile);
