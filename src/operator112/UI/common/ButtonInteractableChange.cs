@@ -21,9 +21,9 @@ namespace com.drarezo.operator112.UI.common
 
         private void Awake()
         {
-            // Starts with blocking equal to the button's interactable flag as set in the scene, so
-            // an interactable button starts out blocked until SetBlocking is called.
-            blocking = button.interactable;
+            // Starts with blocking as the inverse of the button's interactable flag as set in the
+            // scene, so an interactable button starts out unblocked.
+            blocking = !button.interactable;
         }
 
 
