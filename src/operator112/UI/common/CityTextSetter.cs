@@ -38,6 +38,12 @@ namespace com.drarezo.operator112.UI.common
             }
         }
 
+        private void OnDestroy()
+        {
+            if (GameManager.instance != null)
+                GameManager.instance.LevelDataChanged -= LevelDataChanged;
+        }
+
         private void LevelDataChanged(gamelogic.LevelData levelData)
         {
             if (levelData == null)
