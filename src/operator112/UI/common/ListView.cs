@@ -160,8 +160,8 @@ namespace com.drarezo.operator112.UI.common
 
             if (runtimeChangingSortingOrder)
             {
-                // Unsubscribes removed items and subscribes the current ones; current items are
-                // subscribed again on every call.
+                // Unsubscribes removed items and subscribes the current ones; each current item
+                // keeps a single subscription.
                 foreach (T item in removeList)
                 {
                     if (item is IRuntimeChangingSortingOrder)
@@ -172,7 +172,10 @@ namespace com.drarezo.operator112.UI.common
                 foreach (var item in elementsMap)
                 {
                     if (item.Key is IRuntimeChangingSortingOrder)
+                    {
+                        ((item.Key as IRuntimeChangingSortingOrder)).SetSortingOrderChange -= ListView_SetSortingOrderChange;
                         ((item.Key as IRuntimeChangingSortingOrder)).SetSortingOrderChange += ListView_SetSortingOrderChange;
+                    }
                     else
                         Debug.LogError("shoud not hapent");
 
