@@ -15,7 +15,7 @@ namespace com.drarezo.operator112.UI.common
   {
     /// <summary>
     /// Static registry keyed by the component; an entry is added on the first Dirty call and lives
-    /// until CleanStatic, so every registered view is visited on each pump.
+    /// until CleanStatic or until a pump finds the view destroyed, so every live view is visited.
     /// </summary>
     private static Dictionary<MonoBehaviour, DirtyHelp> listListViewToUpdate = new Dictionary<MonoBehaviour, DirtyHelp>();
 
@@ -88,6 +88,12 @@ namespace com.drarezo.operator112.UI.common
         foreach (var element in testCloneListListViewToUpdate)
         {
                       
+          if (element.Key == null)
+          {
+            listListViewToUpdate.Remove(element.Key);
+            continue;
+          }
+
           if (element.Value.updateThisFrame)
           {
             if (!checkTime || (timeTime - element.Value.timeLastUpdateDirty > timeverify))
