@@ -116,7 +116,7 @@ namespace com.drarezo.operator112.UI.common
             // never shows.
             DateTime baseTime;
 
-            if (!GameManager.instance.levelData.isNight)
+            if (GameManager.instance == null || !GameManager.instance.levelData.isNight)
             {
                 baseTime = new DateTime(2020, 1, 1, 8, 0, 0);
             }
