@@ -460,13 +460,13 @@ namespace com.drarezo.operator112.UI.ingame {
 			if (priorityValue.HasValue && IsSortingByPriorityEnable != priorityValue.Value)
 			{
 				IsSortingByPriorityEnable = priorityValue.Value;
-				SortingToggle(IsSortingByPriorityEnable);
+				SortingToggle(IsSortingEnable());
 			}
 			
 			if (sortingByNameValue.HasValue && IsSortingByNameEnable != sortingByNameValue.Value)
 			{
 				IsSortingByNameEnable = sortingByNameValue.Value;
-				SortingToggle(IsSortingByNameEnable);
+				SortingToggle(IsSortingEnable());
 			}
 			curentFilterMode = filterMode;
 			UpdateFilters();
