@@ -39,19 +39,22 @@ namespace com.drarezo.operator112.UI.ingame
         private float timeReval;
 
         /// <summary>
-        /// Everything begins hidden and Update is off until a message turns them on.
+        /// When the optimisation flag is on, everything begins hidden and Update is off until a message turns them on.
         /// </summary>
         private void Awake()
         {
             textMeshRenderer.sortingLayerName = "MapUnits";
             textMeshRenderer.sortingOrder = 11;
 
-            enabled = false;
-            textMeshRenderer.enabled = false;
-            message.enabled = false;
-            radioTooltipBackGround.enabled = false;
-            radioTooltipMask.enabled = false;
-            glow.enabled = false;
+            if (Config.instance.devConfig.optimizationConfig.carsRadioTooltipTurnOffItems)
+            {
+                enabled = false;
+                textMeshRenderer.enabled = false;
+                message.enabled = false;
+                radioTooltipBackGround.enabled = false;
+                radioTooltipMask.enabled = false;
+                glow.enabled = false;
+            }
         }
         
         private void OnEnable()
