@@ -160,6 +160,11 @@ namespace com.drarezo.operator112.UI.ingame
         Element.unitsOnWayChanged -= UpdateUnitCount;
       }
 
+      if (currentScene != null)
+      {
+        currentScene.sceneUpdateSceneIcon -= UpdateIcon;
+      }
+
       base.OnDespawnElementData();
     }
   }
