@@ -305,13 +305,13 @@ namespace com.drarezo.operator112.UI.ingame
         /// </summary>
         public void InvokeGoToBaseAction()
         {
-            if (orderButton.isActiveAndEnabled)
-            {
-                orderButton.onClick.Invoke();
-            }
-            else if (secondOrderButton.isActiveAndEnabled)
+            if (secondOrderButton.isActiveAndEnabled)
             {
                 secondOrderButton.onClick.Invoke();
+            }
+            else if (orderButton.isActiveAndEnabled)
+            {
+                orderButton.onClick.Invoke();
             }
         }
 
@@ -566,19 +566,19 @@ namespace com.drarezo.operator112.UI.ingame
 
                 if (selectedUnit == unit)
                 {
-                    patrolToggle.isOn = unit.Squad.isPatrollingOn;
+                    patrolToggle.SetIsOnWithoutNotify(unit.Squad.isPatrollingOn);
                 }
             }
         }
 
         /// <summary>
-        /// onValueChanged is invoked explicitly on top of setting isOn. That way the patrol handler
-        /// runs even if the toggle's own event did not fire.
+        /// isOn is set without notification and onValueChanged is invoked explicitly, so the
+        /// patrol handler runs exactly once.
         /// </summary>
         public void ChangeStateOfCurrentPatrolToggle()
         {
             bool val = !patrolToggle.isOn;
-            patrolToggle.isOn = val;
+            patrolToggle.SetIsOnWithoutNotify(val);
             patrolToggle.onValueChanged.Invoke(val);
         }
 
