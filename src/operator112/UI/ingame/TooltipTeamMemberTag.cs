@@ -38,8 +38,7 @@ namespace com.drarezo.operator112.UI.ingame
                 return;
             }
 
-            // With no gear equipped, gearGO is left in whatever state the previous member put it
-            // in.
+            // With no gear equipped, gearGO is hidden.
             if (member.equippedGear != null)
             {
                 var gearType = Singleton<GameContent>.instance.GetGearTypeById(member.equippedGear.ofTypeId);
@@ -47,6 +46,10 @@ namespace com.drarezo.operator112.UI.ingame
                 gearGO.SetActive(true);
                 gearIcon.gameObject.SetActive(true);
                 gearIcon.sprite = gearType.Icon;
+            }
+            else
+            {
+                gearGO.SetActive(false);
             }
 
             #endregion
