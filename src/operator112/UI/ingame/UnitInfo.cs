@@ -110,12 +110,18 @@ namespace com.drarezo.operator112.UI.ingame
 
             Squad squad = element.Squad;
 
-            // A squad with no vehicle type leaves the row as it was, with no events subscribed.
+            // A squad with no vehicle type shows only its name, with no events subscribed.
             if (squad.VehicleType == null)
             {
+                squadName.text = squad.Name;
+                vehicleIcon.gameObject.SetActive(false);
+                SetupMemberSeats();
+                water.SetActive(false);
+                transportSeats.SetActive(false);
                 return;
             }
 
+            vehicleIcon.gameObject.SetActive(true);
             vehicleIcon.SetSquad(squad);
             squadName.text = squad.Name;
 
