@@ -52,10 +52,14 @@ namespace com.drarezo.operator112.UI.ingame
         private void OnTransformChildrenChanged()
         {
             var offset = 0;
-            var positionIndex = transform.childCount - 1;
-            for (var i = transform.childCount - 1; i >= 0; i--)
+            var positionIndex = _childPositions.Length - 1;
+            for (var i = _verticalLayoutGroupChildren.Length - 1; i >= 0; i--)
             {
                 var child = _verticalLayoutGroupChildren[i];
+                if (child == null)
+                {
+                    continue;
+                }
                 if (child.gameObject.activeInHierarchy)
                 {
                     child.transform.localPosition = _childPositions[positionIndex];
@@ -77,8 +81,12 @@ namespace com.drarezo.operator112.UI.ingame
         {
             var height = 0f;
             
-            for (var i = 0; i < transform.childCount; i++)
+            for (var i = 0; i < _verticalLayoutGroupChildren.Length; i++)
             {
+                if (_verticalLayoutGroupChildren[i] == null)
+                {
+                    continue;
+                }
                 if (onlyActive)
                 {
                     // Checks activeSelf here, while the positioning pass checks activeInHierarchy,
