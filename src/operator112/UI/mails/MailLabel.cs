@@ -49,6 +49,7 @@ namespace com.drarezo.operator112.UI.mails
         
         private List<Attachment> attachments = new List<Attachment>();
         private static MailGenerator mailGen = new MailGenerator();
+        private float backgroundAlpha = 1f;
 
         public const float buttonHeight = 35f;
         public const float spacingButton = 5f;
@@ -61,6 +62,7 @@ namespace com.drarezo.operator112.UI.mails
         private void Awake()
         {
             contentPreview.spriteAsset = MonoBehaviourSingleton<ScriptableObjectLibrary>.instance.mailSprites;
+            backgroundAlpha = mailBackground.color.a;
             ButtonAssignment.Assign(this.deleteBtn, new UnityEngine.Events.UnityAction(DeleteMail), ClickType.NORMAL);
             ButtonAssignment.Assign(this.nextTipButton, new UnityEngine.Events.UnityAction(SendNextTip), ClickType.NORMAL);
         }
@@ -160,6 +162,7 @@ namespace com.drarezo.operator112.UI.mails
                     PrefabsDatabase.Despawn(attachment.gameObject);
                 }
             }
+            this.attachments.Clear();
         }
 
         protected override void OnSetupElementData()
@@ -202,13 +205,18 @@ namespace com.drarezo.operator112.UI.mails
             // The importance marker stays fully opaque until the mail is seen, then drops to a
             // quarter alpha.
             spriteObject.color = !mail.seen ? UNREAD_IMPORTANT_COLOR : READ_IMPORTANT_COLOR;
-            // The background is only ever dimmed here, never restored, so a pooled row reused for
-            // an unseen mail keeps whatever alpha it last had.
+            // The background is dimmed for a seen mail and restored to its original alpha for an
+            // unseen one.
             if (mail.seen)
             {
                 Color color = mailBackground.color;
                 color = new Color(color.r, color.g, color.b, 0.2f);
                 mailBackground.color = color;
+            }
+            else
+            {
+                Color color = mailBackground.color;
+                mailBackground.color = new Color(color.r, color.g, color.b, backgroundAlpha);
             }
             MailType mailType = GameContent.instance.GetMailOfType(mail.id);
             ShowOptions(mailType);
