@@ -55,9 +55,10 @@ namespace com.drarezo.operator112.UI.management {
 		}
 
 		/// <summary>
-		/// Assumes the city area already exists when the panel is enabled.
+		/// Skips the refresh while the city area does not exist yet; MapLoaded fills the list then.
 		/// </summary>
 		private void OnEnable() {
+			if (GameManager.instance.CityArea == null) return;
 			UpdateList(GameManager.instance.CityArea.GetAllDistricts());
 
 			//called Instead of OnMapLoaded because it is to early on geting map loaded
@@ -66,7 +67,7 @@ namespace com.drarezo.operator112.UI.management {
 
 		private void OnDisable() {
 			//TO NOT SHOW BORDERS ON HOME VIEW
-
+			if (GameManager.instance.CityArea == null) return;
 			GameManager.instance.CityArea.ToggleWaterBorders(Config.instance.playerConfig.display.waterBorders);
 		}
 
