@@ -80,16 +80,16 @@ namespace com.drarezo.operator112.UI.management
                             foreach (var it in dist.IncidentTypes)
                             {
                                 // An incident type that belongs to several categories adds its
-                                // probability to each of them. tmp keeps the value from the last
+                                // probability to each of them. tmp sums the value over every
                                 // district that lists the type.
                                 if (incID == it.Key)
                                 {
-                                    tmp = it.Value;
+                                    tmp += it.Value;
                                     foreach (var type in inc.Value.type)
                                     {
                                         if (type == incCategory.Key)
                                         {
-                                            popularity += tmp;
+                                            popularity += it.Value;
                                         }
                                     }
                                 }
