@@ -87,6 +87,7 @@ namespace com.drarezo.operator112.UI.management {
         
         private bool OnSetupElementDataWas;
         private bool _moved;
+        private bool registeredWithProgressController;
         #endregion
         private void Awake() {
         }
@@ -116,10 +117,18 @@ namespace com.drarezo.operator112.UI.management {
 
             currentAnimationState = SelectableBackgroundHighlightState.NONE;
             
-            // The label is registered in Start but unregistered on despawn, so a label reused from
-            // the pool is only registered again when Start runs.
-            ProgressController.instance.AddNewLabel(this);
+            // The label is registered here and again on each setup, and unregistered on despawn,
+            // so a label reused from the pool is registered once more.
+            RegisterWithProgressController();
             
+        }
+
+        private void RegisterWithProgressController() {
+            if (registeredWithProgressController) {
+                return;
+            }
+            ProgressController.instance.AddNewLabel(this);
+            registeredWithProgressController = true;
         }
 
         private void SetUsableByDispatcherState(bool state) {
@@ -187,6 +196,7 @@ namespace com.drarezo.operator112.UI.management {
             LevelDataHelper.SquadUpdated += UpdateSquadLabel;
             ProgressData.UnlockedFeatures += UpdateFeatures;
             ViewData.FilterUpdated += MoveArrowStateChange;
+            RegisterWithProgressController();
         }
 
         protected override void OnDespawnElementData() {
@@ -207,6 +217,7 @@ namespace com.drarezo.operator112.UI.management {
             if (ProgressController.instance != null) {
                 ProgressController.instance.RemoveFromList(this);
             }
+            registeredWithProgressController = false;
         }
 
         protected override void ButtonAction() {
