@@ -33,11 +33,15 @@ namespace com.drarezo.operator112.UI.management
         {
             CurrentInfoType = infoType;
 
-            // Hides the button for panels with no tutorial; nothing here reactivates it when a
-            // panel that has one is toggled later.
+            // Hides the button for panels with no tutorial and shows it again for panels
+            // that have one.
             if (GetTutorialToRun() == null)
             {
                 gameObject.SetActive(false);
+            }
+            else
+            {
+                gameObject.SetActive(true);
             }
         }
 
