@@ -118,6 +118,8 @@ namespace com.drarezo.operator112.UI.management
             if (member.HasSkills)
             {
                 TeamMember androidMember = member;
+                this.professionSkillIcon.transform.parent.gameObject.SetActive(true);
+                this.drivingSkillValue.transform.parent.gameObject.SetActive(true);
                 this.professionSkillIcon.sprite = Resources.Load<Sprite>(path);
 
                 // Skills are fractions shown as whole percentages, for example 0.756 becomes
@@ -141,8 +143,8 @@ namespace com.drarezo.operator112.UI.management
             }
             else
             {
-                // Members without skills have both skill rows hidden; nothing here turns them back
-                // on, so a reused label keeps them hidden.
+                // Members without skills have both skill rows hidden; the skills branch above turns
+                // them back on when the label is reused.
                 GameObject skillObject = this.professionSkillIcon.transform.parent.gameObject;
                 skillObject.SetActive(false);
 
