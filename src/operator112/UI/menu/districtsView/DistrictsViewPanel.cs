@@ -626,10 +626,12 @@ namespace com.drarezo.operator112.UI.menu.districtsView
         private IEnumerator DistrictAnimation(DistrictDataTag district)
         {
             Color color = careerPointsAvailableImage.color;
+            DistrictTagState originalState = district.TagState;
             yield return SetStateOfCareerPointsAvailableImage(false, color, district);
             yield return SetStateOfCareerPointsAvailableImage(true, color, district);
             yield return SetStateOfCareerPointsAvailableImage(false, color, district);
             yield return SetStateOfCareerPointsAvailableImage(true, color, district);
+            district.SetState(originalState);
         }
 
         private IEnumerator SetStateOfCareerPointsAvailableImage(bool state, Color color, DistrictDataTag district)
