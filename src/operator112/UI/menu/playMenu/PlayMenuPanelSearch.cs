@@ -568,13 +568,10 @@ namespace com.drarezo.operator112.UI.menu.playMenu
                 }
 
                 // Too small a place does not produce an error here, unlike GetDistrictsData. It
-                // restarts the same coroutine with a fresh Response and the same label. Because
-                // the same IEnumerator is yielded again, whether a new request is made depends on
-                // that routine's own implementation.
+                // starts a new random place search, which makes a fresh request for another place.
                 if (result.areas.Where(d => d.roads > Config.instance.devConfig.game.careerPointsConfig.startingDistrictsMinRoads).Count() == 0)
                 {
-                    response = new WebServiceManagerRoutines.Response();
-                    RunQuery(GetSuggestionFromDistrictsData(webserviceCoroutine, response, "RandomPlace"));
+                    RunQuery(FindRandomPlace());
                     yield break;
                 }
 
