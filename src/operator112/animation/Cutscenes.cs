@@ -263,6 +263,11 @@ namespace com.drarezo.operator112.animation {
 				toChange.profile = cutsceneProfile;
 				toChange.enabled = true;
             }
+
+			if (runningCutsceneTransform == null)
+			{
+				EndCommandCenterTransition();
+			}
         }
 
 		private void PauseGame()
