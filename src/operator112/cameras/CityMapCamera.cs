@@ -252,7 +252,7 @@ namespace com.drarezo.operator112.cameras
       Vector3 mousePosition = this.GetMousePosition();
       float x1 = Input.mousePosition.x * 100f / (float) Screen.width;
       float num1 = mousePosition.y - mousePosition.y * x1 / 100f;
-      float z = Input.mousePosition.z * 100f / (float) Screen.height;
+      float z = Input.mousePosition.y * 100f / (float) Screen.height;
       float num2 = mousePosition.y - mousePosition.y * z / 100f;
       return new Vector3(mousePosition.x - num1, 0.0f, mousePosition.z + num2);
     }
