@@ -47,7 +47,7 @@ namespace com.drarezo.operator112.cameras
     {
       // The viewport's object can be destroyed while this camera still exists; the bool cast
       // catches that before Update uses it.
-      if (!(bool) (Object) ((Component) this.viewport).gameObject)
+      if (!(bool) (Object) this.viewport)
         return;
       base.Update();
       this.GetAreaOnCursor(this.mousePosition);
