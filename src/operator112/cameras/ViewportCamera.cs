@@ -73,9 +73,8 @@ namespace com.drarezo.operator112.cameras
             viewport = target;
             target.RawImage.texture = Cam.targetTexture;
             target.RawImage.color = Color.white;
-            // This inverts the layer index, not a bit shifted by it, so the mask covers a
-            // different set of layers than just "not ViewportOnly".
-            viewportMask = ~LayerMask.NameToLayer("ViewportOnly");
+            // Every layer except "ViewportOnly".
+            viewportMask = ~(1 << LayerMask.NameToLayer("ViewportOnly"));
             maxViewportSize = GetMaxSize();
             screenTopRight = new Vector3(Cam.pixelWidth, Cam.pixelHeight);
             // Width/height aspect of the background texture, used to stretch the background
