@@ -44,9 +44,9 @@ namespace com.drarezo.operator112.gameStates
 			// requested; otherwise initialisation runs at once.
 			if (SceneManager.GetActiveScene().name != sceneToLoad || reload)
 			{
-				// This always loads GAMEPLAY_SCENE, but SceneLoaded runs InitScene only when the
+				// This loads sceneToLoad, and SceneLoaded runs InitScene only when the
 				// loaded name equals sceneToLoad.
-				MonoBehaviourSingleton<SceneLoader>.instance.LoadScene(GAMEPLAY_SCENE);
+				MonoBehaviourSingleton<SceneLoader>.instance.LoadScene(sceneToLoad);
 			}
 			else
 			{
