@@ -66,7 +66,19 @@ namespace com.drarezo.operator112.gameStates.startGame
            
 			// This replaces the global config before level data loads, so everything after it
 			// reads the scenario's settings.
-			var customMayor = SetConfig(scenarioData.Dificulty.Value);
+			string customMayor;
+			if (scenarioData.Dificulty != null)
+			{
+			    customMayor = SetConfig(scenarioData.Dificulty.Value);
+			}
+			else
+			{
+			    DevConfig baseConfig = LoadJson<DevConfig>(null, CONFIG_FILE, out customMayor);
+			    if (baseConfig != null)
+			    {
+			        Singleton<Config>.instance.devConfig = baseConfig;
+			    }
+			}
 			var levelData = LoadLevelData(scenarioData.Dificulty);
 			
 			levelData = LevelDataHelper.ScenarioLevelData(districtsData, levelData);
