@@ -1758,6 +1758,10 @@ namespace com.drarezo.operator112.gamelogic
                 {
                     gearInstance = Buy(gear);
                 }
+                else
+                {
+                    return;
+                }
 
                 SelectedMember.AssignGear(gearInstance);
                 GearAssigned(gearInstance, SelectedMember, SelectedSquad, true);
