@@ -111,10 +111,13 @@ namespace com.drarezo.operator112.gamelogic
 				
 			foreach (var gear in gears)
 			{
-				// An unknown id still adds the lookup result to the list; the overload below
-				// receives whatever GetGearTypeById returns.
+				// An unknown id gives no gear type from GetGearTypeById and is skipped.
 				if (!unlockedGears.Any(g => g.Id == gear))
-					gearsToUnlock.Add(GameContent.instance.GetGearTypeById(gear) as GearType);
+				{
+					var gearType = GameContent.instance.GetGearTypeById(gear) as GearType;
+					if (gearType != null)
+						gearsToUnlock.Add(gearType);
+				}
 			}
 
 			if (gearsToUnlock.Count > 0)
