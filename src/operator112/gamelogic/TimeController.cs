@@ -92,7 +92,8 @@ namespace com.drarezo.operator112.gamelogic
 
                 // The previous speed is saved before the change so that unpause and UnStopGame can
                 // return to it.
-                TimeController.lastTimeSpeed = CurrentTimeSpeed;
+                if (!(speed == TimeSpeeds.PAUSE && CurrentTimeSpeed == TimeSpeeds.PAUSE))
+                    TimeController.lastTimeSpeed = CurrentTimeSpeed;
                 this.CurrentTimeSpeed = speed;
                 this.TimeSpeed = timeSpeedValues[speed];
 
