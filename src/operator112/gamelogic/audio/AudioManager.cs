@@ -408,7 +408,8 @@ namespace com.drarezo.operator112.gamelogic.audio
 
             if (muteBackground)
             {
-                StartCoroutine(UnmuteOnEnd(muteReason));
+                AudioSource playingSource = !playAsOneShot && muteReason == MuteReason.EVENT ? backgroundEvent : rvoice;
+                StartCoroutine(UnmuteOnSourceEnd(muteReason, playingSource));
             }
 
             resultId.responseObject = randomIndex;
@@ -427,6 +428,17 @@ namespace com.drarezo.operator112.gamelogic.audio
         public IEnumerator UnmuteOnEnd(MuteReason muteReason)
         {
             while (rvoice.isPlaying)
+            {
+                yield return null;
+            }
+
+            UnMute(muteReason);
+            Debug.Log("PlaySound UnMute  = " + muteReason);
+        }
+
+        private IEnumerator UnmuteOnSourceEnd(MuteReason muteReason, AudioSource source)
+        {
+            while (source.isPlaying)
             {
                 yield return null;
             }
