@@ -168,11 +168,12 @@ namespace com.drarezo.operator112.gamelogic.audio
                 }
             }
 
-            // With no wind and no rain, only the clip is cleared. A clip that is already playing
-            // is not stopped here.
+            // With no wind and no rain, only the clip and the current selection are cleared. A clip
+            // that is already playing is not stopped here.
             if (weatherData.windSpeed[time] <= 0 && weatherData.precipitation[time] <= 0)
             {
                 audioSource.clip = null;
+                currentWeatherClips = null;
             }
             else if (audioClipsToPlay != null)
             {
