@@ -1312,8 +1312,8 @@ namespace com.drarezo.operator112.gamelogic.calls
                 {
                     this.currentConv.incidentScene.incident.Exec(this.currentConv.incidentScene.incident, this.currentConvEle.actionOnEnd);
                 }
-                // Reads raw without a null check; an element with no end action would throw here.
-                if (this.currentConvEle.actionOnEnd.raw.Contains("hangup", StringComparison.OrdinalIgnoreCase))
+                // An element with no end action skips the hang-up check.
+                if (this.currentConvEle.actionOnEnd.raw != null && this.currentConvEle.actionOnEnd.raw.Contains("hangup", StringComparison.OrdinalIgnoreCase))
                 {
                     Debug.Log("ActionOnEnd contains Action(HangUp) current conversation will not process further");
                     try
