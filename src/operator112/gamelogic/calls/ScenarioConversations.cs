@@ -156,10 +156,10 @@ namespace com.drarezo.operator112.gamelogic.calls
 						yield break;
 					}
 					yield return GenerateRandomCall();
+					yield break;
 				}
 				
-				// After the recursive branch above returns, execution still reaches this line and
-				// tries to start the same id.
+				// Only an id that is not already being started reaches this line.
 				tryingToStartCalls.Add(id);
 				yield return MonoBehaviourSingleton<GameManager>.instance.incidentInfo.CallWindow.TryStartCall(id, forceReload: false, planedAnswered: null);
 			}
