@@ -347,9 +347,9 @@ namespace com.drarezo.operator112.gamelogic.city
             {
                 for (int y = 0; y < evacSpawnable.GetLength(1); y++)
                 {
-                    // Resets evacuation cells to fireSafe before ReinitEvacCells adds the building
+                    // Clears evacuation cells before ReinitEvacCells adds the building
                     // cells.
-                    evacSpawnable[x, y] = fireSafe[x, y];
+                    evacSpawnable[x, y] = false;
                 }
             }
             for (int x = 0; x < somethingSpawned.GetLength(0); x++)
@@ -668,6 +668,8 @@ namespace com.drarezo.operator112.gamelogic.city
 
                     CoroutineResponse<Scene> resultScene = new CoroutineResponse<Scene>();
                     yield return CreateBigFireScene(newOwner, position, resultScene);
+                    if (resultScene.responseObject == null)
+                        continue;
                     bigFireScenes.Add(resultScene.responseObject, position);
                     for (int i = scenes.Count - 1; i >= 0; i--)
                     {
@@ -690,7 +692,8 @@ namespace com.drarezo.operator112.gamelogic.city
             {
                 CoroutineResponse<Scene> resultScene = new CoroutineResponse<Scene>();
                 yield return CreateBigFireScene(newScene.owingIncident, newScene.position, resultScene);
-                bigFireScenes.Add(resultScene.responseObject, newScene.position);
+                if (resultScene.responseObject != null)
+                    bigFireScenes.Add(resultScene.responseObject, newScene.position);
             }
             fireMarkerUpdateInProgress = false;
         }
@@ -1234,7 +1237,8 @@ namespace com.drarezo.operator112.gamelogic.city
 
             // Scenes are keyed by object, so the first marker position is the ignition cell centre
             // until UpdateFireMarkers recomputes it.
-            bigFireScenes.Add(resultScene.responseObject, cellCenter);
+            if (resultScene.responseObject != null)
+                bigFireScenes.Add(resultScene.responseObject, cellCenter);
             StartBurning?.Invoke();
             yield return new WaitForEndOfFrame();
             bigFireIncidentLastCreat = null;
@@ -1252,7 +1256,7 @@ namespace com.drarezo.operator112.gamelogic.city
 
         public IEnumerable<Vector2Int> FireGridCellsInRange(Vector2Int cellCoordinates, int range)
         {
-            return GridFunctions.GetCellsInRange(cellCoordinates, range, gridSpanW * cellsPerTile, gridSpanH * cellsPerTile);
+            return GridFunctions.GetCellsInRange(cellCoordinates, range, gridSpanW, gridSpanH);
         }
 
         private float GetValue(Vector2Int cellCoordinates, double[,] collection)
