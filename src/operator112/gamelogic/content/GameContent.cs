@@ -188,6 +188,10 @@ namespace com.drarezo.operator112.gamelogic.content
                     {
                         allTypeVehicleCanBeUnlockToBuy.RemoveAt(tmpIndex);
                     }
+                    else
+                    {
+                        allTypeVehicleCanBeUnlockToBuy[tmpIndex] = vehType;
+                    }
                 }
                 else
                 {
