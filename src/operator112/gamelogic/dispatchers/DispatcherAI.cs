@@ -613,6 +613,8 @@ namespace com.drarezo.operator112.gamelogic.dispatchers
 
         private void ApplyNeedMedicTransport(UnitSceneScore uss, float medicTransportModifier)
         {
+            if (uss.Unit.Squad.Type != ManagementObject.ObjectType.MEDICAL) return;
+
             // Starts from the scene's available seats, with this unit's own seats removed when it
             // is already going or onsite; after the comparison the variable holds the missing
             // seats instead.
