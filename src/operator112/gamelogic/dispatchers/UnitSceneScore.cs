@@ -118,15 +118,16 @@ namespace com.drarezo.operator112.gamelogic.dispatchers
         }
 
         /// <summary>
-        /// Order is part of the hash although Equals treats the two scene orders as equal, so such
-        /// a pair will usually hash differently.
+        /// Order is part of the hash, with the two scene orders hashed alike because Equals treats
+        /// them as equal.
         /// </summary>
         public override int GetHashCode()
         {
             int hashCode = 831968569;
             hashCode = hashCode * -1521134295 + EqualityComparer<Unit>.Default.GetHashCode(this.Unit);
             hashCode = hashCode * -1521134295 + EqualityComparer<Scene>.Default.GetHashCode(this.Scene);
-            hashCode = hashCode * -1521134295 + this.Order.GetHashCode();
+            OrderType hashOrder = this.Order == OrderType.GO_TO_SCENE_AND_WAIT ? OrderType.GO_TO_SCENE : this.Order;
+            hashCode = hashCode * -1521134295 + hashOrder.GetHashCode();
             return hashCode;
         }
 
