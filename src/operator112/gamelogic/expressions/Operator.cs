@@ -6,8 +6,8 @@ using UnityEngine;
 namespace com.drarezo.operator112.gamelogic.expressions
 {
     /// <summary>
-    /// Assignment ("=") or append/add ("+=") of a value into a path, tried scope by scope until one
-    /// accepts it.
+    /// Assignment ("="), append/add ("+=") or subtract ("-=") of a value into a path, tried scope by
+    /// scope until one accepts it.
     /// </summary>
     public class Operator : IExpr
     {
@@ -76,6 +76,25 @@ namespace com.drarezo.operator112.gamelogic.expressions
 
                 if (target is long)
                     return setValueAtScope((long) target + Convert.ToInt64(val), ctx);
+
+                return OperatorExpressions.ERROR;
+            }
+
+            if (type == "-=")
+            {
+                object target = Ident.getPropertyByPath(ctx, where.props);
+
+                if (target is double)
+                    return setValueAtScope((double) target - Convert.ToDouble(val), ctx);
+
+                if (target is float )
+                    return setValueAtScope((float) target - Convert.ToSingle(val), ctx);
+
+                if (target is int)
+                    return setValueAtScope((int) target - Convert.ToInt32(val), ctx);
+
+                if (target is long)
+                    return setValueAtScope((long) target - Convert.ToInt64(val), ctx);
 
                 return OperatorExpressions.ERROR;
             }
