@@ -63,14 +63,17 @@ namespace com.drarezo.operator112.gamelogic.incidents {
         /// </summary>
         public static void SetNearestPosition(IncidentScene scene, Vector3 position, float radius = 0.1f) {
             Vector3 pos = GetNearestPath(position);
-            if (CanSpawnAt(pos)) {
-                scene.Location.position = pos;
-                return;
+            int maxAttempts = 50;
+            for (int currentAttempts = 0; ; currentAttempts++) {
+                if (CanSpawnAt(pos) || currentAttempts >= maxAttempts) {
+                    scene.Location.position = pos;
+                    return;
+                }
+                // The += also changes pos itself. newPos takes the shifted values and keeps the
+                // snapped y.
+                Vector3 newPos = new Vector3(pos.x += Random.Range(-radius, radius), pos.y, pos.z += Random.Range(-radius, radius));
+                pos = GetNearestPath(newPos);
             }
-            // The += also changes pos itself. newPos takes the shifted values and keeps the
-            // snapped y.
-            Vector3 newPos = new Vector3(pos.x += Random.Range(-radius, radius), pos.y, pos.z += Random.Range(-radius, radius));
-            SetNearestPosition(scene, newPos, radius);
         }
         /// <summary>
         /// Sets the position to random point with specified radius.
