@@ -322,7 +322,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
                 if (GameManager.instance.IncidentSpawner.locationCluster.ContainsKey(locationClusterName))
                 {
                     Location = GameManager.instance.IncidentSpawner.locationCluster[locationClusterName];
-                    Location.address = GameManager.instance.IncidentSpawner.locationCluster[locationClusterName].address;
+                    if (Location != null) Location.address = GameManager.instance.IncidentSpawner.locationCluster[locationClusterName].address;
 
                     Debug.Log("IncidentElementBase.cs 532 locationClusterName=" + locationClusterName);
 
