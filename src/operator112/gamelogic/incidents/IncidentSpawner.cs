@@ -468,10 +468,12 @@ namespace com.drarezo.operator112.gamelogic.incidents
 			// moveTo must match a PoiType name without regard to case, or Enum.Parse throws.
 			PoiType type = (PoiType)Enum.Parse(typeof(PoiType), moveTo.ToUpper());
 			Location destinationPoi = GameManager.instance.CityArea.GetClosestPoiOfTypeByDistance(type, scene.transform.position);
-			// Only a warning is logged here, and the code continues; destinationPoi.position is
-			// still read on the next line.
+			// A warning is logged for a missing or unknown location. Without any location the
+			// scene does not start moving.
 			if (destinationPoi == null || destinationPoi.unknown)
 				Debug.LogWarning("invalid location to start moving scene: " + scene);
+			if (destinationPoi == null)
+				return;
 			MoveSceneEventAction moveScene = new MoveSceneEventAction(ref wrapper, 5f, null, destinationPoi.position, scene.IncidentScene.TimeOut, null, false, scene.IncidentScene.avoidPolice > 0.5f, false, false, false, scene.IncidentScene.id, null, scene.IncidentScene.Location.IsOnWater);
 			moveScene.Execute();
 		}
