@@ -142,9 +142,9 @@ namespace com.drarezo.operator112.gamelogic.incidents
 			foreach (XmlElement xmlElement in typesNode.ChildNodes) {
 				string typeFromXML = xmlElement.GetAttribute ("type");
 				string tagFromXML = xmlElement.GetAttribute ("tag");
-				// The check uses the raw id, while the stored key carries the legacy911_ prefix
-				// with rep_ removed.
-				if (!incidentTypes.ContainsKey(xmlElement.GetAttribute ("id"))) {
+				// The check uses the stored key, which carries the legacy911_ prefix with rep_
+				// removed.
+				if (!incidentTypes.ContainsKey("legacy911_" + xmlElement.GetAttribute ("id").Replace ("rep_", string.Empty))) {
                     
 					var incidentType = new IncidentType () {
 						id = "legacy911_" + xmlElement.GetAttribute ("id").Replace ("rep_", string.Empty),
@@ -259,7 +259,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
 				float bill = this.ParseFloat(xmlElement.GetAttribute ("bill"));
 				float billRange = this.ParseFloat(xmlElement.GetAttribute ("billRange"));
 				// Example: bill 100 with billRange 50 gives "bill = [100, 150];".
-				suspect.properties += string.Format ("bill = [{0}, {1}];",
+				suspect.properties += string.Format (System.Globalization.CultureInfo.InvariantCulture, "bill = [{0}, {1}];",
 					bill, bill + billRange);
 			} else if (xmlElement.HasAttribute ("bill")) {
 				suspect.properties += "bill = " + xmlElement.GetAttribute ("bill") + ";";
@@ -268,7 +268,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
 				float prisonChance = this.ParseFloat(xmlElement.GetAttribute ("prisonChance"));
 				// A chance of exactly 1 is written as a fixed value rather than a range.
 				if (prisonChance != 1) {
-					suspect.properties += "prison = [0 , " + prisonChance + "];";
+					suspect.properties += "prison = [0 , " + prisonChance.ToString (System.Globalization.CultureInfo.InvariantCulture) + "];";
 				} else {
 					suspect.properties += "prison = 1;";
 				}
@@ -279,7 +279,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
 			if (xmlElement.HasAttribute ("criminalsArmed")) {
 				float armedChance =  this.ParseFloat(xmlElement.GetAttribute ("criminalsArmed"));
 				// Example: criminalsArmed 0.3 gives "weapon = [0.7:e_fist | 0.3:e_pistol];".
-				suspect.properties += "weapon = [" + (1 - armedChance) + ":e_fist | " + (armedChance) + ":e_pistol];";
+				suspect.properties += "weapon = [" + (1 - armedChance).ToString (System.Globalization.CultureInfo.InvariantCulture) + ":e_fist | " + (armedChance).ToString (System.Globalization.CultureInfo.InvariantCulture) + ":e_pistol];";
 			}
 
 		}
