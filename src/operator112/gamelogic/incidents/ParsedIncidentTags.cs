@@ -168,6 +168,10 @@ namespace com.drarezo.operator112.gamelogic.incidents
         public void RecalculatePopularity(Dictionary<IncidentTagType, float> conditions, IncidentPopularities result)
         {
             modifiersToApply.Clear() ;
+            foreach (var single in singleModifiers.Values)
+            {
+                single.ignore = false ;
+            }
             result.SetRecalculatedPopularity(result.BasePopularity) ;
             
             // Checks compound
