@@ -171,7 +171,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
 
         /// <summary>
         /// Refresh pass: CheckArmed and CheckArrest add or remove their hint without duplicating,
-        /// but CheckDead appends again on each call whenever a dead person is present.
+        /// and CheckDead adds its hint only when none is present yet.
         /// </summary>
         public void UpdateShowInHint()
         {
@@ -260,6 +260,8 @@ namespace com.drarezo.operator112.gamelogic.incidents
                 p.onsiteItemType == OnsiteItemType.DEAD || (p.hp <= 0.0 && p.isActive))
                 ))
                 return;
+            if (IndexOfHint(HintType.DEAD) != -1)
+                return;
             
             hints.Add(new HintDetails(HintType.DEAD, GetLeString("deceased"), 10, Scene.SceneType.MEDICAL));
         }
@@ -284,9 +286,9 @@ namespace com.drarezo.operator112.gamelogic.incidents
                     addHint = true;
                     showInHint = true;
                 }
-                // Runs after the first test and overrides it: whenever any growing active fire
-                // stands on fuel, showInHint ends false, even when the first test set it true.
-                if (fires.Any(w => w.workChange > 0.0 && w.isActive )
+                // Runs only when the first test did not match: a growing active fire on fuel
+                // without the showInHint flag adds the hint hidden.
+                if (!addHint && fires.Any(w => w.workChange > 0.0 && w.isActive )
                     && MonoBehaviourSingleton<GameManager>.instance.GridsParent.FireGrid.GetFuel(MonoBehaviourSingleton<GameManager>.instance.GridsParent.FireGrid.FireGridCell(scene.Location.position)) > 0.0f)
                 {
                     addHint = true;
