@@ -93,12 +93,13 @@ namespace com.drarezo.operator112.gamelogic.incidents
         public bool InteractAsDispatcherSendTogheter(Scene scene, Unit[] units, DispatcherController controller) => false;
 
         /// <summary>
-        /// Reads the first selected unit without checking the selection, so an empty selection
-        /// throws.
+        /// The first selected unit, if any, answers on radio that it is unable.
         /// </summary>
         public bool InteractBySquads(Scene scene)
         {
-            MonoBehaviourSingleton<GameManager>.instance.selectedUnits[0].TellOnRadioUnable();
+            List<Unit> selectedUnits = MonoBehaviourSingleton<GameManager>.instance.selectedUnits;
+            if (selectedUnits.Count > 0)
+                selectedUnits[0].TellOnRadioUnable();
             return false;
         }
     }
