@@ -171,7 +171,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
                 yield return scene.incident.SpawnSceneById(SearchSceneId, resultScene, true, searchScenePosition);
 
                 searchScene = resultScene.responseObject;
-                if (scene.IncidentScene.Location.IsOnWater)
+                if (searchScene != null && scene.IncidentScene.Location.IsOnWater)
                 {
                     searchScene.IncidentScene.Location.district = scene.IncidentScene.Location.district;
                 }
