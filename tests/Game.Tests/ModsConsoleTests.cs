@@ -111,7 +111,8 @@ namespace Game.Tests
         }
 
         // In management the locked commands wait for EnableCheats; typed lines then give money, save, start and finish
-        // a duty with an incident spawned, and load the save; an argument of the wrong type is refused.
+        // a duty with an incident spawned, and load the save; an argument of the wrong type is refused, and an
+        // incident id that no type has only warns.
         [Fact]
         public void ConsoleCommandsRunInTheGame()
         {
@@ -122,7 +123,7 @@ namespace Game.Tests
             {
                 log = Run("key Space\nwait 2\nclick optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick campaignBtn\nclick Warsaw\nwait 5\nclick startBtn\nclick NORMAL\nwait 60\nclick startButton\nwait 2\n" +
                     "GiveMeTheMoney\nEnableCheats\nGiveMeTheMoney\nAddCareerPoints many\nSaveGame mysave\nclick startDeploymentButton\nwait 5\n" +
-                    "SpawnIncident rep_theft\nwait 10\nFinishDuty\nwait 10\nLoadGame mysave.json\nwait 5\n");
+                    "SpawnIncident rep_nosuch\nwait 2\nSpawnIncident rep_theft\nwait 10\nFinishDuty\nwait 10\nLoadGame mysave.json\nwait 5\n");
             }
             finally
             {
@@ -130,6 +131,7 @@ namespace Game.Tests
             }
             Assert.Contains("Unknown command: GiveMeTheMoney", log);
             Assert.Contains("Argument amount of AddCareerPoints: 'many' is not a Int32", log);
+            Assert.Contains("No incident with type rep_nosuch", log);
             Assert.Contains("from incident id=<color=green>rep_theft</color>", log);
             Assert.Contains("levelData.dutyNumber=1", log);
             Assert.Contains("\"money\": 10", File.ReadAllText(Path.Combine(dir, "Saves", "mysave.json")));

@@ -164,6 +164,8 @@ namespace com.drarezo.operator112.gamelogic.incidents.generator
 
         public void UpdateWeatherTime(int time)
         {
+            if (dutyConditions == null)
+                return;
             foreach (var dp in districtIncidentData.Elements)
             {
                 dp.ApplyDutyConditions(dutyConditions.GetModifiers(time));
@@ -209,6 +211,11 @@ namespace com.drarezo.operator112.gamelogic.incidents.generator
 
             var incidentType = innerGenerator.GetNewIncidentType(district);
 
+            if (incidentType == null)
+            {
+                yield break;
+            }
+
             yield return NewIncidentByIdInDistrict(incidentType, district.District, true, resultInstance);
 
             // A type that fails to build is removed from this district's table and the whole pick
@@ -231,6 +238,11 @@ namespace com.drarezo.operator112.gamelogic.incidents.generator
         public IEnumerator NewIncidentByID(string id, CoroutineResponse<IncidentInstance> resultInstance)
         {
             var incidentType = incidentTypes.GetIncidentTypeByID(id);
+            if (incidentType == null)
+            {
+                Debug.LogWarningFormat("No incident with type {0}", id);
+                yield break;
+            }
             var poiTypeRequired = incidentType.GetPOIRequired();
             // Keeps only districts that contain every POI type the incident requires. If none
             // qualify, nothing is spawned and the response is left untouched.
