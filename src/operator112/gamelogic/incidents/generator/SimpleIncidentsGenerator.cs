@@ -67,11 +67,19 @@ namespace com.drarezo.operator112.gamelogic.incidents.generator
         public IEnumerator NewRandomIncident(CoroutineResponse<IncidentInstance> resultInstance)
         {
             IncidentType type;
-            // Retries until a type comes back; with an empty list or all-zero popularity this loop
-            // never exits.
+            // Retries until a type comes back; with an empty list or all-zero popularity it yields
+            // nothing and leaves resultInstance untouched.
             do
             {
                 type = this.GetNewIncidentType();
+                if (type == null)
+                {
+                    this.UpdatePopularity();
+                    if (this.popularitySum <= 0)
+                    {
+                        yield break;
+                    }
+                }
             } while (type == null);
             yield return new IncidentInstance.Builder(type, exp).SetFuncLibrary(cityFunc).Build(resultInstance);
         }
