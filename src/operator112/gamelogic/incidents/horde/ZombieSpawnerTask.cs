@@ -147,6 +147,7 @@ using UnityEngine;
 					{
 						this.SceneEnd();
 						this.onsiteScene.sceneMarker.IncidentScene.Solve();
+						yield break;
 					}
 				}
 				else if (this.onsiteScene.squads.IsNullOrEmpty<SquadObject>())
@@ -156,6 +157,7 @@ using UnityEngine;
 					{
 						this.SceneEnd();
 						this.onsiteScene.sceneMarker.IncidentScene.TimeOut();
+						yield break;
 					}
 				}
 				else
@@ -209,8 +211,7 @@ using UnityEngine;
 				}
 				yield return null;
 			}
-			// Also runs after the loop breaks, so SceneEnd may run twice when end or the timeout
-			// already called it.
+			// Runs after the loop breaks; the end and timeout paths return before reaching it.
 			this.SceneEnd();
 		}
 
