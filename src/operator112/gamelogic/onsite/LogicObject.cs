@@ -73,9 +73,10 @@ namespace com.drarezo.operator112.gamelogic.onsite
         /// </summary>
         public void SetStatic(bool isStatic)
         {
-            // StopCoroutine is given a new iterator, not the one that was started, so an earlier
-            // pending wait is not cancelled by this call.
-            taskExecuter.StopCoroutine(WaitAndTurnRigidBody());
+            // Stops the wait started by an earlier call, so it cannot turn the body kinematic later.
+            if (turnRigidBodyRoutine != null)
+                taskExecuter.StopCoroutine(turnRigidBodyRoutine);
+            turnRigidBodyRoutine = null;
             if (isStatic)
             {
                 Collider.isTrigger = false;
@@ -83,7 +84,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
                 // Coroutines cannot start on an inactive GameObject, so when it is hidden the body
                 // stays in its current mode.
                 if (taskExecuter.gameObject.activeSelf)
-                    taskExecuter.StartCoroutine(WaitAndTurnRigidBody());
+                    turnRigidBodyRoutine = taskExecuter.StartCoroutine(WaitAndTurnRigidBody());
             }
             else
             {
@@ -182,6 +183,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
 
         private List<Vector3> workingSpots = new List<Vector3>();
         private WaitForSeconds waitFor = new WaitForSeconds(1.0f);//the time to wait before the rigidbody turns kinematic again
+        private Coroutine turnRigidBodyRoutine;
 
         #region state dispose
 
