@@ -280,9 +280,14 @@ namespace com.drarezo.operator112.gamelogic.onsite
         {
             if (seatsAssignment.ContainsKey(teamMember))
             {
-                // Only seats 0 to 3 have exit offsets, so a member on a cloned seat beyond that
-                // throws KeyNotFoundException.
-                return seatsExitPos[seatsAssignment[teamMember].gameObject];
+                // Only seats 0 to 3 have exit offsets; a cloned seat beyond that copies seat 0,
+                // so it uses seat 0's exit offset.
+                Vector3 exitPos;
+                if (seatsExitPos.TryGetValue(seatsAssignment[teamMember].gameObject, out exitPos))
+                {
+                    return exitPos;
+                }
+                return seatsExitPos[teamMemberSeats[0].gameObject];
             }
             else
             {
