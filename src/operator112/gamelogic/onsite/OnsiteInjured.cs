@@ -162,7 +162,7 @@ namespace com.drarezo.operator112.gamelogic.onsite
         }
         private void IsPresidentDead()
         {
-            if(injuredObject.injured.id.Equals(Singleton<Config>.instance.devConfig.eventConfig.finalChaseEventConfig.presidentId))
+            if(injuredObject.injured.id != null && injuredObject.injured.id.Equals(Singleton<Config>.instance.devConfig.eventConfig.finalChaseEventConfig.presidentId))
             {
                 FinalChaseEvent.isPresidentDead = true;
             }
