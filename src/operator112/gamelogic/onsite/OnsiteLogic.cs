@@ -703,7 +703,7 @@ namespace com.drarezo.operator112.gamelogic.onsite {
         public static bool NeedDoctor(IncidentInjured injured, TeamMember teamMember) {
             // This compares the member's work effect with how fast the injured person's hp
             // changes. Only the size of the change counts.
-            float changePerSecond = GetWorkReduction(teamMember, injured.onsiteItemType) * Mathf.Abs(injured.hpchange);
+            float changePerSecond = GetWorkReduction(teamMember, injured.onsiteItemType);
 
             // The team member is NOT enough to prevent the injury from deteriorating
             if(Mathf.Min(changePerSecond, Mathf.Abs(injured.hpchange)) == changePerSecond) {
