@@ -23,12 +23,29 @@ namespace com.drarezo.operator112.gamelogic.onsite
 
         public void SetTeamMemberObject(TeamMemberObject teamMemberObject)
         {
+            UnbindTeamMemberObject();
             this.teamMemberObject = teamMemberObject;
             member = teamMemberObject.member;
             // Status changes go straight to the tooltip trigger taken in OnsiteUnit.Awake.
             this.teamMemberObject.StatusChanged += tooltipTrigger.SetStatus;
             this.teamMemberObject.DamageTaken += DamageBlink;
             ResetColor();
+        }
+
+        private void UnbindTeamMemberObject()
+        {
+            if (teamMemberObject == null)
+                return;
+            teamMemberObject.StatusChanged -= tooltipTrigger.SetStatus;
+            teamMemberObject.DamageTaken -= DamageBlink;
+        }
+
+        private new void OnDestroy()
+        {
+            // The engine calls only this OnDestroy, so the base one that hides the tooltip is
+            // called here.
+            base.OnDestroy();
+            UnbindTeamMemberObject();
         }
 
         public void ResetColor()
@@ -100,6 +117,8 @@ namespace com.drarezo.operator112.gamelogic.onsite
 
         private void DamageBlink()
         {
+            if (!isActiveAndEnabled)
+                return;
             if (takeDamageCoroutine != null)
             {
                 StopCoroutine(takeDamageCoroutine);
