@@ -359,8 +359,8 @@ namespace com.drarezo.operator112.gamelogic.onsite
 
         public float GetFireRateBonus()
         {
-            // Assumes equipped gear is present.
-            return member.equippedGear.SumBonus(EquipmentBonus.RELOAD_RATE);
+            // No equipped gear gives no bonus.
+            return member.equippedGear == null ? 0 : member.equippedGear.SumBonus(EquipmentBonus.RELOAD_RATE);
         }
 
         public float GetVehicleStunBonus()
