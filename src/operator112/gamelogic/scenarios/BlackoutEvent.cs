@@ -35,6 +35,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios {
 
         private CoroutineResponse<Incident> incident;
         private ChangePopularitiesEventAction changePopularitiesEventActionTwo;
+        private List<ChangePopularitiesEventAction> secondHalfChangePopularitiesEventActions = new List<ChangePopularitiesEventAction>();
         private List<ChangePopularitiesEventAction> changePopularitiesEventActions = new List<ChangePopularitiesEventAction>();
 
         private readonly string randomThereason;
@@ -134,7 +135,9 @@ namespace com.drarezo.operator112.gamelogic.scenarios {
         /// </summary>
         private IEnumerator WaitToEnqueueSecondPopularitiesChange() {
             yield return new WaitUntil(() => TimeController.DutyTime / 2f >= TimeController.DutyTimeLeft);
-            EnqueueEvent(changePopularitiesEventActionTwo);
+            foreach (var secondHalfAction in secondHalfChangePopularitiesEventActions) {
+                EnqueueEvent(secondHalfAction);
+            }
             // Restarts the scenario coroutine so the action queued after the wait gets processed.
             StartScenarioEventCoroutine();
         }
@@ -182,13 +185,14 @@ namespace com.drarezo.operator112.gamelogic.scenarios {
                 // event starts before half the duty has passed.
                 var tmpChangePopularitiesEventAction = new ChangePopularitiesEventAction(tagsToIncreaseInFirstHalfOfDuty,
                     (i, m) => i + m, Config.instance.devConfig.eventConfig.blackoutEventConfig.popularityModifierValue, district, TimeController.DutyTime / 2 - TimeController.TimeSinceDutyStart);
-                // Only the last district's second-half action is kept in this field, so the
-                // coroutine queues the second-half boost for that district alone, though every
-                // instance is in the list that gets ended.
+                // Each district's second-half action is kept in a list, so the coroutine queues
+                // the second-half boost for every district, and every instance is in the list
+                // that gets ended.
                 changePopularitiesEventActionTwo = new ChangePopularitiesEventAction(tagsToIncreaseInSecondHalfOfDuty,
                     (i, m) => i + m, Config.instance.devConfig.eventConfig.blackoutEventConfig.popularityModifierValue, district, TimeController.DutyTimeLeft);
                 changePopularitiesEventActions.Add(tmpChangePopularitiesEventAction);
                 changePopularitiesEventActions.Add(changePopularitiesEventActionTwo);
+                secondHalfChangePopularitiesEventActions.Add(changePopularitiesEventActionTwo);
                 EnqueueEvent(tmpChangePopularitiesEventAction);
             }
         }
