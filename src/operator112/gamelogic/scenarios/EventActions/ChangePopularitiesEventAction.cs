@@ -29,6 +29,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
         private IEnumerable<KeyValuePair<IncidentType, IncidentPopularities>> incidentPopularitiesToChange;
         private readonly bool setNormalPopularityAfterEnd;
         private bool popularitySetBack;
+        private readonly List<KeyValuePair<IEnumerable<KeyValuePair<IncidentType, IncidentPopularities>>, PerDistrictIncidentGenerator.DistrictProbabilities>> pendingRestores =
+            new List<KeyValuePair<IEnumerable<KeyValuePair<IncidentType, IncidentPopularities>>, PerDistrictIncidentGenerator.DistrictProbabilities>>();
 
         public ChangePopularitiesEventAction(List<string> tags, ModifierFunction func, float modifierAmount,
             List<District> districts, float durationTime, bool setNormalPopularityAfterEnd = true,
@@ -81,6 +83,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
                     // The same amount, negated, is used to restore, so ModifierFunction must be
                     // reversible that way for popularity to return to its base.
                     ChangePopularity(modifierAmount, incidentPopularitiesToChange, districtProbabilities);
+                    pendingRestores.Add(new KeyValuePair<IEnumerable<KeyValuePair<IncidentType, IncidentPopularities>>, PerDistrictIncidentGenerator.DistrictProbabilities>(
+                        incidentPopularitiesToChange, districtProbabilities));
                     if (setNormalPopularityAfterEnd)
                     {
                         // With several districts ActionCoroutine holds only the last coroutine
@@ -102,8 +106,15 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
             PerDistrictIncidentGenerator.DistrictProbabilities probabilitiesToRestore)
         {
             yield return Utils.WaitByGameplayTime(durationTime);
-            // Set before restoring so EndEventAction does not undo the change a second time.
-            popularitySetBack = true;
+            // Skipped when EndEventAction already undid this district's change.
+            if (!pendingRestores.Remove(new KeyValuePair<IEnumerable<KeyValuePair<IncidentType, IncidentPopularities>>, PerDistrictIncidentGenerator.DistrictProbabilities>(
+                    popularitiesToRestore, probabilitiesToRestore)))
+            {
+                yield break;
+            }
+
+            // Set once every district is restored so EndEventAction does not undo a change a second time.
+            popularitySetBack = pendingRestores.Count == 0;
             ChangePopularity(-modifierAmount, popularitiesToRestore, probabilitiesToRestore);
         }
 
@@ -115,9 +126,14 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
                 return;
             }
 
-            // The fields hold only the last district processed, so an early end restores that
-            // district alone.
-            ChangePopularity(-modifierAmount, incidentPopularitiesToChange, districtProbabilities);
+            // Every district whose change was not yet undone is restored here.
+            foreach (var pending in pendingRestores)
+            {
+                ChangePopularity(-modifierAmount, pending.Key, pending.Value);
+            }
+
+            pendingRestores.Clear();
+            popularitySetBack = true;
         }
 
         private void ChangePopularity(
