@@ -116,11 +116,12 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
                     if (district != null)
                     {
                         CoroutineResponse<Vector3?> poiPosition = new CoroutineResponse<Vector3?>();
+                        IncidentType incidentType = default(IncidentType);
                         // Retries with a newly picked type until a POI is found; if no POI of any
                         // type is reachable this never ends.
                         while (!poiPosition.responseObject.HasValue)
                         {
-                            var incidentType = incidentToSpawn.RandomElement();
+                            incidentType = incidentToSpawn.RandomElement();
 
                             // Uses the first non-road POI the type requires, or ROAD when it needs
                             // nothing else.
@@ -133,16 +134,16 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
                                 SearchType.BY_ROADS_AND_DISTANCE, GameManager.instance.incidentList);
                         }
 
-                        // Picks a type again instead of reusing the one the POI was searched for,
-                        // so the spawned type can differ from the POI chosen.
-                        yield return GameManager.instance.IncidentSpawner.SpawnIncidentAt(incidentToSpawn.RandomElement().id, poiPosition.responseObject.Value, new CoroutineResponse<Incident>());
+                        // Spawns the same type the POI was searched for.
+                        yield return GameManager.instance.IncidentSpawner.SpawnIncidentAt(incidentType.id, poiPosition.responseObject.Value, new CoroutineResponse<Incident>());
                     }
                 }
                 else
                 {
-                    // A failed roll adds opinion to the event incident's first scene; this reads
-                    // eventIncident and so needs it even when useCallScene supplied the transform.
-                    eventIncident.responseObject.scenes[0].IncidentScene.additionalOpinion += opinionAmountForStoppedIncident;
+                    // A failed roll adds opinion to the event incident's first scene, when an event
+                    // incident was given.
+                    if (eventIncident != null)
+                        eventIncident.responseObject.scenes[0].IncidentScene.additionalOpinion += opinionAmountForStoppedIncident;
                 }
                 yield return Utils.WaitByGameplayTime(Random.Range((1 - Config.instance.devConfig.incidents.timeToIncidentDeviation) * delayBetweenIncidents, (1 + Config.instance.devConfig.incidents.timeToIncidentDeviation) * delayBetweenIncidents));
             }
