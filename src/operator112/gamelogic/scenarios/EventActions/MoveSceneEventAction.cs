@@ -149,6 +149,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
             catch(Exception e)
             {
                 Debug.LogError(e);
+                onFinish?.Invoke();
+                yield break;
             }
 
             // The scene is looked up again because the one above is scoped to the try block; the
