@@ -44,9 +44,9 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
 
             if (WaitForFinish)
             {
-                // Waits first for the instance to disappear, then while a running instance exists;
-                // a cutscene that keeps its instance would stall the first wait.
-                yield return new WaitUntil(() => Cutscenes.instance == null);
+                // Waits first for the instance to disappear, or to stop running when the cutscene
+                // keeps its instance, then while a running instance exists.
+                yield return new WaitUntil(() => Cutscenes.instance == null || !Cutscenes.instance.IsCutsceneRunning());
                 yield return new WaitWhile(() => Cutscenes.instance != null && Cutscenes.instance.IsCutsceneRunning());
             }
         }
