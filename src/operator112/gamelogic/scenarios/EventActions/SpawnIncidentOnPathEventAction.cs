@@ -57,6 +57,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
             this.spawnAllIncidentAtStart = spawnAllIncidentAtStart;
             this.distanceToReachIncident = distanceToReachIncident;
             this.minIndexDifferentBetweenIncidents = minIndexDifferentBetweenIncidents;
+            this.WaitForFinish = waitForFinish;
+            this.DelayBeforeExecution = delayBeforeExecution;
         }
 
         public int GetCallCount()
@@ -128,6 +130,14 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
         public IEnumerator AddIncidentToPath(string incidentId)
         {
             yield return new WaitUntil((() => newIncidentCanBeAdded));
+            // With fewer than 2 placed there is no gap between two, so the incident goes halfway
+            // between the one placed (or the start) and the path end.
+            if (occupiedIndexsOnPath.Count < 2)
+            {
+                int lastIndex = occupiedIndexsOnPath.Count == 0 ? 0 : occupiedIndexsOnPath[0];
+                yield return SpawnSingleIncidentOnPath(incidentId, lastIndex + (mapMoveTask.Move.pathEnumerator.Count - 1 - lastIndex) / 2);
+                yield break;
+            }
             // Range with ints excludes the upper bound, so randomIndex+1 is always a valid index.
             // This needs at least 2 occupied indices. The choice falls in the later half of the
             // placed incidents.
