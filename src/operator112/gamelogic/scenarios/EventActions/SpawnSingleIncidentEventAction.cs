@@ -90,9 +90,10 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
             
             if (incidetToSpawnAt != null && incidetToSpawnAt.responseObject != null)
             {
-                // This scales the other incident's position vector and does not offset from it.
-                // With the default factor 1 it is that incident's exact position.
-                position = incidetToSpawnAt.responseObject.scenes[0].transform.position * distanceFromIncidentToSpawn;
+                // This offsets from the other incident's position by the given distance in a random
+                // horizontal direction.
+                Vector2 offset = Random.insideUnitCircle.normalized * distanceFromIncidentToSpawn;
+                position = incidetToSpawnAt.responseObject.scenes[0].transform.position + new Vector3(offset.x, 0f, offset.y);
             }
 
             // A zero position is treated as "no position", and a random spawn location is used
