@@ -92,7 +92,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
         {
             Debug.LogFormat("Scheduling call '{0}'", callId);
             // "any" (case-insensitive) asks for a random call instead of the given id. When that
-            // happens, the id wait below never matches unless a call with the id "any" exists.
+            // happens, the id wait below accepts whichever conversation is current.
             if (callId.Equals("any", StringComparison.OrdinalIgnoreCase))
                 yield return GameManager.instance.ScenarioConversations.SafeGenerateRandomCall();
             else if(useScheduling)
@@ -111,10 +111,10 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
             if (returnCallIncident)
             {
                 // This polls every frame until the call window's current conversation has this
-                // call's id. There is no timeout.
+                // call's id, or any id for a random call. There is no timeout.
                 while (true)
                 {
-                    if (GameManager.instance.incidentInfo.CallWindow.currentConv != null && GameManager.instance.incidentInfo.CallWindow.currentConv.id.Equals(callId))
+                    if (GameManager.instance.incidentInfo.CallWindow.currentConv != null && (callId.Equals("any", StringComparison.OrdinalIgnoreCase) || GameManager.instance.incidentInfo.CallWindow.currentConv.id.Equals(callId)))
                     {
                         break;
                     }
