@@ -142,10 +142,10 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
 			{
 				// Type and amount are recomputed from planedAnswered, which still holds the
 				// constructor's random picks; values set by InitParams are overwritten unless
-				// those keys were changed elsewhere. "units" is rerolled from "happen", so it can
-				// differ from planedAnswered["units"].
+				// those keys were changed elsewhere. "units" is read from planedAnswered and is
+				// only derived from "happen" when that key is absent.
 				var happen = planedAnswered["happen"];
-				var units = GetUnitsBaseOnHappen(happen);
+				var units = planedAnswered.ContainsKey("units") ? planedAnswered["units"] : GetUnitsBaseOnHappen(happen);
 				typeNeeded = GetNeededType(units);
 
 				// "many" may be absent, in which case the previously computed amount is kept.
