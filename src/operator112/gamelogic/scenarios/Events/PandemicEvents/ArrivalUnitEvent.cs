@@ -301,6 +301,12 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.PandemicEvents
         private void OnHangUp()
         {
             Debug.Log("OnHangUp");
+            // Other calls raise the same hang-up event; only this event's conversation may remove
+            // the unit.
+            if (GameManager.instance.incidentInfo.CallWindow != null && GameManager.instance.incidentInfo.CallWindow.currentConv != null && GameManager.instance.incidentInfo.CallWindow.currentConv.id != CALL_ID)
+            {
+                return;
+            }
             GameManager.instance.incidentInfo.CallWindow.setLocation -= this.CreateUnit;
             GameManager.instance.incidentInfo.CallWindow.onHangUpNoWay -= OnHangUp;
             // Set before any removal so a late setLocation or wait callback will not spawn a squad
