@@ -173,8 +173,12 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.PandemicEvents
             if (start == false)
             {
                 // Only the reopening instance restores hospitals when the scenario stops. It reads
-                // its own hospitalsDelete list, which only the starting instance fills.
-                UnmarkHospital();
+                // the list held by the starting instance, which is the one that fills it.
+                GameManager.instance.DutyEnded -= DutyEnd;
+                if (fullHospitalEvent != null)
+                {
+                    fullHospitalEvent.UnmarkHospital();
+                }
             }
         }
 
