@@ -87,28 +87,25 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             }
 
             // Any direction from answers or config that DirectionFromString can resolve replaces
-            // the random end. In that case the end dialog, planedAnswered and the location cluster
-            // are not updated here.
-            if (!string.IsNullOrEmpty(this.randomEndPosition) && DirectionFromString(this.randomEndPosition, this.startingLocation))
+            // the random end. In that case the end dialog is not recomputed here.
+            if (string.IsNullOrEmpty(this.randomEndPosition) || !DirectionFromString(this.randomEndPosition, this.startingLocation))
             {
-                return;
+                var endLocation = this.FindEndPosition(this.startingLocation);
+
+                if (endLocation == null)
+                {
+                    this.endPositionExist = false;
+                    return;
+                }
+
+                this.endPosition = endLocation.Value;
+                this.randomEndPosition = this.GetEndPositionDialog(ref this.endPosition, this.startingLocation.position);
+
+                // A predefined "moving" answer takes priority over the dialog derived from the random
+                // end point. endPosition still holds that random point even when the answer says
+                // otherwise.
+                this.randomEndPosition = this.ChooseFromAnswersOrPredefined("moving", this.answers, this.randomEndPosition);
             }
-
-            var endLocation = this.FindEndPosition(this.startingLocation);
-
-            if (endLocation == null)
-            {
-                this.endPositionExist = false;
-                return;
-            }
-
-            this.endPosition = endLocation.Value;
-            this.randomEndPosition = this.GetEndPositionDialog(ref this.endPosition, this.startingLocation.position);
-
-            // A predefined "moving" answer takes priority over the dialog derived from the random
-            // end point. endPosition still holds that random point even when the answer says
-            // otherwise.
-            this.randomEndPosition = this.ChooseFromAnswersOrPredefined("moving", this.answers, this.randomEndPosition);
 
             this.planedAnswered["where"] = this.randomStartPosition;
             this.planedAnswered["moving"] = this.randomEndPosition;
