@@ -43,11 +43,14 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents
 
         public override void StartEvent()
         {
-            GameManager.instance.GridsParent.FloodGrid = new FloodGrid();
-            GameManager.instance.GridsParent.FloodGrid.Init(
-                GameManager.instance.GridsParent.transform, 
-                GameManager.instance.cityGameObject, 
-                GameManager.instance.GridsParent.FireGrid, config.floodConfig);
+            if (GameManager.instance.GridsParent.FloodGrid == null)
+            {
+                GameManager.instance.GridsParent.FloodGrid = new FloodGrid();
+                GameManager.instance.GridsParent.FloodGrid.Init(
+                    GameManager.instance.GridsParent.transform, 
+                    GameManager.instance.cityGameObject, 
+                    GameManager.instance.GridsParent.FireGrid, config.floodConfig);
+            }
 
             // One barrier incident is spawned per flood point, at those points, with a configured
             // delay between spawns.
