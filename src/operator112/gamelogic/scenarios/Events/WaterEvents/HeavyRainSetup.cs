@@ -93,7 +93,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents
             }
 
             // Remove excess occurances
-            while (occurances.Count > max)
+            while (occurances.Count > 0 && occurances.Count > max)
                 occurances.RemoveAt(Random.Range(0, occurances.Count));
 
             return occurances;
