@@ -52,7 +52,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents
             //have to call this after setting distanceFromEvent
 
             if (callAction == null) //no call triggered this, we have to set these manually
-                SetCallVariables();
+                yield return new WaitUntilEventAction(() => shipIncident.responseObject != null, SetCallVariables);
 
             yield return incidentSpawner;
             yield return new WaitUntilEventAction(() => incidentSpawner.IsDone, IncidentsSpawned);
