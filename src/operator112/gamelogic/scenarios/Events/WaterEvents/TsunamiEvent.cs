@@ -92,9 +92,12 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents
                     break;
 
                 // Wait until next wave
-                yield return new WaitUntilEventAction(() => GameManager.instance.GridsParent.CountIncidentsInFloodingArea() == 0);
-                var nextWaveTime = Time.time + config.timeBetweenLoops;
-                yield return new WaitUntilEventAction(() => Time.time >= nextWaveTime);
+                var nextWaveTime = float.MaxValue;
+                yield return new WaitUntilEventAction(() => GameManager.instance.GridsParent.CountIncidentsInFloodingArea() == 0,
+                    () => nextWaveTime = Time.time + config.timeBetweenLoops);
+                yield return new WaitUntilEventAction(() => Time.time >= nextWaveTime,
+                    () => EnqueueEvents(AfterCallActions().ToArray()));
+                yield break;
             }
         }
 
