@@ -117,9 +117,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.WaterEvents
                 if (FindBorderEdgePoint(point, target, out var edgeStartingPoint) &&
                     TsunamiSetupFactory.IsStartPointValid(edgeStartingPoint, target, water.WaterPolygons.Water, config.minParallelLandLengthToBeImpactPointSqr, config.maxWaterWidthToIgnoreAfterImpactPointSqr, out impactPoint))
                 {
-                    // The stored start is the raw point, not edgeStartingPoint, even though
-                    // validation used the edge point.
-                    return new TsunamiSetup(point.ToVector3WithoutY(), impactPoint, target, borderEdges, water, config.tsunamiIncidentParId);
+                    // The stored start is edgeStartingPoint, the same point that validation used.
+                    return new TsunamiSetup(edgeStartingPoint.ToVector3WithoutY(), impactPoint, target, borderEdges, water, config.tsunamiIncidentParId);
                 }
             }
 
