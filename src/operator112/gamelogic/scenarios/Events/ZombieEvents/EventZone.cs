@@ -98,8 +98,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
         }
 
         /// <summary>
-        /// Unknown keys, including "howmany_tomany", fall back to the 50 preset, so each key in
-        /// FillPossibleOutcome needs a case here to scale.
+        /// Unknown keys fall back to the 50 preset, so each key in FillPossibleOutcome needs a
+        /// case here to scale.
         /// </summary>
         public static IncidentEventZoneDef GetDefaultConfig(string howMany)
         {
@@ -111,6 +111,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
                 case "howmany_500": return Config.instance.devConfig.eventConfig.eventZoneEventConfig.howmany_500;
                 case "howmany_1000": return Config.instance.devConfig.eventConfig.eventZoneEventConfig.howmany_1000;
                 case "howmany_5000": return Config.instance.devConfig.eventConfig.eventZoneEventConfig.howmany_5000;
+                case "howmany_tomany": return Config.instance.devConfig.eventConfig.eventZoneEventConfig.howmany_tomany;
                 default: return Config.instance.devConfig.eventConfig.eventZoneEventConfig.howmany_50;
             }
         }
@@ -297,8 +298,8 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
         }
 
         /// <summary>
-        /// Runs lazily: the ChangeConversationScene call and the logs run only when the consumer
-        /// enumerates past the wait.
+        /// Runs lazily: the logs run only when the consumer enumerates past the wait, and the
+        /// ChangeConversationScene call is queued to run after the wait.
         /// </summary>
         private IEnumerable<IEventAction> AfterCallActions(IEventAction callAction)
         {
@@ -307,7 +308,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
             Debug.Log("2AfterCallActions");
             yield return new WaitForResponseObjectEventAction<Incident>(ref callIncident);
             Debug.Log("3AfterCallActions");
-            ChangeConversationScene();
+            yield return new RunFunctionEventAction(() => ChangeConversationScene());
             Debug.Log("4AfterCallActions");
         }
 
