@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Assets.Scripts.General;
 using com.drarezo.operator112.animation;
 using com.drarezo.operator112.gamelogic.incidents;
@@ -183,7 +184,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events.ZombieEvents
 						field.SetValue(obj, integer);
 				} else 
 				{
-					if (float.TryParse(param.value, out var integer))
+					if (float.TryParse(param.value, NumberStyles.Float, CultureInfo.InvariantCulture, out var integer))
 						field.SetValue(obj, integer);
 				}
 			}
