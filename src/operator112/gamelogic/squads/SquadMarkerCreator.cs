@@ -245,7 +245,7 @@ namespace com.drarezo.operator112.gamelogic.squads
 
 			Location loc = null;
 
-			if (district is WaterDistrict) {
+			if (district is WaterDistrict && district.HasPoiOfType(PoiType.PORT)) {
 				return district.GetNextStation(PoiType.PORT);
 			}
 
