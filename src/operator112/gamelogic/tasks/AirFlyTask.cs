@@ -88,11 +88,9 @@ namespace com.drarezo.operator112.gamelogic.tasks
                     }
 
 
-                    // Elapsed time is divided by the absolute end time, not by the duration, so
-                    // progress reaches 1 only when the start time is zero. For example, a start at
-                    // 100 with a duration of 20 gives an end of 120, and after 20 seconds progress
-                    // is 20 / 120.
-                    var lerpTime = (TimeController.TimeSinceDutyStart - timeStartMoving) / timeEnd;
+                    // Elapsed time is divided by the duration, so progress reaches 1 once the
+                    // requested duration has passed, whatever the start time.
+                    var lerpTime = (TimeController.TimeSinceDutyStart - timeStartMoving) / this.afterTimeEnd.Value;
                     if (lerpTime > 1)
                     {
                         Debug.Log("lerpTime is biger than 0 somhing is wrong lerpTime=" + lerpTime);
