@@ -184,6 +184,8 @@ namespace com.drarezo.operator112.gamelogic.tasks
                 DestroyLine(false);
                 DrawPath();
                 ChangePathColor();
+                MonoBehaviourSingleton<CameraManager>.instance.GameCamera.OnZoomChanged -= ChangeLineWidth;
+                MonoBehaviourSingleton<CameraManager>.instance.GameCamera.OnZoomChanged += ChangeLineWidth;
             }
 
             var count = 0;
@@ -447,6 +449,8 @@ namespace com.drarezo.operator112.gamelogic.tasks
             {
                 DestroyLine(false);
                 DrawPath();
+                MonoBehaviourSingleton<CameraManager>.instance.GameCamera.OnZoomChanged -= ChangeLineWidth;
+                MonoBehaviourSingleton<CameraManager>.instance.GameCamera.OnZoomChanged += ChangeLineWidth;
             }
             CalculateSameness();
             // When drawLine is false, path is never filled, so sameness compares stale or null
