@@ -73,7 +73,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
 			SetBaseUnitMaxSpeed();
 
 			// Another unit still on the way keeps the scene's reaction timer frozen.
-			if (scene.unitsOnWay.Count <= 1)
+			if (scene != null && scene.unitsOnWay.Count <= 1)
 			{
 				scene.stopDecreasingTimeToReact = false;
 			}
@@ -184,10 +184,13 @@ namespace com.drarezo.operator112.gamelogic.tasks
 					if (unit.IsInCaughtRange(followedExecuter.transform.position) ||
 					    unit.AttachedToNode == followedExecuter.AttachedToNode)
 					{
-						scene.stopDecreasingTimeToReact = true;
+						if (scene != null)
+						{
+							scene.stopDecreasingTimeToReact = true;
+						}
 						if (((unit.Squad.Type == ManagementObject.ObjectType.POLICE ||
-							  unit.Squad.Type == ManagementObject.ObjectType.ARMY || scene.playerReacted) &&
-						    !scene.IncidentScene.scripted) || this.easyCatch)
+							  unit.Squad.Type == ManagementObject.ObjectType.ARMY || (scene != null && scene.playerReacted)) &&
+						    (scene == null || !scene.IncidentScene.scripted)) || this.easyCatch)
 						{
 							// Catch outright when easy, when the advanced-chase cap is reached, or
 							// once the target's max speed has gone below zero.
@@ -225,13 +228,14 @@ namespace com.drarezo.operator112.gamelogic.tasks
 							}
 							else
 							{
+								var firstAdvance = !wasAdvanced;
 								wasAdvanced = true;
 								// Only attaches when the chaser is at least as fast as the target.
 								if (unit.GetTaskExecuter().speed >= followedExecuter.speed)
 								{
 									follow.AttachToTarget();
 								}
-								if (wasAdvanced)
+								if (firstAdvance)
 								{
 									countAdvanced++;
 								}
