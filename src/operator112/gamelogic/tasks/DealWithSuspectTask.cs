@@ -86,9 +86,9 @@ namespace com.drarezo.operator112.gamelogic.tasks
                     fight = new FightTask(teamMemberObject, (SuspectObject)onsiteItemObject, teamMemberObject.onsiteScene, incidentScene);
                     var fighting = fight.Execute();
                     teamMemberObject.StatusChanged(OnsiteUnit.OnsiteStatusType.FIGHTING);
-                    // The fight stops as soon as the suspect's type leaves SUSPECT_FIGHTING, even
-                    // if the fight enumerator has more steps.
-                    while (fighting.MoveNext() && suspect.onsiteItemType == OnsiteItemType.SUSPECT_FIGHTING)
+                    // The fight stops as soon as a non-zombie suspect's type leaves SUSPECT_FIGHTING,
+                    // even if the fight enumerator has more steps.
+                    while (fighting.MoveNext() && (suspect.onsiteItemType == OnsiteItemType.SUSPECT_FIGHTING || suspect.zombie))
                     {
                         yield return fighting.Current;
                     }
@@ -105,6 +105,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
                     // Cuffing stops when its execution conditions fail or a fight breaks out on
                     // the scene.
                     while (putInCuffs.CheckExecutionConditions() && puttingInCuffs.MoveNext() &&
+                           teamMemberObject.onsiteScene != null &&
                            !teamMemberObject.onsiteScene.OnSceneFightCheck())
                     {
                         yield return puttingInCuffs.Current;
