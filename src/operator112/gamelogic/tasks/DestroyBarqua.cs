@@ -132,8 +132,10 @@ namespace com.drarezo.operator112.gamelogic.tasks
 
                     Abort();
 
-                    SuspectReset();
-                    break;
+                    // VehicleEnterOnSite has already queued the reset when it set the flag.
+                    if (!vehicleEnterOnSiteAbort)
+                        SuspectReset();
+                    yield break;
                 }
             }
 
@@ -192,7 +194,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
                 {
                     Debug.Log("BarquadDestroy");
                     target.SetActive(false);
-                    target.onsiteItem.onsiteWork.gameObject.SetActive(false);
+                    if (target.onsiteItem.onsiteWork != null) target.onsiteItem.onsiteWork.gameObject.SetActive(false);
 
                     // When the last barricade falls, the scene is failed and ignored, and the
                     // event zone, if present, ends the game.
