@@ -86,6 +86,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
                     alreadyCheckedPositions.Add(grid.FireGridCell(nodeToGo));
 
                     moveTask = unit.GetMoveTask(GetTargetWithOffset(nodeToGo));
+                    roadMove = null;
 
                     if (moveTask is RoadMoveTask)
                     {
