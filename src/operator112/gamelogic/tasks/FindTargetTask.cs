@@ -21,10 +21,12 @@ namespace com.drarezo.operator112.gamelogic.tasks {
 		private List<IFightable> targets;
 		private List<OnsiteItemObject> targetsBarque;
 		private FightTask fight;
+		private bool onlyPolice;
 
 		public FindTargetTask(SuspectObject suspectObject, IncidentScene incidentScene, bool onlyPolice = false) {
 			this.suspectObject = suspectObject;
 			this.incidentScene = incidentScene;
+			this.onlyPolice = onlyPolice;
 
 			targets = OnsiteLogic.GetTargets(suspectObject.onsiteScene, suspectObject.Faction, onlyPolice);
 
@@ -71,10 +73,10 @@ namespace com.drarezo.operator112.gamelogic.tasks {
 				}
 			}
 
-			// Recheck uses the unfiltered target list, so a zombie whose filtered list is empty
+			// Recheck skips the zombie scene filter, so a zombie whose filtered list is empty
 			// can keep re-queuing this task while other targets exist.
-			if (OnsiteLogic.GetTargets(suspectObject.onsiteScene, suspectObject.Faction).Count > 0) {
-				suspectObject.EnqueueTask(new FindTargetTask(suspectObject, incidentScene));
+			if (OnsiteLogic.GetTargets(suspectObject.onsiteScene, suspectObject.Faction, onlyPolice).Count > 0) {
+				suspectObject.EnqueueTask(new FindTargetTask(suspectObject, incidentScene, onlyPolice));
 			} else {
 				suspectObject.EnqueueTask(new WaitForTargetTask(suspectObject, incidentScene));
 			}
