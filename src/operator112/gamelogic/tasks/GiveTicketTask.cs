@@ -81,7 +81,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
 				{
 					OnsiteItemType onsiteType = this.onsiteItemObject.OnsiteType;
 					// A fight that breaks out during writing produces no bill, experience or mail.
-					if (!onsiteType.Equals(OnsiteItemType.SUSPECT_FIGHTING))
+					if (!onsiteType.Equals(OnsiteItemType.SUSPECT_FIGHTING) && !onsiteType.Equals(OnsiteItemType.SUSPECT_IN_CHAINS))
 					{
 						this.teamMemberObject.member.assignedSquad.unit.TellOnRadioBillGiven();
 						this.teamMemberObject.member.AddExperience(this.suspect.GetExperienceGain());
