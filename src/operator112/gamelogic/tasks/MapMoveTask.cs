@@ -101,7 +101,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
         public Vector3 GetDestination()
         {
 
-            if (Path != null)
+            if (Path != null && Path.Count > 0)
                 return (Vector3) Path.Last().position;
             return target;
         }
