@@ -135,9 +135,8 @@ namespace com.drarezo.operator112.gamelogic.tasks
 			{
 				TaskExecuter.AttachedToNode = nearest.position;
 				TaskExecuter.transform.position = nearest.position;
-				// A direct cast throws when the mover is not a Unit, so the null check only covers
-				// a null mover.
-				Unit unit = (Unit)roadMover;
+				// Only a mover that is a Unit has its current node reset.
+				Unit unit = roadMover as Unit;
 				if (unit != null)
 				{
 					unit.currentNode = null;
