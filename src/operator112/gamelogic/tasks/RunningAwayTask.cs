@@ -66,8 +66,8 @@ namespace com.drarezo.operator112.gamelogic.tasks
 
 		public override IEnumerator Execute()
 		{
-			// With police avoidance the loop reruns the move after each finish and calls Escaped
-			// each time; it ends only when escape is not allowed.
+			// With police avoidance the loop ends after the move finishes, calling Escaped first
+			// when escape is allowed.
 			if (_sceneMovement.avoidPolice)
 			{
 				avoidPoliceRoutine = AvoidPolice();
@@ -80,6 +80,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
 					if (canEscape)
 					{
 						_sceneMovement.Escaped();
+						yield break;
 					}
 					else
 					{
@@ -177,9 +178,9 @@ namespace com.drarezo.operator112.gamelogic.tasks
 
 		private IEnumerator AvoidPolice()
 		{
-			// The routine waits for isRunningAway to be false. StartRunning sets it to true and
+			// The routine waits for isRunningAway to be true. StartRunning sets it to true and
 			// nothing in this class sets it back.
-			yield return new WaitUntil(() => !isRunningAway);
+			yield return new WaitUntil(() => isRunningAway);
 			yield return null;
 			while (true)
 			{
