@@ -177,8 +177,15 @@ namespace com.drarezo.operator112.gamelogic.tasks
 				}
 			}
 			if(needSecondSearch==true && waterRoadUnit==true){
-				// The second leg starts at the last point of the first path, so that path must not
-				// be empty.
+				// The second leg starts at the last point of the first path; an empty first path
+				// fails the search.
+				if (Result.vectorPath == null || Result.vectorPath.Count == 0) {
+					this.PathFailed2 = true;
+					if (MonoBehaviourSingleton<GameManager>.instance != null && MonoBehaviourSingleton<GameManager>.instance.GameMode != GameMode.MANAGEMENT) {
+						this.Result = null;
+					}
+					yield break;
+				}
 				Vector3 start2 = Result.vectorPath[Result.vectorPath.Count - 1];
 				if(secondSearchOnGround==true){
 					seeker.blockModifires = true;
