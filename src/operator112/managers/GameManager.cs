@@ -642,9 +642,12 @@ namespace com.drarezo.operator112.managers
 
                         if(selectedUnits.Contains(unitList[next]))
                         {
-                            // If idx moves past the end of selectedUnits, the indexer throws. This
-                            // only follows from the code, with no bound check here.
-                            SelectNextUnit(idx + 1);
+                            // The recursion stops at the end of selectedUnits, so nothing is
+                            // cycled when every living unit is already selected.
+                            if (idx + 1 < selectedUnits.Count)
+                            {
+                                SelectNextUnit(idx + 1);
+                            }
                         }
                         else
                         {
