@@ -49,6 +49,7 @@ namespace com.drarezo.operator112.managers
         private string subtitleCurent = string.Empty;
         private SubtitleDataToCutscene curentSubtitleDataToCutscene;
         private string videoNamePlayVideo;
+        private bool gamePausedForVideo;
 
         private void Awake()
         {
@@ -128,15 +129,15 @@ namespace com.drarezo.operator112.managers
                 yield return null;
             }
 
-            if (OnVideoEnd != null)
-            {
-                OnVideoEnd();
-            }
-
             videoContainer.SetActive(false);
             UnpauseGame();
             this.subtitle.gameObject.SetActive(false);
             AfterSkipOrEndVideo();
+
+            if (OnVideoEnd != null)
+            {
+                OnVideoEnd();
+            }
         }
 
         public bool IsVideoPlaying()
@@ -172,6 +173,12 @@ namespace com.drarezo.operator112.managers
 
         private void PauseGame()
         {
+            if (gamePausedForVideo)
+            {
+                return;
+            }
+
+            gamePausedForVideo = true;
             UserInput.keyInputEnabled = false;
             UserInput.SetCursorState(CursorLockMode.Locked, false);
             UserInput.ToggleScrollWheel();
@@ -181,6 +188,12 @@ namespace com.drarezo.operator112.managers
 
         private void UnpauseGame()
         {
+            if (!gamePausedForVideo)
+            {
+                return;
+            }
+
+            gamePausedForVideo = false;
             TimeController.UnPauseGame();
             UserInput.keyInputEnabled = true;
             UserInput.ToggleScrollWheel();
