@@ -3,6 +3,7 @@ using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.managers;
 using com.drarezo.operator112.util;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 namespace com.drarezo.operator112.tutorials
@@ -16,6 +17,8 @@ namespace com.drarezo.operator112.tutorials
         /// Never read or written in the shown code.
         /// </summary>
         private bool sendedToCell;
+
+        private bool gamePaused;
 
         public override string Id
         {
@@ -40,8 +43,14 @@ namespace com.drarezo.operator112.tutorials
         public override void Abort()
         {
             MonoBehaviourSingleton<TutorialManager>.instance.SetOverlayRaycastState(true);
+            if (gamePaused)
+            {
+                gamePaused = false;
+                TimeController.UnPauseGame();
+            }
             // Cell timings are reset only when the scene exists.
-            if (searchScene)
+            var activeSearch = MonoBehaviourSingleton<GameManager>.instance.activeSearch;
+            if (activeSearch != null && activeSearch.GetScenes().Any() && searchScene)
             {
                 searchScene.search.SetDefaultTimeForCells();
             }
@@ -71,13 +80,15 @@ namespace com.drarezo.operator112.tutorials
             // Game time is paused only after the camera has reached the scene, and stays paused
             // across all five confirm steps.
             TimeController.PauseGame();
+            gamePaused = true;
             yield return new ClickConfirmButtonTask(this, "start", TutorialPanelScreenPositions.RIGHT);
             yield return new ClickConfirmButtonTask(this, "send", TutorialPanelScreenPositions.RIGHT);
 			yield return new ClickConfirmButtonTask(this, "manual_search", TutorialPanelScreenPositions.LEFT);
 			yield return new ClickConfirmButtonTask(this, "stay", TutorialPanelScreenPositions.RIGHT);
 			yield return new ClickConfirmButtonTask(this, "found", TutorialPanelScreenPositions.RIGHT);
 
-			// Game time is unpaused only when Execute runs to the end; Abort does not unpause it.
+			// Game time is unpaused when Execute runs to the end, or by Abort if aborted while paused.
+			gamePaused = false;
 			TimeController.UnPauseGame();
         }
 
