@@ -15,10 +15,9 @@ namespace com.drarezo.operator112.tutorials_v2
         private RectTransform mainInfoRect;
 
         /// <summary>
-        /// Screen size is read once when the object is created; later resolution changes are not
-        /// reflected.
+        /// Screen size is read each time the execution conditions are checked.
         /// </summary>
-        private Rect _screenRect = new Rect(0, 0, Screen.width, Screen.height);
+        private Rect _screenRect;
 
         public override string Id
         {
@@ -54,6 +53,7 @@ namespace com.drarezo.operator112.tutorials_v2
         /// </summary>
         public override bool CheckExecutionConditions()
         {
+            _screenRect = new Rect(0, 0, Screen.width, Screen.height);
             var corners = new Vector3[4];
             mainInfoRect.GetWorldCorners(corners);
             return corners.Any(corner => _screenRect.Contains(corner));
