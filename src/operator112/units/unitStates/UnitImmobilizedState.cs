@@ -16,7 +16,7 @@ namespace com.drarezo.operator112.units.unitStates
         /// </summary>
         private UnitStatusType hiddenStatus;
         /// <summary>
-        /// Stores the last transport request; OnStateEnter clears it.
+        /// Stores the last transport request, made on exit; OnStateEnter and AbortAllTasks clear it.
         /// </summary>
         private TransportToPOITask awaitingTask;
 
@@ -98,6 +98,11 @@ namespace com.drarezo.operator112.units.unitStates
             this.immobilizedBy = ImmobilizedBy.NONE;
             this.unit.ReturnToDispatcher();
             this.unit.tag.RestoreAlpha();
+            if (this.awaitingTask != null)
+            {
+                base.TryTransportToPOI(this.awaitingTask);
+                this.awaitingTask = null;
+            }
             base.SetStatus(this.hiddenStatus);
         }
 
@@ -123,6 +128,12 @@ namespace com.drarezo.operator112.units.unitStates
         /// </summary>
         public override void TryEnqueueTask(ITask task)
         {
+        }
+
+        public override void AbortAllTasks()
+        {
+            this.awaitingTask = null;
+            base.AbortAllTasks();
         }
 
         private void ForceEnqueueTask(ITask task)
