@@ -126,6 +126,7 @@ namespace Game.Tests
             public GameState State;
             public GameMode Mode;
             public float DutyTime;
+            public DateTime DutyStart;
 
             public Campaign()
             {
@@ -147,7 +148,8 @@ namespace Game.Tests
                     {
                         Answers.Add(ManagementTests.Answers());
                         if (GameManager.instance.GameMode == GameMode.DUTY)
-                            (State, Mode, DutyTime) = (GameStateManager.instance.CurrentState, GameManager.instance.GameMode, TimeController.TimeSinceDutyStart);
+                            (State, Mode, DutyTime, DutyStart) = (GameStateManager.instance.CurrentState, GameManager.instance.GameMode, TimeController.TimeSinceDutyStart,
+                                DutyDateUtil.GetDutyStartTime(0, GameManager.instance.levelData));
                     });
                 }
                 finally
@@ -206,13 +208,14 @@ namespace Game.Tests
             Assert.DoesNotContain("Empty mail will not be added", campaign.Log);
         }
 
-        // The start-duty button enters the duty, and its clock runs.
+        // The start-duty button enters the duty, and its clock runs from the campaign's first day.
         [Fact]
         public void DutyStarts()
         {
             Assert.IsType<DutyState>(campaign.State);
             Assert.Equal(GameMode.DUTY, campaign.Mode);
             Assert.True(campaign.DutyTime > 10f);
+            Assert.Equal(new DateTime(2020, 3, 20), campaign.DutyStart.Date);
         }
 
         // A scenario's start sends a tip; the tip mail's button sends the next until all are sent,

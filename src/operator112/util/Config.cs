@@ -422,10 +422,10 @@ namespace com.drarezo.operator112.util
                 Debug.LogWarning("not fin go time for this duty");
             }
 
-            // Mathf.Lerp clamps the factor to 0..1 and works in float, so the result lands on or
-            // between the range's start and end. If no range matched, start and end are both the
+            // The factor is clamped to 0..1 and applied to the tick difference, so the result lands
+            // on or between the range's start and end. If no range matched, start and end are both the
             // current time, so the current time is returned.
-            return new DateTime((long)Mathf.Lerp(start.Ticks, end.Ticks, lerpTimeBetween));
+            return new DateTime(start.Ticks + (long)((end.Ticks - start.Ticks) * (double)Mathf.Clamp01(lerpTimeBetween)));
         }
 
         public TimeCampaneConfig()
