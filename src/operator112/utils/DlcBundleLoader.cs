@@ -78,8 +78,8 @@ namespace com.drarezo.operator112.utils
 
                             // Get assets:
                             Object[] assets = assetRequest.allAssets;
-                            // Assets are matched to names by index, which assumes allAssets and
-                            // GetAllAssetNames come back in the same order.
+                            // Each asset is fetched from the bundle by its own name, so the
+                            // order of allAssets and GetAllAssetNames does not matter.
                             string[] assetsPaths = bundle.GetAllAssetNames();
 
                             // Check if asset is a conversation or an audio clip:
@@ -89,14 +89,14 @@ namespace com.drarezo.operator112.utils
 
                                 if ((Path.GetExtension(assetsPaths[iAsset]) == ".xml"))
                                 {
-                                    // A .xml asset that is not a TextAsset makes the cast null and
+                                    // A .xml asset that is not a TextAsset loads as null and
                                     // throws here.
-                                    dlcConversations.Add(key, (assets[iAsset] as TextAsset).text);
+                                    dlcConversations.Add(key, bundle.LoadAsset<TextAsset>(assetsPaths[iAsset]).text);
                                     Debug.Log("ADDED DLC CONVERSATION id: " + key);
                                 }
                                 else if (Path.GetExtension(assetsPaths[iAsset]) == ".mp3" || Path.GetExtension(assetsPaths[iAsset]) == ".ogg")
                                 {
-                                    dlcAudioClips.Add(key, assets[iAsset] as AudioClip);
+                                    dlcAudioClips.Add(key, bundle.LoadAsset<AudioClip>(assetsPaths[iAsset]));
                                 }   
                             }
                         }
