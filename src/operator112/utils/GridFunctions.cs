@@ -83,9 +83,9 @@ public static class GridFunctions
                 // With x 0 the left pass already covered this column, so the right pass would
                 // repeat it.
                 if (x == 0) { continue; }
-                // This bound and the ones in AddInX allow index gridSpanW or gridSpanH, one past
-                // what ValidateCell accepts.
-                if (startingCell.x + x <= gridSpanW){            //include the other range on X axis
+                // This bound and the ones in AddInX keep indices below gridSpanW and gridSpanH, as
+                // ValidateCell requires.
+                if (startingCell.x + x < gridSpanW){            //include the other range on X axis
                     foreach (Vector2Int cellInRange in AddInX((int)startingCell.x + x, (int)startingCell.y, y, gridSpanH)){
                         yield return cellInRange;
                     }
@@ -100,7 +100,7 @@ public static class GridFunctions
     /// returned twice.
     /// </summary>
     private static IEnumerable<Vector2Int> AddInX(int x, int y, int yDistance, int gridSpanH) {
-        if ((y + yDistance <= gridSpanH)){         //include the x axis cells in the up part of the y range
+        if ((y + yDistance < gridSpanH)){         //include the x axis cells in the up part of the y range
             yield return new Vector2Int(x, y + yDistance);
         }
         if(yDistance == 0) { yield break; }
@@ -122,7 +122,7 @@ public static class GridFunctions
                     continue;
                 }
                 if (ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y); }      //Top Left Vertical
-                if (ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y); }      //Bottom Left Vertical
+                if (y != 0 && ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y); }      //Bottom Left Vertical
             }
 
             if (startingCell.x + x <= gridSpanW){
@@ -133,7 +133,7 @@ public static class GridFunctions
                         continue;
                 }
                 if (ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y); }      //Top Right Vertical
-                if (ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y); }      //Bottom Right Vertical
+                if (y != 0 && ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y); }      //Bottom Right Vertical
             }
 
         }
