@@ -45,14 +45,14 @@ namespace Game.Tests
             Assert.True(done());
         }
 
-        static string Fetch(Func<WebServiceManagerRoutines.Response, IEnumerator> routine)
+        static string Fetch(Func<WebServiceManagerRoutines.Response, IEnumerator> routine, WebServiceManager.ResponseCode code = WebServiceManager.ResponseCode.PASS)
         {
             var response = new WebServiceManagerRoutines.Response();
             bool done = false;
             IEnumerator Then() { yield return routine(response); done = true; }
             CoroutineRunner.instance.StartCoroutine(Then());
             RunUntil(() => done);
-            Assert.Equal(WebServiceManager.ResponseCode.PASS, response.code);
+            Assert.Equal(code, response.code);
             return response.request.downloadHandler.text;
         }
 
@@ -63,7 +63,8 @@ namespace Game.Tests
         {
             var service = new WebServiceManagerRoutines();
             service.InitializeAddresses();
-            SuggestionList Cities(Func<WebServiceManagerRoutines.Response, IEnumerator> routine) => Serializer.ParseJsonFast<SuggestionList>(Fetch(routine));
+            SuggestionList Cities(Func<WebServiceManagerRoutines.Response, IEnumerator> routine, WebServiceManager.ResponseCode code = WebServiceManager.ResponseCode.PASS) =>
+                Serializer.ParseJsonFast<SuggestionList>(Fetch(routine, code));
 
             Assert.Equal("Warsaw", Cities(r => service.TranslateByNameService("war", false, r)).cities.Single().englishName);
             Assert.Equal("Paris", Cities(r => service.TranslateByLocService(false, 48.87f, 2.31f, r)).cities.Single().englishName);
@@ -72,7 +73,8 @@ namespace Game.Tests
             var districts = Serializer.ParseJsonFast<DistrictsData>(Fetch(r => service.DistrictsFromLocationService(osmId, r)));
             Assert.Equal(ResponseStatus.OK, districts.status);
             Assert.True(districts.areas.Length >= 6);
-            var none = Cities(r => service.TranslateByNameService("zzzz", false, r));
+            // An answer that lists no city fails the check, so no server passes; its body still says not found.
+            var none = Cities(r => service.TranslateByNameService("zzzz", false, r), WebServiceManager.ResponseCode.ERROR);
             Assert.Equal(ResponseStatus.NOT_FOUND, none.status);
         }
 

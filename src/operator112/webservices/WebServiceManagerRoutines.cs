@@ -81,7 +81,8 @@ namespace com.drarezo.operator112.webservices
 		/// </summary>
 		public IEnumerator TranslateByLocService(bool smallCity, float lat, float lon, Response response)
 		{
-			var requestParams = string.Format("TranslateLoc?small={0}&lat={1}&lon={2}", smallCity, lat, lon);
+			var requestParams = string.Format(System.Globalization.CultureInfo.InvariantCulture,
+				"TranslateLoc?small={0}&lat={1}&lon={2}", smallCity, lat, lon);
 			requestParams = requestParams.Replace(" ", "%20").Trim();
 
 			string requestDir = null;
@@ -118,7 +119,8 @@ namespace com.drarezo.operator112.webservices
 			var requestParams = string.Format("RandomPlaceId");
 
 			string requestDir = null;
-			yield return FetchServers(requestParams, requestDir, response, defaultUrls, false, isParsable<SuggestionList>);
+			// The answer is a bare osm id, not a suggestion list, so it is not validated as one.
+			yield return FetchServers(requestParams, requestDir, response, defaultUrls);
 		}
 
 		static string nvl(string s)
@@ -224,10 +226,15 @@ namespace com.drarezo.operator112.webservices
 					}
 				}
 
-				// The validator is not passed on here, so a backup server's PASS is accepted
-				// without content checks.
+				// The validator is passed on here, so a backup server's PASS is checked
+				// the same way.
 				yield return TryOtherServers(requestByParams, requestByDir, urlList,
-					Config.instance.devConfig.webService.timeout, response, isTexture);
+					Config.instance.devConfig.webService.timeout, response, isTexture, validateText);
+				if (response.code == ResponseCode.PASS && validateText != null &&
+					!validateText(response.request.downloadHandler.text))
+				{
+					response.code = ResponseCode.ERROR;
+				}
 				if (response.code == ResponseCode.PASS)
 				{
 					if (!isTexture || GraphicDownloader.CheckIfTextureIsOk(response))
