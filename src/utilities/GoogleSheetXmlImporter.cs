@@ -310,6 +310,7 @@ namespace com.drarezo.utilities {
                             sb.Append(new string(' ', nesting * 2));
                             sb.Append("<" + element + " ");
 
+                            bool textenWritten = false;
                             for (int i = 0; i < Math.Min(header.Length, row.Length); i++) {
                                 string attr = header[i];
                                 string value = row[i];
@@ -331,6 +332,10 @@ namespace com.drarezo.utilities {
                                 }
 
                                 if (idxAllLocs.Contains(i)) {     // loc values are merged to 'texten'
+                                    if (textenWritten) {
+                                        continue;
+                                    }
+                                    textenWritten = true;
                                     attr = "texten";
                                 }
 
@@ -340,7 +345,7 @@ namespace com.drarezo.utilities {
                                     value = IdPrefix + row[i];
                                 }
 
-                                sb.AppendFormat("{0}=\"{1}\" ", attr, value);
+                                sb.AppendFormat("{0}=\"{1}\" ", attr, System.Security.SecurityElement.Escape(value));
                             }
                         }
 
@@ -376,7 +381,7 @@ namespace com.drarezo.utilities {
 
                             // Key example: root id "A" with IdPrefix "p", then a scene with id
                             // "s1" and a dialog row with id "d2" gives "pA.s1.d2".
-                            if (idx < row.Length && !IsEmpty(row[idx].Trim())
+                            if (jsonObj != null && idx < row.Length && !IsEmpty(row[idx].Trim())
                                 ) {
 
                                 // parsed element id
@@ -458,6 +463,7 @@ namespace com.drarezo.utilities {
                                     jsonLoadedObj = new Dictionary<string, object>();
                                 }
                             } else {
+                                Directory.CreateDirectory(ExportLocPath);
                                 File.Create(exportFilePath).Dispose();
                             }
                             
