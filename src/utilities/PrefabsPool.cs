@@ -31,9 +31,13 @@ namespace com.drarezo.utilities
 
 			foreach (var prefabsSet in DatabaseToInitialize.PrefabsSources)
 			{
+				if (prefabsSet == null)
+				{
+					continue;
+				}
 				foreach (var prefab in prefabsSet.Prefabs)
 				{
-					if (prefab.isPooled)
+					if (prefab != null && prefab.isPooled)
 					{
 						this.SetAmount(prefab.prefab, prefab.initialPool);
 					}
