@@ -406,7 +406,7 @@ namespace com.drarezo.utilities.SceneLoader
             actionOnLoadCUTSCENE = _actionOnLoadCUTSCENE;
 
             // Scan the loaded scenes so a second additive copy of the cutscene scene is never
-            // loaded. The callback is stored either way.
+            // loaded. The callback runs on load, or at once when the scene is already loaded.
             bool sceneCUTSCENEIswas = false;
             for (int i = 0; i < SceneManager.sceneCount; i++)
             {
@@ -421,6 +421,15 @@ namespace com.drarezo.utilities.SceneLoader
             if (!sceneCUTSCENEIswas)
             {
                 SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
+            }
+            else
+            {
+                Action pending = actionOnLoadCUTSCENE;
+                actionOnLoadCUTSCENE = null;
+                if (pending != null)
+                {
+                    pending();
+                }
             }
         }
 
@@ -483,7 +492,7 @@ namespace com.drarezo.utilities.SceneLoader
             reportBugBtn.gameObject.SetActive(ErrorHandler.instance != null);
             // While options or the error report are open, Esc does nothing more here, so the pause
             // state cannot flip underneath them.
-            if (optionsPanel.IsActive || ErrorHandler.instance.UiCanvas.activeSelf)
+            if (optionsPanel.IsActive || (ErrorHandler.instance != null && ErrorHandler.instance.UiCanvas.activeSelf))
                 return;
 
             escPopUp.SetActive(!escPopUp.activeSelf);
