@@ -10,7 +10,7 @@ namespace com.drarezo.utilities.achievements
     [Serializable]
     public class Achievement
     {
-        [SerializeField] public readonly AchievementID achievementID;
+        [SerializeField] public AchievementID achievementID;
 
         [SerializeField]
         public bool isUnlocked;
@@ -26,8 +26,7 @@ namespace com.drarezo.utilities.achievements
         private const double MAX_PROGRESS = 100.0;
 
         /// <summary>
-        /// Parameterless constructor for serialization; achievementID stays null, so ID, Name and
-        /// MaxValue would throw.
+        /// Parameterless constructor for serialization; the serializer then fills achievementID.
         /// </summary>
         public Achievement()
         {
