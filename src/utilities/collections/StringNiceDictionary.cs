@@ -29,6 +29,7 @@ namespace com.drarezo.utilities.collections
             string key = string.Empty, val = string.Empty;
             bool keySet = false, valueSet = false;
 
+            bool wrapperIsEmpty = reader.IsEmptyElement;
             bool isEmptyElement = reader.Read();
             while (isEmptyElement)
             {
@@ -59,6 +60,11 @@ namespace com.drarezo.utilities.collections
                         keySet = valueSet = false;
                     }
                 }
+            }
+
+            if (!wrapperIsEmpty && reader.NodeType == XmlNodeType.EndElement)
+            {
+                reader.ReadEndElement();
             }
         }
 
