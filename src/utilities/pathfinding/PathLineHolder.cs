@@ -32,7 +32,7 @@ namespace com.drarezo.utilities.pathfinding
 				}
 			}
 			// The line's render child is moved under this holder, so CleanOldLine can destroy it.
-			if (pathLine.lineRender.transform.parent != this.transform.parent) {
+			if (pathLine.lineRender.transform.parent != this.transform) {
 				pathLine.lineRender.transform.SetParent (this.transform);
 			}
 		}
