@@ -50,8 +50,9 @@ namespace com.drarezo.utilities.visual
         }
 
         private void ChangeMaterial() {
-            // Quality level 2 and above uses the high-quality blur.
-            localMaterial = Singleton<Config>.instance.playerConfig.options.graphics.qualityLevel >= 2 ? highQualityBlurMaterial : lowQualityBlurMaterial;
+            // Quality level 2 and above uses the high-quality blur. The copy it replaces is freed.
+            Destroy(localMaterial);
+            localMaterial = Instantiate(Singleton<Config>.instance.playerConfig.options.graphics.qualityLevel >= 2 ? highQualityBlurMaterial : lowQualityBlurMaterial);
             image.material = localMaterial;
         }
     }
