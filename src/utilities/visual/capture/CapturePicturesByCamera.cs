@@ -85,6 +85,7 @@ namespace com.drarezo.utilities.visual.capture
                 // back is allowed.
                 yield return wait;
 
+                RenderTexture.active = rtW;
                 screenShotW.ReadPixels(new Rect(0, 0, resWidth, resHeight), 0, 0);
                 RenderTexture.active = null;
 
