@@ -38,6 +38,7 @@ namespace com.drarezo.utilities.visual.capture
             // Frame stays at -1 after enable until the first load, so an external UpdateTexture
             // call before that shows image 0.
             if(frame < 0) { frame = 0; }
+            if (tex == null) { tex = new Texture2D(2, 2); }
 
             // Files are named prefix plus four-digit index, e.g. prefix0012.png.
             var bytes = File.ReadAllBytes(string.Format("{0}{1:0000}.png", filePrefixPath, frame));
