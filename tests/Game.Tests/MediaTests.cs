@@ -102,7 +102,7 @@ namespace Game.Tests
             var dolly = vcam.GetCinemachineComponent<CinemachineTrackedDolly>();
             Assert.Equal(10f, path.MaxUnit(CinemachinePathBase.PositionUnits.Distance), 3);
             Assert.Equal(4f, dolly.m_PathPosition, 3);
-            Assert.Equal(1f, aim.m_TrackedObjectOffset.z, 3);
+            Assert.Equal(1f, aim.m_TrackedObjectOffset.y, 3);
         }
 
         // A cutscene's text track types the label's own text over the clip (half the text at half

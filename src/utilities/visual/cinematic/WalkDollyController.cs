@@ -47,7 +47,7 @@ namespace com.drarezo.utilities.visual.cinematic
             dolly.m_PathPosition = absolutePosition + StepProfile.Evaluate(stepPosition) * StepDistance;
 
             //compute vertical position 
-            aim.m_TrackedObjectOffset = new Vector3(0, 0, WalkAmplitude * StepProfile.Evaluate(stepPosition));
+            aim.m_TrackedObjectOffset = new Vector3(0, WalkAmplitude * StepProfile.Evaluate(stepPosition), 0);
         }
     }
 }
