@@ -3,6 +3,7 @@ using com.drarezo.operator112.webservices;
 using com.drarezo.utilities.templates;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -125,9 +126,9 @@ namespace com.drarezo.utilities.workshop.mods
                         {
                             // Cells that fail to parse are skipped, so an empty cell leaves that
                             // incident out of the column rather than setting it to zero. Parsing
-                            // follows the current culture, so a decimal comma or point depends on
-                            // the machine.
-                            if (float.TryParse(parts[j], out float popularity))
+                            // uses the invariant culture, so a decimal point is expected on every
+                            // machine.
+                            if (float.TryParse(parts[j], NumberStyles.Float, CultureInfo.InvariantCulture, out float popularity))
                             {
                                 // A row with more cells than the header has columns throws here,
                                 // and the catch drops the whole file; districts and countries from
