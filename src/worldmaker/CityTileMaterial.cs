@@ -349,6 +349,10 @@ namespace com.drarezo.worldmaker
             Texture2D texture = TextureFromDisk();
             if (texture != null)
             {
+                if (tex2 != null)
+                {
+                    Destroy(tex2);
+                }
                 ProcessTexture(texture);
             }
             else
@@ -555,8 +559,8 @@ namespace com.drarezo.worldmaker
             {
                 float time = Time.time;
                 // Reloads only a tile whose texture CheckAndReduceRam destroyed, which can happen
-                // only after it was hidden longer than timeToRemoveFromRam. Workshop and server
-                // are not tried here.
+                // only after it was hidden longer than timeToRemoveFromRam. When disk and builtin
+                // give nothing, SetTile tries the workshop and the server.
                 if (!tileRenderer.enabled && time - timeShow > timeToRemoveFromRam
                     && tileRenderer.material.mainTexture == null)
                 {
@@ -571,6 +575,7 @@ namespace com.drarezo.worldmaker
                     if (texture == null)
                     {
                         Debug.LogError("this is error you deletet texture when you play");
+                        SetTile();
                     }
                     else
                     {                    
@@ -662,9 +667,8 @@ namespace com.drarezo.worldmaker
                 {
                     for (int y = 0; y < divider; y++)
                     {
-                        // Samples only the first divider×divider pixels of each cell, every third
-                        // one. div is not used as the span.
-                        arrays[x, y] = IsWaterQuad(you, x*div, y*div,divider);
+                        // Samples every third pixel of each div×div cell.
+                        arrays[x, y] = IsWaterQuad(you, x*div, y*div,div);
                     }
                 }
             }
