@@ -164,7 +164,7 @@ namespace com.drarezo.worldmaker
                 {
                     // The material is swapped only when the flood state changes, so repeated calls
                     // do not reassign it.
-                    if (!@set || !gameObject.activeSelf)
+                    if (!@set || !gameObject.activeSelf || this.isFlood != isFlood)
                     {
                         @set = true;
                         if (this.isFlood != isFlood)
