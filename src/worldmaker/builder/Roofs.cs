@@ -169,9 +169,9 @@ namespace com.drarezo.worldmaker.builder {
             indices.Add(outer.Count);
 
             // Edges from corner index+3 onward are fanned to the back ridge point.
-            for(int i = 0; i < vertices.Count - 3; ++i) {
+            for(int i = 0; i < outer.Count - 3; ++i) {
                 int j = (index + 3 + i) % outer.Count;
-                indices.Add((j + 1) % vertices.Count);
+                indices.Add((j + 1) % outer.Count);
                 indices.Add(j);
                 indices.Add(outer.Count + 1);
             }
