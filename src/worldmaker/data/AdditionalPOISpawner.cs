@@ -111,7 +111,7 @@ namespace com.drarezo.worldmaker.data
                 // When the root district has too few roads, another district is chosen by its
                 // highways.
                 DistrictFactory<District> df = floodFill.Districts[0].Highways.Count <= 100
-                    ? floodFill.Districts.AnyMaxBy(d => d.Highways).First()
+                    ? floodFill.Districts.AnyMaxBy(d => d.Highways.Count).First()
                     : floodFill.Districts[0];
                 SpawnPoi(df, rng, typeName, type);
                 Debug.Log("Floodfill root district " + df.DistrictBounds.name + " does not have poi of type: " + type +
