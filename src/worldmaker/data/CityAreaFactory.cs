@@ -360,6 +360,8 @@ namespace com.drarezo.worldmaker.data
         /// </summary>
         private T[] MoveArrayRows<T>(T[] arrayFrom, List<T> listTo, DistrictFactory<District> district, CityData cityData) where T:OsmShape
         {
+            if (arrayFrom == null)
+                return arrayFrom;
             List<T> newArrayFrom = arrayFrom.ToList();
             int moved = 0;
             for (int i = 0; i < newArrayFrom.Count; i++)
@@ -730,7 +732,7 @@ namespace com.drarezo.worldmaker.data
                 }
             }
 
-            if (countryPopularities.Count > 0 && countryIncidents.Count == 0 && !districtsData.areas.IsNullOrEmpty() && countryPopularities.ContainsKey(districtsData.areas[0].isoCode))
+            if (countryPopularities.Count > 0 && countryIncidents.Count == 0 && districtsData != null && !districtsData.areas.IsNullOrEmpty() && countryPopularities.ContainsKey(districtsData.areas[0].isoCode))
             {
                 countryIncidents.Add(new CountryIncidents() { isoCode = districtsData.areas[0].isoCode, incidents = countryPopularities[districtsData.areas[0].isoCode] });
             }
