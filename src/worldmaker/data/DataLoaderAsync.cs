@@ -104,9 +104,9 @@ namespace com.drarezo.worldmaker.data
                 DataDownloaderAsync mapDownloader = new DataDownloaderAsync(persistentDataPath);
                 List<DirectoryInfo> workshopMaps = ModsLoader.GetModsOfType(ModType.MAPS);
 
-                // The corner one tile past the grid. Note that X is offset by gridSpanH and Y by
-                // gridSpanW; with a 3 wide by 2 high grid at (100, 200) this gives (102, 203).
-                GeoTile bottomRightPlusTile = geoTiling.tileForXY(startX + gridSpanH, startY + gridSpanW, zoom);
+                // The corner one tile past the grid. Note that X is offset by gridSpanW and Y by
+                // gridSpanH; with a 3 wide by 2 high grid at (100, 200) this gives (103, 202).
+                GeoTile bottomRightPlusTile = geoTiling.tileForXY(startX + gridSpanW, startY + gridSpanH, zoom);
 
                 for (int j = 0; j < gridSpanH; j++)
                 for (int i = 0; i < gridSpanW; i++)
