@@ -454,14 +454,15 @@ namespace com.drarezo.worldmaker.data {
             if (levelData != null)
             {
                 // The first index picked is stored in the campaign data, and later calls reuse it.
-                // This keeps the daughter school on the same point across loads even if the
-                // candidate count changes.
+                // This keeps the daughter school on the same point across loads while the stored
+                // index still fits the candidate count.
                 if (!levelData.campaignData.daughterSchoolPoi.HasValue)
                 {
                     levelData.campaignData.daughterSchoolPoi = value;
                 }
 
-                specificPoi = this.POI.TypeToArrayMap[onPoi][levelData.campaignData.daughterSchoolPoi.Value];
+                int storedIndex = levelData.campaignData.daughterSchoolPoi.Value;
+                specificPoi = this.POI.TypeToArrayMap[onPoi][storedIndex >= 0 && storedIndex < this.POI.TypeToArrayMap[onPoi].Length ? storedIndex : value];
             }
             else
             {
