@@ -94,7 +94,7 @@ namespace com.drarezo.worldmaker.data
             }
             else
             {
-                if (district != null)
+                if (district != null && district == this.district)
                 {
                     this.district.ChangeBorderColor(this.district.selectedBoarderColor);
                     districtSelectedOnce = true;
