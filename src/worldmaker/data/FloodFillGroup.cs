@@ -28,9 +28,10 @@ namespace com.drarezo.worldmaker.data
 
         public void Init(List<DistrictFactory<District>> districts)
         {
-            // The first district must have roads, or Highways[0] throws here outside the try.
-            FloodFills.Add(new FloodFill(unionNodes[routes.IndexOf(districts[0].Highways[0])],
-                                         districts[0], unionNodes, routes));
+            // The first district seeds a fill only if it has roads; otherwise the loop seeds one.
+            if (!districts[0].Highways.IsNullOrEmpty())
+                FloodFills.Add(new FloodFill(unionNodes[routes.IndexOf(districts[0].Highways[0])],
+                                             districts[0], unionNodes, routes));
             for (int i = 1; i < districts.Count; i++)
             {
                 try
