@@ -443,8 +443,8 @@ namespace com.drarezo.worldmaker.data
                     {
                         // frac measures how far past the boundary the walk went; the point is
                         // interpolated between the previous and current vertex.
-                        var frac = (total - segmentLength)/segmentLength;
-                        yield return p * frac + lastPos.Value * (1.0f - frac);
+                        var frac = (total - segmentLength)/d;
+                        yield return lastPos.Value * frac + p * (1.0f - frac);
                         total -= segmentLength;
                     }
                 }
