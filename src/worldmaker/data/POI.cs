@@ -1123,9 +1123,9 @@ namespace com.drarezo.worldmaker.data
 					float minValueTmp = float.MaxValue;
 					for (int i = 0; i < count; ++i)
 					{
-						// Only entries whose GetMarkFull() is true and whose address is non-empty
+						// Only entries whose GetMarkFull() is false and whose address is non-empty
 						// are candidates here.
-						if (quadTreeTmp.IObjecMapList[i].GetMarkFull() == true)
+						if (quadTreeTmp.IObjecMapList[i].GetMarkFull() == false)
 						{
 							distanceSquared = (point - quadTreeTmp.IObjecMapList[i].GetPoint());
 							float distanceSquaredFloat = Vector3.SqrMagnitude(distanceSquared);
