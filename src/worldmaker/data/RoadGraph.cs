@@ -205,7 +205,7 @@ namespace com.drarezo.worldmaker.data {
 
 			foreach (var pointNode in graphNodes)
 			{
-				// The implicit cast to Vector2 keeps x and y.
+				// GetPosition gives the ground plane, x and z, as the quad tree stores nodes.
 				Vector2 pos = pointNode.GetPosition();
 				if (minX > pos.x)
 				{
@@ -268,9 +268,8 @@ namespace com.drarezo.worldmaker.data {
 					minNode = node;
 				}
 
-				// With no constraint, every node is accepted in turn, so the last non-null node
-				// wins rather than the nearest.
-				if (constraint == null || (dist < minConstDist && dist < maxDistSqr && constraint.Suitable(node))) {
+				// With no constraint, any node is suitable, so the nearest non-null node wins.
+				if (dist < minConstDist && dist < maxDistSqr && (constraint == null || constraint.Suitable(node))) {
 					minConstDist = dist;
 					minConstNode = node;
 				}
