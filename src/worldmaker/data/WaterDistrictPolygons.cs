@@ -168,11 +168,12 @@ namespace com.drarezo.worldmaker.data
             EPPZ.Geometry.Model.Polygon offsetedPolygon = Water.OffsetPolygon(
                 Config.instance.devConfig.game.waterConfig.waterGeometry.coastPointsOffset);
 
-            WaterCoastPoints = offsetedPolygon.points.ToVector3ArrayXZ(0f).ToList();
-            foreach (EPPZ.Geometry.Model.Polygon p in offsetedPolygon.Polygons)
-            {
-                WaterCoastPoints.AddRange(p.points.ToVector3ArrayXZ(0f));
-            }
+            WaterCoastPoints = offsetedPolygon != null ? offsetedPolygon.points.ToVector3ArrayXZ(0f).ToList() : new List<Vector3>();
+            if (offsetedPolygon != null)
+                foreach (EPPZ.Geometry.Model.Polygon p in offsetedPolygon.Polygons)
+                {
+                    WaterCoastPoints.AddRange(p.points.ToVector3ArrayXZ(0f));
+                }
 
             ReinforcementPoints = new List<Vector3>();
             // Iterates backwards so RemoveAt does not shift the indices still to be visited.
@@ -338,7 +339,7 @@ namespace com.drarezo.worldmaker.data
             {
                 EPPZ.Geometry.Model.Polygon offsetedPolygon = Water.OffsetPolygon(
                     Config.instance.devConfig.game.waterConfig.waterGeometry.coastPointsOffset);
-                p = offsetedPolygon.points[0];
+                p = offsetedPolygon != null ? offsetedPolygon.points[0] : Water.points[0];
             }
 
             return posMapper.ToWorldSpace(p);
