@@ -98,11 +98,13 @@ namespace com.drarezo.worldmaker.data
         /// </summary>
         public IEnumerator GetClosestPoiOfType(PoiType type, Vector3 point, CoroutineResponse<Vector3?> result, SearchType searchType = SearchType.BY_ROADS_AND_DISTANCE, List<Incident> incidents = null)
         {
-            // This branch sets null but does not return. For PORT or WATER_COAST with no entries
-            // the loops below run zero times, so the result stays null.
+            // This branch sets null and ends the coroutine after its single yield, so the loops
+            // below only run when data of the type exists.
             if (!HasPoiOfType(type))
             {
                 result.responseObject = null;
+                yield return null;
+                yield break;
             }
 
             float distanceMin = float.MaxValue;
