@@ -174,8 +174,8 @@ namespace com.drarezo.worldmaker.data.traffic
 
                 foreach (var node in nodes)
                 {
-                    // The effector returns false for a node still held back by its parent; that
-                    // node counts as handled.
+                    // The effector returns false for a node still held back by its parent or still
+                    // being worked on; that node counts as handled.
                     if (effectorFunc(node, value))
                         continue;
                     else
@@ -192,7 +192,7 @@ namespace com.drarezo.worldmaker.data.traffic
 
         /// <summary>
         /// condition1 means the parent allows work on this node, and condition2 that the node
-        /// itself still needs it. It returns false only when the parent blocks.
+        /// itself still needs it. It returns true only when the parent allows and the node needs no more work.
         /// </summary>
         private bool AffectCongestion(JamNode node, float value, bool condition1, bool condition2, Action<JamNode, float> effectorAction)
         {
@@ -201,6 +201,7 @@ namespace com.drarezo.worldmaker.data.traffic
                 if (condition2)
                 {
                     effectorAction(node, value);
+                    return false;
                 }
 
                 return true;
