@@ -92,7 +92,8 @@ namespace com.drarezo.worldmaker.data.traffic
                         if (nodes.InBounds(cell.x, cell.y) && nodes.InBounds(otherCell.x, otherCell.y)) {
                             if (connection.roadClass < (int)RoadPriority.BackBone) {
                                 nodes[otherCell.x, otherCell.y].backboneRoads.Add(connection);
-                                cellBoundaryHighway.Add(connection);
+                                if (!cellBoundaryHighway.Contains(connection))
+                                    cellBoundaryHighway.Add(connection);
                             }
                             connection.cellBoundary = true;
                             // Each crossing appends the road to the start cell's list again, so a
@@ -424,10 +425,10 @@ namespace com.drarezo.worldmaker.data.traffic
             }
             // Interpolate values
             float delta = CAR_TO_CAR_DIST[index + 1] - CAR_TO_CAR_DIST[index];
-            float valueA = TRANSMISSION_COEFF[index] * (carSpace - CAR_TO_CAR_DIST[index]) / delta;
-            float valueB = TRANSMISSION_COEFF[index + 1] * (CAR_TO_CAR_DIST[index + 1] - (carSpace)) / delta;
-            // Weights run backwards: space at the lower bound returns the upper coefficient and
-            // space at the upper bound returns the lower one.
+            float valueA = TRANSMISSION_COEFF[index + 1] * (carSpace - CAR_TO_CAR_DIST[index]) / delta;
+            float valueB = TRANSMISSION_COEFF[index] * (CAR_TO_CAR_DIST[index + 1] - (carSpace)) / delta;
+            // Space at the lower bound returns the lower coefficient and space at the upper
+            // bound returns the upper one.
             return  valueA + valueB;
         }
 
@@ -586,12 +587,13 @@ namespace com.drarezo.worldmaker.data.traffic
 
             int numCells = TrafficConnection.congestion.Count;
 
-            // On a count change old objects are destroyed, but the list is not cleared, so new
-            // segments are appended after the old entries.
+            // On a count change old objects are destroyed and the list is cleared before new
+            // segments are appended.
             if (segments.Count != numCells) {
                 foreach (var seg in segments) {
                     UnityEngine.Object.Destroy(seg.gameObject);
                 }
+                segments.Clear();
                 for (int i = 0; i < numCells; ++i) {
                     segments.Add(SpawnSegment(i, numCells));
                 }
