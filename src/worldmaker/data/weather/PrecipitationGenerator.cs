@@ -49,7 +49,7 @@ namespace com.drarezo.worldmaker.data.weather
 		
 		private void FitChartToPrecipitation(float[] prec, float totalPrec)
 		{
-			float currentSum = prec.Sum();
+			float currentSum = prec.Where(p => p > 0).Sum();
 			// The excess is spread evenly over the positive entries. If every entry is 0 or below,
 			// this divides by zero.
 			float differencePerValue = (currentSum - totalPrec) / prec.Where(p => p > 0).Count();
