@@ -1356,6 +1356,11 @@ namespace com.drarezo.operator112.units
                 seek = new SeekPathTask(squad.unit.GetComponent<Pathfinding.Seeker>(), AttachedToNode, target, 0, false, false, null);
             }
             yield return seek.Execute();
+            // A failed search leaves no result outside management, and no path is given.
+            if (seek.Result == null)
+            {
+                yield break;
+            }
             // The path may come back in up to three segments. Later segments are appended only
             // when present and non-empty, and a non-empty third is used only if the second exists.
             if (seek.Result2 != null && !seek.Result2.vectorPath.IsNullOrEmpty())
