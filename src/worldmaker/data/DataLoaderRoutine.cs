@@ -43,9 +43,9 @@ namespace com.drarezo.worldmaker.data
             // so such a tile leaves the wait loop below spinning forever.
             int coroutinesCount = 0;
 
-            // Same corner calculation as in DataLoaderAsync, with X offset by gridSpanH and Y by
-            // gridSpanW.
-            GeoTile bottomRightPlusTile = geoTiling.tileForXY(startX + gridSpanH, startY + gridSpanW, zoom);
+            // Same corner calculation as in DataLoaderAsync, with X offset by gridSpanW and Y by
+            // gridSpanH.
+            GeoTile bottomRightPlusTile = geoTiling.tileForXY(startX + gridSpanW, startY + gridSpanH, zoom);
 
             for (int j = 0; j < gridSpanH; j++)
             for (int i = 0; i < gridSpanW; i++)
