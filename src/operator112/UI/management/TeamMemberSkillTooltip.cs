@@ -23,8 +23,8 @@ namespace com.drarezo.operator112.UI.management
 
         public static void SetTooltipDescription(TeamMember tm, TooltipTrigger tooltipTrigger, Func<TeamMember, OnsiteItemType, float> workReductionFunc, bool baseEfficient = true)
         {
-            // Dogs and defuse robots get all efficiency rows, including zeros, and no driving row
-            // or section header.
+            // Dogs and defuse robots get only the efficiency rows above zero, and no driving row or
+            // section header; people get all seven rows.
             bool isNotForHuman = tm is Dog || tm is DefuseRobot;
             List<Skill> skillsForTm = CreateSkillsList(tm, workReductionFunc, baseEfficient, !isNotForHuman, !isNotForHuman);
             tooltipTrigger.skills = skillsForTm;
