@@ -12,9 +12,9 @@ namespace com.drarezo.utilities.achievements
     [Serializable]
     public class AchievementID
     {
-        public readonly string id;
-        public readonly string name;
-        public readonly int maxValue;
+        public string id;
+        public string name;
+        public int maxValue;
 
         public AchievementID() : this(string.Empty, string.Empty, string.Empty, string.Empty, 0)
         {
