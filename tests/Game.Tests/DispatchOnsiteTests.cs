@@ -59,7 +59,7 @@ namespace Game.Tests
             return log;
         }
 
-        // Job 13: the player selects a police unit on the map and sends it to a theft: it drives
+        // The player selects a police unit on the map and sends it to a theft: it drives
         // the roads there and solves it; once the districts have dispatchers, they send units to a
         // new incident on their own.
         [Fact]
@@ -78,7 +78,7 @@ namespace Game.Tests
             Assert.Contains(GameManager.instance.unitList, u => u.ControlledByDispatcher);
         }
 
-        // Job 14: a medical unit at a collapse treats the unstable injured, does the scene's work
+        // A medical unit at a collapse treats the unstable injured, does the scene's work
         // and takes the injured to hospital: the scene is solved and the unit is back on duty. The
         // hospital's units show their tags fanned out, and the one pointed at (not the first of
         // them) is the one that goes.

@@ -8,7 +8,7 @@ namespace Game.Tests
     [Collection("Host")]
     public class DispatchersReinforcementsTests
     {
-        // Job 13: in a free game at the senior stage the player hires a dispatcher in management
+        // In a free game at the senior stage the player hires a dispatcher in management
         // (a district row's photo, then the shop's first dispatcher); in the duty he sends his
         // district's units to a theft that the player leaves alone, and they solve it.
         [Fact]
@@ -28,7 +28,7 @@ namespace Game.Tests
             Assert.Contains(GameManager.instance.unitList, u => u.ControlledByDispatcher);
         }
 
-        // Job 13: the reinforcements tab is locked in a first campaign duty (its list can't be
+        // The reinforcements tab is locked in a first campaign duty (its list can't be
         // opened); once progress unlocks it, the player opens it, picks a reinforcement and clicks
         // the incident: the squad is bought and drives there.
         [Fact]

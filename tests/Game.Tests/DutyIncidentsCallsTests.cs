@@ -52,7 +52,7 @@ namespace Game.Tests
         // The duty's caches (the calls' missing voices) are left as the next level's load clears them.
         public void Dispose() => com.drarezo.utilities.SceneLoader.SceneLoader.ODCleanStatic1All();
 
-        // Job 11: the district generator spawns incidents of the shipped types, each a scene on
+        // The district generator spawns incidents of the shipped types, each a scene on
         // the map counting down its time to react; the opened list shows them, and a scene left
         // alone expires, leaving the list with its statistics. The new incident button shows only
         // while an incident waits to be opened, and opens it.
@@ -74,7 +74,7 @@ namespace Game.Tests
             Assert.NotNull(game.incidentInfo.scene);
         }
 
-        // Job 12: a ringing call is picked up, the caller's address answered, which sets the
+        // A ringing call is picked up, the caller's address answered, which sets the
         // location: the call's incident is on the map, and its report's rating goes to the
         // rating service. The README's example: the first call rings about 96 s into a duty of
         // the default length; before it, there is no call button to click. With the map's extra

@@ -27,7 +27,7 @@ namespace Game.Tests
         // The duty's caches (the weather's missing sounds) are left as the next level's load clears them.
         public void Dispose() => com.drarezo.utilities.SceneLoader.SceneLoader.ODCleanStatic1All();
 
-        // Job 15: a free game at the senior stage (area fires unlocked) in a warm city: house fires
+        // A free game at the senior stage (area fires unlocked) in a warm city: house fires
         // left alone spread to the area (three, as one on the map's edge, off the fire grid, or in a
         // cell with little fuel starts none; no random incidents or calls); the player sends a fire
         // truck to it, which puts cells out; the weather moves on by the forecast's hours; a tree on
@@ -95,7 +95,7 @@ namespace Game.Tests
             }
         }
 
-        // Issue 40: the area fire's heat reaching a street cell that has nothing to burn (the fire
+        // The area fire's heat reaching a street cell that has nothing to burn (the fire
         // grid spawns its burning cars there) puts a burning car on the map; a fire truck sent to
         // it puts it out and clears the wreck. Three house fires, as one in a cell with little fuel
         // starts no area fire and one alone may not spread; the truck is sent to the car now and

@@ -1,5 +1,3 @@
-// Runs worldmaker code (worldmaker/builder/Roofs.cs, utilities/math/Math2d.cs, worldmaker/data/WaterArea.cs with
-// CityDataManager.cs), still in the not-compiling list: once they compile, define ENABLE_GEOMETRY_TESTS or drop this #if.
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;

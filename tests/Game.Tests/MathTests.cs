@@ -1,5 +1,3 @@
-// Needs utilities/geo/MapperImplementations.cs and worldmaker/data/weather/WeatherForecastGenerator.cs, which wait on
-// webservices/DistrictsData.cs and the weather types: once they leave the not-compiling list, define ENABLE_MATH_TESTS or drop this #if.
 using System;
 using com.drarezo.utilities.geo;
 using com.drarezo.worldmaker.data.weather;

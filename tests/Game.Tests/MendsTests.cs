@@ -1,5 +1,3 @@
-// Needs errorhandler/ErrorHandler.cs (and so the whole game assembly) to compile: once it does,
-// define ENABLE_MENDS_TESTS or drop this #if.
 using System.Collections.Generic;
 using System.Reflection;
 using com.drarezo.errorhandler;

@@ -1,5 +1,3 @@
-// Enabled once src/utilities/SceneLoader/Assembly-CSharp.cs, storyModules/*Specification.cs, StoryModule.cs and
-// webservices/DistrictsData.cs leave the not-compiling list: define ENABLE_SERIALIZER_TESTS or drop this #if.
 using System;
 using System.Collections.Generic;
 using System.IO;

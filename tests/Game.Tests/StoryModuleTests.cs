@@ -1,5 +1,3 @@
-// Needs storyModules/StoryModule.cs, LevelData.cs and LevelDataHelper.cs (and so most of the game
-// assembly) to compile: once they do, define ENABLE_STORY_TESTS or drop this #if.
 using System;
 using System.Collections.Generic;
 using System.IO;
