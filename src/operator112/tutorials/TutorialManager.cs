@@ -726,7 +726,7 @@ namespace com.drarezo.operator112.tutorials
             }
 
             //check if initial circle is not visible
-            //NOTE: this is the bugfix for #9776 -> dot state not updated and no mouse
+            //NOTE: this is the bugfix for the dot state not updated and no mouse
             else if (followObj != null){
 
                 // canvasRect is reset to null in ManagementStarted, which forces a fresh lookup of
