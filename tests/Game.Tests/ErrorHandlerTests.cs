@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     [Collection("Host")]
-    public class MendsTests
+    public class ErrorHandlerTests
     {
         // ErrorHandler takes log lines through HandleLogThreaded into its ring buffer, and its
         // Update moves them into the log that the error report sends.
@@ -20,12 +20,12 @@ namespace Game.Tests
             handler.UiCanvas = new GameObject("ErrorReportCanvas");
             Host.Frame();
 
-            Debug.LogWarning("mends: disk almost full");
+            Debug.LogWarning("disk almost full");
             Host.Frame();
 
             var logs = (List<LogEntry>)typeof(ErrorHandler)
                 .GetField("Logs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(handler);
-            Assert.Contains(logs, e => e.condition == "mends: disk almost full" && e.type == LogType.Warning);
+            Assert.Contains(logs, e => e.condition == "disk almost full" && e.type == LogType.Warning);
         }
     }
 }
