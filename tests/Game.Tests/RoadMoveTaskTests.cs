@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     [Collection("Host")]
-    public class SignatureMendsTests
+    public class RoadMoveTaskTests
     {
         class RoadMover : MonoBehaviour, IRoadMover, IHasTaskExecuter
         {
