@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class BuildTests
+    public class UnionFindTests
     {
         // The game's own disjoint sets (used to join districts) keep the summed weight at the root.
         [Fact]
