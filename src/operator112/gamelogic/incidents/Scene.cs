@@ -26,7 +26,6 @@ using LocalizationEditor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
 namespace com.drarezo.operator112.gamelogic.incidents
@@ -83,7 +82,7 @@ public class Scene : Updatable, IDispatcherReport
 				{
 					flag = true;
 				}
-				if ((Object)backGround == (Object)responseSceneTypeIcons.backGround && (Object)backGroundInGame == (Object)responseSceneTypeIcons.backGroundInGame && backgroundType == responseSceneTypeIcons.backgroundType && flag)
+				if (backGround == responseSceneTypeIcons.backGround && backGroundInGame == responseSceneTypeIcons.backGroundInGame && backgroundType == responseSceneTypeIcons.backgroundType && flag)
 				{
 					return true;
 				}
@@ -297,13 +296,13 @@ public class Scene : Updatable, IDispatcherReport
 	{
 		get
 		{
-			if ((Object)this != (Object)null && (Object)incident != (Object)null && incident.incidentInstance != null)
+			if (this != null && incident != null && incident.incidentInstance != null)
 			{
 				return incident.incidentInstance;
 			}
 			// Returns null when the incident or its instance is missing, and callers must handle
 			// that.
-			Debug.Log((object)"sptoed case incydent spoted near unit?");
+			Debug.Log("sptoed case incydent spoted near unit?");
 			return null;
 		}
 	}
@@ -347,12 +346,12 @@ public class Scene : Updatable, IDispatcherReport
 		// so a scene is never listed twice.
 		set
 		{
-			if ((Object)myDistrict != (Object)null)
+			if (myDistrict != null)
 			{
 				myDistrict.UnregisterScene(this);
 			}
 			myDistrict = value;
-			if ((Object)myDistrict != (Object)null)
+			if (myDistrict != null)
 			{
 				myDistrict.RegisterScene(this);
 			}
@@ -446,7 +445,7 @@ public class Scene : Updatable, IDispatcherReport
 		// scene later.
 		if (Config.instance.devConfig.bigFire.burnIncidents)
 		{
-			Vector2Int cell = GameManager.instance.GridsParent.FireGrid.FireGridCell(((Component)this).transform.position);
+			Vector2Int cell = GameManager.instance.GridsParent.FireGrid.FireGridCell(this.transform.position);
 			fireGridCell = cell;
 			if (!Config.instance.devConfig.optimizationConfig.hideDebugAnoyingLogs)
 			{
@@ -458,7 +457,7 @@ public class Scene : Updatable, IDispatcherReport
 		Onsite = onsite;
 		if (scene.onMove)
 		{
-			sceneMovement = ((Component)this).gameObject.AddComponent<SceneMovement>();
+			sceneMovement = this.gameObject.AddComponent<SceneMovement>();
 			bool avoidPolice;
 			// avoidPolice is treated as a probability. At or below 0 it is never set, at 1 or
 			// above it is always set, and otherwise it is rolled once here.
@@ -498,7 +497,7 @@ public class Scene : Updatable, IDispatcherReport
 		}
 		if (Config.instance.devConfig.incidents.showIncidentTooltip)
 		{
-			tag.tooltipTrigger = ((Component)tag).gameObject.AddComponent<TooltipTrigger>();
+			tag.tooltipTrigger = tag.gameObject.AddComponent<TooltipTrigger>();
 		}
 		if (IncidentScene.roadBlock > 0f && IncidentScene.Location != null && IncidentScene.Location.road != null)
 		{
@@ -513,12 +512,12 @@ public class Scene : Updatable, IDispatcherReport
 			{
 				Debug.LogWarningFormat("Incident {0} attempts to apply roadblock but was not spawned on road (poi: {1})", new object[2]
 				{
-					((Object)incident).name,
+					incident.name,
 					IncidentScene.Location.poiType
 				});
 			}
 		}
-		if ((double)scene.searchArea > 0.0)
+		if (scene.searchArea > 0.0)
 		{
 			search = new Search(this);
 		}
@@ -538,9 +537,9 @@ public class Scene : Updatable, IDispatcherReport
 	public override void OnEnable()
 	{
 		base.OnEnable();
-		colliders = ((Component)this).GetComponentsInChildren<Collider>();
-		sprites = ((Component)this).GetComponentsInChildren<SpriteRenderer>();
-		SceneAnimator = ((Component)this).GetComponent<Animator>();
+		colliders = this.GetComponentsInChildren<Collider>();
+		sprites = this.GetComponentsInChildren<SpriteRenderer>();
+		SceneAnimator = this.GetComponent<Animator>();
 	}
 
 	public void CustomStart()
@@ -553,7 +552,7 @@ public class Scene : Updatable, IDispatcherReport
 			description = LEManager.Get($"incident.{id}.description");
 		}
 		sceneType = IncidentScene.SceneType;
-		if ((Object)tag.tooltipTrigger != (Object)null)
+		if (tag.tooltipTrigger != null)
 		{
 			tag.tooltipTrigger.SetTooltipName(ShowedTitle.ToUpper());
 			tag.tooltipTrigger.blockMouseInput = true;
@@ -579,9 +578,9 @@ public class Scene : Updatable, IDispatcherReport
 		{
 			if (IncidentScene.isActive && !Activated)
 			{
-				for (int i = 0; i < ((Component)this).transform.childCount; i++)
+				for (int i = 0; i < this.transform.childCount; i++)
 				{
-					((Component)((Component)this).transform.GetChild(i)).gameObject.SetActive(true);
+					this.transform.GetChild(i).gameObject.SetActive(true);
 				}
 				Activated = true;
 			}
@@ -655,7 +654,7 @@ public class Scene : Updatable, IDispatcherReport
 
 	private void ValidateMyDistrictVariable()
 	{
-		if (validateMyDistrictVariable && (Object)MyDistrict != (Object)IncidentScene.Location.district)
+		if (validateMyDistrictVariable && MyDistrict != IncidentScene.Location.district)
 		{
 			MyDistrict = IncidentScene.Location.district;
 		}
@@ -691,17 +690,17 @@ public class Scene : Updatable, IDispatcherReport
 		MonoBehaviourSingleton<PathLineHolder>.instance.ChangeAllPathColor(isSelected: false);
 		foreach (Unit item in unitsOnWay)
 		{
-			MonoBehaviourSingleton<PathLineHolder>.instance.ChangePathColor(((Component)item).transform, isSelected: true);
+			MonoBehaviourSingleton<PathLineHolder>.instance.ChangePathColor(item.transform, isSelected: true);
 		}
 	}
 
 	public void SceneEndStart(IncidentScene.SolveType solveType, bool immediate)
 	{
-		if ((Object)Onsite != (Object)null && Onsite.sceneMarker.eventZone != null && Onsite.zombieSpawnerTaskEventZone != null)
+		if (Onsite != null && Onsite.sceneMarker.eventZone != null && Onsite.zombieSpawnerTaskEventZone != null)
 		{
 			Onsite.zombieSpawnerTaskEventZone.SceneEnd();
 		}
-		if ((Object)this != (Object)null)
+		if (this != null)
 		{
 			IEnumerator enumerator = SceneEnd(solveType, immediate);
 			// In immediate mode the whole coroutine, including any nested search resolution, is
@@ -715,16 +714,16 @@ public class Scene : Updatable, IDispatcherReport
 			}
 			else
 			{
-				((MonoBehaviour)this).StartCoroutine(enumerator);
+				this.StartCoroutine(enumerator);
 			}
 		}
 		else
 		{
-			if ((Object)GameManager.instance != (Object)null && !GameManager.instance.EndDutyFromCode)
+			if (GameManager.instance != null && !GameManager.instance.EndDutyFromCode)
 			{
-				Debug.LogError((object)"SceneEndStart this is null");
+				Debug.LogError("SceneEndStart this is null");
 			}
-			Debug.LogWarning((object)"SceneEndStart this is null");
+			Debug.LogWarning("SceneEndStart this is null");
 		}
 	}
 
@@ -777,7 +776,7 @@ public class Scene : Updatable, IDispatcherReport
 					{
 						if (!Config.instance.devConfig.optimizationConfig.hideDebugAnoyingLogs)
 						{
-							Debug.Log((object)"TRYING TO START AREA FIRE");
+							Debug.Log("TRYING TO START AREA FIRE");
 						}
 						Onsite.StartAreaFire();
 						// At most one area fire starts per scene end, so the loop stops once one
@@ -789,7 +788,7 @@ public class Scene : Updatable, IDispatcherReport
 				{
 					// Only injured people whose hp was still changing are killed when the scene is
 					// ignored or left in progress.
-					if (onsiteItemObject is InjuredObject injuredObject && Mathf.Abs(injuredObject.injured.hpchange) > 0f && (Object)injuredObject.onsiteInjured != (Object)null)
+					if (onsiteItemObject is InjuredObject injuredObject && Mathf.Abs(injuredObject.injured.hpchange) > 0f && injuredObject.onsiteInjured != null)
 					{
 						injuredObject.onsiteInjured.Die();
 					}
@@ -806,7 +805,7 @@ public class Scene : Updatable, IDispatcherReport
 		}
 		// The result must be stored before GetOpinionEffectForScene, which switches on it.
 		SceneResolveResult = solveType;
-		if ((Object)this != (Object)null)
+		if (this != null)
 		{
 			incident.SceneFinished(this, solveType);
 		}
@@ -837,22 +836,22 @@ public class Scene : Updatable, IDispatcherReport
 		}
 		GameManager.instance.InGameUI.newIncidentsButtonsPanel.RemoveScene(this);
 		IncidentScene.MailsTrigger(Onsite);
-		if ((Object)myDistrict != (Object)null)
+		if (myDistrict != null)
 		{
 			myDistrict.UnregisterScene(this);
 		}
 		else
 		{
-			if ((Object)IncidentScene.Location.district != (Object)null)
+			if (IncidentScene.Location.district != null)
 			{
 				IncidentScene.Location.district.UnregisterScene(this);
 			}
 		}
-		if ((Object)sceneMovement != (Object)null)
+		if (sceneMovement != null)
 		{
 			sceneMovement.GetTaskExecuter().AbortAllTasks();
 			sceneMovement.InvokeSceneEndEvent();
-			((Behaviour)sceneMovement).enabled = false;
+			sceneMovement.enabled = false;
 		}
 		if (GameManager.instance.incidentInfo.SceneLogic == IncidentScene && !GameManager.instance.incidentInfo.CallWindow.callActive)
 		{
@@ -891,22 +890,22 @@ public class Scene : Updatable, IDispatcherReport
 	{
 		// The points label is shown only when the text and the colors exist. Otherwise an error is
 		// logged.
-		if ((Object)PointsText != (Object)null && (Object)((Component)PointsText).gameObject != (Object)null && ((TMP_Text)PointsText).text != null && (Object)Colors != (Object)null && (Object)this != (Object)null)
+		if (PointsText != null && PointsText.gameObject != null && PointsText.text != null && Colors != null && this != null)
 		{
-			((Component)PointsText).gameObject.SetActive(true);
-			((TMP_Text)PointsText).text = ((!(points > 0f)) ? string.Empty : "+") + $"{points:0.#}";
-			((Graphic)PointsText).color = ((!(points >= 0f)) ? Colors.pointsNegativeColor : Colors.pointsPositiveColor);
+			PointsText.gameObject.SetActive(true);
+			PointsText.text = ((!(points > 0f)) ? string.Empty : "+") + $"{points:0.#}";
+			PointsText.color = ((!(points >= 0f)) ? Colors.pointsNegativeColor : Colors.pointsPositiveColor);
 		}
 		else
 		{
-			Debug.LogError((object)"PointsText is null");
+			Debug.LogError("PointsText is null");
 		}
 	}
 
 	public void FinishScene()
 	{
 		incident.SceneRemove(this, SceneResolveResult);
-		PrefabsDatabase.Despawn(((Component)this).gameObject);
+		PrefabsDatabase.Despawn(this.gameObject);
 		FunctionForEventZone();
 	}
 
@@ -921,16 +920,16 @@ public class Scene : Updatable, IDispatcherReport
 		int num = 0;
 		foreach (Scene sceneDef in eventZone.listSceneDefBarque)
 		{
-			if ((Object)sceneDef != (Object)null && (Object)sceneDef != (Object)this && !sceneDef.Ended)
+			if (sceneDef != null && sceneDef != this && !sceneDef.Ended)
 			{
 				num++;
 			}
 		}
-		Debug.Log((object)("countNotFinish=" + num));
+		Debug.Log("countNotFinish=" + num);
 		if (num == 0)
 		{
 			eventZone.main.IncidentScene.AddAarFormat("incident.c_op_last_defend.aar.success");
-			if ((Object)eventZone.main != (Object)null && (Object)eventZone.main.Onsite != (Object)null && eventZone.main.Onsite.IncidentScene != null)
+			if (eventZone.main != null && eventZone.main.Onsite != null && eventZone.main.Onsite.IncidentScene != null)
 			{
 				eventZone.main.Onsite.IncidentScene.Solve();
 			}
@@ -1002,7 +1001,7 @@ public class Scene : Updatable, IDispatcherReport
 			}
 			else
 			{
-				Debug.LogError((object)"level data is null");
+				Debug.LogError("level data is null");
 			}
 		}
 		return num;
@@ -1014,7 +1013,7 @@ public class Scene : Updatable, IDispatcherReport
 		SpriteRenderer[] array = sprites;
 		foreach (SpriteRenderer sprite in array)
 		{
-			((Renderer)sprite).enabled = showSprites;
+			sprite.enabled = showSprites;
 		}
 		Collider[] array2 = colliders;
 		foreach (Collider sceneCollider in array2)
@@ -1116,7 +1115,7 @@ public class Scene : Updatable, IDispatcherReport
 
 	public void UpdateSceneIcon()
 	{
-		if ((Object)tag != (Object)null)
+		if (tag != null)
 		{
 			tag.UpdateTag(this);
 		}
@@ -1154,8 +1153,8 @@ public class Scene : Updatable, IDispatcherReport
 		{
 			if (!Config.instance.devConfig.optimizationConfig.hideDebugAnoyingLogs)
 			{
-				Debug.Log((object)("AREA FIRE STARTED from " + IncidentScene.Name));
-				Debug.Log((object)("Id AREA FIRE STARTED from " + IncidentScene.id));
+				Debug.Log("AREA FIRE STARTED from " + IncidentScene.Name);
+				Debug.Log("Id AREA FIRE STARTED from " + IncidentScene.id);
 			}
 			IncidentScene.AddAarFormat("aar_big_fire_spread");
 			MonoBehaviourSingleton<CoroutineRunner>.instance.StartCoroutine(GameManager.instance.GridsParent.FireGrid.AddFire(fireGridCell.x, fireGridCell.y, 10f, forceBurn: false));
@@ -1233,17 +1232,17 @@ public class Scene : Updatable, IDispatcherReport
 				}
 				result.backGround = MonoBehaviourSingleton<ScriptableObjectLibrary>.instance.sceneTypeIcons.GetOverideIconBackGround(IncidentScene.iconMap);
 				result.backGroundInGame = MonoBehaviourSingleton<ScriptableObjectLibrary>.instance.sceneTypeIcons.GetOverideIconBackGroundInGame(IncidentScene.iconMap);
-				if ((Object)result.backGround == (Object)null)
+				if (result.backGround == null)
 				{
 					result.backGround = MonoBehaviourSingleton<ScriptableObjectLibrary>.instance.sceneTypeIcons.GetBackgroundByTpe(sceneType, backgroundType, IncidentScene.sceneHints.hasZombie);
 				}
-				if ((Object)result.backGroundInGame == (Object)null)
+				if (result.backGroundInGame == null)
 				{
 					result.backGroundInGame = MonoBehaviourSingleton<ScriptableObjectLibrary>.instance.sceneTypeIcons.GetBackgroundInGameByTpe(sceneType, backgroundType, IncidentScene.sceneHints.hasZombie);
 				}
 				return result;
 			}
-			Debug.LogWarning((object)("IncidentScene.iconMap=" + IncidentScene.iconMap + "Exists but not have icons"));
+			Debug.LogWarning("IncidentScene.iconMap=" + IncidentScene.iconMap + "Exists but not have icons");
 		}
 		if (sceneType == SceneType.BIGFIRE)
 		{
@@ -1336,7 +1335,7 @@ public class Scene : Updatable, IDispatcherReport
 
 	public void UpdateSceneTooltip()
 	{
-		if ((Object)tag.tooltipTrigger != (Object)null)
+		if (tag.tooltipTrigger != null)
 		{
 			tag.tooltipTrigger.SetTooltipName(ShowedTitle.ToUpper());
 			tag.tooltipTrigger.blockMouseInput = true;
@@ -1345,7 +1344,7 @@ public class Scene : Updatable, IDispatcherReport
 
 	public void UpdateSceneName()
 	{
-		if (!((Object)incident == (Object)null) && !((Object)GameManager.instance == (Object)null))
+		if (!(incident == null) && !(GameManager.instance == null))
 		{
 			GameManager.instance.InGameUI.incidentsList.UpdateIncidentName(incident);
 		}
@@ -1353,11 +1352,11 @@ public class Scene : Updatable, IDispatcherReport
 
 	public string GetIncidentId()
 	{
-		if ((Object)this != (Object)null && IncidentInstance != null && IncidentInstance.Type != null)
+		if (this != null && IncidentInstance != null && IncidentInstance.Type != null)
 		{
 			return IncidentInstance.Type.id;
 		}
-		Debug.Log((object)"this.IncidentInstance.Type.id ther is error?");
+		Debug.Log("this.IncidentInstance.Type.id ther is error?");
 		return string.Empty;
 	}
 
@@ -1366,7 +1365,7 @@ public class Scene : Updatable, IDispatcherReport
 		if (navConnection != null)
 		{
 			District districtForRoad = GameManager.instance.CityArea.GetDistrictForRoad(navConnection);
-			if ((Object)districtForRoad != (Object)null)
+			if (districtForRoad != null)
 			{
 				// Once a road-based district is chosen, the per-update resync to the location
 				// district stops for good.
@@ -1379,7 +1378,7 @@ public class Scene : Updatable, IDispatcherReport
 	public void SetRelatatToSceneScenarioEvent(EventZone _eventZone)
 	{
 		eventZone = _eventZone;
-		if ((Object)Onsite != (Object)null)
+		if (Onsite != null)
 		{
 			Onsite.UpdateCheckHordeEventZone();
 		}
@@ -1392,13 +1391,13 @@ public class Scene : Updatable, IDispatcherReport
 
 	public void IgnoresceneFromEvent()
 	{
-		if (eventZone != null && (Object)eventZone.main != (Object)null)
+		if (eventZone != null && eventZone.main != null)
 		{
 			eventZone.main.SceneEndStart(IncidentScene.SolveType.IGNORED, immediate: false);
 			for (int i = 0; i < eventZone.listSceneDefBarque.Count; i++)
 			{
 				Scene scene = eventZone.listSceneDefBarque[i];
-				if ((Object)scene != (Object)null)
+				if (scene != null)
 				{
 					// Every zone scene becomes ignorable and solvable from onsite item updates
 					// once the main scene is ignored.
@@ -1408,13 +1407,13 @@ public class Scene : Updatable, IDispatcherReport
 				}
 				else
 				{
-					Debug.LogError((object)"scene is null this problem??");
+					Debug.LogError("scene is null this problem??");
 				}
 			}
 		}
 		else
 		{
-			Debug.LogWarning((object)"IgnoresceneFromEvent you try ignore scene witch is null");
+			Debug.LogWarning("IgnoresceneFromEvent you try ignore scene witch is null");
 		}
 	}
 
@@ -1423,21 +1422,21 @@ public class Scene : Updatable, IDispatcherReport
 		// Any running tag move is stopped first so that two moves never fight over tagScaler.
 		if (tagMoveCoroutine != null)
 		{
-			((MonoBehaviour)this).StopCoroutine(tagMoveCoroutine);
+			this.StopCoroutine(tagMoveCoroutine);
 		}
 		arrowPin.SetActive(false);
-		tagMoveCoroutine = ((MonoBehaviour)this).StartCoroutine(AttachCoroutine(offset, targetTransform));
+		tagMoveCoroutine = this.StartCoroutine(AttachCoroutine(offset, targetTransform));
 	}
 
 	public void DetachTagFromMergedScene()
 	{
 		if (tagMoveCoroutine != null)
 		{
-			((MonoBehaviour)this).StopCoroutine(tagMoveCoroutine);
+			this.StopCoroutine(tagMoveCoroutine);
 		}
 		tag.SetActive(true);
-		tagScaler.SetParent(((Component)this).transform);
-		tagMoveCoroutine = ((MonoBehaviour)this).StartCoroutine(DetachCoroutine());
+		tagScaler.SetParent(this.transform);
+		tagMoveCoroutine = this.StartCoroutine(DetachCoroutine());
 	}
 
 	private IEnumerator AttachCoroutine(Vector3 offset, Transform targetTransform)
@@ -1457,7 +1456,7 @@ public class Scene : Updatable, IDispatcherReport
 			tagScaler.localPosition = Vector3.LerpUnclamped(startPosition, offset, curvePercent);
 			yield return null;
 		}
-		((Component)tagScaler).gameObject.SetActive(false);
+		tagScaler.gameObject.SetActive(false);
 		// The final offset is set explicitly after the tag is hidden.
 		tagScaler.localPosition = offset;
 		tag.SetActive(false);
@@ -1468,7 +1467,7 @@ public class Scene : Updatable, IDispatcherReport
 		Vector3 orginalPosition = tagScaler.localPosition;
 		Vector3 scalerOffset = new Vector3(0f, 0f, 0f);
 		float duration = 0f;
-		((Component)tagScaler).gameObject.SetActive(true);
+		tagScaler.gameObject.SetActive(true);
 		while (duration <= Config.instance.devConfig.game.TAG_MOVE_DURATION)
 		{
 			duration += Time.deltaTime;
