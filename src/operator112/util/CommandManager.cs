@@ -109,9 +109,9 @@ namespace com.drarezo.operator112.util
 			// The camera cursor needs a scene object to track, so unlike the other two cursors it
 			// is built here and not in a field initializer.
 			this.CAM_SEQ = new CameraSequenceCursor(new GameObject("cam-tracker"));
-			UpdateSystem.AddUpdateable((IUpdatable) this.INCIENT_ADDER);
-			UpdateSystem.AddUpdateable((IUpdatable) this.BURN_CURSOR);
-			UpdateSystem.AddUpdateable((IUpdatable) this.CAM_SEQ);
+			UpdateSystem.AddUpdateable(this.INCIENT_ADDER);
+			UpdateSystem.AddUpdateable(this.BURN_CURSOR);
+			UpdateSystem.AddUpdateable(this.CAM_SEQ);
 		}
 
 		/// <summary>
@@ -124,16 +124,16 @@ namespace com.drarezo.operator112.util
 		{
 			// The filter picks only handlers not flagged unlocked, because the unlocked ones were
 			// already registered in Awake.
-			List<string> commandList = PublicCommandHandler.RegisterPublicHandlers<CommandManager>(this, (System.Func<PublicCommandHandler, bool>) ((a) => !a.unlocked));
+			List<string> commandList = PublicCommandHandler.RegisterPublicHandlers<CommandManager>(this, (a) => !a.unlocked);
 			if(this.registeredHandlers != null)
 			{
-				this.registeredHandlers.AddRange((IEnumerable<string>) commandList);
+				this.registeredHandlers.AddRange(commandList);
 			}
 			else
 			{
 				this.registeredHandlers = commandList;
 			}
-			UnityEngine.Debug.Log((object)"Cheats enabled - have fun");
+			UnityEngine.Debug.Log("Cheats enabled - have fun");
 			// The command drops itself once used, so a second call cannot register the same
 			// handlers twice.
 			Opencoding.CommandHandlerSystem.CommandHandlers.UnregisterCommandHandler("EnableCheats");
@@ -155,7 +155,7 @@ namespace com.drarezo.operator112.util
 			base.OnDestroy();
 			// Removes attribute-based handlers bound to this instance. The loop below also removes
 			// handlers registered by id.
-			Opencoding.CommandHandlerSystem.CommandHandlers.UnregisterCommandHandlers((object) this);
+			Opencoding.CommandHandlerSystem.CommandHandlers.UnregisterCommandHandlers(this);
 			if(this.registeredHandlers != null)
 			{
 				foreach(string commandId in this.registeredHandlers)
@@ -165,22 +165,22 @@ namespace com.drarezo.operator112.util
 			}
 			if(this.INCIENT_ADDER != null)
 			{
-				UpdateSystem.RemoveUpdateable((IUpdatable) this.INCIENT_ADDER);
+				UpdateSystem.RemoveUpdateable(this.INCIENT_ADDER);
 			}
 			if(this.BURN_CURSOR != null)
 			{
-				UpdateSystem.RemoveUpdateable((IUpdatable) this.BURN_CURSOR);
+				UpdateSystem.RemoveUpdateable(this.BURN_CURSOR);
 			}
 			if(this.CAM_SEQ != null)
 			{
-				UpdateSystem.RemoveUpdateable((IUpdatable) this.CAM_SEQ);
+				UpdateSystem.RemoveUpdateable(this.CAM_SEQ);
 			}
 		}
 
 		[CommandHandlerAttribute]
 		private void ShowIsKeyInputEnable()
 		{
-			UnityEngine.Debug.Log((object) InputManager.BlockKeyInput);
+			UnityEngine.Debug.Log(InputManager.BlockKeyInput);
 		}
 
 		[CommandHandlerAttribute]
@@ -237,10 +237,10 @@ namespace com.drarezo.operator112.util
 			LevelData data = LevelDataHelper.GetLevelData();
 			if(data == null)
 			{
-				UnityEngine.Debug.LogWarning((object) "Enabling 911 calls failed");
+				UnityEngine.Debug.LogWarning("Enabling 911 calls failed");
 				return;
 			}
-			UnityEngine.Debug.Log((object) "Enabled 911 calls");
+			UnityEngine.Debug.Log("Enabled 911 calls");
 			data.are991CallsEnable = true;
 			data.GetCallGenerator().AddCalls(ScenarioConversations.GetAllCallsIdsFrom911());
 		}
@@ -252,10 +252,10 @@ namespace com.drarezo.operator112.util
 			LevelData data = LevelDataHelper.GetLevelData();
 			if(data == null)
 			{
-				UnityEngine.Debug.LogWarning((object) "Calls disabling failed");
+				UnityEngine.Debug.LogWarning("Calls disabling failed");
 				return;
 			}
-			UnityEngine.Debug.Log((object) "Calls disabled");
+			UnityEngine.Debug.Log("Calls disabled");
 			data.answerCalls = false;
 		}
 
@@ -263,7 +263,7 @@ namespace com.drarezo.operator112.util
 		[CommandHandlerAttribute]
 		private void FinishDuty()
 		{
-			UnityEngine.Debug.Log((object) "FinishDuty");
+			UnityEngine.Debug.Log("FinishDuty");
 			GameManager.instance.ForceFinishDuty(ForceFinishType.SOLVE_ALL, false, string.Empty);
 		}
 
@@ -389,7 +389,7 @@ namespace com.drarezo.operator112.util
 		                             string vehicleId, int dutysToComplete)
 		{
 			Statistics statistics = LevelDataHelper.GetStatsFromLastDuties(dutysToComplete, true);
-			UnityEngine.Debug.LogError((object) statistics.GetBoughtUnitsCount(vehicleId));
+			UnityEngine.Debug.LogError(statistics.GetBoughtUnitsCount(vehicleId));
 		}
 
 		[CommandHandlerAttribute]
@@ -439,7 +439,7 @@ namespace com.drarezo.operator112.util
 				// Past 500 types, this logs on every further type but does not stop the loop.
 				if(count > 500)
 				{
-					UnityEngine.Debug.LogError((object) "to much");
+					UnityEngine.Debug.LogError("to much");
 				}
 			}
 		}
@@ -477,7 +477,7 @@ namespace com.drarezo.operator112.util
 		{
 			if(!GameManager.instance.userInput.ClickHandlers.Contains(this.BURN_CURSOR))
 			{
-				UnityEngine.Debug.Log((object) "Fire burn cursor - RMB to start, double click for extra fire, ESC to stop");
+				UnityEngine.Debug.Log("Fire burn cursor - RMB to start, double click for extra fire, ESC to stop");
 				GameManager.instance.userInput.ClickHandlers.Add(this.BURN_CURSOR);
 			}
 		}
@@ -528,7 +528,7 @@ namespace com.drarezo.operator112.util
 		{
 			if(!GameManager.instance.userInput.ClickHandlers.Contains(this.CAM_SEQ))
 			{
-				UnityEngine.Debug.Log((object) "Camera sequence cursor - RMB to set point, Z/X/C/V to move through sequence");
+				UnityEngine.Debug.Log("Camera sequence cursor - RMB to set point, Z/X/C/V to move through sequence");
 				GameManager.instance.userInput.ClickHandlers.Add(this.CAM_SEQ);
 			}
 		}
@@ -602,7 +602,7 @@ namespace com.drarezo.operator112.util
 		{
 			// Logs the balance before the change. The added amount does not show until the next
 			// call.
-			UnityEngine.Debug.Log((object) ("LevelDataHelper.GetLevelData().CareerPoints=" + LevelDataHelper.GetLevelData().CareerPoints));
+			UnityEngine.Debug.Log("LevelDataHelper.GetLevelData().CareerPoints=" + LevelDataHelper.GetLevelData().CareerPoints);
 			LevelDataHelper.AddCareerPoints(amount);
 		}
 
@@ -672,7 +672,7 @@ namespace com.drarezo.operator112.util
 			// The path is built but never passed on. Only setting CurrentLocSet loads the
 			// language.
 			string filePath = Application.streamingAssetsPath + CommandManager.languagesPath;
-			UnityEngine.Debug.Log((object) ("CHANGING LANGUAGE TO " + lang));
+			UnityEngine.Debug.Log("CHANGING LANGUAGE TO " + lang);
 			// A language that cannot be loaded is logged, not rethrown, so the console keeps
 			// running.
 			try
@@ -681,7 +681,7 @@ namespace com.drarezo.operator112.util
 			}
 			catch(Exception)
 			{
-				UnityEngine.Debug.Log((object) "Can't load language file");
+				UnityEngine.Debug.Log("Can't load language file");
 			}
 		}
 
@@ -887,7 +887,7 @@ namespace com.drarezo.operator112.util
 			int num = number - LevelDataHelper.GetLevelData().dutyNumber;
 			if(num <= 0)
 			{
-				UnityEngine.Debug.LogWarning((object) "You can't go back in time");
+				UnityEngine.Debug.LogWarning("You can't go back in time");
 				return;
 			}
 			// Runs on the SceneLoader, which stays alive while this object's scene is reloaded
@@ -922,17 +922,17 @@ namespace com.drarezo.operator112.util
 			// action has to be triggered before the next duty can begin.
 			if(dvp != null && dvp.IsActive)
 			{
-				UnityEngine.Debug.LogError((object) "Invoked add panel");
+				UnityEngine.Debug.LogError("Invoked add panel");
 				dvp.InvokeStartActionStartBtn();
 				yield return new WaitForSeconds(4f);
 				// Waits one frame at a time until the start button can take input. Pressing it
 				// earlier would have no effect.
 				while(!MonoBehaviourSingleton<TipsManager>.instance.IsStartButtonCanvasGroupInteractable)
 				{
-					UnityEngine.Debug.Log((object) "Waiting for button to show");
+					UnityEngine.Debug.Log("Waiting for button to show");
 					yield return null;
 				}
-				UnityEngine.Debug.LogError((object) "Start button action");
+				UnityEngine.Debug.LogError("Start button action");
 				SceneLoader.instance.TipsLoader.StartButtonAction();
 				yield return new WaitForSeconds(1f);
 			}
@@ -1056,7 +1056,7 @@ namespace com.drarezo.operator112.util
 			// before the null check.
 			if(GameManager.instance.selectedUnits[0].atOnsite == null)
 			{
-				UnityEngine.Debug.LogError((object) "Selected unit, don't have assigned onSite'");
+				UnityEngine.Debug.LogError("Selected unit, don't have assigned onSite'");
 				return;
 			}
 			GameManager.instance.selectedUnits[0].atOnsite.DealDamageToAllMembersOnSite(amount);
@@ -1068,7 +1068,7 @@ namespace com.drarezo.operator112.util
 		{
 			if(GameManager.instance.selectedUnits[0].atOnsite == null)
 			{
-				UnityEngine.Debug.LogError((object) "Selected unit, don't have assigned onSite'");
+				UnityEngine.Debug.LogError("Selected unit, don't have assigned onSite'");
 				return;
 			}
 			GameManager.instance.selectedUnits[0].atOnsite.DealDamageToAllSuspectOnSite(amount);
@@ -1080,7 +1080,7 @@ namespace com.drarezo.operator112.util
 		{
 			if(GameManager.instance.selectedUnits[0].atOnsite == null)
 			{
-				UnityEngine.Debug.LogError((object) "Selected unit, don't have assigned onSite'");
+				UnityEngine.Debug.LogError("Selected unit, don't have assigned onSite'");
 				return;
 			}
 			GameManager.instance.selectedUnits[0].atOnsite.KillAllSuspectOnSite();
@@ -1425,7 +1425,7 @@ namespace com.drarezo.operator112.util
 			// commands.
 			if(this.retestCallId == null)
 			{
-				UnityEngine.Debug.Log((object) "No call to retest, use StartCall().");
+				UnityEngine.Debug.Log("No call to retest, use StartCall().");
 				return;
 			}
 			UnityEngine.Debug.LogFormat("Retesting call {0} from sheet {1}.", new object[] {
@@ -1647,11 +1647,11 @@ namespace com.drarezo.operator112.util
 			DistrictsViewPanel districtsViewPanel = UnityEngine.Object.FindObjectOfType<DistrictsViewPanel>();
 			if(districtsViewPanel != null)
 			{
-				UnityEngine.Debug.Log((object) ("AllDistrictPrice=" + districtsViewPanel.CalculateAllDistrictPrice()));
+				UnityEngine.Debug.Log("AllDistrictPrice=" + districtsViewPanel.CalculateAllDistrictPrice());
 			}
 			else
 			{
-				UnityEngine.Debug.LogError((object) "need DistrictsViewPanel to work");
+				UnityEngine.Debug.LogError("need DistrictsViewPanel to work");
 			}
 		}
 
@@ -1671,7 +1671,7 @@ namespace com.drarezo.operator112.util
 			}
 			else
 			{
-				UnityEngine.Debug.LogError((object) "IncidentLabelList==null");
+				UnityEngine.Debug.LogError("IncidentLabelList==null");
 			}
 		}
 
@@ -1687,7 +1687,7 @@ namespace com.drarezo.operator112.util
 			}
 			else
 			{
-				UnityEngine.Debug.LogError((object) "field not exists");
+				UnityEngine.Debug.LogError("field not exists");
 			}
 		}
 
@@ -1705,11 +1705,11 @@ namespace com.drarezo.operator112.util
 			}
 			else if(field != null && field.FieldType != typeof(int))
 			{
-				UnityEngine.Debug.LogError((object) "field is not int");
+				UnityEngine.Debug.LogError("field is not int");
 			}
 			else
 			{
-				UnityEngine.Debug.LogError((object) "field not exists");
+				UnityEngine.Debug.LogError("field not exists");
 			}
 		}
 
@@ -1909,7 +1909,7 @@ namespace com.drarezo.operator112.util
 			}
 			else if(helpEnum == CommandManager.HelpEnum.ShowgameObjectNew)
 			{
-				UnityEngine.Debug.LogError((object) "helpEnum == HelpEnum.ShowgameObjectNew");
+				UnityEngine.Debug.LogError("helpEnum == HelpEnum.ShowgameObjectNew");
 				Transform[] array = UnityEngine.Object.FindObjectsOfType<Transform>();
 				int num = 0;
 				for(int j = 0; j < array.Length; j++)
@@ -1918,14 +1918,14 @@ namespace com.drarezo.operator112.util
 					if(!this.ODAllNewGameObjectSearcherHelpList.Contains(transform2.gameObject))
 					{
 						num++;
-						UnityEngine.Debug.LogError((object) ("newObjectdetected=" + transform2.gameObject.name), transform2.gameObject);
+						UnityEngine.Debug.LogError("newObjectdetected=" + transform2.gameObject.name, transform2.gameObject);
 					}
 				}
-				UnityEngine.Debug.LogError((object) ("!!!!!newObjectdetected count=" + num));
+				UnityEngine.Debug.LogError("!!!!!newObjectdetected count=" + num);
 			}
 			else if(helpEnum == CommandManager.HelpEnum.ShowgameObjectNewWithOutOption1)
 			{
-				UnityEngine.Debug.LogError((object) "helpEnum == HelpEnum.ShowgameObjectNewWithOutOption1");
+				UnityEngine.Debug.LogError("helpEnum == HelpEnum.ShowgameObjectNewWithOutOption1");
 				Transform[] objectsOfTypeTransform2 = UnityEngine.Object.FindObjectsOfType<Transform>();
 				int num2 = 0;
 				for(int k = 0; k < objectsOfTypeTransform2.Length; k++)
@@ -1959,15 +1959,15 @@ namespace com.drarezo.operator112.util
 						if(flag)
 						{
 							num2++;
-							UnityEngine.Debug.LogError((object) ("newObjectdetected=" + transform3.gameObject.name), transform3.gameObject);
+							UnityEngine.Debug.LogError("newObjectdetected=" + transform3.gameObject.name, transform3.gameObject);
 						}
 					}
 				}
-				UnityEngine.Debug.LogError((object) ("!!!!!newObjectdetected count=" + num2));
+				UnityEngine.Debug.LogError("!!!!!newObjectdetected count=" + num2);
 			}
 			else if(helpEnum == CommandManager.HelpEnum.ShowgameObjectNewOption2)
 			{
-				UnityEngine.Debug.LogError((object) "helpEnum == HelpEnum.ShowgameObjectNewWithOutOption2");
+				UnityEngine.Debug.LogError("helpEnum == HelpEnum.ShowgameObjectNewWithOutOption2");
 				Transform[] objectsOfTypeTransform3 = UnityEngine.Object.FindObjectsOfType<Transform>();
 				int num3 = 0;
 				for(int m = 0; m < objectsOfTypeTransform3.Length; m++)
@@ -2014,11 +2014,11 @@ namespace com.drarezo.operator112.util
 						if(flag2)
 						{
 							num3++;
-							UnityEngine.Debug.LogError((object) ("newObjectdetected=" + transform5.gameObject.name), transform5.gameObject);
+							UnityEngine.Debug.LogError("newObjectdetected=" + transform5.gameObject.name, transform5.gameObject);
 						}
 					}
 				}
-				UnityEngine.Debug.LogError((object) ("!!!!!newObjectdetected count=" + num3));
+				UnityEngine.Debug.LogError("!!!!!newObjectdetected count=" + num3);
 			}
 		}
 
@@ -2805,7 +2805,7 @@ namespace com.drarezo.operator112.util
 						// The target is a random seeker's position, which can be the seeker
 						// itself.
 						Vector3 pos2 = seekers[UnityEngine.Random.Range(0, seekers.Length)].transform.position;
-						seeker.StartPath(pos1, pos2, (OnPathDelegate) DoZero);
+						seeker.StartPath(pos1, pos2, DoZero);
 					}
 				}
 				yield return new WaitForSeconds(waitTime);
@@ -2824,8 +2824,8 @@ namespace com.drarezo.operator112.util
 		[CommandHandlerAttribute]
 		private void CheckDevConfig()
 		{
-			UnityEngine.Debug.Log((object) "start CheckDevConfig");
-			UnityEngine.Debug.Log((object) "end CheckDevConfig");
+			UnityEngine.Debug.Log("start CheckDevConfig");
+			UnityEngine.Debug.Log("end CheckDevConfig");
 		}
 
 		[CommandHandlerAttribute]
