@@ -51,7 +51,7 @@ namespace com.drarezo.operator112.gamelogic
 
 		public static void Save(string saveName = null, bool isAutoSave = false, string userSaveName = null)
 		{
-			Debug.Log((object)("Save " + saveName));
+			Debug.Log("Save " + saveName);
 			string saveDirectory = GetSaveDirectory();
 			if (string.IsNullOrEmpty(saveName))
 			{
@@ -80,7 +80,7 @@ namespace com.drarezo.operator112.gamelogic
 				levelData.PrepareToSave();
 			}
 			levelData.saveVersion = Vars.SAVE_VERSION;
-			Debug.Log((object)"GameSave.cs startSave levelData");
+			Debug.Log("GameSave.cs startSave levelData");
 			bool flag = true;
 			try
 			{
@@ -95,7 +95,7 @@ namespace com.drarezo.operator112.gamelogic
 				}
 				catch
 				{
-					Debug.LogError((object)"error during new System.Diagnostics.StackTrace().ToString()");
+					Debug.LogError("error during new System.Diagnostics.StackTrace().ToString()");
 				}
 				if (levelData != null)
 				{
@@ -110,11 +110,11 @@ namespace com.drarezo.operator112.gamelogic
 				{
 					num = lastLevelDataSave.Length;
 				}
-				Debug.Log((object)("GameSave.cs SaveTo lastLevelDataSaveLength=" + num));
+				Debug.Log("GameSave.cs SaveTo lastLevelDataSaveLength=" + num);
 			}
 			catch (Exception exception)
 			{
-				Debug.Log((object)"GameSave.cs catch");
+				Debug.Log("GameSave.cs catch");
 				flag = false;
 				Debug.LogException(exception);
 			}
@@ -122,7 +122,7 @@ namespace com.drarezo.operator112.gamelogic
 			{
 				levelData.AfterToSave();
 			}
-			Debug.Log((object)"GameSave.cs endSave levelData");
+			Debug.Log("GameSave.cs endSave levelData");
 			if (flag)
 			{
 				UpdateSaveData(levelData, saveName, isAutoSave, userSaveName);
@@ -164,7 +164,7 @@ namespace com.drarezo.operator112.gamelogic
 			}
 			if (levelData == null)
 			{
-				Debug.LogWarning((object)"Cannot update save with null level data");
+				Debug.LogWarning("Cannot update save with null level data");
 				return null;
 			}
 			SavesData.SaveData saveData = new SavesData.SaveData();
@@ -237,11 +237,11 @@ namespace com.drarezo.operator112.gamelogic
 						try
 						{
 							progressData = Serializer.LoadObjectGraph<ProgressData>(path);
-							Debug.Log((object)"Loaded global progress successfully");
+							Debug.Log("Loaded global progress successfully");
 						}
 						catch (Exception exception)
 						{
-							Debug.LogError((object)"Unable to load global progress");
+							Debug.LogError("Unable to load global progress");
 							Debug.LogException(exception);
 						}
 					}
@@ -249,17 +249,17 @@ namespace com.drarezo.operator112.gamelogic
 				else
 				{
 					progressData = new ProgressData();
-					Debug.Log((object)"No existing global progress file found");
+					Debug.Log("No existing global progress file found");
 				}
 			}
 			catch (Exception exception2)
 			{
 				// Directory.GetFiles throws when the save folder does not exist yet. This catch
 				// turns that into empty progress.
-				Debug.LogError((object)"Deleting save folder after turn on aplikation");
+				Debug.LogError("Deleting save folder after turn on aplikation");
 				Debug.LogException(exception2);
 				progressData = new ProgressData();
-				Debug.Log((object)"No existing global progress file found");
+				Debug.Log("No existing global progress file found");
 			}
 			return progressData;
 		}
@@ -283,11 +283,11 @@ namespace com.drarezo.operator112.gamelogic
 					try
 					{
 						progressData2 = Serializer.LoadObjectGraph<ProgressData>(path);
-						Debug.Log((object)"Loaded global progress successfully");
+						Debug.Log("Loaded global progress successfully");
 					}
 					catch (Exception exception)
 					{
-						Debug.LogError((object)"Unable to load global progress");
+						Debug.LogError("Unable to load global progress");
 						Debug.LogException(exception);
 					}
 				}
@@ -297,24 +297,24 @@ namespace com.drarezo.operator112.gamelogic
 				if (progressData.GetUnlockCount() > progressData2.GetUnlockCount())
 				{
 					string text = $"{saveDirectory}/globalProgress.json";
-					Debug.Log((object)"GameSave.cs startSave levelData");
+					Debug.Log("GameSave.cs startSave levelData");
 					Serializer.CreateNewFsSerializer();
 					Serializer.SaveObjectGraph(text, progressData);
-					Debug.Log((object)"GameSave.cs endSave levelData");
-					Debug.Log((object)("Global progress file saved at " + text));
+					Debug.Log("GameSave.cs endSave levelData");
+					Debug.Log("Global progress file saved at " + text);
 				}
 				else
 				{
-					Debug.Log((object)"Global progress greater than local progress");
+					Debug.Log("Global progress greater than local progress");
 				}
 			}
 			else
 			{
 				string text2 = $"{saveDirectory}/globalProgress.json";
-				Debug.Log((object)"GameSave.cs startSave levelData");
+				Debug.Log("GameSave.cs startSave levelData");
 				Serializer.CreateNewFsSerializer();
 				Serializer.SaveObjectGraph(text2, progressData);
-				Debug.Log((object)"GameSave.cs endSave levelData");
+				Debug.Log("GameSave.cs endSave levelData");
 			}
 		}
 
@@ -328,7 +328,7 @@ namespace com.drarezo.operator112.gamelogic
 			}
 			catch (Exception ex)
 			{
-				Debug.LogWarning((object)("Error trying to save scenario progress - " + ex.Message));
+				Debug.LogWarning("Error trying to save scenario progress - " + ex.Message);
 			}
 		}
 
@@ -351,11 +351,11 @@ namespace com.drarezo.operator112.gamelogic
 						try
 						{
 							scenariosProgress = Serializer.LoadObjectGraph<Scenarios.ScenariosProgress>(path);
-							Debug.Log((object)"Loaded scenarios progress successfully");
+							Debug.Log("Loaded scenarios progress successfully");
 						}
 						catch (Exception exception)
 						{
-							Debug.LogError((object)"Unable to load scenarios progress");
+							Debug.LogError("Unable to load scenarios progress");
 							Debug.LogException(exception);
 						}
 					}
@@ -363,14 +363,14 @@ namespace com.drarezo.operator112.gamelogic
 				else
 				{
 					scenariosProgress = new Scenarios.ScenariosProgress();
-					Debug.Log((object)"No existing scenarios progress file found");
+					Debug.Log("No existing scenarios progress file found");
 				}
 			}
 			catch (Exception exception2)
 			{
 				Debug.LogException(exception2);
 				scenariosProgress = new Scenarios.ScenariosProgress();
-				Debug.Log((object)"No existing scenarios progress file found");
+				Debug.Log("No existing scenarios progress file found");
 			}
 			return scenariosProgress;
 		}
@@ -555,7 +555,7 @@ namespace com.drarezo.operator112.gamelogic
 				}
 				if (flag3)
 				{
-					Debug.LogError((object)"Have in levelData.districtsData.areas Null in Save not load Save");
+					Debug.LogError("Have in levelData.districtsData.areas Null in Save not load Save");
 					flag2 = true;
 				}
 			}
@@ -566,7 +566,7 @@ namespace com.drarezo.operator112.gamelogic
 				// offered.
 				PlayMenuPanelMain.FomContinue = false;
 				loadGame = false;
-				Debug.Log((object)"Show window fail LoadBuckup");
+				Debug.Log("Show window fail LoadBuckup");
 				bool flag4 = File.Exists(GetBacupFilePath());
 				if (flag4 && fromContinues)
 				{
@@ -579,7 +579,7 @@ namespace com.drarezo.operator112.gamelogic
 							bool flag5 = false;
 							try
 							{
-								Debug.Log((object)"Show window fail try Load Bacup");
+								Debug.Log("Show window fail try Load Bacup");
 								levelData = Serializer.LoadObjectGraph<LevelData>(GetBacupFilePath());
 								loadGame = true;
 							}
@@ -597,7 +597,7 @@ namespace com.drarezo.operator112.gamelogic
 							{
 								PopUpWindow.CreatePopUpWindow(canvasIfError, LEManager.Get("text.descriptions.Sory fail on load Save"), delegate
 								{
-									Debug.Log((object)"Show window fail to Load Backuup");
+									Debug.Log("Show window fail to Load Backuup");
 								}, null, null, "Yes", null);
 							}
 							if (loadGame)
@@ -613,22 +613,22 @@ namespace com.drarezo.operator112.gamelogic
 				{
 					if (!flag4 && fromContinues)
 					{
-						Debug.Log((object)"Bacup not exist");
+						Debug.Log("Bacup not exist");
 					}
 					if (fromContinues)
 					{
-						Debug.Log((object)"FailLoad Save show popup");
+						Debug.Log("FailLoad Save show popup");
 					}
 					PopUpWindow.CreatePopUpWindow(canvasIfError, LEManager.Get("text.descriptions.Sory fail on load Save"), delegate
 					{
-						Debug.Log((object)"Show window fail loadGame click ok");
+						Debug.Log("Show window fail loadGame click ok");
 					}, null, null, "Yes", null);
 				}
 			}
 			// A version mismatch is only logged. The save still loads.
 			if (levelData != null && levelData.saveVersion != Vars.SAVE_VERSION)
 			{
-				Debug.LogError((object)("SaveVersion is levelData.saveVersion=" + levelData.saveVersion + "probly you change SavesInfo"));
+				Debug.LogError("SaveVersion is levelData.saveVersion=" + levelData.saveVersion + "probly you change SavesInfo");
 			}
 			if (!loadGame)
 			{
