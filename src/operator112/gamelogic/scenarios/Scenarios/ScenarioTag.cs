@@ -17,37 +17,37 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Scenarios
   public class ScenarioTag : MonoBehaviour
   {
     [SerializeField]
-    private TextMeshProUGUI title = (TextMeshProUGUI) null;
+    private TextMeshProUGUI title = null;
     [SerializeField]
-    private TextMeshProUGUI region = (TextMeshProUGUI) null;
+    private TextMeshProUGUI region = null;
     [SerializeField]
-    private TextMeshProUGUI date = (TextMeshProUGUI) null;
+    private TextMeshProUGUI date = null;
     [SerializeField]
-    private OnPointerHandler onPointerHandler = (OnPointerHandler) null;
+    private OnPointerHandler onPointerHandler = null;
     [SerializeField]
-    private Image flag = (Image) null;
+    private Image flag = null;
     [SerializeField]
-    private Button button = (Button) null;
+    private Button button = null;
     [SerializeField]
-    private Image workshopIndicator = (Image) null;
+    private Image workshopIndicator = null;
     [SerializeField]
     [Header("Medals")]
-    private GameObject bronze = (GameObject) null;
+    private GameObject bronze = null;
     [SerializeField]
-    private GameObject silver = (GameObject) null;
+    private GameObject silver = null;
     [SerializeField]
-    private GameObject gold = (GameObject) null;
+    private GameObject gold = null;
     [SerializeField]
     [Header("DLC")]
-    private GameObject dlcCorner = (GameObject) null;
+    private GameObject dlcCorner = null;
     [SerializeField]
-    private Image dlcLogo = (Image) null;
+    private Image dlcLogo = null;
     [SerializeField]
-    private GameObject dlcCover = (GameObject) null;
+    private GameObject dlcCover = null;
     [SerializeField]
-    private TextMeshProUGUI buyDlc = (TextMeshProUGUI) null;
-    private ScenarioData data = (ScenarioData) null;
-    private PlayMenuPanelScenarios parent = (PlayMenuPanelScenarios) null;
+    private TextMeshProUGUI buyDlc = null;
+    private ScenarioData data = null;
+    private PlayMenuPanelScenarios parent = null;
     private bool blocked = false;
 
     public void Init(ScenarioData data, PlayMenuPanelScenarios parent, ScenariosProgress progress)
@@ -58,7 +58,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Scenarios
       this.SetMedal(progress);
       this.onPointerHandler.onPointerEnter = new Action(this.OnPointerEnter);
       this.onPointerHandler.onPointerExit = new Action(this.OnPointerExit);
-      ButtonAssignment.Assign(this.button, new UnityEngine.Events.UnityAction(this.ShowDistricts), ClickType.NORMAL, (Func<bool>) null);
+      ButtonAssignment.Assign(this.button, new UnityEngine.Events.UnityAction(this.ShowDistricts), ClickType.NORMAL, null);
       this.CheckDlc();
       this.workshopIndicator.enabled = data.IsFromMod;
     }
@@ -91,10 +91,10 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Scenarios
 
     private void LocalizeTag()
     {
-      this.title.text = LEManager.Get(string.Format("text.descriptions.{0}.title", (object) this.data.id));
-      this.region.text = LEManager.Get(string.Format("text.descriptions.{0}.region", (object) this.data.id));
+      this.title.text = LEManager.Get(string.Format("text.descriptions.{0}.title", this.data.id));
+      this.region.text = LEManager.Get(string.Format("text.descriptions.{0}.region", this.data.id));
       // Example: month 3, year 2019 gives the long month name followed by " 2019".
-      this.date.text = DutyDateUtil.FormatMonthLong(this.data.month) + " " + (object) this.data.year;
+      this.date.text = DutyDateUtil.FormatMonthLong(this.data.month) + " " + this.data.year;
       this.flag.sprite = this.parent.playMenu.GetCountryFlagSprite(this.data.iso);
     }
 
