@@ -51,7 +51,7 @@ namespace com.drarezo.operator112.units
             RedrawAirLine(base.transform.position, airLine);
             RedrawAirLine(endCirclePosition, endAirLine);
             // The ground line is shown only while the unit is not on site.
-            airLine.gameObject.SetActive((Object)atOnsite == null);
+            airLine.gameObject.SetActive(atOnsite == null);
         }
 
         public override void CustomUpdate()
@@ -65,13 +65,13 @@ namespace com.drarezo.operator112.units
             }
             // Unless the unit is solving a scene, it never stays below altitude: it is lifted back
             // up and the siren turned off.
-            if((Object)tagStacker.SolvingScene == null && base.transform.position.y <= altitude)
+            if(tagStacker.SolvingScene == null && base.transform.position.y <= altitude)
             {
                 Vector3 position = base.transform.position;
                 base.transform.position = new Vector3(position.x, altitude, position.z);
                 sirenOn = false;
             }
-            airLine.gameObject.SetActive((Object)atOnsite == null);
+            airLine.gameObject.SetActive(atOnsite == null);
         }
 
         private Vector3 ChangeTargetToAirCoordinates(Vector3 target)
@@ -119,15 +119,15 @@ namespace com.drarezo.operator112.units
         public override void CheckIfAreaChanged()
         {
             District districtForPoint = MonoBehaviourSingleton<GameManager>.instance.CityArea.GetDistrictForPoint(base.transform.position.ToVector2WithoutY());
-            if ((Object)districtForPoint == null)
+            if (districtForPoint == null)
             {
                 return;
             }
-            if ((Object)District == null)
+            if (District == null)
             {
                 districtForPoint.RegisterUnit(this);
             }
-            else if ((Object)districtForPoint != (Object)District)
+            else if (districtForPoint != District)
             {
                 District.UnregisterUnit(this);
                 districtForPoint.RegisterUnit(this);
@@ -144,7 +144,7 @@ namespace com.drarezo.operator112.units
 
         private void RedrawAirLine(Vector3 from, LineRenderer currentAirLine)
         {
-            if ((Object)currentAirLine == null)
+            if (currentAirLine == null)
             {
                 return;
             }

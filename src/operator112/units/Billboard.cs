@@ -11,7 +11,7 @@ namespace com.drarezo.operator112.units
     {
         private void OnEnable()
         {
-            if ((Object)MonoBehaviourSingleton<CameraManager>.instance != null)
+            if (MonoBehaviourSingleton<CameraManager>.instance != null)
             {
                 base.transform.rotation = MonoBehaviourSingleton<CameraManager>.instance.GameCamera.Cam.transform.rotation;
             }
@@ -21,7 +21,7 @@ namespace com.drarezo.operator112.units
         private void OnDisable()
         {
             // The database may already be destroyed during teardown, so removal is skipped then.
-            if ((Object)MonoBehaviourSingleton<PrefabsDatabase>.instance != null)
+            if (MonoBehaviourSingleton<PrefabsDatabase>.instance != null)
             {
                 MonoBehaviourSingleton<PrefabsDatabase>.instance.listBilboard.Remove(this);
             }

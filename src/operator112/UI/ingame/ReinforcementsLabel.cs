@@ -85,7 +85,7 @@ public class ReinforcementsLabel : NewVehicleLabelBase<PredefinedSquad>
 			selected = true;
 			MonoBehaviourSingleton<GameManager>.instance.DeselectAllUnits();
 			MonoBehaviourSingleton<GameManager>.instance.InGameUI.reinforcementsCursor.Show(vehicleIcon.Icon.sprite);
-			Debug.Log((object)"Select scene for reinforcements");
+			Debug.Log("Select scene for reinforcements");
 			// Water units need a water spawn point under the cursor, checked every frame in
 			// Update.
 			isWaterUnit = GameContent.instance.GetVehicleTypeById(Element.vehicleType).IsWaterVehicle();
@@ -117,7 +117,7 @@ public class ReinforcementsLabel : NewVehicleLabelBase<PredefinedSquad>
 			}
 			catch
 			{
-				Debug.LogError((object)"LEManager.Get string.Format");
+				Debug.LogError("LEManager.Get string.Format");
 			}
 			SetupTooltip(element);
 		}
@@ -195,7 +195,7 @@ public class ReinforcementsLabel : NewVehicleLabelBase<PredefinedSquad>
 		protected override void Start()
 		{
 			base.Start();
-			buttonSwapGradient = ((Component)button).GetComponent<SwapGradientOnHover>();
+			buttonSwapGradient = button.GetComponent<SwapGradientOnHover>();
 			UpdateState();
 			// The state is refreshed on panel open as well as on events, because changes made
 			// while the panel was closed would otherwise be missed.
@@ -321,7 +321,7 @@ public class ReinforcementsLabel : NewVehicleLabelBase<PredefinedSquad>
 				}
 				else
 				{
-					Debug.LogError((object)"278 squad.unit==null");
+					Debug.LogError("278 squad.unit==null");
 				}
 			}
 		}
@@ -395,22 +395,22 @@ public class ReinforcementsLabel : NewVehicleLabelBase<PredefinedSquad>
 
 		private void EnableBuyButton()
 		{
-			((Selectable)button).interactable = true;
+			button.interactable = true;
 			if ((bool)buttonSwapGradient)
 			{
-				((Behaviour)buttonSwapGradient).enabled = true;
+				buttonSwapGradient.enabled = true;
 			}
-			((Graphic)buttonImage).material = enabledGradient;
+			buttonImage.material = enabledGradient;
 		}
 
 		private void DisableBuyButton()
 		{
-			((Selectable)button).interactable = false;
+			button.interactable = false;
 			if ((bool)buttonSwapGradient)
 			{
-				((Behaviour)buttonSwapGradient).enabled = false;
+				buttonSwapGradient.enabled = false;
 			}
-			((Graphic)buttonImage).material = disabledGradient;
+			buttonImage.material = disabledGradient;
 		}
 
 		private void UpdateState()

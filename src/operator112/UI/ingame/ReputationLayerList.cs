@@ -35,7 +35,7 @@ namespace com.drarezo.operator112.UI.ingame
 		private void OnDestroy()
 		{
 			LevelDataHelper.ReputationChanged2 -= UpdateReputation;
-			if ((UnityEngine.Object)MonoBehaviourSingleton<GameManager>.instance != (UnityEngine.Object)null)
+			if (MonoBehaviourSingleton<GameManager>.instance != null)
 			{
 				MonoBehaviourSingleton<GameManager>.instance.DutyEnded -= OnDutyEnded;
 			}
