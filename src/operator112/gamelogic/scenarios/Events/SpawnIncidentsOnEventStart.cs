@@ -54,7 +54,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
       // params are still passed to the base.
       if (incidentCount <= 0)
       {
-        Debug.LogWarningFormat("SpawnIncidentsOnEventStart will not spawn incident, because CareerPoints is {0} and cpIncidentCost is {1}", (object) GameManager.instance.CityArea.CareerPoints, (object) cpIncidentCost);
+        Debug.LogWarningFormat("SpawnIncidentsOnEventStart will not spawn incident, because CareerPoints is {0} and cpIncidentCost is {1}", GameManager.instance.CityArea.CareerPoints, cpIncidentCost);
         StopScenarioEvent();
         return base.InitParams(customParams);
       }else

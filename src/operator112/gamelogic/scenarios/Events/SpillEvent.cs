@@ -196,7 +196,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             return;
         }
       }
-      UnityEngine.Debug.LogErrorFormat("No value: {0} in switch", (object) this.randomHappen);
+      UnityEngine.Debug.LogErrorFormat("No value: {0} in switch", this.randomHappen);
     }
 
     private int GetAmountOfInjured(IncidentSuspect driver)
@@ -220,7 +220,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             return UnityEngine.Random.Range(Singleton<Config>.instance.devConfig.eventConfig.spillEventConfig.AmountOfInjuredConfig.injured_big_min, Singleton<Config>.instance.devConfig.eventConfig.spillEventConfig.AmountOfInjuredConfig.injured_big_max);
         }
       }
-      UnityEngine.Debug.LogErrorFormat("No value: {0} in dictionary", (object) this.randomInjured);
+      UnityEngine.Debug.LogErrorFormat("No value: {0} in dictionary", this.randomInjured);
       return 0;
     }
 
@@ -268,7 +268,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             return;
         }
       }
-      UnityEngine.Debug.LogErrorFormat("No value: {0} in dictionary", (object) this.randomLeak);
+      UnityEngine.Debug.LogErrorFormat("No value: {0} in dictionary", this.randomLeak);
     }
 
     /// <summary>
@@ -306,7 +306,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
             return Singleton<Config>.instance.devConfig.eventConfig.spillEventConfig.RoadBlockAmountConfig.traffic_blocked;
         }
       }
-      UnityEngine.Debug.LogErrorFormat("No value: {0} in dictionary", (object) this.randomTraffic);
+      UnityEngine.Debug.LogErrorFormat("No value: {0} in dictionary", this.randomTraffic);
       return 0.0f;
     }
 
