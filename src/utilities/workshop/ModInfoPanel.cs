@@ -57,7 +57,7 @@ namespace com.drarezo.utilities.workshop
             // Visibility is stored as option text, so it is matched by text, ignoring case. If
             // nothing matches, the first option is selected.
             int visibilityIndex = visibilityDropdown.options.AnyIndex(v => v.text.Equals(currentMod.visibility, StringComparison.InvariantCultureIgnoreCase));
-            visibilityDropdown.value = visibilityIndex < 0 ? (int)0 : visibilityIndex;
+            visibilityDropdown.value = visibilityIndex < 0 ? 0 : visibilityIndex;
 
             // The order is used directly as a dropdown index; SaveMod writes the index back, so
             // the two must stay in step.
