@@ -15,7 +15,7 @@ namespace com.drarezo.operator112.gamelogic
             DateTime startTime = (!nightShift) ? new DateTime(time2.Year, time2.Month, time2.Day, 8, 0, 0) : new DateTime(time2.Year, time2.Month, time2.Day, 20, 0, 0);
             // Each duty moves the start one week on, e.g. dutyCount 2 from a day-shift date gives
             // 08:00 fourteen days later.
-            return startTime.AddDays((double)(dutyCount * 7));
+            return startTime.AddDays(dutyCount * 7);
         }
 
         public static DateTime GetDutyStartTime(long ts, bool nightShift)

@@ -83,7 +83,7 @@ namespace com.drarezo.operator112.units
 			else
 			{
 				selected = true;
-				GameManager.instance.SelectUnit(unit, (MapCamera)null, true);
+				GameManager.instance.SelectUnit(unit, null, true);
 			}
 		}
 
@@ -191,7 +191,7 @@ namespace com.drarezo.operator112.units
 			// alone.
 			if (GameManager.instance.selectedUnits.Count > 1)
 			{
-				GameManager.instance.SelectUnit(unit, (MapCamera)null, false);
+				GameManager.instance.SelectUnit(unit, null, false);
 			}
 
 			if (unit.IsDead) return;

@@ -131,7 +131,7 @@ namespace com.drarezo.operator112.gamelogic.dispatchers
 			this.GoingFiremans = (flag ? 1 : 0);
 			flag = flag;
 			this.GoingMedics = (flag ? 1 : 0);
-			this.PoliceWeaponSum = (float)(flag ? 1 : 0);
+			this.PoliceWeaponSum = (flag ? 1 : 0);
 			foreach (Unit unit in this.scene.unitsOnWay)
 			{
 				// For police only Policeman members count as policemen, but every member adds
@@ -285,7 +285,7 @@ namespace com.drarezo.operator112.gamelogic.dispatchers
 			this.InjuredCount = (flag ? 1 : 0);
 			flag = flag;
 			this.SuspectsCount = (flag ? 1 : 0);
-			float num = (float)(flag ? 1 : 0);
+			float num = (flag ? 1 : 0);
 			this.PoliceWorkSum = num;
 			num = num;
 			this.FireWorkSum = num;

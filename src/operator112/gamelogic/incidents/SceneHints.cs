@@ -105,7 +105,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
             if (!(item is IncidentSuspect))
                 return false;
             IncidentSuspect incidentSuspect = item as IncidentSuspect;
-            return incidentSuspect.prison || (double)incidentSuspect.aggressiveness > 0.0 || incidentSuspect.bill > 0 && (double)incidentSuspect.reprimandWork > 0.0;
+            return incidentSuspect.prison || incidentSuspect.aggressiveness > 0.0 || incidentSuspect.bill > 0 && incidentSuspect.reprimandWork > 0.0;
         }
 
         private void CheckMedical()

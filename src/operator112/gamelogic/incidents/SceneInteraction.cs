@@ -28,7 +28,7 @@ namespace com.drarezo.operator112.gamelogic.incidents
         {
             // Each unit gets its own go-and-wait task so the group gathers at the scene.
             System.Func<Unit, ITask> factory = (u =>  new GoToTheSceneAndWaitTask(scene, u, controller.DispatcherPerson.appearance.FullName));
-            MonoBehaviourSingleton<GameManager>.instance.EnqueueTask((IEnumerable<Unit>) units, factory, null, false, true);
+            MonoBehaviourSingleton<GameManager>.instance.EnqueueTask(units, factory, null, false, true);
             return true;
         }
 

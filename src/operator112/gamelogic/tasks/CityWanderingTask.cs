@@ -74,7 +74,7 @@ namespace com.drarezo.operator112.gamelogic.tasks
 			if (initTarget != null)
 			{
 				target = MonoBehaviourSingleton<GameManager>.instance.CityArea.GetClosestPoiOfTypeByDistance(PoiType.ROAD,
-					((Component) movement).transform.position + initTarget.Value);
+					movement.transform.position + initTarget.Value);
 			}
 
 			// Unknown locations are skipped, going straight to the wander loop.
