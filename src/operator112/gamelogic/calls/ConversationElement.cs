@@ -150,8 +150,7 @@ namespace com.drarezo.operator112.gamelogic.calls {
 		string getRandomPlates()
 		{
 			string ENGLISH_LETTERS = "ABCDEFGHJKLMNOPQRSTUVWXYZ";
-			string md5 = string.Empty + ENGLISH_LETTERS[UnityEngine.Random.Range(0,25)] + ENGLISH_LETTERS[UnityEngine.Random.Range(0, 25)] + ENGLISH_LETTERS[UnityEngine.Random.Range(0, 25)] + UnityEngine.Random.Range(100, 100000);
-			return md5;
+			return string.Empty + ENGLISH_LETTERS[UnityEngine.Random.Range(0,25)] + ENGLISH_LETTERS[UnityEngine.Random.Range(0, 25)] + ENGLISH_LETTERS[UnityEngine.Random.Range(0, 25)] + UnityEngine.Random.Range(100, 100000);
 		}
 
 		/// <summary>
