@@ -29,8 +29,7 @@ namespace com.drarezo.utilities.achievements.platforms
 
         protected override bool IsUnlocked(string id)
         {
-            bool unlocked = false;
-            return unlocked;
+            return false;
         }
 
         void GooglePlayGamesInit()
