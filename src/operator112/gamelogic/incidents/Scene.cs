@@ -65,24 +65,24 @@ public class Scene : Updatable, IDispatcherReport
 			if (obj is ResponseSceneTypeIcons)
 			{
 				ResponseSceneTypeIcons responseSceneTypeIcons = (ResponseSceneTypeIcons)obj;
-				bool flag = false;
+				bool symbolsEqual = false;
 				if (symbolIcons != null && responseSceneTypeIcons.symbolIcons != null && symbolIcons.Count == responseSceneTypeIcons.symbolIcons.Count)
 				{
-					flag = true;
+					symbolsEqual = true;
 					for (int i = 0; i < symbolIcons.Count; i++)
 					{
 						if (symbolIcons[i] != responseSceneTypeIcons.symbolIcons[i])
 						{
-							flag = false;
+							symbolsEqual = false;
 							break;
 						}
 					}
 				}
 				if (symbolIcons == null && responseSceneTypeIcons.symbolIcons == null)
 				{
-					flag = true;
+					symbolsEqual = true;
 				}
-				if (backGround == responseSceneTypeIcons.backGround && backGroundInGame == responseSceneTypeIcons.backGroundInGame && backgroundType == responseSceneTypeIcons.backgroundType && flag)
+				if (backGround == responseSceneTypeIcons.backGround && backGroundInGame == responseSceneTypeIcons.backGroundInGame && backgroundType == responseSceneTypeIcons.backgroundType && symbolsEqual)
 				{
 					return true;
 				}
@@ -755,9 +755,9 @@ public class Scene : Updatable, IDispatcherReport
 		{
 			List<OnsiteItemObject> onsiteItems = Onsite.GetOnsiteItems();
 			// The items are walked from the end.
-			for (int num = onsiteItems.Count - 1; num >= 0; num--)
+			for (int i = onsiteItems.Count - 1; i >= 0; i--)
 			{
-				OnsiteItemObject onsiteItemObject = onsiteItems[num];
+				OnsiteItemObject onsiteItemObject = onsiteItems[i];
 				if (onsiteItemObject.onsiteItem == null || !onsiteItemObject.onsiteItem.isActive || onsiteItemObject.onsiteItem.done)
 				{
 					continue;
@@ -766,13 +766,13 @@ public class Scene : Updatable, IDispatcherReport
 				{
 					// This is the fire's work as a whole percentage of the area-fire threshold.
 					// For example, work 30 against a threshold of 60 gives 50.
-					float num2 = (int)Math.Round((double)(100f * onsiteItemObject.work.workAmount) / (double)Config.instance.devConfig.bigFire.startAreaFireThreshold);
-					float num3 = Config.instance.devConfig.bigFire.minPercentageValueOfFireThreshold / 100f * Config.instance.devConfig.bigFire.startAreaFireThreshold;
-					float num4 = Config.instance.devConfig.bigFire.maxPercentageValueOfFireThreshold / 100f * Config.instance.devConfig.bigFire.startAreaFireThreshold;
+					float firePercent = (int)Math.Round((double)(100f * onsiteItemObject.work.workAmount) / (double)Config.instance.devConfig.bigFire.startAreaFireThreshold);
+					float minFireWork = Config.instance.devConfig.bigFire.minPercentageValueOfFireThreshold / 100f * Config.instance.devConfig.bigFire.startAreaFireThreshold;
+					float maxFireWork = Config.instance.devConfig.bigFire.maxPercentageValueOfFireThreshold / 100f * Config.instance.devConfig.bigFire.startAreaFireThreshold;
 					// At or below the min share, no area fire starts. At or above the max share,
-					// it always starts. In between, the chance equals num2 percent, because
+					// it always starts. In between, the chance equals firePercent percent, because
 					// Random.Range(0, 100) yields 0..99.
-					if (GameManager.instance.GridsParent.FireGrid.BigFireUnlocked && !(onsiteItemObject.work.workAmount <= num3) && (onsiteItemObject.work.workAmount >= num4 || (float)num2 >= (float)Random.Range(0, 100)))
+					if (GameManager.instance.GridsParent.FireGrid.BigFireUnlocked && !(onsiteItemObject.work.workAmount <= minFireWork) && (onsiteItemObject.work.workAmount >= maxFireWork || (float)firePercent >= (float)Random.Range(0, 100)))
 					{
 						if (!Config.instance.devConfig.optimizationConfig.hideDebugAnoyingLogs)
 						{
@@ -815,9 +815,9 @@ public class Scene : Updatable, IDispatcherReport
 			float lat = GameManager.instance.levelData.districtsData.lat;
 			// The burned area is the tile area at the map's latitude times the burned cell count.
 			// For example, 3 cells of 100 m² add 300 m².
-			float num5 = MetricUnits.SqMetersTileSize(lat, BigFireGrid.ZOOM) * (float)burnedGridsCount;
-			IncidentScene.burnedMeters += num5;
-			IncidentScene.AddAarFormat("aar_big_fire_damage_meters", new object[1] { Mathf.FloorToInt(num5) });
+			float burnedSqMeters = MetricUnits.SqMetersTileSize(lat, BigFireGrid.ZOOM) * (float)burnedGridsCount;
+			IncidentScene.burnedMeters += burnedSqMeters;
+			IncidentScene.AddAarFormat("aar_big_fire_damage_meters", new object[1] { Mathf.FloorToInt(burnedSqMeters) });
 		}
 		if (shoudShowPoint)
 		{
@@ -917,16 +917,16 @@ public class Scene : Updatable, IDispatcherReport
 		}
 		// This counts the other zone scenes that are still running. When none are left, the main
 		// scene is solved.
-		int num = 0;
+		int countNotFinish = 0;
 		foreach (Scene sceneDef in eventZone.listSceneDefBarque)
 		{
 			if (sceneDef != null && sceneDef != this && !sceneDef.Ended)
 			{
-				num++;
+				countNotFinish++;
 			}
 		}
-		Debug.Log("countNotFinish=" + num);
-		if (num == 0)
+		Debug.Log("countNotFinish=" + countNotFinish);
+		if (countNotFinish == 0)
 		{
 			eventZone.main.IncidentScene.AddAarFormat("incident.c_op_last_defend.aar.success");
 			if (eventZone.main != null && eventZone.main.Onsite != null && eventZone.main.Onsite.IncidentScene != null)
@@ -938,7 +938,7 @@ public class Scene : Updatable, IDispatcherReport
 
 	public float GetOpinionEffectForScene()
 	{
-		float num;
+		float opinion;
 		switch (SceneResolveResult)
 		{
 		case IncidentScene.SolveType.SOLVED:
@@ -954,57 +954,57 @@ public class Scene : Updatable, IDispatcherReport
 				}
 				// This is the share of cells left unburned. For example, 10 burnable cells with 4
 				// burned gives (10 - 4) / 10 = 0.6.
-				float num3 = ((float)amountOfGridsThatCanBeBurn - (float)burnedGridsCount) / (float)amountOfGridsThatCanBeBurn;
+				float unburnedShare = ((float)amountOfGridsThatCanBeBurn - (float)burnedGridsCount) / (float)amountOfGridsThatCanBeBurn;
 				float num4 = bigFire.rangeOfMarkBigFire - (float)(bigFire.rangeOfMarkBigFire - 1);
-				num = ((float)Mathf.RoundToInt(num3 * num4 * (float)bigFire.bigFireBasicOpinion + (float)(bigFire.sourceOfBigFire - 1) * bigFire.extraSourceBigFireOpinion));
+				opinion = ((float)Mathf.RoundToInt(unburnedShare * num4 * (float)bigFire.bigFireBasicOpinion + (float)(bigFire.sourceOfBigFire - 1) * bigFire.extraSourceBigFireOpinion));
 				// The rounded result is kept between minOpinion and bigFireBasicOpinion, whatever
 				// the source bonus adds.
-				num = Mathf.Clamp(num, bigFire.minOpinion, bigFire.bigFireBasicOpinion);
+				opinion = Mathf.Clamp(opinion, bigFire.minOpinion, bigFire.bigFireBasicOpinion);
 				IncidentScene.maximumOpinionEffect = bigFire.bigFireBasicOpinion;
 			}
 			else
 			{
-				num = IncidentScene.opinionOnSuccess;
+				opinion = IncidentScene.opinionOnSuccess;
 			}
 			break;
 		}
 		case IncidentScene.SolveType.TIMEOUT:
 		case IncidentScene.SolveType.IGNORED:
 		case IncidentScene.SolveType.NO_REACTION:
-			num = IncidentScene.opinionOnIgnore;
+			opinion = IncidentScene.opinionOnIgnore;
 			break;
 		case IncidentScene.SolveType.BURNED:
-			num = Config.instance.devConfig.bigFire.opinionOnBurned;
+			opinion = Config.instance.devConfig.bigFire.opinionOnBurned;
 			break;
 		case IncidentScene.SolveType.MERGED:
-			num = 0f;
+			opinion = 0f;
 			break;
 		default:
 			Debug.LogWarningFormat("Scene is in unsupported state {0}", new object[1] { SceneResolveResult });
-			num = 0f;
+			opinion = 0f;
 			break;
 		}
 		// A non-zero additionalOpinion replaces the value computed above. It is not added to it.
 		if (IncidentScene.additionalOpinion != 0)
 		{
-			num = (float)IncidentScene.additionalOpinion;
+			opinion = (float)IncidentScene.additionalOpinion;
 		}
 		// Negative results are scaled by the difficulty multiplier and rounded, except for BURNED.
 		// For example, -5 with a multiplier of 1.5 gives -7.5, which rounds to -8.
-		if (num < 0f && SceneResolveResult != IncidentScene.SolveType.BURNED)
+		if (opinion < 0f && SceneResolveResult != IncidentScene.SolveType.BURNED)
 		{
 			LevelData levelData = LevelDataHelper.GetLevelData();
 			if (levelData != null)
 			{
-				num = Config.instance.devConfig.game.dificultyConfig.GetDificulty(levelData.dificulty).multiplayerRemovingReputationPoint * num;
-				num = Mathf.RoundToInt(num);
+				opinion = Config.instance.devConfig.game.dificultyConfig.GetDificulty(levelData.dificulty).multiplayerRemovingReputationPoint * opinion;
+				opinion = Mathf.RoundToInt(opinion);
 			}
 			else
 			{
 				Debug.LogError("level data is null");
 			}
 		}
-		return num;
+		return opinion;
 	}
 
 	public void ToggleSceneSprites(bool showSprites)
@@ -1278,28 +1278,28 @@ public class Scene : Updatable, IDispatcherReport
 		for (int i = 0; i <= (int)backgroundType; i++)
 		{
 			HintDetails hintDetails = null;
-			int num = int.MaxValue;
+			int bestPriority = int.MaxValue;
 			int index = 0;
 			for (int j = 0; j < IncidentScene.sceneHints.hints.Count; j++)
 			{
 				// Among the visible hints not yet used, the one with the lowest priority number
 				// wins. On a tie the earlier index stays, because an equal priority is skipped.
-				if (!IncidentScene.sceneHints.hints[j].showInHint || listIndex.Contains(j) || num <= IncidentScene.sceneHints.hints[j].priority)
+				if (!IncidentScene.sceneHints.hints[j].showInHint || listIndex.Contains(j) || bestPriority <= IncidentScene.sceneHints.hints[j].priority)
 				{
 					continue;
 				}
-				bool flag = true;
+				bool fitsSlot = true;
 				// When a combination list applies, slot i only takes hints for that list's type at
 				// position i. For example, with FIRE|MEDICAL, slot 0 wants a FIRE hint and slot 1
 				// a MEDICAL hint.
 				if (source != null && i < source.Count && source[i] != IncidentScene.sceneHints.hints[j].sceneTypeCanBy)
 				{
-					flag = false;
+					fitsSlot = false;
 				}
-				if (flag && (sceneType == SceneType.BIGFIRE || (sceneType & IncidentScene.sceneHints.hints[j].sceneTypeCanBy) == IncidentScene.sceneHints.hints[j].sceneTypeCanBy))
+				if (fitsSlot && (sceneType == SceneType.BIGFIRE || (sceneType & IncidentScene.sceneHints.hints[j].sceneTypeCanBy) == IncidentScene.sceneHints.hints[j].sceneTypeCanBy))
 				{
 					index = j;
-					num = IncidentScene.sceneHints.hints[j].priority;
+					bestPriority = IncidentScene.sceneHints.hints[j].priority;
 					hintDetails = IncidentScene.sceneHints.hints[j];
 				}
 			}
