@@ -270,7 +270,7 @@ namespace com.drarezo.operator112.util
 		[CommandHandlerAttribute]
 		private void ShowNode(string id)
 		{
-			long num = long.Parse(id);
+			long nodeId = long.Parse(id);
 			AstarPath active = AstarPath.active;
 			// Assumes the first A* graph is the RoadGraph. Any other graph type there makes the
 			// cast throw.
@@ -278,7 +278,7 @@ namespace com.drarezo.operator112.util
 			NavNode[] navNodes = roadGraph.GetNavNodes();
 			// Ids are compared as numbers. The id argument must parse as a long, or long.Parse
 			// throws before the search starts.
-			NavNode navNode = navNodes.Where<NavNode>((x) => x.id == num).FirstOrDefault<NavNode>();
+			NavNode navNode = navNodes.Where<NavNode>((x) => x.id == nodeId).FirstOrDefault<NavNode>();
 			if(navNode != null)
 			{
 				GameObject gameObject = GameObject.CreatePrimitive(PrimitiveType.Cube);
@@ -884,15 +884,15 @@ namespace com.drarezo.operator112.util
 		{
 			// Counts how many duties to move forward. For example, going from duty 3 to duty 6
 			// gives 3. Zero or less is refused, because the game can only move forward.
-			int num = number - LevelDataHelper.GetLevelData().dutyNumber;
-			if(num <= 0)
+			int dutiesForward = number - LevelDataHelper.GetLevelData().dutyNumber;
+			if(dutiesForward <= 0)
 			{
 				UnityEngine.Debug.LogWarning("You can't go back in time");
 				return;
 			}
 			// Runs on the SceneLoader, which stays alive while this object's scene is reloaded
 			// between duties.
-			SceneLoader.instance.StartCoroutine(this.SwitchDuties(num, number));
+			SceneLoader.instance.StartCoroutine(this.SwitchDuties(dutiesForward, number));
 		}
 
 		private IEnumerator SwitchDuties(int number, int dutyToGo)
@@ -986,7 +986,7 @@ namespace com.drarezo.operator112.util
 					objectType = ManagementObject.ObjectType.ARMY;
 					break;
 			}
-			int num = 0;
+			int addedCount = 0;
 			for(int i = 0; i < amount; i++)
 			{
 				Squad squad = null;
@@ -997,7 +997,7 @@ namespace com.drarezo.operator112.util
 					InitialSquadGenerator initialSquadGenerator = new InitialSquadGenerator();
 					Squad squad2 = initialSquadGenerator.GenerateRandom(LevelDataHelper.GetLevelData(), "ve_armyvan", objectType);
 					LevelDataHelper.AddSquad(squad2, null);
-					num++;
+					addedCount++;
 				}
 				else
 				{
@@ -1005,11 +1005,11 @@ namespace com.drarezo.operator112.util
 				}
 				if(squad != null)
 				{
-					num++;
+					addedCount++;
 				}
 			}
 			UnityEngine.Debug.LogFormat("Added {0} units", new object[] {
-				num
+				addedCount
 			});
 		}
 
@@ -1911,23 +1911,23 @@ namespace com.drarezo.operator112.util
 			{
 				UnityEngine.Debug.LogError("helpEnum == HelpEnum.ShowgameObjectNew");
 				Transform[] array = UnityEngine.Object.FindObjectsOfType<Transform>();
-				int num = 0;
+				int newCount = 0;
 				for(int j = 0; j < array.Length; j++)
 				{
 					Transform transform2 = array[j];
 					if(!this.ODAllNewGameObjectSearcherHelpList.Contains(transform2.gameObject))
 					{
-						num++;
+						newCount++;
 						UnityEngine.Debug.LogError("newObjectdetected=" + transform2.gameObject.name, transform2.gameObject);
 					}
 				}
-				UnityEngine.Debug.LogError("!!!!!newObjectdetected count=" + num);
+				UnityEngine.Debug.LogError("!!!!!newObjectdetected count=" + newCount);
 			}
 			else if(helpEnum == CommandManager.HelpEnum.ShowgameObjectNewWithOutOption1)
 			{
 				UnityEngine.Debug.LogError("helpEnum == HelpEnum.ShowgameObjectNewWithOutOption1");
 				Transform[] objectsOfTypeTransform2 = UnityEngine.Object.FindObjectsOfType<Transform>();
-				int num2 = 0;
+				int newCount = 0;
 				for(int k = 0; k < objectsOfTypeTransform2.Length; k++)
 				{
 					Transform transform3 = objectsOfTypeTransform2[k];
@@ -1935,7 +1935,7 @@ namespace com.drarezo.operator112.util
 					{
 						// Skips a new object if any ancestor within 30 levels is named
 						// "PrefabsDatabase". The object's own name is not checked.
-						bool flag = true;
+						bool shouldReport = true;
 						Transform transform4 = transform3;
 						// The walk stops at 30 levels or at the root, whichever comes first. For
 						// example, an object nested 40 levels deep under PrefabsDatabase is still
@@ -1947,7 +1947,7 @@ namespace com.drarezo.operator112.util
 								transform4 = transform4.parent;
 								if(transform4.gameObject.name == "PrefabsDatabase")
 								{
-									flag = false;
+									shouldReport = false;
 									break;
 								}
 							}
@@ -1956,26 +1956,26 @@ namespace com.drarezo.operator112.util
 								break;
 							}
 						}
-						if(flag)
+						if(shouldReport)
 						{
-							num2++;
+							newCount++;
 							UnityEngine.Debug.LogError("newObjectdetected=" + transform3.gameObject.name, transform3.gameObject);
 						}
 					}
 				}
-				UnityEngine.Debug.LogError("!!!!!newObjectdetected count=" + num2);
+				UnityEngine.Debug.LogError("!!!!!newObjectdetected count=" + newCount);
 			}
 			else if(helpEnum == CommandManager.HelpEnum.ShowgameObjectNewOption2)
 			{
 				UnityEngine.Debug.LogError("helpEnum == HelpEnum.ShowgameObjectNewWithOutOption2");
 				Transform[] objectsOfTypeTransform3 = UnityEngine.Object.FindObjectsOfType<Transform>();
-				int num3 = 0;
+				int newCount = 0;
 				for(int m = 0; m < objectsOfTypeTransform3.Length; m++)
 				{
 					Transform transform5 = objectsOfTypeTransform3[m];
 					if(!this.ODAllNewGameObjectSearcherHelpList.Contains(transform5.gameObject))
 					{
-						bool flag2 = true;
+						bool shouldReport = true;
 						Transform transform6 = transform5;
 						for(int n = 0; n < 30; n++)
 						{
@@ -1983,22 +1983,22 @@ namespace com.drarezo.operator112.util
 							{
 								if(transform6.gameObject.name == "PrefabsDatabase")
 								{
-									flag2 = false;
+									shouldReport = false;
 									break;
 								}
-								for(int num4 = 0; num4 < this.ODAllNewGameObjectSearcherListTypeToIgnore.Count; num4++)
+								for(int typeIndex = 0; typeIndex < this.ODAllNewGameObjectSearcherListTypeToIgnore.Count; typeIndex++)
 								{
 									// The ignore list holds instances, so only their runtime types
 									// matter here.
-									Type systemTypeInstance = this.ODAllNewGameObjectSearcherListTypeToIgnore[num4].GetType();
+									Type systemTypeInstance = this.ODAllNewGameObjectSearcherListTypeToIgnore[typeIndex].GetType();
 									Component component = transform6.gameObject.GetComponent(systemTypeInstance);
 									if(component != null)
 									{
-										flag2 = false;
+										shouldReport = false;
 										break;
 									}
 								}
-								if(!flag2)
+								if(!shouldReport)
 								{
 									break;
 								}
@@ -2011,14 +2011,14 @@ namespace com.drarezo.operator112.util
 								break;
 							}
 						}
-						if(flag2)
+						if(shouldReport)
 						{
-							num3++;
+							newCount++;
 							UnityEngine.Debug.LogError("newObjectdetected=" + transform5.gameObject.name, transform5.gameObject);
 						}
 					}
 				}
-				UnityEngine.Debug.LogError("!!!!!newObjectdetected count=" + num3);
+				UnityEngine.Debug.LogError("!!!!!newObjectdetected count=" + newCount);
 			}
 		}
 
@@ -2133,13 +2133,13 @@ namespace com.drarezo.operator112.util
 		private void ODPoiTypeCountCityArea(PoiType poiType)
 		{
 			CityArea[] objectsOfTypeCityArea = UnityEngine.Object.FindObjectsOfType<CityArea>();
-			int num = 0;
+			int count = 0;
 			for(int i = 0; i < objectsOfTypeCityArea.Length; i++)
 			{
 				CityArea cityArea = objectsOfTypeCityArea[i];
 				if(cityArea.SpawnPoints.TypeToArrayMap.ContainsKey(poiType))
 				{
-					num += cityArea.SpawnPoints.TypeToArrayMap[poiType].Length;
+					count += cityArea.SpawnPoints.TypeToArrayMap[poiType].Length;
 				}
 			}
 			UnityEngine.Debug.Log(string.Concat(new object[]
@@ -2147,7 +2147,7 @@ namespace com.drarezo.operator112.util
 				"poiType=",
 				poiType,
 				"count=",
-				num.ToString()
+				count.ToString()
 			}));
 		}
 
@@ -2155,13 +2155,13 @@ namespace com.drarezo.operator112.util
 		private void ODPoiTypeCountDistrict(PoiType poiType)
 		{
 			District[] objectsOfTypeDistrict = UnityEngine.Object.FindObjectsOfType<District>();
-			int num = 0;
+			int count = 0;
 			for(int i = 0; i < objectsOfTypeDistrict.Length; i++)
 			{
 				District district = objectsOfTypeDistrict[i];
 				if(district.POI.TypeToArrayMap.ContainsKey(poiType))
 				{
-					num += district.POI.TypeToArrayMap[poiType].Length;
+					count += district.POI.TypeToArrayMap[poiType].Length;
 				}
 			}
 			UnityEngine.Debug.Log(string.Concat(new object[]
@@ -2169,7 +2169,7 @@ namespace com.drarezo.operator112.util
 				"poiType=",
 				poiType,
 				"count=",
-				num.ToString()
+				count.ToString()
 			}));
 		}
 
