@@ -81,17 +81,17 @@ namespace com.drarezo.operator112.gamelogic
 			}
 			levelData.saveVersion = Vars.SAVE_VERSION;
 			Debug.Log("GameSave.cs startSave levelData");
-			bool flag = true;
+			bool saveSucceeded = true;
 			try
 			{
 				Serializer.CreateNewFsSerializer();
-				string text = "was error";
+				string callStack = "was error";
 				try
 				{
 					// The current call stack is stored in the save as saveCreateBy, with the
 					// previous value shifted to saveCreateByPreLast. This lets a broken save show
 					// which two code paths wrote it.
-					text = new System.Diagnostics.StackTrace().ToString();
+					callStack = new System.Diagnostics.StackTrace().ToString();
 				}
 				catch
 				{
@@ -100,22 +100,22 @@ namespace com.drarezo.operator112.gamelogic
 				if (levelData != null)
 				{
 					levelData.saveCreateByPreLast = levelData.saveCreateBy;
-					levelData.saveCreateBy = text;
+					levelData.saveCreateBy = callStack;
 				}
 				// The serialized text is kept in lastLevelDataSave. It can be null, so the length
 				// below falls back to 0.
 				lastLevelDataSave = Serializer.SaveObjectGraphAndReturnString(savePath, levelData);
-				long num = 0L;
+				long saveLength = 0L;
 				if (lastLevelDataSave != null)
 				{
-					num = lastLevelDataSave.Length;
+					saveLength = lastLevelDataSave.Length;
 				}
-				Debug.Log("GameSave.cs SaveTo lastLevelDataSaveLength=" + num);
+				Debug.Log("GameSave.cs SaveTo lastLevelDataSaveLength=" + saveLength);
 			}
 			catch (Exception exception)
 			{
 				Debug.Log("GameSave.cs catch");
-				flag = false;
+				saveSucceeded = false;
 				Debug.LogException(exception);
 			}
 			if (isAutoSave)
@@ -123,7 +123,7 @@ namespace com.drarezo.operator112.gamelogic
 				levelData.AfterToSave();
 			}
 			Debug.Log("GameSave.cs endSave levelData");
-			if (flag)
+			if (saveSucceeded)
 			{
 				UpdateSaveData(levelData, saveName, isAutoSave, userSaveName);
 			}
@@ -204,9 +204,9 @@ namespace com.drarezo.operator112.gamelogic
 				saveData.country = UNKNOWN_DATA;
 				saveData.region = UNKNOWN_DATA;
 			}
-			string text = Serializer.ObjectToJsonFast(saveData, true);
+			string json = Serializer.ObjectToJsonFast(saveData, true);
 			string path = $"{GetSaveDirectory()}/{saveName}.info.json";
-			File.WriteAllText(path, text);
+			File.WriteAllText(path, json);
 			return saveData;
 		}
 
@@ -273,7 +273,7 @@ namespace com.drarezo.operator112.gamelogic
 		{
 			string saveDirectory = GetSaveDirectory();
 			Directory.CreateDirectory(saveDirectory);
-			ProgressData progressData2 = null;
+			ProgressData savedProgress = null;
 			string[] files = Directory.GetFiles(saveDirectory, "globalProgress.json", SearchOption.TopDirectoryOnly);
 			if (files.Length > 0)
 			{
@@ -282,7 +282,7 @@ namespace com.drarezo.operator112.gamelogic
 				{
 					try
 					{
-						progressData2 = Serializer.LoadObjectGraph<ProgressData>(path);
+						savedProgress = Serializer.LoadObjectGraph<ProgressData>(path);
 						Debug.Log("Loaded global progress successfully");
 					}
 					catch (Exception exception)
@@ -292,16 +292,16 @@ namespace com.drarezo.operator112.gamelogic
 					}
 				}
 			}
-			if (progressData2 != null)
+			if (savedProgress != null)
 			{
-				if (progressData.GetUnlockCount() > progressData2.GetUnlockCount())
+				if (progressData.GetUnlockCount() > savedProgress.GetUnlockCount())
 				{
-					string text = $"{saveDirectory}/globalProgress.json";
+					string progressPath = $"{saveDirectory}/globalProgress.json";
 					Debug.Log("GameSave.cs startSave levelData");
 					Serializer.CreateNewFsSerializer();
-					Serializer.SaveObjectGraph(text, progressData);
+					Serializer.SaveObjectGraph(progressPath, progressData);
 					Debug.Log("GameSave.cs endSave levelData");
-					Debug.Log("Global progress file saved at " + text);
+					Debug.Log("Global progress file saved at " + progressPath);
 				}
 				else
 				{
@@ -310,10 +310,10 @@ namespace com.drarezo.operator112.gamelogic
 			}
 			else
 			{
-				string text2 = $"{saveDirectory}/globalProgress.json";
+				string progressPath = $"{saveDirectory}/globalProgress.json";
 				Debug.Log("GameSave.cs startSave levelData");
 				Serializer.CreateNewFsSerializer();
-				Serializer.SaveObjectGraph(text2, progressData);
+				Serializer.SaveObjectGraph(progressPath, progressData);
 				Debug.Log("GameSave.cs endSave levelData");
 			}
 		}
@@ -527,20 +527,20 @@ namespace com.drarezo.operator112.gamelogic
 		public static void LoadSave(string path, Canvas canvasIfError, bool fromContinues = false)
 		{
 			LevelData levelData = null;
-			bool flag = false;
+			bool loadFailed = false;
 			try
 			{
 				levelData = Serializer.LoadObjectGraph<LevelData>(path);
 			}
 			catch (Exception exception)
 			{
-				flag = true;
+				loadFailed = true;
 				Debug.LogException(exception);
 			}
-			bool flag2 = false;
-			if (!flag && levelData != null && levelData.districtsData != null)
+			bool nullAreas = false;
+			if (!loadFailed && levelData != null && levelData.districtsData != null)
 			{
-				bool flag3 = false;
+				bool nullAreaFound = false;
 				if (levelData.districtsData.areas != null)
 				{
 					DistrictBounds[] areas = levelData.districtsData.areas;
@@ -548,27 +548,27 @@ namespace com.drarezo.operator112.gamelogic
 					{
 						if (areas[i] == null)
 						{
-							flag3 = true;
+							nullAreaFound = true;
 							break;
 						}
 					}
 				}
-				if (flag3)
+				if (nullAreaFound)
 				{
 					Debug.LogError("Have in levelData.districtsData.areas Null in Save not load Save");
-					flag2 = true;
+					nullAreas = true;
 				}
 			}
 			bool loadGame = true;
-			if (flag || levelData == null || levelData.districtsData == null || levelData.districtsData.areas == null || flag2)
+			if (loadFailed || levelData == null || levelData.districtsData == null || levelData.districtsData.areas == null || nullAreas)
 			{
 				// Clearing FomContinue here applies on every failure, whether or not a backup is
 				// offered.
 				PlayMenuPanelMain.FomContinue = false;
 				loadGame = false;
 				Debug.Log("Show window fail LoadBuckup");
-				bool flag4 = File.Exists(GetBacupFilePath());
-				if (flag4 && fromContinues)
+				bool backupExists = File.Exists(GetBacupFilePath());
+				if (backupExists && fromContinues)
 				{
 					PopUpWindow.CreatePopUpWindow(canvasIfError, LEManager.Get("text.descriptions.Sory Load Fail do you want Load Backup Save"), delegate
 					{
@@ -576,7 +576,7 @@ namespace com.drarezo.operator112.gamelogic
 						// loadGame after LoadSave has already returned.
 						Action action = delegate
 						{
-							bool flag5 = false;
+							bool backupFailed = false;
 							try
 							{
 								Debug.Log("Show window fail try Load Bacup");
@@ -585,7 +585,7 @@ namespace com.drarezo.operator112.gamelogic
 							}
 							catch (Exception exception3)
 							{
-								flag5 = true;
+								backupFailed = true;
 								Debug.LogException(exception3);
 							}
 							// Unlike the main path, the backup is not checked for null areas.
@@ -593,7 +593,7 @@ namespace com.drarezo.operator112.gamelogic
 							{
 								loadGame = false;
 							}
-							if (flag5)
+							if (backupFailed)
 							{
 								PopUpWindow.CreatePopUpWindow(canvasIfError, LEManager.Get("text.descriptions.Sory fail on load Save"), delegate
 								{
@@ -611,7 +611,7 @@ namespace com.drarezo.operator112.gamelogic
 				}
 				else
 				{
-					if (!flag4 && fromContinues)
+					if (!backupExists && fromContinues)
 					{
 						Debug.Log("Bacup not exist");
 					}
