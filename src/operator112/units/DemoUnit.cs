@@ -63,7 +63,7 @@ namespace com.drarezo.operator112.units
         public void EnqueuePatrol()
         {
             // Passes MAX then MIN of the patrol range, 0.9 and 0.6.
-            taskExecuter.EnqueueTask(new DemoPatrolTask(taskExecuter, district, 0.9f, 0.6f));
+            taskExecuter.EnqueueTask(new DemoPatrolTask(taskExecuter, district, MAX_PATROL_RANGE, MIN_PATROL_RANGE));
         }
     }
 }
