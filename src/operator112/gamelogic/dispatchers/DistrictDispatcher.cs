@@ -270,7 +270,7 @@ namespace com.drarezo.operator112.gamelogic.dispatchers
 			}
 			// Help is asked at most every 30 seconds per person, and only when scenes exceed three
 			// times the units, e.g. 2 units and 7 scenes.
-			if (Time.time - num > 30f && this.resources.scenes.Count > this.resources.units.Count * 3f)
+			if (Time.time - num > DistrictDispatcher.howOfftenSayNeedHelp && this.resources.scenes.Count > this.resources.units.Count * DistrictDispatcher.howMuchMoreSceneToUnitToStalTellingneedHelp)
 			{
 				// The time is stored per person in a static table, so districts of the same
 				// dispatcher share one limit.
