@@ -40,7 +40,7 @@ namespace com.drarezo.operator112.animation
 		/// </summary>
 		private void ToggleInfo(InfoType infoType)
 		{
-			if((int)infoType == 0)
+			if(infoType == InfoType.NONE)
 			{
 				this.leftToggled = false;
 			}
@@ -56,7 +56,7 @@ namespace com.drarezo.operator112.animation
 		/// </summary>
 		private void ToggleShop(ShopType shopType)
 		{
-			if((int)shopType == 0)
+			if(shopType == ShopType.NONE)
 			{
 				this.rightToggled = false;
 			}

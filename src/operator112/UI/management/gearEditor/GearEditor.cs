@@ -278,7 +278,7 @@ namespace com.drarezo.operator112.UI.management.gearEditor
             {
                 float value = gear.SumBonus(equipmentBonus);
                 // The first enum value and zero-valued bonuses are left out, as in GearLabel.
-                if ((int)equipmentBonus == 0 || value == 0)
+                if (equipmentBonus == EquipmentBonus.NONE || value == 0)
                     continue;
 
                 string locString = LEManager.Get("text.descriptions." + equipmentBonus);
