@@ -140,9 +140,8 @@ namespace com.drarezo.operator112.gamelogic.incidents
         void Start()
         {
             taskExecuter.acceleration = MetricUnits.KmH(vehicleInstance.VehicleType.Acceleration);
-            // Same value as REACH_DISTANCE; reachDistancePow2 must be recomputed whenever
-            // reachDistance changes.
-            taskExecuter.reachDistance = 0.05f;
+            // reachDistancePow2 must be recomputed whenever reachDistance changes.
+            taskExecuter.reachDistance = REACH_DISTANCE;
             taskExecuter.reachDistancePow2 = taskExecuter.reachDistance * taskExecuter.reachDistance;
         }
 
