@@ -23,9 +23,9 @@ namespace com.drarezo.operator112.gamelogic.onsite
                 for (int j = 1; j < RESOLUTION - 1; ++j)
                 {
                     var pos = new Vector3(
-                        (1f / RESOLUTION) * (1 + 2 * j - 6),
+                        (1f / RESOLUTION) * (1 + 2 * j - RESOLUTION),
                         0f,
-                        (1f / RESOLUTION) * (1 - 2 * i + 6));
+                        (1f / RESOLUTION) * (1 - 2 * i + RESOLUTION));
 
                     float dist = pos.magnitude;
                     dist = Mathf.Clamp01(dist);
