@@ -12,16 +12,16 @@ namespace com.drarezo.operator112.cameras
       {
         // Unity's overloaded bool cast also treats a destroyed Camera as missing, so the lookup
         // repeats after destruction.
-        if (!(bool) (Object) this.cam)
+        if (!(bool) this.cam)
         {
           // Looks on this object first, then in children, and only adds a new Camera when neither
           // has one.
-          this.cam = ((Component) this).GetComponent<Camera>();
-          if (!(bool) (Object) this.cam)
+          this.cam = this.GetComponent<Camera>();
+          if (!(bool) this.cam)
           {
-            this.cam = ((Component) this).GetComponentInChildren<Camera>();
-            if (!(bool) (Object) this.cam)
-              this.cam = ((Component) this).gameObject.AddComponent<Camera>();
+            this.cam = this.GetComponentInChildren<Camera>();
+            if (!(bool) this.cam)
+              this.cam = this.gameObject.AddComponent<Camera>();
           }
         }
         return this.cam;
