@@ -76,8 +76,8 @@ namespace com.drarezo.operator112.cameras
       this.StopAllCoroutines();
       // Height at which the whole grid plus border just fills the width (num1) or the height
       // (num2); for example a width of 100 with bTan 0.5 gives 100.
-      float num1 = (float) ((double) (this.gridW + this.border * 2) * (double) this.quadSize / 2.0) / this.bTan;
-      float num2 = (float) ((double) (this.gridH + this.border * 2) * (double) this.quadSize / 2.0) / this.aTan;
+      float num1 = (float) ((this.gridW + this.border * 2) * (double) this.quadSize / 2.0) / this.bTan;
+      float num2 = (float) ((this.gridH + this.border * 2) * (double) this.quadSize / 2.0) / this.aTan;
       float num3 = (double) num1 <= (double) num2 ? num2 : num1;
       // Idle height is the smaller of the two, so one axis fills the screen; max height is the
       // larger, which shows the whole map.
@@ -97,39 +97,39 @@ namespace com.drarezo.operator112.cameras
 
     public void SetManagementClamp(bool instant = false)
     {
-      Debug.Log((object) "SetManagementClamp");
+      Debug.Log("SetManagementClamp");
       // aTan stays zero until Init has run, and dividing by it below would give infinite heights,
       // so nothing changes before Init.
-      if ((double) this.aTan != 0.0)
+      if (this.aTan != 0.0)
       {
         // Kept so MoveToPositionBeforeClamp can return the camera here later.
         this.positionBeforeClamp = this.transform.position;
         this.StopAllCoroutines();
-        float num1 = (float) (((double) this.gridW + (double) this.border) * 2.0 * (double) this.quadSize);
-        float num2 = (float) ((double) (this.gridH + this.border * 2) * (double) this.quadSize);
-        float num3 = (float) ((double) num1 / 2.0 / (double) this.bTan);
-        float num4 = (float) ((double) num2 / 2.0 / (double) this.aTan);
+        float num1 = (float) ((this.gridW + (double) this.border) * 2.0 * this.quadSize);
+        float num2 = (float) ((this.gridH + this.border * 2) * (double) this.quadSize);
+        float num3 = (float) (num1 / 2.0 / this.bTan);
+        float num4 = (float) (num2 / 2.0 / this.aTan);
         // Management mode uses the smaller height, so the camera cannot zoom out past the point
         // where one axis fits.
         float num5 = (double) num3 >= (double) num4 ? num4 : num3;
         this.maxHeight = num5;
-        this.maxX = (float) ((double) num1 / 2.0) + (float) this.addMaxX;
-        this.minX = (float) this.addMinX;
-        this.minZ = (float) (-(double) this.gridH * (double) this.quadSize / 2.0 - (double) num2 / 2.0) + (float) this.addMinZ;
-        this.maxZ = (float) (-(double) this.gridH * (double) this.quadSize / 2.0 + (double) num2 / 2.0) + (float) this.addMaxZ;
+        this.maxX = (float) (num1 / 2.0) + this.addMaxX;
+        this.minX = this.addMinX;
+        this.minZ = (float) (-(double) this.gridH * this.quadSize / 2.0 - num2 / 2.0) + this.addMinZ;
+        this.maxZ = (float) (-(double) this.gridH * this.quadSize / 2.0 + num2 / 2.0) + this.addMaxZ;
         this.isManagement = true;
         this.centerFunction = new Func<bool, Vector3>(this.GetCameraCenterManagement);
         this.StartCoroutine(this.MoveTo(this.centerFunction(true), instant));
       }
       else
-        Debug.Log((object) "SetManagementClamp aTan == 0 return");
+        Debug.Log("SetManagementClamp aTan == 0 return");
     }
 
     public override void ClampCamera()
     {
       if (Config.instance.devConfig.validation.cameraClampOff)
         return;
-      float num1 = Mathf.Clamp(((Component) this).transform.position.y, this.minHeight, this.maxHeight);
+      float num1 = Mathf.Clamp(this.transform.position.y, this.minHeight, this.maxHeight);
       // Half the visible depth and half the visible width at the clamped height, shifted by
       // offsetAdjustment (range -100 to 0).
       float num2 = this.aTan * num1 + this.offsetAdjustment;
@@ -141,7 +141,7 @@ namespace com.drarezo.operator112.cameras
       {
         // In management mode x is held at or above 0 and may reach 30% of the half-width past
         // maxX.
-        num4 = Mathf.Clamp(((Component) this).transform.position.x, 0.0f, this.maxX - num3 * 0.3f);
+        num4 = Mathf.Clamp(this.transform.position.x, 0.0f, this.maxX - num3 * 0.3f);
       }
       else
       {
@@ -150,13 +150,13 @@ namespace com.drarezo.operator112.cameras
         // When the view is wider than the bounds, min comes out above max; swapping keeps
         // Mathf.Clamp valid and lets the camera move inside the gap.
         this.SwapValues(ref min1, ref max1);
-        num4 = Mathf.Clamp(((Component) this).transform.position.x, min1, max1);
+        num4 = Mathf.Clamp(this.transform.position.x, min1, max1);
       }
       float min2 = this.minZ + num2;
       float max2 = this.maxZ - num2;
       this.SwapValues(ref min2, ref max2);
-      float z = Mathf.Clamp(((Component) this).transform.position.z, min2, max2);
-      ((Component) this).transform.position = new Vector3(num4, num1, z);
+      float z = Mathf.Clamp(this.transform.position.z, min2, max2);
+      this.transform.position = new Vector3(num4, num1, z);
       // World rectangle seen from straight above at the clamped height, centred on the camera.
       this.CameraView = new Rect(num4 - this.bTan * num1, z - this.aTan * num1, this.bTan * num1 * 2f, this.aTan * num1 * 2f);
     }
@@ -179,13 +179,13 @@ namespace com.drarezo.operator112.cameras
 
     public void CenterCamera()
     {
-      ((Component) this).transform.position = this.centerFunction(true);
+      this.transform.position = this.centerFunction(true);
     }
 
     public Vector3 GetCameraCenterManagement(bool idleHeight = true)
     {
-      float num1 = (float) this.gridW * this.quadSize;
-      float num2 = (float) this.gridH * this.quadSize / 2f;
+      float num1 = this.gridW * this.quadSize;
+      float num2 = this.gridH * this.quadSize / 2f;
       float num3 = num1 / this.bTan;
       float num4 = num2 / this.aTan;
       float num5;
@@ -199,14 +199,14 @@ namespace com.drarezo.operator112.cameras
       else
       {
         num5 = num4;
-        num1 = Mathf.Min((float) ((double) this.gridW * (double) this.quadSize - (double) this.bTan * (double) num5), (float) ((double) this.gridW * (double) this.quadSize / 2.0));
+        num1 = Mathf.Min((float) (this.gridW * (double) this.quadSize - this.bTan * (double) num5), (float) (this.gridW * (double) this.quadSize / 2.0));
       }
       return new Vector3(num1, num5 + this.add, -num2 + this.add2);
     }
 
     public Vector3 GetCameraCenterDuty(bool idleHeight = true)
     {
-      return new Vector3((float) this.gridW * this.quadSize / 2f, idleHeight ? this.idleDutyHeight : this.maxDutyHeight, (float) -this.gridH * this.quadSize / 2f);
+      return new Vector3(this.gridW * this.quadSize / 2f, idleHeight ? this.idleDutyHeight : this.maxDutyHeight, -this.gridH * this.quadSize / 2f);
     }
 
     public void MoveToPositionBeforeClamp(bool instant)
@@ -222,7 +222,7 @@ namespace com.drarezo.operator112.cameras
     public IEnumerator MoveTo(Vector3 target, bool instant = false)
     {
       CityMapCamera cityMapCamera = this;
-      Vector3 startPosition = ((Component) cityMapCamera).transform.position;
+      Vector3 startPosition = cityMapCamera.transform.position;
       float time = 0.0f;
       cityMapCamera.DisableMoving = true;
       cityMapCamera.target = null;
@@ -231,12 +231,12 @@ namespace com.drarezo.operator112.cameras
         while ((double) time < (double) cityMapCamera.transitionTime)
         {
           time += Time.deltaTime;
-          ((Component) cityMapCamera).transform.position = Vector3.Lerp(startPosition, target, cityMapCamera.switchMovement.Evaluate(time));
-          cityMapCamera.TriggerOnZoomChanged(((Component) cityMapCamera).transform.position.y);
-          yield return (object) null;
+          cityMapCamera.transform.position = Vector3.Lerp(startPosition, target, cityMapCamera.switchMovement.Evaluate(time));
+          cityMapCamera.TriggerOnZoomChanged(cityMapCamera.transform.position.y);
+          yield return null;
         }
       }
-      ((Component) cityMapCamera).transform.position = target;
+      cityMapCamera.transform.position = target;
       cityMapCamera.DisableMoving = false;
     }
 
@@ -244,15 +244,15 @@ namespace com.drarezo.operator112.cameras
     {
       // The depth passed is the camera height, which reaches the ground plane only for a camera
       // looking straight down.
-      return this.Cam.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, ((Component) this.Cam).transform.position.y));
+      return this.Cam.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, this.Cam.transform.position.y));
     }
 
     public Vector3 GetMousePositionWithoutY()
     {
       Vector3 mousePosition = this.GetMousePosition();
-      float x1 = Input.mousePosition.x * 100f / (float) Screen.width;
+      float x1 = Input.mousePosition.x * 100f / Screen.width;
       float num1 = mousePosition.y - mousePosition.y * x1 / 100f;
-      float z = Input.mousePosition.y * 100f / (float) Screen.height;
+      float z = Input.mousePosition.y * 100f / Screen.height;
       float num2 = mousePosition.y - mousePosition.y * z / 100f;
       return new Vector3(mousePosition.x - num1, 0.0f, mousePosition.z + num2);
     }
