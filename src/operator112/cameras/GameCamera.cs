@@ -48,7 +48,7 @@ namespace com.drarezo.operator112.cameras
       CityTileMap cityGameObject = MonoBehaviourSingleton<GameManager>.instance.cityGameObject;
       // The border is one quad. minHeight is overwritten after Init, because Init sets it from the
       // near clip plane.
-      this.Init(cityGameObject.gridSpanW, cityGameObject.gridSpanH, (float) Config.instance.devConfig.cityGeometry.quadSize, 1);
+      this.Init(cityGameObject.gridSpanW, cityGameObject.gridSpanH, Config.instance.devConfig.cityGeometry.quadSize, 1);
       this.minHeight = this.minPositionY;
       this.ResetPosition();
     }
@@ -65,7 +65,7 @@ namespace com.drarezo.operator112.cameras
       if (!EventSystem.current.IsPointerOverGameObject())
         currentScroll = InputManager.GetAxis("Mouse ScrollWheel");
       // Keys are read only when the wheel gives nothing, and each adds a fixed 0.02 per frame.
-      if ((double) currentScroll == 0.0)
+      if (currentScroll == 0.0)
       {
         if (InputManager.GetKey((KeyCode) this.controlsSettings.zoomOut))
           currentScroll = -0.02f;
@@ -80,11 +80,11 @@ namespace com.drarezo.operator112.cameras
       float y = -(this.scroll * this.transform.position.y * Time.deltaTime * this.controlsSettings.scrollSpeed);
       // The camera pans toward the cursor only when the new height stays strictly between the
       // limits, so zoom follows the pointer.
-      if ((double) this.transform.position.y + (double) y < (double) this.maxHeight && (double) this.transform.position.y + (double) y > (double) this.minHeight)
+      if ((double) this.transform.position.y + y < this.maxHeight && (double) this.transform.position.y + y > this.minHeight)
       {
         Vector2 vector2WithoutY = (this.mousePosition - this.transform.position).ToVector2WithoutY();
-        a = (float) ((double) -y * (double) vector2WithoutY.x / (double) this.Cam.transform.position.y);
-        z = (float) ((double) -y * (double) vector2WithoutY.y / (double) this.Cam.transform.position.y);
+        a = (float) ((double) -y * vector2WithoutY.x / this.Cam.transform.position.y);
+        z = (float) ((double) -y * vector2WithoutY.y / this.Cam.transform.position.y);
       }
       this.scrollSpeed = new Vector3(a, y, z);
       this.transform.Translate(this.scrollSpeed);
@@ -95,20 +95,20 @@ namespace com.drarezo.operator112.cameras
       currentScroll *= this.inputScrollMultiplier;
       // A scroll in the same direction adds to the current one, the opposite direction replaces it
       // at once, and no input decays it by scrollLerp each frame.
-      if ((double) this.scroll > 0.0)
+      if (this.scroll > 0.0)
       {
-        if ((double) currentScroll > 0.0)
+        if (currentScroll > 0.0)
           this.scroll += currentScroll;
-        else if ((double) currentScroll < 0.0)
+        else if (currentScroll < 0.0)
           this.scroll = currentScroll;
         else
           this.scroll *= this.scrollLerp;
       }
-      else if ((double) this.scroll < 0.0)
+      else if (this.scroll < 0.0)
       {
-        if ((double) currentScroll < 0.0)
+        if (currentScroll < 0.0)
           this.scroll += currentScroll;
-        else if ((double) currentScroll > 0.0)
+        else if (currentScroll > 0.0)
           this.scroll = currentScroll;
         else
           this.scroll *= this.scrollLerp;
@@ -117,7 +117,7 @@ namespace com.drarezo.operator112.cameras
         this.scroll = currentScroll;
       // Values below ZERO_ROUNDING snap to zero so the decay ends; the result is then limited to
       // plus or minus scrollClamp.
-      this.scroll = (double) Mathf.Abs(this.scroll) < 0.0099999997764825821 ? 0.0f : this.scroll;
+      this.scroll = Mathf.Abs(this.scroll) < 0.0099999997764825821 ? 0.0f : this.scroll;
       this.scroll = Mathf.Clamp(this.scroll, -this.scrollClamp, this.scrollClamp);
     }
 
@@ -150,7 +150,7 @@ namespace com.drarezo.operator112.cameras
       if (Input.GetMouseButtonUp(0))
       {
         this.moving = false;
-        if ((bool) (Object) MonoBehaviourSingleton<SelectionManager>.instance)
+        if ((bool) MonoBehaviourSingleton<SelectionManager>.instance)
           MonoBehaviourSingleton<SelectionManager>.instance.FinishSelecting();
       }
       // While the select key is held, a press starts a box selection, unless a unit is under the
@@ -161,7 +161,7 @@ namespace com.drarezo.operator112.cameras
         {
           this.moving = false;
           this.lastMousePositionForSelection = this.Cam.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, this.Cam.transform.position.y));
-          if ((Object) ((object) MonoBehaviourSingleton<GameManager>.instance.userInput.objectOnCursor as UnitTag) == (Object) null)
+          if ((MonoBehaviourSingleton<GameManager>.instance.userInput.objectOnCursor as UnitTag) == null)
             MonoBehaviourSingleton<SelectionManager>.instance.StartSelect();
         }
         else if (Input.GetMouseButton(0) || UserInput.steamDeckStatic && this.clickDownUpSteamDeck)
@@ -176,7 +176,7 @@ namespace com.drarezo.operator112.cameras
             Vector3 vector3 = this.lastMousePositionForSelection - this.mousePosition;
             // The box only starts once the cursor has moved past a very small threshold from the
             // press point.
-            flag = (double) Vector3.SqrMagnitude(vector3) > 9.9999999747524271E-06;
+            flag = Vector3.SqrMagnitude(vector3) > 9.9999999747524271E-06;
           }
           if (!this.moving && flag)
             MonoBehaviourSingleton<SelectionManager>.instance.Selecting();
@@ -215,40 +215,40 @@ namespace com.drarezo.operator112.cameras
     public override void ResetPosition()
     {
       this.transform.localRotation = Quaternion.Euler(Vector3.zero);
-      ((Component) this.Cam).transform.localPosition = Vector3.zero;
-      ((Component) this.Cam).transform.localRotation = Quaternion.Euler(new Vector3(90f, 0.0f, 0.0f));
+      this.Cam.transform.localPosition = Vector3.zero;
+      this.Cam.transform.localRotation = Quaternion.Euler(new Vector3(90f, 0.0f, 0.0f));
       base.ResetPosition();
     }
 
     private void RotateView(float y)
     {
       int num1 = Config.instance.devConfig.cityGeometry.quadSize;
-      float num2 = (float) Config.instance.devConfig.cityGeometry.quadSize / 8f;
+      float num2 = Config.instance.devConfig.cityGeometry.quadSize / 8f;
       // Tilt runs linearly from 45 degrees at height quadSize/8 to 90 degrees at height quadSize,
       // and is clamped to that range.
-      float num3 = 45f / ((float) num1 - num2);
-      float num4 = (float) (90.0 - (double) num1 * (double) num3);
-      float num5 = (float) ((double) num3 * (double) this.transform.position.y + (double) num4);
+      float num3 = 45f / (num1 - num2);
+      float num4 = (float) (90.0 - num1 * (double) num3);
+      float num5 = (float) ((double) num3 * this.transform.position.y + num4);
       float angle = Mathf.Clamp(num5, 45f, 90f);
-      ((Component) this.Cam).transform.localRotation = Quaternion.Euler(angle, 0.0f, 0.0f);
+      this.Cam.transform.localRotation = Quaternion.Euler(angle, 0.0f, 0.0f);
       float num6 = Mathf.Tan((90f - angle) * Mathf.Deg2Rad);
       // Pulls the camera back along local z by height times tan(90 - angle), so a tilted view
       // stays aimed at the same ground point.
       float num7 = num6 * this.transform.position.y;
-      ((Component) this.Cam).transform.localPosition = new Vector3(0.0f, 0.0f, -num7);
+      this.Cam.transform.localPosition = new Vector3(0.0f, 0.0f, -num7);
     }
 
     private bool IsMouseOverCity()
     {
       RaycastHit hitInfo;
       // A miss also counts as over the city; only a hit on the "Tag" layer blocks panning.
-      return !Physics.Raycast(this.Cam.ScreenPointToRay(Input.mousePosition), out hitInfo, float.PositiveInfinity) || ((Component) hitInfo.collider).gameObject.layer != this.tagLayer;
+      return !Physics.Raycast(this.Cam.ScreenPointToRay(Input.mousePosition), out hitInfo, float.PositiveInfinity) || hitInfo.collider.gameObject.layer != this.tagLayer;
     }
 
     private void DestroyColliders()
     {
-      foreach (Collider component in ((Component) this).GetComponents<Collider>())
-        Object.Destroy((Object) component);
+      foreach (Collider component in this.GetComponents<Collider>())
+        Object.Destroy(component);
     }
   }
 }
