@@ -38,7 +38,7 @@ namespace com.drarezo.operator112.cameras
     {
       DistrictsViewportCamera viewportCamera = MonoBehaviourSingleton<CameraManager>.instance.ViewportCamera;
       viewportCamera.Init(viewport, gridW, gridH, quadSize, panel, districtsBbox);
-      ((Component) viewportCamera).gameObject.SetActive(true);
+      viewportCamera.gameObject.SetActive(true);
       viewportCamera.CenterOnDistricts();
       return viewportCamera;
     }
@@ -47,7 +47,7 @@ namespace com.drarezo.operator112.cameras
     {
       // The viewport's object can be destroyed while this camera still exists; the bool cast
       // catches that before Update uses it.
-      if (!(bool) (Object) this.viewport)
+      if (!(bool) this.viewport)
         return;
       base.Update();
       this.GetAreaOnCursor(this.mousePosition);
@@ -58,12 +58,12 @@ namespace com.drarezo.operator112.cameras
       RaycastHit hitInfo;
       // The tooltip shows only when tooltips are allowed, the cursor is over the viewport, no
       // popup is open and the ray hits something on the camera's culling mask.
-      if (!this.panel.NotShowToolTip && this.viewport.IsMouseOver && !PopUpWindow.IsPopUpWindowActive && Physics.Raycast(((Component) this).transform.position, mousePosition - ((Component) this).transform.position, out hitInfo, float.PositiveInfinity, this.Cam.cullingMask))
+      if (!this.panel.NotShowToolTip && this.viewport.IsMouseOver && !PopUpWindow.IsPopUpWindowActive && Physics.Raycast(this.transform.position, mousePosition - this.transform.position, out hitInfo, float.PositiveInfinity, this.Cam.cullingMask))
       {
         // The collider may sit on a child of the tagged district, so the tag is looked up through
         // the parents.
-        DistrictDataTag componentInParent = ((Component) ((Component) hitInfo.collider).transform).GetComponentInParent<DistrictDataTag>();
-        if ((Object) componentInParent != (Object) null)
+        DistrictDataTag componentInParent = hitInfo.collider.transform.GetComponentInParent<DistrictDataTag>();
+        if (componentInParent != null)
         {
           this.panel.ShowTooltip(componentInParent.GetNameText(), componentInParent.GetInfoText());
           return componentInParent;
@@ -71,7 +71,7 @@ namespace com.drarezo.operator112.cameras
       }
       // Anything else, including a hit with no district tag, hides the tooltip and returns null.
       this.panel.HideTooltip();
-      return (DistrictDataTag) null;
+      return null;
     }
 
     protected override void LmbClicked()
@@ -92,16 +92,16 @@ namespace com.drarezo.operator112.cameras
     {
       // The sequence is read four times and must not be empty, since Max and Min throw on an empty
       // sequence.
-      float num1 = points.Max<Vector2>((System.Func<Vector2, float>) (p => p.y));
-      float num2 = points.Min<Vector2>((System.Func<Vector2, float>) (p => p.y));
-      float num3 = points.Max<Vector2>((System.Func<Vector2, float>) (p => p.x));
-      float num4 = points.Min<Vector2>((System.Func<Vector2, float>) (p => p.x));
-      float num5 = (float) (((double) num1 - (double) num2) / 2.0);
-      float num6 = (float) (((double) num3 - (double) num4) / 2.0 / (double) this.Cam.aspect);
+      float num1 = points.Max<Vector2>(p => p.y);
+      float num2 = points.Min<Vector2>(p => p.y);
+      float num3 = points.Max<Vector2>(p => p.x);
+      float num4 = points.Min<Vector2>(p => p.x);
+      float num5 = (float) (((double) num1 - num2) / 2.0);
+      float num6 = (float) (((double) num3 - num4) / 2.0 / this.Cam.aspect);
       // The larger half-extent wins, with width converted through aspect, plus a 10% margin; for
       // example an 8 by 4 area at aspect 2 gives a size of 2.2.
       this.Size = (double) num5 <= (double) num6 ? num6 * 1.1f : num5 * 1.1f;
-      ((Component) this).transform.position = new Vector3(num4 + (num3 - num4) / 2f, ((Component) this).transform.position.y, num2 - (num2 - num1) / 2f);
+      this.transform.position = new Vector3(num4 + (num3 - num4) / 2f, this.transform.position.y, num2 - (num2 - num1) / 2f);
       this.ClampCamera();
       // targetZoom is set to the new Size so the zoom does not ease back to the old value.
       this.targetZoom = this.Size;
@@ -109,10 +109,10 @@ namespace com.drarezo.operator112.cameras
 
     public void CenterOnDistricts()
     {
-      float num1 = (float) ((double) this.bbox.yMax - (double) this.bbox.yMin) / 2f;
-      float num2 = (float) ((double) this.bbox.xMax - (double) this.bbox.xMin) / 2f;
+      float num1 = (float) ((double) this.bbox.yMax - this.bbox.yMin) / 2f;
+      float num2 = (float) ((double) this.bbox.xMax - this.bbox.xMin) / 2f;
       this.Size = (double) num1 <= (double) num2 ? num2 : num1;
-      ((Component) this).transform.position = new Vector3(this.bbox.xMin + (this.bbox.xMax - this.bbox.xMin) / 2f + this.panel.GetCameraOffset().x * this.Size * this.Cam.aspect, ((Component) this).transform.position.y, this.bbox.yMin - (this.bbox.yMin - this.bbox.yMax) / 2f + this.panel.GetCameraOffset().y * this.Size * this.Cam.aspect);
+      this.transform.position = new Vector3(this.bbox.xMin + (this.bbox.xMax - this.bbox.xMin) / 2f + this.panel.GetCameraOffset().x * this.Size * this.Cam.aspect, this.transform.position.y, this.bbox.yMin - (this.bbox.yMin - this.bbox.yMax) / 2f + this.panel.GetCameraOffset().y * this.Size * this.Cam.aspect);
       this.ClampCamera();
       this.targetZoom = this.Size;
     }
