@@ -62,8 +62,8 @@ namespace com.drarezo.operator112.cameras
         protected virtual void Init(Viewport target, int gridW, int gridH, float quadSize)
         {
             base.InitScroll();
-            mapWidth = (float)gridW * quadSize;
-            mapHeight = (float)gridH * quadSize;
+            mapWidth = gridW * quadSize;
+            mapHeight = gridH * quadSize;
             viewportOffset = 0f;
             // Creates a render texture sized to the panel's rect at init time. A later resize of
             // the panel will not resize it.
