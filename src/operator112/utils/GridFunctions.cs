@@ -117,23 +117,23 @@ public static class GridFunctions
                 // At x 0 the left and right passes hit the same column, so this column's cells can
                 // come out twice from the two passes.
                 if (x == 0){
-                    if (ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y); }                                                                          
-                    if (ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y); }                                                                                                                            
+                    if (ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y + y); }                                                                          
+                    if (ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y - y); }                                                                                                                            
                     continue;
                 }
-                if (ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y); }      //Top Left Vertical
-                if (y != 0 && ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y); }      //Bottom Left Vertical
+                if (ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y + y); }      //Top Left Vertical
+                if (y != 0 && ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y - y); }      //Bottom Left Vertical
             }
 
             if (startingCell.x + x <= gridSpanW){
 
                 if (x == 0) {                              //include the last 2 cells on X axis                 
-                        if (ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y); }                                                                      
-                        if (ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y); }                                                                                                                     
+                        if (ValidateCell(new Vector2Int(startingCell.x + x, startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x + x, startingCell.y + y); }                                                                      
+                        if (ValidateCell(new Vector2Int(startingCell.x + x, startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x + x, startingCell.y - y); }                                                                                                                     
                         continue;
                 }
-                if (ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y); }      //Top Right Vertical
-                if (y != 0 && ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y); }      //Bottom Right Vertical
+                if (ValidateCell(new Vector2Int(startingCell.x + x, startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x + x, startingCell.y + y); }      //Top Right Vertical
+                if (y != 0 && ValidateCell(new Vector2Int(startingCell.x + x, startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x + x, startingCell.y - y); }      //Bottom Right Vertical
             }
 
         }
