@@ -98,8 +98,7 @@ namespace com.drarezo.operator112.cameras
             RaycastHit hitInfo;
             if (Physics.Raycast(base.transform.position, mousePosition - base.transform.position, out hitInfo, float.PositiveInfinity, viewportMask.value))
             {
-                District componentInParent = hitInfo.collider.GetComponentInParent<District>();
-                return componentInParent;
+                return hitInfo.collider.GetComponentInParent<District>();
             }
             return null;
         }
@@ -113,8 +112,7 @@ namespace com.drarezo.operator112.cameras
             RaycastHit hitInfo;
             if (Physics.Raycast(base.transform.position, mousePosition - base.transform.position, out hitInfo))
             {
-                UnitTag component = hitInfo.collider.GetComponent<UnitTag>();
-                return component;
+                return hitInfo.collider.GetComponent<UnitTag>();
             }
             return null;
         }
