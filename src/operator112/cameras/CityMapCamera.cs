@@ -62,10 +62,10 @@ namespace com.drarezo.operator112.cameras
       this.gridH = gridH;
       this.quadSize = quadSize;
       this.border = border;
-      float num = this.Cam.fieldOfView / 2f;
+      float halfFieldOfView = this.Cam.fieldOfView / 2f;
       // aTan is the tangent of half the vertical field of view; bTan scales it by aspect for the
       // horizontal half-extent, so at height h the view covers 2*bTan*h by 2*aTan*h.
-      this.aTan = Mathf.Tan(num * ((float) Math.PI / 180f));
+      this.aTan = Mathf.Tan(halfFieldOfView * ((float) Math.PI / 180f));
       this.bTan = this.aTan * this.Cam.aspect;
       this.minHeight = this.Cam.nearClipPlane + 1f;
       this.SetManagementClamp(true);
@@ -74,16 +74,16 @@ namespace com.drarezo.operator112.cameras
     public void SetDutyClamp(bool instant = false, bool idleHeight = true)
     {
       this.StopAllCoroutines();
-      // Height at which the whole grid plus border just fills the width (num1) or the height
-      // (num2); for example a width of 100 with bTan 0.5 gives 100.
-      float num1 = (float) ((this.gridW + this.border * 2) * (double) this.quadSize / 2.0) / this.bTan;
-      float num2 = (float) ((this.gridH + this.border * 2) * (double) this.quadSize / 2.0) / this.aTan;
-      float num3 = (double) num1 <= (double) num2 ? num2 : num1;
+      // Height at which the whole grid plus border just fills the width (heightToFitWidth) or the
+      // height (heightToFitHeight); for example a width of 100 with bTan 0.5 gives 100.
+      float heightToFitWidth = (float) ((this.gridW + this.border * 2) * (double) this.quadSize / 2.0) / this.bTan;
+      float heightToFitHeight = (float) ((this.gridH + this.border * 2) * (double) this.quadSize / 2.0) / this.aTan;
+      float largerHeight = (double) heightToFitWidth <= (double) heightToFitHeight ? heightToFitHeight : heightToFitWidth;
       // Idle height is the smaller of the two, so one axis fills the screen; max height is the
       // larger, which shows the whole map.
-      this.idleDutyHeight = (double) num1 >= (double) num2 ? num2 : num1;
-      this.maxDutyHeight = (double) num1 <= (double) num2 ? num2 : num1;
-      this.maxHeight = num3;
+      this.idleDutyHeight = (double) heightToFitWidth >= (double) heightToFitHeight ? heightToFitHeight : heightToFitWidth;
+      this.maxDutyHeight = (double) heightToFitWidth <= (double) heightToFitHeight ? heightToFitHeight : heightToFitWidth;
+      this.maxHeight = largerHeight;
       // Duty bounds reach two quads past the border on each side; z runs negative, from
       // -(gridH+border+2)*quadSize up to (border+2)*quadSize.
       this.maxX = (float) ((this.gridW + this.border + 2) * this.quadSize);
@@ -105,18 +105,18 @@ namespace com.drarezo.operator112.cameras
         // Kept so MoveToPositionBeforeClamp can return the camera here later.
         this.positionBeforeClamp = this.transform.position;
         this.StopAllCoroutines();
-        float num1 = (float) ((this.gridW + (double) this.border) * 2.0 * this.quadSize);
-        float num2 = (float) ((this.gridH + this.border * 2) * (double) this.quadSize);
-        float num3 = (float) (num1 / 2.0 / this.bTan);
-        float num4 = (float) (num2 / 2.0 / this.aTan);
+        float viewWidth = (float) ((this.gridW + (double) this.border) * 2.0 * this.quadSize);
+        float viewHeight = (float) ((this.gridH + this.border * 2) * (double) this.quadSize);
+        float heightToFitWidth = (float) (viewWidth / 2.0 / this.bTan);
+        float heightToFitHeight = (float) (viewHeight / 2.0 / this.aTan);
         // Management mode uses the smaller height, so the camera cannot zoom out past the point
         // where one axis fits.
-        float num5 = (double) num3 >= (double) num4 ? num4 : num3;
-        this.maxHeight = num5;
-        this.maxX = (float) (num1 / 2.0) + this.addMaxX;
+        float smallerHeight = (double) heightToFitWidth >= (double) heightToFitHeight ? heightToFitHeight : heightToFitWidth;
+        this.maxHeight = smallerHeight;
+        this.maxX = (float) (viewWidth / 2.0) + this.addMaxX;
         this.minX = this.addMinX;
-        this.minZ = (float) (-(double) this.gridH * this.quadSize / 2.0 - num2 / 2.0) + this.addMinZ;
-        this.maxZ = (float) (-(double) this.gridH * this.quadSize / 2.0 + num2 / 2.0) + this.addMaxZ;
+        this.minZ = (float) (-(double) this.gridH * this.quadSize / 2.0 - viewHeight / 2.0) + this.addMinZ;
+        this.maxZ = (float) (-(double) this.gridH * this.quadSize / 2.0 + viewHeight / 2.0) + this.addMaxZ;
         this.isManagement = true;
         this.centerFunction = new Func<bool, Vector3>(this.GetCameraCenterManagement);
         this.StartCoroutine(this.MoveTo(this.centerFunction(true), instant));
@@ -129,45 +129,45 @@ namespace com.drarezo.operator112.cameras
     {
       if (Config.instance.devConfig.validation.cameraClampOff)
         return;
-      float num1 = Mathf.Clamp(this.transform.position.y, this.minHeight, this.maxHeight);
+      float height = Mathf.Clamp(this.transform.position.y, this.minHeight, this.maxHeight);
       // Half the visible depth and half the visible width at the clamped height, shifted by
       // offsetAdjustment (range -100 to 0).
-      float num2 = this.aTan * num1 + this.offsetAdjustment;
-      float num3 = this.bTan * num1 + this.offsetAdjustment;
-      float num4;
+      float halfDepth = this.aTan * height + this.offsetAdjustment;
+      float halfWidth = this.bTan * height + this.offsetAdjustment;
+      float x;
       float min1;
       float max1;
       if (this.isManagement)
       {
         // In management mode x is held at or above 0 and may reach 30% of the half-width past
         // maxX.
-        num4 = Mathf.Clamp(this.transform.position.x, 0.0f, this.maxX - num3 * 0.3f);
+        x = Mathf.Clamp(this.transform.position.x, 0.0f, this.maxX - halfWidth * 0.3f);
       }
       else
       {
-        min1 = this.minX + num3;
-        max1 = this.maxX - num3;
+        min1 = this.minX + halfWidth;
+        max1 = this.maxX - halfWidth;
         // When the view is wider than the bounds, min comes out above max; swapping keeps
         // Mathf.Clamp valid and lets the camera move inside the gap.
         this.SwapValues(ref min1, ref max1);
-        num4 = Mathf.Clamp(this.transform.position.x, min1, max1);
+        x = Mathf.Clamp(this.transform.position.x, min1, max1);
       }
-      float min2 = this.minZ + num2;
-      float max2 = this.maxZ - num2;
+      float min2 = this.minZ + halfDepth;
+      float max2 = this.maxZ - halfDepth;
       this.SwapValues(ref min2, ref max2);
       float z = Mathf.Clamp(this.transform.position.z, min2, max2);
-      this.transform.position = new Vector3(num4, num1, z);
+      this.transform.position = new Vector3(x, height, z);
       // World rectangle seen from straight above at the clamped height, centred on the camera.
-      this.CameraView = new Rect(num4 - this.bTan * num1, z - this.aTan * num1, this.bTan * num1 * 2f, this.aTan * num1 * 2f);
+      this.CameraView = new Rect(x - this.bTan * height, z - this.aTan * height, this.bTan * height * 2f, this.aTan * height * 2f);
     }
 
     private void SwapValues(ref float min, ref float max)
     {
-      float num = min;
+      float oldMin = min;
       if ((double) min < (double) max)
         return;
       min = max;
-      max = num;
+      max = oldMin;
     }
 
     public override void ResetPosition()
@@ -184,24 +184,24 @@ namespace com.drarezo.operator112.cameras
 
     public Vector3 GetCameraCenterManagement(bool idleHeight = true)
     {
-      float num1 = this.gridW * this.quadSize;
-      float num2 = this.gridH * this.quadSize / 2f;
-      float num3 = num1 / this.bTan;
-      float num4 = num2 / this.aTan;
-      float num5;
+      float x = this.gridW * this.quadSize;
+      float halfHeight = this.gridH * this.quadSize / 2f;
+      float heightToFitWidth = x / this.bTan;
+      float heightToFitHeight = halfHeight / this.aTan;
+      float height;
       // When the whole width fits first the camera stays at x 0; otherwise x moves right but never
       // past half the grid width.
-      if ((double) num3 < (double) num4)
+      if ((double) heightToFitWidth < (double) heightToFitHeight)
       {
-        num5 = num3;
-        num1 = 0.0f;
+        height = heightToFitWidth;
+        x = 0.0f;
       }
       else
       {
-        num5 = num4;
-        num1 = Mathf.Min((float) (this.gridW * (double) this.quadSize - this.bTan * (double) num5), (float) (this.gridW * (double) this.quadSize / 2.0));
+        height = heightToFitHeight;
+        x = Mathf.Min((float) (this.gridW * (double) this.quadSize - this.bTan * (double) height), (float) (this.gridW * (double) this.quadSize / 2.0));
       }
-      return new Vector3(num1, num5 + this.add, -num2 + this.add2);
+      return new Vector3(x, height + this.add, -halfHeight + this.add2);
     }
 
     public Vector3 GetCameraCenterDuty(bool idleHeight = true)
@@ -250,11 +250,11 @@ namespace com.drarezo.operator112.cameras
     public Vector3 GetMousePositionWithoutY()
     {
       Vector3 mousePosition = this.GetMousePosition();
-      float x1 = Input.mousePosition.x * 100f / Screen.width;
-      float num1 = mousePosition.y - mousePosition.y * x1 / 100f;
-      float z = Input.mousePosition.y * 100f / Screen.height;
-      float num2 = mousePosition.y - mousePosition.y * z / 100f;
-      return new Vector3(mousePosition.x - num1, 0.0f, mousePosition.z + num2);
+      float xPercent = Input.mousePosition.x * 100f / Screen.width;
+      float xOffset = mousePosition.y - mousePosition.y * xPercent / 100f;
+      float yPercent = Input.mousePosition.y * 100f / Screen.height;
+      float zOffset = mousePosition.y - mousePosition.y * yPercent / 100f;
+      return new Vector3(mousePosition.x - xOffset, 0.0f, mousePosition.z + zOffset);
     }
   }
 }
