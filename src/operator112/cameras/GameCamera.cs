@@ -73,7 +73,7 @@ namespace com.drarezo.operator112.cameras
           currentScroll = 0.02f;
       }
       this.SetScroll(currentScroll);
-      float a = 0.0f;
+      float x = 0.0f;
       float z = 0.0f;
       // The zoom step grows with height, so zooming feels even at every altitude; a positive
       // scroll moves down.
@@ -83,10 +83,10 @@ namespace com.drarezo.operator112.cameras
       if ((double) this.transform.position.y + y < this.maxHeight && (double) this.transform.position.y + y > this.minHeight)
       {
         Vector2 vector2WithoutY = (this.mousePosition - this.transform.position).ToVector2WithoutY();
-        a = (float) ((double) -y * vector2WithoutY.x / this.Cam.transform.position.y);
+        x = (float) ((double) -y * vector2WithoutY.x / this.Cam.transform.position.y);
         z = (float) ((double) -y * vector2WithoutY.y / this.Cam.transform.position.y);
       }
-      this.scrollSpeed = new Vector3(a, y, z);
+      this.scrollSpeed = new Vector3(x, y, z);
       this.transform.Translate(this.scrollSpeed);
     }
 
@@ -166,19 +166,19 @@ namespace com.drarezo.operator112.cameras
         }
         else if (Input.GetMouseButton(0) || UserInput.steamDeckStatic && this.clickDownUpSteamDeck)
         {
-          bool flag;
+          bool movedEnough;
           if (!this.lastMousePosition.HasValue)
           {
-            flag = true;
+            movedEnough = true;
           }
           else
           {
             Vector3 vector3 = this.lastMousePositionForSelection - this.mousePosition;
             // The box only starts once the cursor has moved past a very small threshold from the
             // press point.
-            flag = Vector3.SqrMagnitude(vector3) > 9.9999999747524271E-06;
+            movedEnough = Vector3.SqrMagnitude(vector3) > 9.9999999747524271E-06;
           }
-          if (!this.moving && flag)
+          if (!this.moving && movedEnough)
             MonoBehaviourSingleton<SelectionManager>.instance.Selecting();
         }
         else if (SelectionManager.IsDigitKeyDown() > 0)
@@ -187,13 +187,13 @@ namespace com.drarezo.operator112.cameras
       this.Move();
       if (GameCamera.mouseScrollWheelActive)
         this.Scroll();
-      bool flag1 = false;
+      bool dragged = false;
       // Screen-space squared distance since the press; above moveDistance (10, so about 3.2
       // pixels) the click counts as a drag.
-      float sqrMagnitude1 = Vector3.SqrMagnitude(this.lastMousePosition2 - Input.mousePosition);
+      float sqrMagnitude = Vector3.SqrMagnitude(this.lastMousePosition2 - Input.mousePosition);
       if (this.lastMousePosition.HasValue)
-        flag1 = (double) sqrMagnitude1 > (double) GameCamera.moveDistance;
-      this.moving3 = flag1;
+        dragged = (double) sqrMagnitude > (double) GameCamera.moveDistance;
+      this.moving3 = dragged;
     }
 
     /// <summary>
@@ -222,20 +222,20 @@ namespace com.drarezo.operator112.cameras
 
     private void RotateView(float y)
     {
-      int num1 = Config.instance.devConfig.cityGeometry.quadSize;
-      float num2 = Config.instance.devConfig.cityGeometry.quadSize / 8f;
+      int height90 = Config.instance.devConfig.cityGeometry.quadSize;
+      float height45 = Config.instance.devConfig.cityGeometry.quadSize / 8f;
       // Tilt runs linearly from 45 degrees at height quadSize/8 to 90 degrees at height quadSize,
       // and is clamped to that range.
-      float num3 = 45f / (num1 - num2);
-      float num4 = (float) (90.0 - num1 * (double) num3);
-      float num5 = (float) ((double) num3 * this.transform.position.y + num4);
-      float angle = Mathf.Clamp(num5, 45f, 90f);
+      float slope = 45f / (height90 - height45);
+      float angleAtZero = (float) (90.0 - height90 * (double) slope);
+      float unclampedAngle = (float) ((double) slope * this.transform.position.y + angleAtZero);
+      float angle = Mathf.Clamp(unclampedAngle, 45f, 90f);
       this.Cam.transform.localRotation = Quaternion.Euler(angle, 0.0f, 0.0f);
-      float num6 = Mathf.Tan((90f - angle) * Mathf.Deg2Rad);
+      float tiltTan = Mathf.Tan((90f - angle) * Mathf.Deg2Rad);
       // Pulls the camera back along local z by height times tan(90 - angle), so a tilted view
       // stays aimed at the same ground point.
-      float num7 = num6 * this.transform.position.y;
-      this.Cam.transform.localPosition = new Vector3(0.0f, 0.0f, -num7);
+      float pullBack = tiltTan * this.transform.position.y;
+      this.Cam.transform.localPosition = new Vector3(0.0f, 0.0f, -pullBack);
     }
 
     private bool IsMouseOverCity()
