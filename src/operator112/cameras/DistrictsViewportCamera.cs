@@ -92,16 +92,16 @@ namespace com.drarezo.operator112.cameras
     {
       // The sequence is read four times and must not be empty, since Max and Min throw on an empty
       // sequence.
-      float num1 = points.Max<Vector2>(p => p.y);
-      float num2 = points.Min<Vector2>(p => p.y);
-      float num3 = points.Max<Vector2>(p => p.x);
-      float num4 = points.Min<Vector2>(p => p.x);
-      float num5 = (float) (((double) num1 - num2) / 2.0);
-      float num6 = (float) (((double) num3 - num4) / 2.0 / this.Cam.aspect);
+      float maxY = points.Max<Vector2>(p => p.y);
+      float minY = points.Min<Vector2>(p => p.y);
+      float maxX = points.Max<Vector2>(p => p.x);
+      float minX = points.Min<Vector2>(p => p.x);
+      float sizeForHeight = (float) (((double) maxY - minY) / 2.0);
+      float sizeForWidth = (float) (((double) maxX - minX) / 2.0 / this.Cam.aspect);
       // The larger half-extent wins, with width converted through aspect, plus a 10% margin; for
       // example an 8 by 4 area at aspect 2 gives a size of 2.2.
-      this.Size = (double) num5 <= (double) num6 ? num6 * 1.1f : num5 * 1.1f;
-      this.transform.position = new Vector3(num4 + (num3 - num4) / 2f, this.transform.position.y, num2 - (num2 - num1) / 2f);
+      this.Size = (double) sizeForHeight <= (double) sizeForWidth ? sizeForWidth * 1.1f : sizeForHeight * 1.1f;
+      this.transform.position = new Vector3(minX + (maxX - minX) / 2f, this.transform.position.y, minY - (minY - maxY) / 2f);
       this.ClampCamera();
       // targetZoom is set to the new Size so the zoom does not ease back to the old value.
       this.targetZoom = this.Size;
@@ -109,9 +109,9 @@ namespace com.drarezo.operator112.cameras
 
     public void CenterOnDistricts()
     {
-      float num1 = (float) ((double) this.bbox.yMax - this.bbox.yMin) / 2f;
-      float num2 = (float) ((double) this.bbox.xMax - this.bbox.xMin) / 2f;
-      this.Size = (double) num1 <= (double) num2 ? num2 : num1;
+      float halfHeight = (float) ((double) this.bbox.yMax - this.bbox.yMin) / 2f;
+      float halfWidth = (float) ((double) this.bbox.xMax - this.bbox.xMin) / 2f;
+      this.Size = (double) halfHeight <= (double) halfWidth ? halfWidth : halfHeight;
       this.transform.position = new Vector3(this.bbox.xMin + (this.bbox.xMax - this.bbox.xMin) / 2f + this.panel.GetCameraOffset().x * this.Size * this.Cam.aspect, this.transform.position.y, this.bbox.yMin - (this.bbox.yMin - this.bbox.yMax) / 2f + this.panel.GetCameraOffset().y * this.Size * this.Cam.aspect);
       this.ClampCamera();
       this.targetZoom = this.Size;
