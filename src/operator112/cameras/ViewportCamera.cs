@@ -167,17 +167,17 @@ namespace com.drarezo.operator112.cameras
         }
 
         /// <summary>
-        /// Maps the screen cursor to world x/z. The factor num is pixels per world unit: panel
-        /// height / (2·Size). The offset is measured from the panel's pivot, which sits at the
+        /// Maps the screen cursor to world x/z. The factor pixelsPerUnit is pixels per world unit:
+        /// panel height / (2·Size). The offset is measured from the panel's pivot, which sits at the
         /// camera centre.
         /// </summary>
         public override Vector3 GetMousePosition()
         {
             Vector3 size = ((RectTransform)viewport.transform).rect.size;
-            float num = size.y / (Size * 2f);
-            Vector3 vector = Input.mousePosition - viewport.transform.position;
-            Vector3 vector2 = new Vector3(vector.x / viewport.transform.lossyScale.x, 0f, vector.y / viewport.transform.lossyScale.y) / num;
-            return new Vector3(Cam.transform.position.x + vector2.x, 0f, Cam.transform.position.z + vector2.z);
+            float pixelsPerUnit = size.y / (Size * 2f);
+            Vector3 pixelOffset = Input.mousePosition - viewport.transform.position;
+            Vector3 worldOffset = new Vector3(pixelOffset.x / viewport.transform.lossyScale.x, 0f, pixelOffset.y / viewport.transform.lossyScale.y) / pixelsPerUnit;
+            return new Vector3(Cam.transform.position.x + worldOffset.x, 0f, Cam.transform.position.z + worldOffset.z);
         }
 
         /// <summary>
@@ -200,10 +200,10 @@ namespace com.drarezo.operator112.cameras
         public override void ClampCamera()
         {
             Size = Mathf.Clamp(Size, 1f, maxViewportSize);
-            float num = Size * Cam.aspect;
-            float num2 = Size;
-            float x = Mathf.Clamp(Cam.transform.position.x, num - viewportOffset, mapWidth - num + viewportOffset);
-            float z = Mathf.Clamp(Cam.transform.position.z, (0f - mapHeight) + num2 - viewportOffset, 0f - num2 + viewportOffset);
+            float halfWidth = Size * Cam.aspect;
+            float halfHeight = Size;
+            float x = Mathf.Clamp(Cam.transform.position.x, halfWidth - viewportOffset, mapWidth - halfWidth + viewportOffset);
+            float z = Mathf.Clamp(Cam.transform.position.z, (0f - mapHeight) + halfHeight - viewportOffset, 0f - halfHeight + viewportOffset);
             Cam.transform.position = new Vector3(x, Cam.transform.position.y, z);
         }
 
@@ -228,13 +228,13 @@ namespace com.drarezo.operator112.cameras
         /// </summary>
         protected float GetMaxSize()
         {
-            float num = (mapWidth + viewportOffset) / 2f;
-            float num2 = (mapHeight + viewportOffset) / 2f;
-            if (Cam.aspect * num2 > num)
+            float halfWidth = (mapWidth + viewportOffset) / 2f;
+            float halfHeight = (mapHeight + viewportOffset) / 2f;
+            if (Cam.aspect * halfHeight > halfWidth)
             {
-                return num / Cam.aspect;
+                return halfWidth / Cam.aspect;
             }
-            return num2;
+            return halfHeight;
         }
     }
 }
