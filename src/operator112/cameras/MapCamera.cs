@@ -149,8 +149,8 @@ namespace com.drarezo.operator112.cameras
                 // Translating by the old position minus the new one keeps the grabbed map point
                 // under the cursor. lastMousePosition must be set whenever moving is true, or
                 // Value throws.
-                Vector3 vector = lastMousePosition.Value - mousePosition;
-                base.transform.Translate(vector.x, 0f, vector.z);
+                Vector3 delta = lastMousePosition.Value - mousePosition;
+                base.transform.Translate(delta.x, 0f, delta.z);
                 lastMousePosition = GetMousePosition();
                 target = null;
             }
@@ -163,11 +163,11 @@ namespace com.drarezo.operator112.cameras
             }
             else if (target != null)
             {
-                Vector3 a = new Vector3(target.position.x, base.transform.position.y, target.position.z);
+                Vector3 targetPosition = new Vector3(target.position.x, base.transform.position.y, target.position.z);
                 // Lerp with t = maxSpeed·dt closes a fixed fraction of the gap per frame, e.g. 5 ×
                 // 0.02 = 10 %, so the camera eases in. At low frame rates t can exceed 1, which
                 // snaps the camera to the target.
-                base.transform.position = Vector3.Lerp(base.transform.position, a, maxSpeed * Time.deltaTime);
+                base.transform.position = Vector3.Lerp(base.transform.position, targetPosition, maxSpeed * Time.deltaTime);
                 ClampCamera();
             }
         }
