@@ -114,8 +114,9 @@ public static class GridFunctions
             int y = distance - x;
             
             if (startingCell.x - x >= 0) {                  //include all the cells that are on the sides
-                // At x 0 the left and right passes hit the same column, so this column's cells can
-                // come out twice from the two passes.
+                // At x 0 both passes would walk the same column, so only this pass yields it and its
+                // continue skips the right pass. With no y != 0 check here, distance 0 yields the
+                // starting cell twice.
                 if (x == 0){
                     if (ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y + y); }                                                                          
                     if (ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y - y); }                                                                                                                            
