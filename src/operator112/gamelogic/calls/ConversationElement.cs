@@ -145,7 +145,7 @@ namespace com.drarezo.operator112.gamelogic.calls {
 
 		/// <summary>
 		/// Three letters from a 25-letter set, then a number from 100 to 99999. The int upper bound
-		/// is exclusive, so index 24, the last letter, is never picked.
+		/// is exclusive, so indices 0 to 24 give every letter of the set.
 		/// </summary>
 		string getRandomPlates()
 		{
