@@ -51,7 +51,7 @@ namespace com.drarezo.operator112.gamelogic
 
 		public static void Save(string saveName = null, bool isAutoSave = false, string userSaveName = null)
 		{
-			Debug.Log((object)("Save " + saveName));
+			Debug.Log("Save " + saveName);
 			string saveDirectory = GetSaveDirectory();
 			if (string.IsNullOrEmpty(saveName))
 			{
@@ -80,50 +80,50 @@ namespace com.drarezo.operator112.gamelogic
 				levelData.PrepareToSave();
 			}
 			levelData.saveVersion = Vars.SAVE_VERSION;
-			Debug.Log((object)"GameSave.cs startSave levelData");
-			bool flag = true;
+			Debug.Log("GameSave.cs startSave levelData");
+			bool saveSucceeded = true;
 			try
 			{
 				Serializer.CreateNewFsSerializer();
-				string text = "was error";
+				string callStack = "was error";
 				try
 				{
 					// The current call stack is stored in the save as saveCreateBy, with the
 					// previous value shifted to saveCreateByPreLast. This lets a broken save show
 					// which two code paths wrote it.
-					text = new System.Diagnostics.StackTrace().ToString();
+					callStack = new System.Diagnostics.StackTrace().ToString();
 				}
 				catch
 				{
-					Debug.LogError((object)"error during new System.Diagnostics.StackTrace().ToString()");
+					Debug.LogError("error during new System.Diagnostics.StackTrace().ToString()");
 				}
 				if (levelData != null)
 				{
 					levelData.saveCreateByPreLast = levelData.saveCreateBy;
-					levelData.saveCreateBy = text;
+					levelData.saveCreateBy = callStack;
 				}
 				// The serialized text is kept in lastLevelDataSave. It can be null, so the length
 				// below falls back to 0.
 				lastLevelDataSave = Serializer.SaveObjectGraphAndReturnString(savePath, levelData);
-				long num = 0L;
+				long saveLength = 0L;
 				if (lastLevelDataSave != null)
 				{
-					num = lastLevelDataSave.Length;
+					saveLength = lastLevelDataSave.Length;
 				}
-				Debug.Log((object)("GameSave.cs SaveTo lastLevelDataSaveLength=" + num));
+				Debug.Log("GameSave.cs SaveTo lastLevelDataSaveLength=" + saveLength);
 			}
 			catch (Exception exception)
 			{
-				Debug.Log((object)"GameSave.cs catch");
-				flag = false;
+				Debug.Log("GameSave.cs catch");
+				saveSucceeded = false;
 				Debug.LogException(exception);
 			}
 			if (isAutoSave)
 			{
 				levelData.AfterToSave();
 			}
-			Debug.Log((object)"GameSave.cs endSave levelData");
-			if (flag)
+			Debug.Log("GameSave.cs endSave levelData");
+			if (saveSucceeded)
 			{
 				UpdateSaveData(levelData, saveName, isAutoSave, userSaveName);
 			}
@@ -164,7 +164,7 @@ namespace com.drarezo.operator112.gamelogic
 			}
 			if (levelData == null)
 			{
-				Debug.LogWarning((object)"Cannot update save with null level data");
+				Debug.LogWarning("Cannot update save with null level data");
 				return null;
 			}
 			SavesData.SaveData saveData = new SavesData.SaveData();
@@ -204,9 +204,9 @@ namespace com.drarezo.operator112.gamelogic
 				saveData.country = UNKNOWN_DATA;
 				saveData.region = UNKNOWN_DATA;
 			}
-			string text = Serializer.ObjectToJsonFast(saveData, true);
+			string json = Serializer.ObjectToJsonFast(saveData, true);
 			string path = $"{GetSaveDirectory()}/{saveName}.info.json";
-			File.WriteAllText(path, text);
+			File.WriteAllText(path, json);
 			return saveData;
 		}
 
@@ -237,11 +237,11 @@ namespace com.drarezo.operator112.gamelogic
 						try
 						{
 							progressData = Serializer.LoadObjectGraph<ProgressData>(path);
-							Debug.Log((object)"Loaded global progress successfully");
+							Debug.Log("Loaded global progress successfully");
 						}
 						catch (Exception exception)
 						{
-							Debug.LogError((object)"Unable to load global progress");
+							Debug.LogError("Unable to load global progress");
 							Debug.LogException(exception);
 						}
 					}
@@ -249,17 +249,17 @@ namespace com.drarezo.operator112.gamelogic
 				else
 				{
 					progressData = new ProgressData();
-					Debug.Log((object)"No existing global progress file found");
+					Debug.Log("No existing global progress file found");
 				}
 			}
 			catch (Exception exception2)
 			{
 				// Directory.GetFiles throws when the save folder does not exist yet. This catch
 				// turns that into empty progress.
-				Debug.LogError((object)"Deleting save folder after turn on aplikation");
+				Debug.LogError("Deleting save folder after turn on aplikation");
 				Debug.LogException(exception2);
 				progressData = new ProgressData();
-				Debug.Log((object)"No existing global progress file found");
+				Debug.Log("No existing global progress file found");
 			}
 			return progressData;
 		}
@@ -273,7 +273,7 @@ namespace com.drarezo.operator112.gamelogic
 		{
 			string saveDirectory = GetSaveDirectory();
 			Directory.CreateDirectory(saveDirectory);
-			ProgressData progressData2 = null;
+			ProgressData savedProgress = null;
 			string[] files = Directory.GetFiles(saveDirectory, "globalProgress.json", SearchOption.TopDirectoryOnly);
 			if (files.Length > 0)
 			{
@@ -282,39 +282,39 @@ namespace com.drarezo.operator112.gamelogic
 				{
 					try
 					{
-						progressData2 = Serializer.LoadObjectGraph<ProgressData>(path);
-						Debug.Log((object)"Loaded global progress successfully");
+						savedProgress = Serializer.LoadObjectGraph<ProgressData>(path);
+						Debug.Log("Loaded global progress successfully");
 					}
 					catch (Exception exception)
 					{
-						Debug.LogError((object)"Unable to load global progress");
+						Debug.LogError("Unable to load global progress");
 						Debug.LogException(exception);
 					}
 				}
 			}
-			if (progressData2 != null)
+			if (savedProgress != null)
 			{
-				if (progressData.GetUnlockCount() > progressData2.GetUnlockCount())
+				if (progressData.GetUnlockCount() > savedProgress.GetUnlockCount())
 				{
-					string text = $"{saveDirectory}/globalProgress.json";
-					Debug.Log((object)"GameSave.cs startSave levelData");
+					string progressPath = $"{saveDirectory}/globalProgress.json";
+					Debug.Log("GameSave.cs startSave levelData");
 					Serializer.CreateNewFsSerializer();
-					Serializer.SaveObjectGraph(text, progressData);
-					Debug.Log((object)"GameSave.cs endSave levelData");
-					Debug.Log((object)("Global progress file saved at " + text));
+					Serializer.SaveObjectGraph(progressPath, progressData);
+					Debug.Log("GameSave.cs endSave levelData");
+					Debug.Log("Global progress file saved at " + progressPath);
 				}
 				else
 				{
-					Debug.Log((object)"Global progress greater than local progress");
+					Debug.Log("Global progress greater than local progress");
 				}
 			}
 			else
 			{
-				string text2 = $"{saveDirectory}/globalProgress.json";
-				Debug.Log((object)"GameSave.cs startSave levelData");
+				string progressPath = $"{saveDirectory}/globalProgress.json";
+				Debug.Log("GameSave.cs startSave levelData");
 				Serializer.CreateNewFsSerializer();
-				Serializer.SaveObjectGraph(text2, progressData);
-				Debug.Log((object)"GameSave.cs endSave levelData");
+				Serializer.SaveObjectGraph(progressPath, progressData);
+				Debug.Log("GameSave.cs endSave levelData");
 			}
 		}
 
@@ -328,7 +328,7 @@ namespace com.drarezo.operator112.gamelogic
 			}
 			catch (Exception ex)
 			{
-				Debug.LogWarning((object)("Error trying to save scenario progress - " + ex.Message));
+				Debug.LogWarning("Error trying to save scenario progress - " + ex.Message);
 			}
 		}
 
@@ -351,11 +351,11 @@ namespace com.drarezo.operator112.gamelogic
 						try
 						{
 							scenariosProgress = Serializer.LoadObjectGraph<Scenarios.ScenariosProgress>(path);
-							Debug.Log((object)"Loaded scenarios progress successfully");
+							Debug.Log("Loaded scenarios progress successfully");
 						}
 						catch (Exception exception)
 						{
-							Debug.LogError((object)"Unable to load scenarios progress");
+							Debug.LogError("Unable to load scenarios progress");
 							Debug.LogException(exception);
 						}
 					}
@@ -363,14 +363,14 @@ namespace com.drarezo.operator112.gamelogic
 				else
 				{
 					scenariosProgress = new Scenarios.ScenariosProgress();
-					Debug.Log((object)"No existing scenarios progress file found");
+					Debug.Log("No existing scenarios progress file found");
 				}
 			}
 			catch (Exception exception2)
 			{
 				Debug.LogException(exception2);
 				scenariosProgress = new Scenarios.ScenariosProgress();
-				Debug.Log((object)"No existing scenarios progress file found");
+				Debug.Log("No existing scenarios progress file found");
 			}
 			return scenariosProgress;
 		}
@@ -527,20 +527,20 @@ namespace com.drarezo.operator112.gamelogic
 		public static void LoadSave(string path, Canvas canvasIfError, bool fromContinues = false)
 		{
 			LevelData levelData = null;
-			bool flag = false;
+			bool loadFailed = false;
 			try
 			{
 				levelData = Serializer.LoadObjectGraph<LevelData>(path);
 			}
 			catch (Exception exception)
 			{
-				flag = true;
+				loadFailed = true;
 				Debug.LogException(exception);
 			}
-			bool flag2 = false;
-			if (!flag && levelData != null && levelData.districtsData != null)
+			bool nullAreas = false;
+			if (!loadFailed && levelData != null && levelData.districtsData != null)
 			{
-				bool flag3 = false;
+				bool nullAreaFound = false;
 				if (levelData.districtsData.areas != null)
 				{
 					DistrictBounds[] areas = levelData.districtsData.areas;
@@ -548,27 +548,27 @@ namespace com.drarezo.operator112.gamelogic
 					{
 						if (areas[i] == null)
 						{
-							flag3 = true;
+							nullAreaFound = true;
 							break;
 						}
 					}
 				}
-				if (flag3)
+				if (nullAreaFound)
 				{
-					Debug.LogError((object)"Have in levelData.districtsData.areas Null in Save not load Save");
-					flag2 = true;
+					Debug.LogError("Have in levelData.districtsData.areas Null in Save not load Save");
+					nullAreas = true;
 				}
 			}
 			bool loadGame = true;
-			if (flag || levelData == null || levelData.districtsData == null || levelData.districtsData.areas == null || flag2)
+			if (loadFailed || levelData == null || levelData.districtsData == null || levelData.districtsData.areas == null || nullAreas)
 			{
 				// Clearing FomContinue here applies on every failure, whether or not a backup is
 				// offered.
 				PlayMenuPanelMain.FomContinue = false;
 				loadGame = false;
-				Debug.Log((object)"Show window fail LoadBuckup");
-				bool flag4 = File.Exists(GetBacupFilePath());
-				if (flag4 && fromContinues)
+				Debug.Log("Show window fail LoadBuckup");
+				bool backupExists = File.Exists(GetBacupFilePath());
+				if (backupExists && fromContinues)
 				{
 					PopUpWindow.CreatePopUpWindow(canvasIfError, LEManager.Get("text.descriptions.Sory Load Fail do you want Load Backup Save"), delegate
 					{
@@ -576,16 +576,16 @@ namespace com.drarezo.operator112.gamelogic
 						// loadGame after LoadSave has already returned.
 						Action action = delegate
 						{
-							bool flag5 = false;
+							bool backupFailed = false;
 							try
 							{
-								Debug.Log((object)"Show window fail try Load Bacup");
+								Debug.Log("Show window fail try Load Bacup");
 								levelData = Serializer.LoadObjectGraph<LevelData>(GetBacupFilePath());
 								loadGame = true;
 							}
 							catch (Exception exception3)
 							{
-								flag5 = true;
+								backupFailed = true;
 								Debug.LogException(exception3);
 							}
 							// Unlike the main path, the backup is not checked for null areas.
@@ -593,11 +593,11 @@ namespace com.drarezo.operator112.gamelogic
 							{
 								loadGame = false;
 							}
-							if (flag5)
+							if (backupFailed)
 							{
 								PopUpWindow.CreatePopUpWindow(canvasIfError, LEManager.Get("text.descriptions.Sory fail on load Save"), delegate
 								{
-									Debug.Log((object)"Show window fail to Load Backuup");
+									Debug.Log("Show window fail to Load Backuup");
 								}, null, null, "Yes", null);
 							}
 							if (loadGame)
@@ -611,24 +611,24 @@ namespace com.drarezo.operator112.gamelogic
 				}
 				else
 				{
-					if (!flag4 && fromContinues)
+					if (!backupExists && fromContinues)
 					{
-						Debug.Log((object)"Bacup not exist");
+						Debug.Log("Bacup not exist");
 					}
 					if (fromContinues)
 					{
-						Debug.Log((object)"FailLoad Save show popup");
+						Debug.Log("FailLoad Save show popup");
 					}
 					PopUpWindow.CreatePopUpWindow(canvasIfError, LEManager.Get("text.descriptions.Sory fail on load Save"), delegate
 					{
-						Debug.Log((object)"Show window fail loadGame click ok");
+						Debug.Log("Show window fail loadGame click ok");
 					}, null, null, "Yes", null);
 				}
 			}
 			// A version mismatch is only logged. The save still loads.
 			if (levelData != null && levelData.saveVersion != Vars.SAVE_VERSION)
 			{
-				Debug.LogError((object)("SaveVersion is levelData.saveVersion=" + levelData.saveVersion + "probly you change SavesInfo"));
+				Debug.LogError("SaveVersion is levelData.saveVersion=" + levelData.saveVersion + "probly you change SavesInfo");
 			}
 			if (!loadGame)
 			{

@@ -114,26 +114,27 @@ public static class GridFunctions
             int y = distance - x;
             
             if (startingCell.x - x >= 0) {                  //include all the cells that are on the sides
-                // At x 0 the left and right passes hit the same column, so this column's cells can
-                // come out twice from the two passes.
+                // At x 0 both passes would walk the same column, so only this pass yields it and its
+                // continue skips the right pass. With no y != 0 check here, distance 0 yields the
+                // starting cell twice.
                 if (x == 0){
-                    if (ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y); }                                                                          
-                    if (ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y); }                                                                                                                            
+                    if (ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y + y); }                                                                          
+                    if (ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y - y); }                                                                                                                            
                     continue;
                 }
-                if (ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y + y); }      //Top Left Vertical
-                if (y != 0 && ValidateCell(new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x - x, (int)startingCell.y - y); }      //Bottom Left Vertical
+                if (ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y + y); }      //Top Left Vertical
+                if (y != 0 && ValidateCell(new Vector2Int(startingCell.x - x, startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x - x, startingCell.y - y); }      //Bottom Left Vertical
             }
 
             if (startingCell.x + x <= gridSpanW){
 
                 if (x == 0) {                              //include the last 2 cells on X axis                 
-                        if (ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y); }                                                                      
-                        if (ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y); }                                                                                                                     
+                        if (ValidateCell(new Vector2Int(startingCell.x + x, startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x + x, startingCell.y + y); }                                                                      
+                        if (ValidateCell(new Vector2Int(startingCell.x + x, startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x + x, startingCell.y - y); }                                                                                                                     
                         continue;
                 }
-                if (ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y + y); }      //Top Right Vertical
-                if (y != 0 && ValidateCell(new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int((int)startingCell.x + x, (int)startingCell.y - y); }      //Bottom Right Vertical
+                if (ValidateCell(new Vector2Int(startingCell.x + x, startingCell.y + y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x + x, startingCell.y + y); }      //Top Right Vertical
+                if (y != 0 && ValidateCell(new Vector2Int(startingCell.x + x, startingCell.y - y), gridSpanW, gridSpanH)) { yield return new Vector2Int(startingCell.x + x, startingCell.y - y); }      //Bottom Right Vertical
             }
 
         }

@@ -1,53 +1,72 @@
-using System.Collections.Generic;
-using UnityEngine;
+using com.drarezo.operator112.gamelogic.incidents;
 using com.drarezo.operator112.UI.common;
 using TMPro;
-using com.drarezo.operator112.gamelogic;
-using com.drarezo.operator112.gamelogic.incidents;
-using LocalizationEditor;
+using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace com.drarezo.operator112.UI.management
 {
-    public class IncidentStatsLabel : ListElement<IncidentStats>
-    {
-        public TextMeshProUGUI id;
-        public TextMeshProUGUI occurrences;
-        public TextMeshProUGUI resolved;
-        public TextMeshProUGUI efficiency;
-        public TextMeshProUGUI popularity;
-
-        protected override void UpdateElementData(IncidentStats element)
-        {
-            id.text = LEManager.Get(string.Format("incident.{0}.{0}", element.incidentTypeId));
-            occurrences.text = string.Format("{0}", element.occurrences);
-            resolved.text = string.Format("{0}", element.resolved);
-            // Efficiency is stored as a fraction and shown as a whole percent; 0.456 shows as
-            // "46%".
-            efficiency.text = string.Format("{0:0}%", element.OccurrenceEfficiency * 100);
-            // Popularity is already a percent, set by the incidents panel, so it is not scaled
-            // again.
-            popularity.text = string.Format("{0:0}%", element.GetPopularity());
-        }
-    }
-
     /// <summary>
-    /// Holds one summary row: a localized category name, totals across its incident types, and its
-    /// popularity as a floored percent.
+    /// One row of the incident statistics table per category, with a nested list of that category's
+    /// incidents.
     /// </summary>
-    public class IncidentsTypeCategory
+    public class IncidentsTypeCategoryLabel : ListElement<IncidentsTypeCategory>, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler
     {
-        public IncidentsTypeCategory(string category, int occurences, int resolved, List<IncidentStats> list, float popularity)
+        [SerializeField] private TextMeshProUGUI incidentsCategory;
+        [SerializeField] private TextMeshProUGUI popularity;
+        [SerializeField] private TextMeshProUGUI occurences;
+        [SerializeField] private TextMeshProUGUI resolved;
+        [SerializeField] private TextMeshProUGUI efficiency;
+        [SerializeField] private IncidentsTypeContainer incidentsTypeContainer;
+        [SerializeField] private CanvasGroup canvasGroup;
+
+        private bool clicked = false;
+
+        private const float initialOpacity = 0.2f;
+        private const float selectedOpacity = 0.6f;
+
+        private void Awake()
         {
-            this.category = category;
-            this.occurences = occurences;
-            this.resolved = resolved;
-            this.incidentsInCategory = list;
-            this.popularity = popularity;
+            // Start with the nested incident list collapsed.
+            incidentsTypeContainer.ContentRoot.gameObject.SetActive(false);
+            SetInitialOpacity();
         }
-        public string category { get; private set; }
-        public List<IncidentStats> incidentsInCategory { get; private set; }
-        public int occurences { get; private set; }
-        public int resolved { get; private set; }
-        public float popularity { get; private set; }
+
+        private void SetInitialOpacity()
+        {
+            // The row stays faint (0.2) until the pointer is over it.
+            canvasGroup.alpha = initialOpacity;
+        }
+
+        public void OnPointerEnter(PointerEventData eventData)
+        {
+            // Hovering brightens the row to 0.6 and leaving restores 0.2, so only the row under
+            // the pointer stands out.
+            canvasGroup.alpha = selectedOpacity;
+        }
+
+        public void OnPointerExit(PointerEventData eventData)
+        {
+            SetInitialOpacity();
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+        }
+
+        protected override void UpdateElementData(IncidentsTypeCategory incidentCategory)
+        {
+            incidentsCategory.text = incidentCategory.category;
+            popularity.text = string.Format("{0:0}%", incidentCategory.popularity);
+            occurences.text = string.Format("{0}", incidentCategory.occurences);
+            resolved.text = string.Format("{0}", incidentCategory.resolved);
+            // Efficiency is resolved over occurrences as a percentage. For example, 3 of 4 shows
+            // "75%". With zero occurrences it shows "0%" rather than dividing by zero.
+            efficiency.text = string.Format("{0:0}%", (incidentCategory.occurences != 0 ? ((float)incidentCategory.resolved / (float)incidentCategory.occurences) * 100 : 0.0f));
+
+            // Refresh the nested list every time the row's data changes, so it always matches this
+            // category.
+            incidentsTypeContainer.UpdateIncidentStats(incidentCategory.incidentsInCategory);
+        }
     }
 }
