@@ -211,8 +211,8 @@ namespace com.drarezo.operator112.webservices
 
 				if (response.code == ResponseCode.PASS)
 				{
-					// A PASS whose body fails validation falls through to the other servers in the
-					// same list.
+					// A PASS whose body fails validation counts as an error and falls through to the
+					// other servers in the same list.
 					if (validateText == null || validateText(response.request.downloadHandler.text))
 					{
 						if (!isTexture || GraphicDownloader.CheckIfTextureIsOk(response))
@@ -224,17 +224,16 @@ namespace com.drarezo.operator112.webservices
 							yield break;
 						}
 					}
+					else
+					{
+						response.code = ResponseCode.ERROR;
+					}
 				}
 
 				// The validator is passed on here, so a backup server's PASS is checked
 				// the same way.
 				yield return TryOtherServers(requestByParams, requestByDir, urlList,
 					Config.instance.devConfig.webService.timeout, response, isTexture, validateText);
-				if (response.code == ResponseCode.PASS && validateText != null &&
-					!validateText(response.request.downloadHandler.text))
-				{
-					response.code = ResponseCode.ERROR;
-				}
 				if (response.code == ResponseCode.PASS)
 				{
 					if (!isTexture || GraphicDownloader.CheckIfTextureIsOk(response))
@@ -270,6 +269,7 @@ namespace com.drarezo.operator112.webservices
 
 						yield break;
 					}
+					response.code = ResponseCode.ERROR;
 				}
 
 				i++;
