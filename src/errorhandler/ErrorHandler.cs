@@ -150,6 +150,7 @@ namespace com.drarezo.errorhandler
             payloadData.log = Logs.Select(entry =>
             {
                 Log log = new Log();
+                log.severity = entry.type.ToString();
                 log.condition = entry.condition;
                 log.stacktrace = entry.stackTrace;
 
