@@ -112,13 +112,6 @@ namespace com.drarezo.errorhandler
 
             SystemData.text = String.Join("\n", systemData.Select((x, y) => String.Format(@"""{0}"": {1}", x.Key, x.Value)).ToArray());
 
-            // This runs before payloadData is rebuilt below, so it gets the previous report's
-            // data, or null.
-            if (OnReportError != null)
-            {
-                OnReportError(payloadData);
-            }
-
             string build = VersionCloudBuild.VERSION;
             if (string.IsNullOrEmpty(build))
             {
@@ -156,6 +149,11 @@ namespace com.drarezo.errorhandler
 
                 return log;
             }).ToArray();
+
+            if (OnReportError != null)
+            {
+                OnReportError(payloadData);
+            }
         }
 
         /// <summary>
