@@ -171,7 +171,7 @@ internal class TaskQueueVisualization
             var from = i == 0 ? currentTask : taskWithDestinations[i - 1];
             var to = taskWithDestinations[i];
 
-            if (pathLines.ContainsKey(from))
+            if (from != null && pathLines.ContainsKey(from))
             {
                 pathLines[from].lineRender.SetPosition(0, from.GetDestination());
                 pathLines[from].lineRender.SetPosition(1, to.GetDestination());
