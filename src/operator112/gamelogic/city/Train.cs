@@ -19,7 +19,7 @@ namespace com.drarezo.operator112.gamelogic.city {
 
         private List<Vector3> nodeTrail = new List<Vector3>();
         private GameObject[] carsObjs;
-        private UpdateCategory updateCategory = UpdateCategory.NEVER;
+        private UpdateCategory updateCategory = UpdateCategory.MAP_UNITS;
         private TaskExecuter taskExecuter;
 
         /// <summary>
