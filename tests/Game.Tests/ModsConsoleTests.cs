@@ -179,5 +179,20 @@ namespace Game.Tests
             Assert.Contains("from incident id=<color=green>rep_armedassault</color>", log);
             Assert.Contains("There were no votes for current incident set", log);
         }
+
+        // With the service down, LoadRandomDistrict goes back to the main menu and its camera.
+        [Fact]
+        public void RandomDistrictWithoutServiceGoesBackToMenu()
+        {
+            string dir = Folder("random-failed");
+            Directory.CreateDirectory(Path.Combine(dir, "Config"));
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"overrideProdConfigVersion\": 1, \"devCommands\": true}");
+            int port = WebService.Server.Start(0);
+            WebService.Server.Stop();
+            WebService.Server.WriteDevConfig(port);
+            Assert.Contains("Random service failed", Run("wait 1\nkey Space\nwait 3\nLoadRandomDistrict\nwait 60\n"));
+            Assert.IsType<MainMenuState>(GameStateManager.instance.CurrentState);
+            Assert.True(com.drarezo.operator112.managers.CameraManager.instance.MenuCamera.gameObject.activeSelf);
+        }
     }
 }

@@ -51,8 +51,7 @@ public class LoadRandomDistrictState : GameState
             UnityEngine.Debug.LogWarning("Random service failed: " + ex.StackTrace);
         }
 
-        // On failure no state change happens, and the game stays in this state with the menu
-        // camera off.
+        // On failure the game goes back to the main menu, which turns the menu camera on again.
         if (districtsData != null && districtsData.status == 0)
         {
             Debug.Log("Generating random district: "+districtsData.areas[0].Name+" "+ districtsData.areas[0].id);
@@ -62,6 +61,10 @@ public class LoadRandomDistrictState : GameState
             StartGameStrategy startGameStrategy=new StartOnNewCityArea(twinkedDistrictsData, districtsData, LevelData.CareerStage.JUNIOR);
             MonoBehaviourSingleton<GameStateManager>.instance.SetState(new ManagementState(startGameStrategy, true, ManagementState.GAMEPLAY_SCENE));
 
+        }
+        else
+        {
+            MonoBehaviourSingleton<GameStateManager>.instance.SetState(new MainMenuState());
         }
 
     }
