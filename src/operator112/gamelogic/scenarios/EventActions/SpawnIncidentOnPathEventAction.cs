@@ -53,6 +53,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
             this.incidentToSpawn = incidentToSpawn;
             this.amountOfIncidentToSpawn = amountOfIncidentToSpawn;
             this.OnIncidentOnPathFaild = onIncidentReached;
+            this.failIncidentsWhenMainIncidentReachIt = onIncidentReached != null;
             this.onIncidentCloseToOtherIncidents = onIncidentCloseToOtherIncidents;
             this.spawnAllIncidentAtStart = spawnAllIncidentAtStart;
             this.distanceToReachIncident = distanceToReachIncident;
@@ -156,8 +157,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios.EventActions
                 CoroutineResponse<Incident> incident = new CoroutineResponse<Incident>();
                 yield return GameManager.instance.IncidentSpawner.SpawnIncidentAt(id, mapMoveTask.Move.pathEnumerator[indexToSpawnAt].Position, incident);
                 _incidentsOnPath.Add(incident.responseObject);
-                // Watching runs only when there is a close-by callback, because the fail flag is
-                // never set to true here.
+                // Watching runs when there is a reached callback (the fail flag) or a close-by one.
                 if (failIncidentsWhenMainIncidentReachIt || onIncidentCloseToOtherIncidents != null)
                 {
                     // When spawning all at the start, watching is fire-and-forget. Otherwise each
