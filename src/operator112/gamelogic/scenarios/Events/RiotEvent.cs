@@ -30,12 +30,14 @@ namespace com.drarezo.operator112.gamelogic.scenarios.Events
       Vector3 centerPoint = cityArea.Districts.RandomElement<District>().CenterPoint;
       CoroutineResponse<Vector3?> response = new CoroutineResponse<Vector3?>();
       CoroutineRunner.instance.StartCoroutine(cityArea.GetClosestPoiOfType(PoiType.HOSPITAL, centerPoint, response));
-      // The hospital lookup runs as a coroutine, so this wait is queued before the first riot
-      // spawn and that spawn only reads response.responseObject once the position is filled.
-      EnqueueEvent(new WaitForResponseObjectEventAction<Vector3?>(ref response, null, true));
-      StartRiotIncident(response.responseObject);
-      StartRiotIncident();
-      StartRiotIncident();
+      // The hospital lookup runs as a coroutine, so the riots are queued only once it has filled
+      // response.responseObject, and the first one spawns there.
+      EnqueueEvent(new WaitUntilEventAction(() => response.responseObject != null, () =>
+      {
+        StartRiotIncident(response.responseObject);
+        StartRiotIncident();
+        StartRiotIncident();
+      }, true));
     }
 
     private void StartRiotIncident(Vector3? position = null)
