@@ -255,17 +255,17 @@ namespace com.drarezo.operator112.gamelogic.scenarios
         }
 
         /// <summary>
-        /// Waits until the preceding work is done, then turns the bomb off if isActive is false; it
-        /// is never turned on here.
+        /// Waits until the preceding work is done, then turns the bomb on if isActive is true; it
+        /// is never turned off here.
         /// </summary>
         private IEnumerator ActivateBombAfterOnSiteItemDone(com.drarezo.operator112.gamelogic.onsite.OnsiteScene onsiteScene, 
             IncidentOnsiteItem techWork, IncidentDefuseBombWork bombWork, bool isActive)
         {
             yield return new WaitUntil(() => techWork.done);
 
-            if (!isActive)
+            if (isActive)
             {
-                bombWork.isActive = false;
+                bombWork.isActive = true;
                 onsiteScene.UpdateIsActiveStateOfOnSiteObjs();
             }
         }
