@@ -78,6 +78,37 @@ namespace Game.Tests
             Assert.Equal(ResponseStatus.NOT_FOUND, none.status);
         }
 
+        // A data tile whose request fails before the request call returns (its only address forms no url) is matched
+        // to its request and queued again with a backoff, not dropped as an unknown id with its slot kept.
+        [Fact]
+        public void FailedDataTileIsQueuedAgain()
+        {
+            Config.instance.devConfig.webService.generateAddresses = new[] { "no host" };
+            var downloader = new DataDownloaderAsync(Application.persistentDataPath);
+            bool retried = false;
+            Application.LogCallback onLog = (text, stack, type) =>
+            {
+                if (text.StartsWith("sleeping for data tile"))
+                {
+                    retried = true;
+                    CityTileMap.END_THREADS = true;
+                }
+            };
+            Application.logMessageReceived += onLog;
+            CityTileMap.END_THREADS = false;
+            try
+            {
+                var tile = new GeoTiling().tileForXY(9147, 5395, CityTileMap.ZOOM);
+                downloader.AddRequestToQueue(tile, data => { }, new DataLoadStrategy(DataLoader.DataFormat.JSON, new CityTileMap.LoadedData<CityData>()));
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                CityTileMap.END_THREADS = false;
+            }
+            Assert.True(retried);
+        }
+
         // A campaign district's tiles: the data tiles come from the server through DataLoaderAsync and merge to a
         // connected road network of at least minRoadsCount in the district; every picture tile of the grid and
         // its margin gets a texture.

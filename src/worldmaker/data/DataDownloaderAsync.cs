@@ -128,9 +128,8 @@ namespace com.drarezo.worldmaker.data
                 {
                     return;
                 }
-                webServiceManager.CustomRequest(tileResponse.id, tileResponse.loadingStrategy.GenerateRequestURL(tileResponse.tile), tileResponse.loadingStrategy.CacheRequestURL(tileResponse.tile), this.RequestResponse);
-
                 requestsRunning.Add(tileResponse);
+                webServiceManager.CustomRequest(tileResponse.id, tileResponse.loadingStrategy.GenerateRequestURL(tileResponse.tile), tileResponse.loadingStrategy.CacheRequestURL(tileResponse.tile), this.RequestResponse);
             }
         }
 
