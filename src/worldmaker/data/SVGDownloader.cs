@@ -24,6 +24,7 @@ namespace com.drarezo.worldmaker.data
             do
             {
                 yield return DownloadData(tile, response, false);
+                yield return new UnityEngine.WaitForSeconds(0.1f);
             }
             while (response.request.downloadedBytes == 0 || response.code != WebServiceManager.ResponseCode.PASS);
 
