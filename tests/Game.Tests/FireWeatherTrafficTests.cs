@@ -12,6 +12,8 @@ using com.drarezo.operator112.UI;
 using com.drarezo.operator112.UI.ingame;
 using com.drarezo.operator112.util;
 using com.drarezo.utilities;
+using com.drarezo.worldmaker.data;
+using com.drarezo.worldmaker.data.traffic;
 using com.drarezo.worldmaker.data.weather;
 using PointNode = Pathfinding.PointNode;
 using UnityEngine;
@@ -186,6 +188,26 @@ namespace Game.Tests
             Assert.True(road.Walkable);
             Assert.Equal(0, grid.GetFire(new Vector2Int(2, 0)));
             Assert.Equal(50, grid.GetInitEnergy(new Vector2Int(3, 0)));
+        }
+
+        // A car alone on its road (spaced wider than the densest traffic band) drives on through
+        // the junction to the next road.
+        [Fact]
+        public void LightTrafficDrivesOn()
+        {
+            var a = new NavNode(1, Vector3.zero, null, false);
+            var b = new NavNode(2, Vector3.zero, null, false);
+            var c = new NavNode(3, Vector3.zero, null, false);
+            var road = new NavConnection(1, false, 0, a, b, new List<CityPointNode>(), 40, 190, 1, false, null, "road");
+            var next = new NavConnection(2, false, 0, b, c, new List<CityPointNode>(), 40, 190, 1, false, null, "next");
+            b.ingress.Add(road);
+            b.egress.Add(next);
+            road.trafficRouting = new[] { 1f };
+            next.trafficRouting = new float[0];
+            road.congestion[0] = 1;
+
+            foreach (var __ in new TrafficCongestionUpdater(new[] { road, next }).RunTrafficPass(1f)) ;
+            Assert.True(next.congestion[0] > 0);
         }
 
         // A free game at the senior stage (area fires unlocked) in Tokyo, from the menu to a started

@@ -194,7 +194,7 @@ namespace com.drarezo.worldmaker.data.traffic
         /*
          * Transmission coefficient for each car distance in CAR_TO_CAR_DIST.
         */
-        private static float[] TRANSMISSION_COEFF = new float[] { 0.35f, 0.65f, 0.85f, 1.0f, 0.0f };
+        private static float[] TRANSMISSION_COEFF = new float[] { 0.35f, 0.65f, 0.85f, 1.0f, 1.0f };
         private const bool DEBUG_INGRESS = false;
 
         public static float GetConnectionCongestion(NavConnection nav) {
