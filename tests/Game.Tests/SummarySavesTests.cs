@@ -11,6 +11,7 @@ using com.drarezo.operator112.UI.common;
 using com.drarezo.operator112.UI.management;
 using com.drarezo.operator112.UI.menu.playMenu;
 using com.drarezo.utilities.achievements;
+using com.drarezo.utilities.achievements.platforms;
 using LocalizationEditor;
 using UnityEngine;
 using UnityEngine.UI;
@@ -153,6 +154,25 @@ namespace Game.Tests
             Play(Management);
             Assert.True(AchievementsManager.instance.Platform.GetAchievement(AchievementsConfig.achievement_achiv_local).isUnlocked);
             Assert.Equal(GameMode.MANAGEMENT, GameManager.instance.GameMode);
+        }
+
+        // The offline platform keeps its achievements in a file: an achievement registered since
+        // the file was written is kept beside the file's ones and can be unlocked.
+        [Fact]
+        public void AnOfflineAchievementNewerThanItsFileCanBeUnlocked()
+        {
+            Folder("offline-achievements");
+            var old = new OfflineAchievements();
+            old.AddAchievements(new List<AchievementID> { AchievementsConfig.achievement_achiv_local });
+            old.Init();
+            old.Unlock(AchievementsConfig.achievement_achiv_local);
+
+            var platform = new OfflineAchievements();
+            platform.AddAchievements(new List<AchievementID> { AchievementsConfig.achievement_achiv_local, AchievementsConfig.achievement_achiv_form });
+            platform.Init();
+            platform.Unlock(AchievementsConfig.achievement_achiv_form);
+            Assert.True(platform.GetAchievement(AchievementsConfig.achievement_achiv_local).isUnlocked);
+            Assert.True(platform.GetAchievement(AchievementsConfig.achievement_achiv_form).isUnlocked);
         }
 
         // A save from another version, or one made with a DLC that is now missing, is listed but

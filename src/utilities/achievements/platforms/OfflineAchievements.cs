@@ -80,8 +80,10 @@ namespace com.drarezo.utilities.achievements.platforms
 			Debug.Log("Loading PlayerProfile from: " + path);
 			data = (AchievementsData)DeserializeXML(path, typeof(AchievementsData));
 			// Works on a copy of the loaded list, so data keeps its own list until Save replaces
-			// it.
-			ReplaceAllAchievements(new List<Achievement>(data.achievementList));
+			// it. Registered achievements that the file does not hold yet are kept.
+			var loaded = new List<Achievement>(data.achievementList);
+			loaded.AddRange(GetAllAchievements().Where(a => !loaded.Any(l => l.ID == a.ID)));
+			ReplaceAllAchievements(loaded);
 		}
 
 		public void Save()
