@@ -210,6 +210,19 @@ namespace Game.Tests
             Assert.True(next.congestion[0] > 0);
         }
 
+        // Cars that drive along a road of two segments onto its last one stay on the road.
+        [Fact]
+        public void CarsDrivingAlongALongRoadStayOnIt()
+        {
+            var road = new NavConnection(1, false, 0, new NavNode(1, Vector3.zero, null, false), new NavNode(2, Vector3.zero, null, false), new List<CityPointNode>(), 40, 400, 1, false, null, "road");
+            road.trafficRouting = new float[0];
+            road.congestion[0] = 4;
+
+            foreach (var __ in new TrafficCongestionUpdater(new[] { road }).RunTrafficPass(1f)) ;
+            Assert.True(road.congestion[1] > 0);
+            Assert.Equal(4f, road.congestion.Sum(), 3);
+        }
+
         // A free game at the senior stage (area fires unlocked) in Tokyo, from the menu to a started
         // duty with cheats on, then the test's lines; a long duty, the fire's logs shown, and the
         // dev config's other settings (after a comma). The watcher looks on from the start.

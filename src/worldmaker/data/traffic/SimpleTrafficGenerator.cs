@@ -294,7 +294,7 @@ namespace com.drarezo.worldmaker.data.traffic
                 }
                 newCongestion -= totalEgress;
                 if (newCongestion < 0) newCongestion = 0;
-                thisRoad.tempCongestion[thisRoad.tempCongestion.Count - 1] = newCongestion;
+                thisRoad.tempCongestion[thisRoad.tempCongestion.Count - 1] += newCongestion;
 
                 // The counter is checked after each road, so a frame wait comes after workPerFrame
                 // + 1 roads.
