@@ -201,7 +201,7 @@ namespace com.drarezo.operator112.gamelogic.scenarios
             var search = itemsOnSite.First(i => i is IncidentSearchWork) as IncidentSearchWork;
             switch (randomFind)
             {
-                // Search runs, then the bomb stays active or is turned off with a 50/50 chance.
+                // Search runs, then the bomb is turned on or stays off with a 50/50 chance.
                 case "find_no_anon":
                 {
                     search.isActive = true;
