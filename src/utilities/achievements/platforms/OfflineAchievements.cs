@@ -82,7 +82,7 @@ namespace com.drarezo.utilities.achievements.platforms
 			// Works on a copy of the loaded list, so data keeps its own list until Save replaces
 			// it. Registered achievements that the file does not hold yet are kept.
 			var loaded = new List<Achievement>(data.achievementList);
-			loaded.AddRange(GetAllAchievements().Where(a => !loaded.Any(l => l.ID == a.ID)));
+			loaded.AddRange(GetAllAchievements().Where(a => !data.achievementList.Any(l => l.ID == a.ID)));
 			ReplaceAllAchievements(loaded);
 		}
 
