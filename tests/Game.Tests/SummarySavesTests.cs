@@ -102,12 +102,13 @@ namespace Game.Tests
         }
 
         // A scenario won on hard ends in the congratulations with the gold medal, kept in
-        // scenarios.json, and the duty's incidents listed.
+        // scenarios.json, and the duty's incidents listed. The incidents' seed keeps them to ones
+        // that end on their own (see QuietDuty).
         [Fact]
         public void AWonScenarioKeepsItsMedal()
         {
             string dir = Folder("medal");
-            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}}");
+            File.WriteAllText(Path.Combine(dir, "Config", "devConfig.json"), "{\"game\": {\"dutyTime\": 60}, \"incidents\": {\"seed\": 1}}");
             Play(Menu + "click optionsBtn\nclick tutorialsToggle\nclick saveBtn\nclick scenariosBtn\nclick ScenarioTag(Clone)\nwait 5\nclick hard\nclick startBtn\nwait 60\nclick startButton\nwait 2\nclick startDeploymentButton\nwait 2\nEnableCheats\nAddReputation 500\n" + DutyEnd);
             Assert.Contains(GoogleAnalyticsV4.getInstance().recorded, r => r.StartsWith("event: DutyResult_CONGRATS/"));
             Assert.True(DutySummary.instance.gold.activeSelf);
